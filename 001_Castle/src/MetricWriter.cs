@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+using Castle.Serialization;
+using Castle.Utilities;
+
+namespace Castle
+{
+    public class MetricWriter
+    {
+
+        public class savedPackets : iSerializable
+        {
+            public string assignmentAttemptID = "";
+            public string applicationID = "";
+            public string rubricVersionID = "";
+            public List<KeyValuePair<cmEvent, bool>> events;
+
+            /// <summary>
+            /// Leaves events null. Reader loops would throw on such a packet unless events is set.
+            /// </summary>
+            public savedPackets()
+            {
+            }
+
+            /// <summary>
+            /// Starts with an empty event list, so readers can loop over it at once.
+            /// </summary>
+            public savedPackets(string assignmentAttemtID, string applicationID, string rubricVersionID)
+            {
+                this.assignmentAttemptID = assignmentAttemtID;
+                this.applicationID = applicationID;
+                this.rubricVersionID = rubricVersionID; 
+
+                this.events = new List<KeyValuePair<cmEvent, bool>>();
+            }
+        }
+
+
+        public void SerializeToPath(List<savedPackets> toSave, string path)
+        {
+            cauSerializer.serializeToFile<List<savedPackets>>(toSave, path, null, true, false);
+        }
+    }
+}

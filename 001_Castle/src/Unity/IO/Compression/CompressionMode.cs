@@ -1,0 +1,10 @@
+namespace Unity.IO.Compression
+{
+	/// <summary>
+	/// Tells a stream whether it compresses or decompresses.
+	/// </summary>
+	public enum CompressionMode {
+		Decompress,
+		Compress
+	}
+}

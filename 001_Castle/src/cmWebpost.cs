@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Type with no members.
+/// </summary>
+public class cmWebpost
+{
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+using System.Xml.Serialization;
+
+using Castle;
+using Castle.Generics;
+using Castle.Defines;
+using CyleTia;
+using Castle.Utilities;
+using CogentGame;
+using DG.Tweening;
+
+
+public class AnalyzePostTreatmentController : AnalyzeDataController {
+
+    public AnalyzePostTreatmentController() {
+    }
+
+    public override void start() {
+        showBackground = true;
+        // Checks answers against the post-treatment keys and, after a perfect score, moves on to
+        // the treatment summary.
+        answersDtText = "AnalyzeDataPostTreatment.CorrectRadio";
+    }
+
+    protected override void OnAllCorrect() {
+        base.OnAllCorrect();
+        Completed(this, "TreatmentSummary.Page2");
+    }
+
+    public int numCorrect {
+        get { return correct; }
+        set { correct = value; }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Xml.Serialization;
+using UnityEngine;
+using Castle;
+using Castle.Generics;
+using Castle.Layouts;
+
+namespace CyleTia.Book
+{
+	/// <summary>
+	/// The book entry adds nothing to Page.
+	/// </summary>
+	public class Entry : Page
+	{
+		public Entry ()
+		{
+		}
+	}
+}

@@ -1,0 +1,21 @@
+using System.Xml.Serialization;
+
+using CyleTia;
+using CyleTia.References;
+
+using UnityEngine;
+using Castle;
+using Castle.Layouts;
+
+namespace CyleTia.Glossary
+{
+    /// <summary>
+    /// This type only gives the old glossary a newer XML type name and adds no behaviour.
+    /// </summary>
+    [XmlType("CyleTia.Glossary.Glossary")]
+    public class Glossary : CyleTia.Deprecated.References.Glossary
+    {
+        public Glossary()
+        {}
+    }
+}

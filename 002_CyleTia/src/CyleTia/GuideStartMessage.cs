@@ -1,0 +1,24 @@
+using Castle;
+using Castle.Generics;
+using Castle.Serialization;
+using CyleTia.Widgets;
+using System.Xml.Serialization;
+using Castle.Display.Text;
+using Castle.Actions;
+
+namespace CyleTia
+{
+	[XmlType("CyleTia.GuideStartMessage")]
+	public class GuideStartMessage : BlockConditionMessage
+	{
+		/// <summary>
+		/// Both default to true, so a default start message affects the guide unless turned off.
+		/// </summary>
+		public bool LockGuideOpen = true;
+		public bool EnableGuideOpen = true;
+		public GuideStartMessage()
+		{
+			Name = "Guide Start Message";
+		}
+	}
+}

@@ -1,0 +1,20 @@
+using System.Xml.Serialization;
+using Castle;
+
+namespace CyleTia
+{
+    /// <summary>
+    /// Named for reordering a page: MoveToIndex is the target and PagePath finds the page.
+    /// </summary>
+    [XmlType("CyleTia.PageOrderMessage")]
+    public class PageOrderMessage : BlockConditionMessage
+    {
+        public PageOrderMessage()
+        {
+            this.Name = "Page Order Message";
+        }
+
+        public int MoveToIndex;
+        public ObjectPath PagePath = new ObjectPath(); 
+    }
+}

@@ -1,0 +1,42 @@
+using Castle;
+using Castle.Generics;
+using Castle.Serialization;
+using CyleTia.Widgets;
+using System.Xml.Serialization;
+using System;
+using Castle.Actions;
+using Castle.Display.Text;
+
+namespace CyleTia
+{
+	[XmlType("CyleTia.ProgressBarMessage")]
+	public class ProgressBarMessage : BlockConditionMessage
+	{
+		public ObjectPath PagePath = new ObjectPath("case://next");
+		protected bool highlight = false;
+		protected bool showInProgressBar = true;
+
+		public ProgressBarMessage()
+		{
+			Name = "Progress Message Message";
+		}
+		
+		public bool ShowInProgressBar
+		{
+			get{return showInProgressBar;}
+			set
+			{
+				showInProgressBar = value;
+			}
+		}
+		
+		public bool Highlight
+		{
+			get{return highlight;}
+			set
+			{
+				highlight = value;
+			}
+		}
+	}
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+using System;
+using System.Xml.Serialization;
+using Cornfield.BlendAnimation;
+using Castle;
+using Castle.Layouts;
+using CyleTia.Sim;
+using CyleTia.Sim.Animation;
+
+namespace CyleTia.Sim
+{
+	public delegate void SimViewDelegate(object view, EventArgs args);
+
+    /// <summary>
+    /// Disposable view bound to a Sim; UID identifies the view instance.
+    /// </summary>
+    public interface SimView : IDisposable
+    {
+		string SimName { get; } 
+		Sim Sim {get; set; }
+
+        string UID { get; set; }
+		
+		/// <summary>
+		/// The window is left out of XML serialization.
+		/// </summary>
+		[XmlIgnore]
+		cuiWindow TopWindow { get; }
+
+    }
+}

@@ -1,0 +1,14 @@
+using Castle;
+using Castle.Layouts;
+using Cornfield.Events;
+
+namespace CyleTia.Widgets
+{
+	/// <summary>
+	/// Tells a legend whether a filter was switched on or off.
+	/// </summary>
+	public enum LegendFilterChange
+	{
+		TurnOn, TurnOff
+	}
+}

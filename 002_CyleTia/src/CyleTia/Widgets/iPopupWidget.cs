@@ -1,0 +1,14 @@
+using Castle;
+using Cornfield.Events;
+
+namespace CyleTia.Widgets
+{
+    /// <summary>
+    /// A widget whose visibility is controlled only through Show and Hide.
+    /// </summary>
+    public interface iPopupWidget : IWidget
+    {
+		void Show();
+		void Hide();
+    }
+}
