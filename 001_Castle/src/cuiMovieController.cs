@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Castle.Units;
-using Castle.Events;
 
 namespace Castle
 {

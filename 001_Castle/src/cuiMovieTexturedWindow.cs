@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using Castle.Units;
-using Castle.Events;
 using UnityEngine;
 
 namespace Castle

@@ -2,7 +2,6 @@
 
 using System.Collections.Generic;
 using Castle.Units;
-using Castle.Events;
 using UnityEngine;
 
 namespace Castle

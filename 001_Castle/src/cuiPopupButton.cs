@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Castle.Events;
 using Castle.Units;
 using UnityEngine;
 

@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using cmEvent = Castle.Events.Event;
-using cmResult = Castle.Results.Result;
 using cmOperation = Castle.Generics.Operation;
 using cmAction = Castle.Generics.Action;
 using HashList = System.Collections.Generic.LinkedList<string>;

@@ -1,7 +1,5 @@
 using Castle.Units;
 
-using cmEvent  = Castle.Events.Event;
-using cmResult = Castle.Results.Result;
 using Region   = Castle.Units.WindowRegion;
 
 namespace Castle

@@ -1,6 +1,4 @@
-using Castle.Events;
 using Castle.Generics;
-using Castle.Results;
 using Castle.Units;
 
 namespace Castle

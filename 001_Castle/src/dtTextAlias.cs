@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Castle.XmlSerializerSurrogates;
 
 namespace Castle
 {

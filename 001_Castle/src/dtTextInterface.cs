@@ -1,5 +1,3 @@
-using cmResult = Castle.Results.Result;
-using cmEvent = Castle.Events.Event;
 
 namespace Castle
 {

@@ -1,4 +1,3 @@
-using cmEvent = Castle.Events.Event;
 using Castle.Generics;	
 
 namespace Castle.Utilities
