@@ -217,6 +217,10 @@ public class cmWebConnection_SableAPI_v1 : cmWebConnectionInterface, cmWriter
 		onNewEventList(l, del);
 	}
 	
+	public void onNewEventList(List<cmEvent> ev){
+		onNewEventList(ev, null);
+	}
+	
 	public void onNewEventList(List<cmEvent> ev, cmWebConnection_SableAPI_v1.SendMetricDelegate del = null){
 		// event list is kind of an obsolete concept
 		
