@@ -26,7 +26,7 @@ public class AuthenticateUser_Starter : MonoBehaviour
 		}
 	}
 	
-	protected interface CastleSetupTemp
+	public interface CastleSetupTemp
 	{
 		cmWebConnectionInterface castleConnection {get;}
 	}
