@@ -1,0 +1,96 @@
+// Stands in for the Unity engine: settings come from EngineHost.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+	public static class Application
+	{
+		public static string version = "1.0";
+		public static string productName = "Application";
+		public static string companyName = "";
+		public static string unityVersion = "2019.4.0f1";
+		public static int targetFrameRate = -1;
+		public static bool runInBackground = true;
+
+		public static string dataPath { get { return EngineHost.DataPath; } }
+		public static string persistentDataPath { get { return EngineHost.PersistentDataPath; } }
+		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
+		public static string temporaryCachePath { get { return Path.GetTempPath(); } }
+		public static bool isEditor { get { return false; } }
+		public static bool isPlaying { get { return true; } }
+		public static bool isMobilePlatform { get { return false; } }
+		public static bool isFocused { get { return true; } }
+		public static string absoluteURL { get { return ""; } }
+		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+
+		public static RuntimePlatform platform
+		{
+			get
+			{
+				switch (Environment.OSVersion.Platform)
+				{
+					case PlatformID.Win32NT:
+						return RuntimePlatform.WindowsPlayer;
+					case PlatformID.MacOSX:
+						return RuntimePlatform.OSXPlayer;
+					default:
+						return RuntimePlatform.LinuxPlayer;
+				}
+			}
+		}
+
+		public static void Quit()
+		{
+			EngineHost.RequestQuit();
+		}
+
+		public static void CancelQuit()
+		{
+			EngineHost.s_CancelQuit = true;
+		}
+
+		public static void OpenURL(string url)
+		{
+			Console.Out.WriteLine("OpenURL: " + url);
+		}
+
+		public static void CaptureScreenshot(string filename)
+		{
+			Debug.Log("CaptureScreenshot: " + filename + " (no screen to capture)");
+		}
+
+		[Obsolete("Use SceneManager.LoadScene")]
+		public static void LoadLevel(string name)
+		{
+			SceneManagement.SceneManager.LoadScene(name);
+		}
+
+		[Obsolete("Use SceneManager.GetActiveScene().name")]
+		public static string loadedLevelName
+		{
+			get { return SceneManagement.SceneManager.GetActiveScene().name; }
+		}
+
+		public static void ExternalEval(string script)
+		{
+		}
+
+		public static void ExternalCall(string functionName, params object[] args)
+		{
+		}
+	}
+
+	public enum SystemLanguage
+	{
+		English = 10
+	}
+
+	public enum NetworkReachability
+	{
+		NotReachable = 0,
+		ReachableViaCarrierDataNetwork = 1,
+		ReachableViaLocalAreaNetwork = 2
+	}
+}

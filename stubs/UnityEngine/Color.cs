@@ -1,0 +1,233 @@
+// Stands in for the Unity engine: only the members the project calls.
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public struct Color : IEquatable<Color>
+	{
+		public float r;
+		public float g;
+		public float b;
+		public float a;
+
+		public Color(float r, float g, float b, float a)
+		{
+			this.r = r;
+			this.g = g;
+			this.b = b;
+			this.a = a;
+		}
+
+		public Color(float r, float g, float b)
+		{
+			this.r = r;
+			this.g = g;
+			this.b = b;
+			a = 1f;
+		}
+
+		public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
+		public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
+		public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
+		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
+		public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
+		public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f, 1f); } }
+		public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
+		public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
+		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
+		public static Color grey { get { return gray; } }
+		public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
+
+		public float grayscale { get { return 0.299f * r + 0.587f * g + 0.114f * b; } }
+		public float maxColorComponent { get { return Math.Max(Math.Max(r, g), b); } }
+
+		public float this[int index]
+		{
+			get
+			{
+				switch (index)
+				{
+					case 0: return r;
+					case 1: return g;
+					case 2: return b;
+					case 3: return a;
+					default: throw new IndexOutOfRangeException("Invalid Color index!");
+				}
+			}
+			set
+			{
+				switch (index)
+				{
+					case 0: r = value; break;
+					case 1: g = value; break;
+					case 2: b = value; break;
+					case 3: a = value; break;
+					default: throw new IndexOutOfRangeException("Invalid Color index!");
+				}
+			}
+		}
+
+		public static Color Lerp(Color a, Color b, float t)
+		{
+			t = Mathf.Clamp01(t);
+			return LerpUnclamped(a, b, t);
+		}
+
+		public static Color LerpUnclamped(Color a, Color b, float t)
+		{
+			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+		}
+
+		public static void RGBToHSV(Color rgb, out float h, out float s, out float v)
+		{
+			float max = Math.Max(rgb.r, Math.Max(rgb.g, rgb.b));
+			float min = Math.Min(rgb.r, Math.Min(rgb.g, rgb.b));
+			float d = max - min;
+			v = max;
+			s = max > 0f ? d / max : 0f;
+			if (d <= 0f)
+			{
+				h = 0f;
+				return;
+			}
+			if (max == rgb.r)
+			{
+				h = (rgb.g - rgb.b) / d;
+			}
+			else if (max == rgb.g)
+			{
+				h = 2f + (rgb.b - rgb.r) / d;
+			}
+			else
+			{
+				h = 4f + (rgb.r - rgb.g) / d;
+			}
+			h /= 6f;
+			if (h < 0f)
+			{
+				h += 1f;
+			}
+		}
+
+		public static Color HSVToRGB(float h, float s, float v)
+		{
+			if (s <= 0f)
+			{
+				return new Color(v, v, v, 1f);
+			}
+			float hh = (h - (float)Math.Floor(h)) * 6f;
+			int i = (int)hh;
+			float f = hh - i;
+			float p = v * (1f - s);
+			float q = v * (1f - s * f);
+			float t = v * (1f - s * (1f - f));
+			switch (i)
+			{
+				case 0: return new Color(v, t, p, 1f);
+				case 1: return new Color(q, v, p, 1f);
+				case 2: return new Color(p, v, t, 1f);
+				case 3: return new Color(p, q, v, 1f);
+				case 4: return new Color(t, p, v, 1f);
+				default: return new Color(v, p, q, 1f);
+			}
+		}
+
+		public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
+		public static Color operator -(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
+		public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
+		public static Color operator *(Color a, float d) { return new Color(a.r * d, a.g * d, a.b * d, a.a * d); }
+		public static Color operator *(float d, Color a) { return new Color(a.r * d, a.g * d, a.b * d, a.a * d); }
+		public static Color operator /(Color a, float d) { return new Color(a.r / d, a.g / d, a.b / d, a.a / d); }
+		public static bool operator ==(Color lhs, Color rhs) { return (Vector4)lhs == (Vector4)rhs; }
+		public static bool operator !=(Color lhs, Color rhs) { return !(lhs == rhs); }
+		public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
+		public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
+
+		public bool Equals(Color other) { return r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a); }
+		public override bool Equals(object other) { return other is Color && Equals((Color)other); }
+		public override int GetHashCode() { return ((Vector4)this).GetHashCode(); }
+		public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
+	}
+
+	[Serializable]
+	public struct Color32
+	{
+		public byte r;
+		public byte g;
+		public byte b;
+		public byte a;
+
+		public Color32(byte r, byte g, byte b, byte a)
+		{
+			this.r = r;
+			this.g = g;
+			this.b = b;
+			this.a = a;
+		}
+
+		public static Color32 Lerp(Color32 a, Color32 b, float t)
+		{
+			t = Mathf.Clamp01(t);
+			return new Color32((byte)(a.r + (b.r - a.r) * t), (byte)(a.g + (b.g - a.g) * t), (byte)(a.b + (b.b - a.b) * t), (byte)(a.a + (b.a - a.a) * t));
+		}
+
+		public static implicit operator Color32(Color c)
+		{
+			return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
+		}
+
+		public static implicit operator Color(Color32 c)
+		{
+			return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+		}
+
+		static byte ToByte(float f)
+		{
+			return (byte)Math.Round(Mathf.Clamp01(f) * 255f);
+		}
+
+		public override string ToString() { return string.Format("RGBA({0}, {1}, {2}, {3})", r, g, b, a); }
+	}
+
+	public static class ColorUtility
+	{
+		public static bool TryParseHtmlString(string htmlString, out Color color)
+		{
+			color = Color.white;
+			if (string.IsNullOrEmpty(htmlString))
+			{
+				return false;
+			}
+			string s = htmlString.StartsWith("#") ? htmlString.Substring(1) : htmlString;
+			uint value;
+			if (!uint.TryParse(s, System.Globalization.NumberStyles.HexNumber, null, out value))
+			{
+				return false;
+			}
+			if (s.Length == 6)
+			{
+				color = new Color32((byte)(value >> 16), (byte)(value >> 8), (byte)value, 255);
+				return true;
+			}
+			if (s.Length == 8)
+			{
+				color = new Color32((byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value);
+				return true;
+			}
+			return false;
+		}
+
+		public static string ToHtmlStringRGB(Color color)
+		{
+			Color32 c = color;
+			return string.Format("{0:X2}{1:X2}{2:X2}", c.r, c.g, c.b);
+		}
+
+		public static string ToHtmlStringRGBA(Color color)
+		{
+			Color32 c = color;
+			return string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", c.r, c.g, c.b, c.a);
+		}
+	}
+}
