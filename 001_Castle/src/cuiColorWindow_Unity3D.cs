@@ -1,6 +1,5 @@
 using System;
 using Vector2i = Castle.Units.Vector2i;
-using Defines = Castle.cuiInterfaceDefines;
 using UnityEngine;
 
 namespace Castle {

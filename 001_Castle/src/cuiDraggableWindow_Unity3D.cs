@@ -1,7 +1,6 @@
 using System;
 using Vector2f = Castle.Units.Vector2f;
 using Vector2i = Castle.Units.Vector2i;
-using Defines = Castle.cuiInterfaceDefines;
 
 namespace Castle {
     /**

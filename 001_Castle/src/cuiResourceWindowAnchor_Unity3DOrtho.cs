@@ -41,7 +41,7 @@ namespace Castle
             // Replaces any existing renderer so the geometry never carries two.
             if (renderer != null) { GameObject.Destroy(renderer); }
             renderer = windowGeometry.AddComponent<MeshRenderer>();
-            renderer.enabled = fv.WindowShow && fv.Parent != null;
+            renderer.enabled = anchoredWindow.WindowShow && anchoredWindow.Parent != null;
         }
 
         public Renderer Renderer { get { return renderer; } }
@@ -119,28 +119,28 @@ namespace Castle
 
         protected override void updatePosition3D()
         {
-            if (fv.WindowManager != null)
+            if (anchoredWindow.WindowManager != null)
             {
                 // Converts the window screen position into the camera's 3D plane.
-                Vector2f point = PointTo3D(new Vector2f(fv.getScreenPos()));
+                Vector2f point = PointTo3D(new Vector2f(anchoredWindow.getScreenPos()));
                 if (windowGeometry != null)
                 {
                     windowGeometry.transform.localPosition = new Vector3(point.x, point.y, GeoLocalZ);
                     // Sets world rotation, so the rotation does not add to the parent's rotation.
-                    windowGeometry.transform.eulerAngles = new Vector3(0, 0, fv.getWindow().Rot);
+                    windowGeometry.transform.eulerAngles = new Vector3(0, 0, anchoredWindow.getWindow().Rot);
                 }
             }
         }
         protected override void updateSize()
         {
-            if (windowGeometry != null && fv.WindowManager != null)
+            if (windowGeometry != null && anchoredWindow.WindowManager != null)
             {
-                cuiViewport viewport = fv.WindowManager.getViewport();
+                cuiViewport viewport = anchoredWindow.WindowManager.getViewport();
                 // Width is scaled by the resolution aspect ratio; for example 200 of 800 screen
                 // pixels at 1600x900 gives 0.25 * 1.78 = 0.44.
-                float wVal = ((float)fv.Size.x / (float)viewport.ScreenSize.x) * ((float)viewport.Resolution.x / (float)viewport.Resolution.y);
+                float wVal = ((float)anchoredWindow.Size.x / (float)viewport.ScreenSize.x) * ((float)viewport.Resolution.x / (float)viewport.Resolution.y);
                 // Height is a fraction of the viewport region height, e.g. 90 of 900 gives 0.1.
-                float hVal = (float)fv.Size.y / (float)viewport.ViewportRegion.Size.y;
+                float hVal = (float)anchoredWindow.Size.y / (float)viewport.ViewportRegion.Size.y;
                 windowGeometry.transform.localScale = new Vector3(wVal, hVal, 1);
             }
         }
@@ -158,7 +158,7 @@ namespace Castle
         {
             get
             {
-                return fv.WindowManager;
+                return anchoredWindow.WindowManager;
             }
 
             set

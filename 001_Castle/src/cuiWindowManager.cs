@@ -1,8 +1,5 @@
 using System;
 using UnityEngine;
-using cmOperation = Castle.Generics.Operation;
-using cmAction = Castle.Generics.Action;
-using HashList = System.Collections.Generic.LinkedList<string>;
 using Castle.Units;
 using Castle;
 

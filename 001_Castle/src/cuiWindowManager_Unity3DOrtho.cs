@@ -315,9 +315,9 @@ public class cuiWindowManager_Unity3DOrtho : cuiWindowManager_Unity
                     // Construct the ContainerWindows and set the windows.
                     CastleCameras[CastleCameras.Count - 1].setOrdererWindowList(CameraWindowList);
                 }
-                if (cw.Camera != null)
+                if (cw.Camera is Camera)
                 {
-                    cw.Camera.depth = DefaultCameraDepth + WindowThreshold * 2 + 1;
+                    ((Camera)cw.Camera).depth = DefaultCameraDepth + WindowThreshold * 2 + 1;
                 }
                 WindowThreshold++;
 

@@ -55,6 +55,7 @@ namespace Castle.Units
 		public static Vector2i operator *(Vector2i a, int s) { return new Vector2i(s * a.x, s * a.y); }
 		public static Vector2i operator *(Vector2i a, Vector2f s) { return new Vector2i(a.x * s.x, a.y * s.y); }
 		public static Vector2i operator /(Vector2i a, int s) { return new Vector2i(a.x / s, a.y / s); }
+		public static Vector2i operator /(Vector2i a, float s) { return new Vector2i(a.x / s, a.y / s); }
 		public static bool operator ==(Vector2i a, Vector2i b) { return a.x == b.x && a.y == b.y; }
 		public static bool operator !=(Vector2i a, Vector2i b) { return !(a == b); }
 
