@@ -23,7 +23,14 @@ namespace Castle
         public enum CastleImplementation
         {
             UNITY_GUI,
-            UNITY3D
+            UNITY3D,
+            // Back ends that callers test for but this project does not build; never selected.
+            UNITY3DMOBILE,
+            UNITY_NGUI,
+            CUI,
+            CAST_CUI,
+            NULL,
+            UNITY = UNITY_GUI
         };
 
 

@@ -519,7 +519,7 @@ namespace Castle
 				}
 				// Either a RELEASE or a NONE reading ends a press. A release inside the bounds
 				// counts as a release, and one outside counts as an exit.
-				if (State == ButtonState.Depressed && (mouseEvent.button (DetectMouseButton) == cuiMouseEvent.MouseState.RELEASE || mouseEvent.button (DetectMouseButton) == cuiMouseEvent.MouseState.NONE)) {
+				if (State == ButtonState.Depressed && (mouseEvent.button (DetectMouseButton) == cuiMouseEvent.MouseState.RELEASE || mouseEvent.button (DetectMouseButton) == cuiMouseEvent.MouseState.UP)) {
 					if (containsScreenPos (mouseEvent.Pos)) {
 						released ();
 					} else {

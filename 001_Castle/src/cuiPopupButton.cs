@@ -126,7 +126,7 @@ namespace Castle
                 if (State == cuiButton.ButtonState.Depressed)
                 {
                     // A release, or no button state at all, ends the depressed state.
-                    if (mouseEvent.button(0) == cuiMouseEvent.MouseState.RELEASE || mouseEvent.button(0) == cuiMouseEvent.MouseState.NONE)
+                    if (mouseEvent.button(0) == cuiMouseEvent.MouseState.RELEASE || mouseEvent.button(0) == cuiMouseEvent.MouseState.UP)
                     {
                         released();
                     }
@@ -207,7 +207,7 @@ namespace Castle
                 
                 // This reads the field directly, so it depends on the modal having been created
                 // already, for example by handleInput.
-                if (modalWindow.State == cuiModalWindow.ModalState.Closed)
+                if (modalWindow.State == cuiModalWindow.ModalWindowState.Closed)
                 {
                     if (onOpen != null) onOpen(null);
                     ModalWindow.ShowWindow();

@@ -319,7 +319,7 @@ namespace Castle
 				}
 			}
 			if (!touchEvent.Used && containsScreenPos (new Vector2i(touchEvent.Pos)) 
-			    && touchEvent.State == cuiTouchEvent.PressState.TOUCH_DOWN
+			    && touchEvent.State == cuiTouchEvent.TouchState.BEGAN
 			    )
 			{
 				if (windowManager != null)

@@ -76,7 +76,7 @@ namespace Castle
 			if (base.addSubWindow(window)) {
 				// Searches the added window's subtree, so buttons nested deeper than the direct
 				// child also join the group.
-				cuiRadioButton[] buttons = window.getAllSubWindowsByType<cuiRadioButton>();
+				List<cuiRadioButton> buttons = window.getAllSubWindowsByType<cuiRadioButton>();
 				foreach (cuiRadioButton rb in buttons) {
 					// A button that already belongs to another group is left alone.
 					if (rb.RadioButtonGroup == null) {
@@ -97,7 +97,7 @@ namespace Castle
 		public override bool removeSubWindow(cuiWindow window)
 		{
 			if (base.removeSubWindow(window)) {
-				cuiRadioButton[] buttons = window.getAllSubWindowsByType<cuiRadioButton>();
+				List<cuiRadioButton> buttons = window.getAllSubWindowsByType<cuiRadioButton>();
 				foreach (cuiRadioButton rb in buttons) {
 					if (rb.RadioButtonGroup == this) {
 						rb.RadioButtonGroup = null;
@@ -122,7 +122,7 @@ namespace Castle
 
 		public void findRadioButtonWindows()
 		{
-			cuiRadioButton[] buttons = this.getAllSubWindowsByType<cuiRadioButton>();
+			List<cuiRadioButton> buttons = this.getAllSubWindowsByType<cuiRadioButton>();
 			foreach (cuiRadioButton rb in buttons) {
 				if (!radioButtonWindows.Contains(rb)) {
 					if (rb.RadioButtonGroup == null) {

@@ -764,11 +764,13 @@ namespace Castle
 		}
 
 		/// <summary>
-		/// Every descendant (not this window) of the type, parents before their children.
+		/// This window and every descendant of the type, parents before their children.
 		/// </summary>
 		public List<T> getAllSubWindowsByType<T>() where T : class
 		{
 			List<T> result = new List<T>();
+			T self = this as T;
+			if (self != null) result.Add(self);
 			collectSubWindowsByType(result);
 			return result;
 		}
