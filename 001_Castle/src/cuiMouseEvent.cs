@@ -9,6 +9,15 @@ namespace Castle
     {
         #region Members
         public enum MouseState {UP, DOWN, PRESS, RELEASE, ERROR}
+        /// <summary>
+        /// Button indices for isButton and button.
+        /// </summary>
+        public static class MouseButton
+        {
+            public const int BUTTON0 = 0;
+            public const int BUTTON1 = 1;
+            public const int BUTTON2 = 2;
+        }
         public static int DoubleClickThresholdMilliseconds = 250;
         public List<MouseState> buttonState;
         protected Vector2i posValue = new Vector2i(0,0);

@@ -485,8 +485,16 @@ namespace Castle
 			for (int i = 0; i < subWindows.Count; ++i)
 			{
 				subWindows[i].updateWindowPose(false);
+				subWindows[i].onParentSizeChange(this);
 			}
 			return true;
+		}
+
+		/// <summary>
+		/// Called on each child after this window's size changed (and the child was laid out again).
+		/// </summary>
+		protected virtual void onParentSizeChange(cuiWindow parent)
+		{
 		}
 
 		/// <summary>

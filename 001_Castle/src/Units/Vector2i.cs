@@ -108,6 +108,7 @@ namespace Castle.Units
 		public static Vector2f operator *(Vector2f a, float s) { return new Vector2f(s * a.x, s * a.y); }
 		public static Vector2f operator *(int s, Vector2f a) { return new Vector2f(s * a.x, s * a.y); }
 		public static Vector2f operator /(Vector2f a, float s) { return new Vector2f(a.x / s, a.y / s); }
+		public static Vector2f operator *(Vector2f a, Vector2f b) { return new Vector2f(a.x * b.x, a.y * b.y); }
 		public static bool operator ==(Vector2f a, Vector2f b) { return a.x == b.x && a.y == b.y; }
 		public static bool operator !=(Vector2f a, Vector2f b) { return !(a == b); }
 
