@@ -4,7 +4,6 @@ using Castle.Serialization;
 using CyleTia.Widgets;
 using System.Xml.Serialization;
 using Castle.Units;
-using Castle.Actions;
 
 namespace CyleTia
 {

@@ -134,7 +134,6 @@ namespace CyleTia
 		
 		protected List<ObservableEventPathObject> showButtonEventPaths = new List<ObservableEventPathObject>();
 		
-		[XmlArrayItem("Castle.Generics.ObservableEventPathObject")]
 		[XmlArrayItem("ObservableEventPathObject")]
 		public List<ObservableEventPathObject> ShowButtonEventPaths{
 			get{ return showButtonEventPaths; }

@@ -3,8 +3,6 @@ using Castle.Generics;
 using Castle.Serialization;
 using CyleTia.Widgets;
 using System.Xml.Serialization;
-using Castle.Display.Text;
-using Castle.Actions;
 
 namespace CyleTia
 {

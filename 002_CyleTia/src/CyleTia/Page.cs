@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
-using UnityEngine.Events;
 
 using Castle;
-using Castle.cuiHTML;
 using Castle.Generics;
 
 using System.Xml;
@@ -14,8 +12,6 @@ using Castle.Utilities;
 
 
 using CyleTia.Guide;
-using CyleTia.GUI;
-using CyleTia.Layouts;
 using CyleTia.Widgets;
 
 

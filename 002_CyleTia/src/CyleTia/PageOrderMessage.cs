@@ -1,5 +1,5 @@
 using System.Xml.Serialization;
-using Castle;
+using Castle.Generics;
 
 namespace CyleTia
 {

@@ -4,8 +4,6 @@ using Castle.Serialization;
 using CyleTia.Widgets;
 using System.Xml.Serialization;
 using System;
-using Castle.Actions;
-using Castle.Display.Text;
 
 namespace CyleTia
 {

@@ -9,10 +9,8 @@ using System.Xml.XPath;
 using System.Xml.Serialization;
 using Castle;
 using Castle.Serialization;
-using Castle.Xml.Serialization;
 using Castle.Utilities;
 using CyleTia.Configuration;
-using CyleTia.Sim;
 using UnityEngine;
 
 
@@ -202,9 +200,9 @@ namespace CyleTia
 
             for (int i = 0; i < Module.Count; ++i)
             {
-                if (Module[i] is iTrackable)
+                if (Module[i].ModuleModel is iTrackable)
                 {
-                    tracks.AddRange((Module[i] as iTrackable).Tracks);
+                    tracks.AddRange((Module[i].ModuleModel as iTrackable).Tracks);
                 }
             }
 

@@ -5,7 +5,7 @@ namespace CyleTia
     using System;
     using System.Collections.Generic;
     using System.Xml.Serialization;
-    public class TrackedModuleModel : ModuleModel, iModuleModelWithPages
+    public class TrackedModuleModel : ModuleModel, iModuleModelWithPages, iTrackable
     {
         public TrackedModuleModel() { }
         public override bool init()

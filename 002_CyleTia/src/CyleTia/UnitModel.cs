@@ -6,10 +6,7 @@ using Castle;
 using Castle.Serialization;
 using Castle.Generics;
 using Castle.Layouts;
-using Multimedia = Castle.Multimedia;
 using CyleTia.Widgets;
-using Castle.Display.Text;
-using Castle.Actions;
 
 namespace CyleTia
 {
@@ -17,7 +14,7 @@ namespace CyleTia
 	/// Base for a single page of content: owns its widgets, conditional effects, block conditions
 	/// and a layout that supplies the top window and text sources.
 	/// </summary>
-	public abstract class UnitModel : WidgetContainerBase, iUnitModel
+	public abstract class UnitModel : WidgetContainerBase, iUnitModel, LayoutModel
 	{
 		[XmlIgnore]
 		public bool isInitialized {get; private set;}

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using Castle.Generics;
-using Castle.Actions;
 namespace CyleTia.Book
 {
 	public class Book : ModuleModel

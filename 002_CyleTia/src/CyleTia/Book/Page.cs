@@ -1,13 +1,9 @@
 using System;
 using Castle.Generics;
-using Castle.Xml;
-using Castle.Actions;
-using Multimedia = Castle.Multimedia;
 using Castle.Layouts;
 using System.Xml.Serialization;
 using System.ComponentModel;
 using CyleTia.Widgets;
-using Castle.Display.Text;
 
 namespace CyleTia.Book
 {

@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
-using Castle.Actions;
 using Castle.Serialization;
 using Castle.Generics;
 using UnityEngine;
-using Castle.Display.Text;
-using CyleTia.Sounds;
 
 namespace CyleTia.Case
 {

@@ -7,9 +7,6 @@ using Castle;
 using Castle.Generics;
 using Castle.Layouts;
 
-using CyleTia;
-using Castle.Generics;
-
 namespace CyleTia.Case
 {
 	/// <summary>
@@ -154,7 +151,7 @@ namespace CyleTia.Case
 		{
 			for (int i = 0; i < CurrentTrack.Sections.Count; i++)
 			{
-				Section s = CurrentTrack.Sections [i];
+				TrackSection s = CurrentTrack.Sections [i];
 
 				PageRef pr = s.PageRefs.Find (x => x.UID == pageUID);
 				if (pr != null) {

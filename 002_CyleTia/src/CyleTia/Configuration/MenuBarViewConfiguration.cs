@@ -3,10 +3,10 @@ using System.Xml.Serialization;
 namespace CyleTia.Configuration
 {
 	/// <summary>
-	/// The XML type name is a GuideViewConfiguration name, so serialized files are read and written
-	/// under that name.
+	/// Its XML type name is its own: it used GuideViewConfiguration's, and two types with one XML
+	/// name in one serializer stop every load.
 	/// </summary>
-	[XmlTypeAttribute(TypeName="CyleTia.Configuration.GuideViewConfiguration")]
+	[XmlTypeAttribute(TypeName="CyleTia.Configuration.MenuBarViewConfiguration")]
 	public class MenuBarViewConfiguration : ProjectConfiguration
 	{
 		//LayoutPath
