@@ -45,6 +45,10 @@ namespace UnityEngine
 		public bool playOnAwake { get; set; } = true;
 		public float panStereo { get; set; }
 		public float spatialBlend { get; set; }
+		public float spread { get; set; }
+		public float dopplerLevel { get; set; } = 1f;
+		public float minDistance { get; set; } = 1f;
+		public float maxDistance { get; set; } = 500f;
 		public int priority { get; set; } = 128;
 		public bool ignoreListenerPause { get; set; }
 

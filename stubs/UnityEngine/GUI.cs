@@ -210,6 +210,55 @@ namespace UnityEngine
 			return lineHeight * lines + padding.vertical;
 		}
 
+		// Single-line text laid out from the left of the padded area, glyph advances from the font metrics.
+		public Vector2 GetCursorPixelPosition(Rect position, GUIContent content, int cursorStringIndex)
+		{
+			string text = content != null ? content.text ?? "" : "";
+			int index = Mathf.Clamp(cursorStringIndex, 0, text.Length);
+			int lineStart = text.LastIndexOf('\n', Math.Max(0, index - 1));
+			lineStart = index > 0 && lineStart >= 0 ? lineStart + 1 : 0;
+			int line = 0;
+			for (int i = 0; i < lineStart; i++)
+			{
+				if (text[i] == '\n')
+				{
+					line++;
+				}
+			}
+			float x = position.x + padding.left + contentOffset.x + Font.TextWidth(text.Substring(lineStart, index - lineStart), EffectiveSize, fontStyle);
+			float y = position.y + padding.top + contentOffset.y + line * lineHeight;
+			return new Vector2(x, y);
+		}
+
+		public int GetCursorStringIndex(Rect position, GUIContent content, Vector2 cursorPixelPosition)
+		{
+			string text = content != null ? content.text ?? "" : "";
+			int line = Math.Max(0, (int)Math.Floor((cursorPixelPosition.y - position.y - padding.top - contentOffset.y) / lineHeight));
+			int start = 0;
+			for (int l = 0; l < line; l++)
+			{
+				int next = text.IndexOf('\n', start);
+				if (next < 0)
+				{
+					break;
+				}
+				start = next + 1;
+			}
+			float x = position.x + padding.left + contentOffset.x;
+			int i = start;
+			while (i < text.Length && text[i] != '\n')
+			{
+				float advance = Font.Metrics(text[i], EffectiveSize, fontStyle).advance;
+				if (cursorPixelPosition.x < x + advance * 0.5f)
+				{
+					break;
+				}
+				x += advance;
+				i++;
+			}
+			return i;
+		}
+
 		public void CalcMinMaxWidth(GUIContent content, out float minWidth, out float maxWidth)
 		{
 			maxWidth = CalcSize(content).x;
@@ -450,6 +499,67 @@ namespace UnityEngine
 		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return value; }
 		public static void Space(float pixels) { }
 		public static void FlexibleSpace() { }
+	}
+
+	public static class GUILayoutUtility
+	{
+		public static Rect GetLastRect()
+		{
+			return new Rect(0f, 0f, 1f, 1f);
+		}
+
+		public static Rect GetRect(float width, float height)
+		{
+			return new Rect(0f, 0f, width, height);
+		}
+	}
+
+	public class TextEditor
+	{
+		public string text = "";
+		public int cursorIndex;
+		public int selectIndex;
+		public Rect position;
+		public GUIStyle style = GUIStyle.none;
+		public bool multiline;
+		public Vector2 scrollOffset;
+		public Vector2 graphicalCursorPos;
+		public Vector2 graphicalSelectCursorPos;
+
+		public bool hasSelection { get { return cursorIndex != selectIndex; } }
+
+		public string SelectedText
+		{
+			get
+			{
+				int start = Math.Min(cursorIndex, selectIndex);
+				int end = Math.Max(cursorIndex, selectIndex);
+				return start >= 0 && end <= text.Length ? text.Substring(start, end - start) : "";
+			}
+		}
+
+		public void MoveTextEnd()
+		{
+			cursorIndex = text.Length;
+			selectIndex = cursorIndex;
+		}
+
+		public void MoveTextStart()
+		{
+			cursorIndex = 0;
+			selectIndex = 0;
+		}
+
+		public void SelectAll()
+		{
+			selectIndex = 0;
+			cursorIndex = text.Length;
+		}
+
+		public void SelectNone()
+		{
+			selectIndex = cursorIndex;
+		}
 	}
 
 	public static class GUIUtility

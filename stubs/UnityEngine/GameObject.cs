@@ -85,6 +85,16 @@ namespace UnityEngine
 			}
 		}
 
+		[Obsolete("use SetActive")]
+		public void SetActiveRecursively(bool state)
+		{
+			foreach (Transform child in m_Transform.m_Children.ToArray())
+			{
+				child.gameObject.SetActiveRecursively(state);
+			}
+			SetActive(state);
+		}
+
 		public T AddComponent<T>() where T : Component
 		{
 			return (T)AddComponent(typeof(T));

@@ -51,6 +51,8 @@ namespace UnityEngine
 		public bool isDone { get { return m_Request.isDone; } }
 		public float progress { get { return m_Request.isDone ? 1f : 0.5f; } }
 		public float uploadProgress { get { return m_Request.uploadProgress; } }
+		[Obsolete("use bytes.Length")]
+		public int size { get { return bytes.Length; } }
 		public int bytesDownloaded { get { return (int)m_Request.downloadedBytes; } }
 		public override bool keepWaiting { get { return !m_Request.isDone; } }
 
