@@ -354,10 +354,10 @@ namespace UnityEngine.Networking
 				{
 					body = HttpHeaders.ReadResponse(response, out m_ResponseHeaders);
 					m_ResponseCode = (long)response.StatusCode;
-				}
-				if (m_ResponseCode >= 400)
-				{
-					m_Error = "HTTP/1.1 " + m_ResponseCode + " " + HttpHeaders.Reason(m_ResponseCode);
+					if (m_ResponseCode >= 400)
+					{
+						m_Error = "HTTP/1.1 " + m_ResponseCode + " " + response.StatusDescription;
+					}
 				}
 			}
 			catch (WebException e)
@@ -369,8 +369,8 @@ namespace UnityEngine.Networking
 					{
 						body = HttpHeaders.ReadResponse(response, out m_ResponseHeaders);
 						m_ResponseCode = (long)response.StatusCode;
+						m_Error = "HTTP/1.1 " + m_ResponseCode + " " + response.StatusDescription;
 					}
-					m_Error = "HTTP/1.1 " + m_ResponseCode + " " + HttpHeaders.Reason(m_ResponseCode);
 				}
 				else
 				{
@@ -441,12 +441,6 @@ namespace UnityEngine.Networking
 				}
 				return memory.ToArray();
 			}
-		}
-
-		public static string Reason(long code)
-		{
-			string name = Enum.GetName(typeof(HttpStatusCode), (int)code);
-			return name ?? "";
 		}
 	}
 }
