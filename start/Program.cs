@@ -1,0 +1,154 @@
+using System;
+using System.Globalization;
+using System.IO;
+using Castle;
+using Castle.Serialization;
+using Castle.Units;
+using UnityEngine;
+
+namespace Start
+{
+	/// <summary>
+	/// Does what the program's main scene and the player would: makes the scene's objects, then
+	/// steps frames while it reads an input script from standard input, one command a line:
+	/// wait N | mouse X Y | click X Y | click WINDOW/PATH | key KEYCODE | type TEXT | dump | quit.
+	/// Coordinates are Castle's: pixels from the screen's top left.
+	/// Options: --width W --height H --persistent DIR --data DIR.
+	/// </summary>
+	public static class Program
+	{
+		static cuiWindowManagerMulti_Unity3DOrtho mgr;
+
+		public static int Main(string[] args)
+		{
+			int width = 1024, height = 768;
+			for (int i = 0; i + 1 < args.Length; i += 2)
+			{
+				switch (args[i])
+				{
+					case "--width": width = int.Parse(args[i + 1]); break;
+					case "--height": height = int.Parse(args[i + 1]); break;
+					case "--persistent": EngineHost.PersistentDataPath = args[i + 1]; break;
+					case "--data": EngineHost.DataPath = args[i + 1]; break;
+					default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
+				}
+			}
+			EngineHost.SetScreenSize(width, height);
+
+			GameObject scene = new GameObject("Castle");
+			mgr = scene.AddComponent<cuiWindowManagerMulti_Unity3DOrtho>();
+			scene.AddComponent<CastleSetup>();
+			EngineHost.Step();
+
+			string line;
+			while (!EngineHost.QuitRequested && (line = Console.In.ReadLine()) != null)
+			{
+				line = line.Trim();
+				if (line.Length == 0 || line.StartsWith("#"))
+					continue;
+				Console.WriteLine("> " + line);
+				if (!run(line))
+					break;
+			}
+			return 0;
+		}
+
+		static bool run(string line)
+		{
+			string[] words = line.Split(new char[] { ' ' }, 2);
+			string rest = words.Length > 1 ? words[1].Trim() : string.Empty;
+			switch (words[0])
+			{
+				case "wait":
+					steps(int.Parse(rest));
+					break;
+				case "mouse":
+					moveTo(rest);
+					steps(1);
+					break;
+				case "click":
+					if (!moveTo(rest))
+						break;
+					steps(1);
+					EngineHost.SetMouseButton(0, true);
+					steps(1);
+					EngineHost.SetMouseButton(0, false);
+					steps(1);
+					break;
+				case "key":
+					EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
+					steps(1);
+					break;
+				case "type":
+					foreach (char c in rest)
+					{
+						EngineHost.TypeText(c.ToString());
+						steps(1);
+					}
+					break;
+				case "dump":
+					dump(mgr.getTopWindow(), 0);
+					break;
+				case "quit":
+					Application.Quit();
+					steps(1);
+					return false;
+				default:
+					Console.WriteLine("unknown command: " + words[0]);
+					break;
+			}
+			return true;
+		}
+
+		static void steps(int frames)
+		{
+			for (int i = 0; i < frames && !EngineHost.QuitRequested; i++)
+				EngineHost.Step();
+		}
+
+		/// <summary>
+		/// "X Y" in Castle's pixels, or a window path whose centre is taken.
+		/// </summary>
+		static bool moveTo(string target)
+		{
+			string[] xy = target.Split(' ');
+			float x, y;
+			if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x) && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+			{
+				EngineHost.SetMousePosition(x, Screen.height - y);
+				return true;
+			}
+			cuiWindow w = find(target);
+			if (w == null)
+			{
+				Console.WriteLine("no window " + target);
+				return false;
+			}
+			Vector2i centre = w.ScreenPos + w.Size / 2;
+			EngineHost.SetMousePosition(centre.x, Screen.height - centre.y);
+			return true;
+		}
+
+		static cuiWindow find(string path)
+		{
+			cuiWindow w = mgr.getTopWindow();
+			foreach (string name in path.Split('/'))
+			{
+				if (w == null)
+					break;
+				w = w.getWindowByName(name);
+			}
+			return w;
+		}
+
+		static void dump(cuiWindow w, int depth)
+		{
+			if (w == null || !w.WindowShow)
+				return;
+			string text = w is cuiTextControl ? " \"" + ((cuiTextControl)w).Value + "\"" : string.Empty;
+			Console.WriteLine(new string(' ', depth * 2) + w.Name + " [" + w.GetType().Name + "] " + w.ScreenPos + " " + w.Size + text);
+			foreach (cuiWindow sub in w.SubWindows)
+				dump(sub, depth + 1);
+		}
+	}
+}
