@@ -8,22 +8,12 @@ namespace UnityEngine
 	{
 		public static string version = "1.0";
 		public static string productName = "Application";
-		public static string companyName = "";
-		public static string unityVersion = "2019.4.0f1";
-		public static int targetFrameRate = -1;
-		public static bool runInBackground = true;
 
 		public static string dataPath { get { return EngineHost.DataPath; } }
 		public static string persistentDataPath { get { return EngineHost.PersistentDataPath; } }
 		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
-		public static string temporaryCachePath { get { return Path.GetTempPath(); } }
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return false; } }
-		public static bool isFocused { get { return true; } }
-		public static string absoluteURL { get { return ""; } }
-		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
 		public static RuntimePlatform platform
 		{
@@ -72,25 +62,5 @@ namespace UnityEngine
 		{
 			get { return SceneManagement.SceneManager.GetActiveScene().name; }
 		}
-
-		public static void ExternalEval(string script)
-		{
-		}
-
-		public static void ExternalCall(string functionName, params object[] args)
-		{
-		}
-	}
-
-	public enum SystemLanguage
-	{
-		English = 10
-	}
-
-	public enum NetworkReachability
-	{
-		NotReachable = 0,
-		ReachableViaCarrierDataNetwork = 1,
-		ReachableViaLocalAreaNetwork = 2
 	}
 }

@@ -4,12 +4,8 @@ namespace UnityEngine
 	public sealed class AudioClip : Object
 	{
 		public float length { get; set; } = 1f;
-		public int samples { get { return (int)(length * frequency); } }
 		public int channels { get; set; } = 2;
 		public int frequency { get; set; } = 44100;
-		public AudioDataLoadState loadState { get { return AudioDataLoadState.Loaded; } }
-		public bool LoadAudioData() { return true; }
-		public bool UnloadAudioData() { return true; }
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{
@@ -20,14 +16,6 @@ namespace UnityEngine
 			clip.length = frequency > 0 ? (float)lengthSamples / frequency : 0f;
 			return clip;
 		}
-	}
-
-	public enum AudioDataLoadState
-	{
-		Unloaded = 0,
-		Loading = 1,
-		Loaded = 2,
-		Failed = 3
 	}
 
 	public sealed class AudioSource : Behaviour, IEngineTick
@@ -43,14 +31,9 @@ namespace UnityEngine
 		public bool loop { get; set; }
 		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
-		public float panStereo { get; set; }
 		public float spatialBlend { get; set; }
+		public float panStereo { get; set; }
 		public float spread { get; set; }
-		public float dopplerLevel { get; set; } = 1f;
-		public float minDistance { get; set; } = 1f;
-		public float maxDistance { get; set; } = 500f;
-		public int priority { get; set; } = 128;
-		public bool ignoreListenerPause { get; set; }
 
 		public bool isPlaying { get { return m_Playing && !m_Paused || m_OneShotRemaining > 0f; } }
 
@@ -58,12 +41,6 @@ namespace UnityEngine
 		{
 			get { return m_Time; }
 			set { m_Time = value < 0f ? 0f : value; }
-		}
-
-		public int timeSamples
-		{
-			get { return clip != null ? (int)(m_Time * clip.frequency) : 0; }
-			set { m_Time = clip != null && clip.frequency > 0 ? (float)value / clip.frequency : 0f; }
 		}
 
 		public void Play()
@@ -81,11 +58,6 @@ namespace UnityEngine
 		}
 
 		public void Play(ulong delay)
-		{
-			Play();
-		}
-
-		public void PlayDelayed(float delay)
 		{
 			Play();
 		}
@@ -122,14 +94,6 @@ namespace UnityEngine
 			{
 				m_OneShotRemaining = System.Math.Max(m_OneShotRemaining, clip.length);
 			}
-		}
-
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
-		{
-		}
-
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
-		{
 		}
 
 		void IEngineTick.Tick(float deltaTime)

@@ -20,12 +20,6 @@ namespace UnityEngine
 		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public RenderTexture targetTexture { get; set; }
 		public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
-		public DepthTextureMode depthTextureMode { get; set; }
-		public bool useOcclusionCulling { get; set; } = true;
-		public bool allowHDR { get; set; }
-		public bool allowMSAA { get; set; }
-		public int targetDisplay { get; set; }
-		public TransparencySortMode transparencySortMode { get; set; }
 
 		public static Camera main
 		{
@@ -67,8 +61,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static int allCamerasCount { get { return allCameras.Length; } }
-
 		public Rect rect
 		{
 			get { return m_Rect; }
@@ -99,40 +91,6 @@ namespace UnityEngine
 				return p.height > 0f ? p.width / p.height : 1f;
 			}
 			set { m_Aspect = value; }
-		}
-
-		public void ResetAspect()
-		{
-			m_Aspect = -1f;
-		}
-
-		public Matrix4x4 worldToCameraMatrix
-		{
-			get
-			{
-				// Camera space looks down -z in Unity's convention.
-				Matrix4x4 flip = Matrix4x4.Scale(new Vector3(1f, 1f, -1f));
-				return flip * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse;
-			}
-		}
-
-		public Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }
-
-		public Matrix4x4 projectionMatrix
-		{
-			get
-			{
-				if (orthographic)
-				{
-					float h = orthographicSize;
-					float w = h * aspect;
-					return Matrix4x4.Ortho(-w, w, -h, h, nearClipPlane, farClipPlane);
-				}
-				return Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
-			}
-			set
-			{
-			}
 		}
 
 		// Half extents of the view at distance z in front of the camera.
@@ -208,24 +166,6 @@ namespace UnityEngine
 		public void Render()
 		{
 		}
-
-		public void CopyFrom(Camera other)
-		{
-			orthographic = other.orthographic;
-			orthographicSize = other.orthographicSize;
-			fieldOfView = other.fieldOfView;
-			nearClipPlane = other.nearClipPlane;
-			farClipPlane = other.farClipPlane;
-			depth = other.depth;
-			cullingMask = other.cullingMask;
-			clearFlags = other.clearFlags;
-			backgroundColor = other.backgroundColor;
-			targetTexture = other.targetTexture;
-			m_Rect = other.m_Rect;
-			m_Aspect = other.m_Aspect;
-			transform.position = other.transform.position;
-			transform.rotation = other.transform.rotation;
-		}
 	}
 
 	public enum CameraClearFlags
@@ -246,29 +186,12 @@ namespace UnityEngine
 		DeferredShading = 3
 	}
 
-	[Flags]
-	public enum DepthTextureMode
-	{
-		None = 0,
-		Depth = 1,
-		DepthNormals = 2
-	}
-
-	public enum TransparencySortMode
-	{
-		Default = 0,
-		Perspective = 1,
-		Orthographic = 2
-	}
-
 	public sealed class Light : Behaviour
 	{
 		public LightType type { get; set; } = LightType.Point;
 		public Color color { get; set; } = Color.white;
 		public float intensity { get; set; } = 1f;
 		public float range { get; set; } = 10f;
-		public float spotAngle { get; set; } = 30f;
-		public LightShadows shadows { get; set; }
 		public int cullingMask { get; set; } = -1;
 	}
 
@@ -278,13 +201,6 @@ namespace UnityEngine
 		Directional = 1,
 		Point = 2,
 		Area = 3
-	}
-
-	public enum LightShadows
-	{
-		None = 0,
-		Hard = 1,
-		Soft = 2
 	}
 
 	public sealed class Skybox : Behaviour

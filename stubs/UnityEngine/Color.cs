@@ -36,11 +36,7 @@ namespace UnityEngine
 		public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
 		public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
 		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
-		public static Color grey { get { return gray; } }
 		public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
-
-		public float grayscale { get { return 0.299f * r + 0.587f * g + 0.114f * b; } }
-		public float maxColorComponent { get { return Math.Max(Math.Max(r, g), b); } }
 
 		public float this[int index]
 		{
@@ -77,60 +73,6 @@ namespace UnityEngine
 		public static Color LerpUnclamped(Color a, Color b, float t)
 		{
 			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
-		}
-
-		public static void RGBToHSV(Color rgb, out float h, out float s, out float v)
-		{
-			float max = Math.Max(rgb.r, Math.Max(rgb.g, rgb.b));
-			float min = Math.Min(rgb.r, Math.Min(rgb.g, rgb.b));
-			float d = max - min;
-			v = max;
-			s = max > 0f ? d / max : 0f;
-			if (d <= 0f)
-			{
-				h = 0f;
-				return;
-			}
-			if (max == rgb.r)
-			{
-				h = (rgb.g - rgb.b) / d;
-			}
-			else if (max == rgb.g)
-			{
-				h = 2f + (rgb.b - rgb.r) / d;
-			}
-			else
-			{
-				h = 4f + (rgb.r - rgb.g) / d;
-			}
-			h /= 6f;
-			if (h < 0f)
-			{
-				h += 1f;
-			}
-		}
-
-		public static Color HSVToRGB(float h, float s, float v)
-		{
-			if (s <= 0f)
-			{
-				return new Color(v, v, v, 1f);
-			}
-			float hh = (h - (float)Math.Floor(h)) * 6f;
-			int i = (int)hh;
-			float f = hh - i;
-			float p = v * (1f - s);
-			float q = v * (1f - s * f);
-			float t = v * (1f - s * (1f - f));
-			switch (i)
-			{
-				case 0: return new Color(v, t, p, 1f);
-				case 1: return new Color(q, v, p, 1f);
-				case 2: return new Color(p, v, t, 1f);
-				case 3: return new Color(p, q, v, 1f);
-				case 4: return new Color(t, p, v, 1f);
-				default: return new Color(v, p, q, 1f);
-			}
 		}
 
 		public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
@@ -188,46 +130,5 @@ namespace UnityEngine
 		}
 
 		public override string ToString() { return string.Format("RGBA({0}, {1}, {2}, {3})", r, g, b, a); }
-	}
-
-	public static class ColorUtility
-	{
-		public static bool TryParseHtmlString(string htmlString, out Color color)
-		{
-			color = Color.white;
-			if (string.IsNullOrEmpty(htmlString))
-			{
-				return false;
-			}
-			string s = htmlString.StartsWith("#") ? htmlString.Substring(1) : htmlString;
-			uint value;
-			if (!uint.TryParse(s, System.Globalization.NumberStyles.HexNumber, null, out value))
-			{
-				return false;
-			}
-			if (s.Length == 6)
-			{
-				color = new Color32((byte)(value >> 16), (byte)(value >> 8), (byte)value, 255);
-				return true;
-			}
-			if (s.Length == 8)
-			{
-				color = new Color32((byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value);
-				return true;
-			}
-			return false;
-		}
-
-		public static string ToHtmlStringRGB(Color color)
-		{
-			Color32 c = color;
-			return string.Format("{0:X2}{1:X2}{2:X2}", c.r, c.g, c.b);
-		}
-
-		public static string ToHtmlStringRGBA(Color color)
-		{
-			Color32 c = color;
-			return string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", c.r, c.g, c.b, c.a);
-		}
 	}
 }

@@ -13,10 +13,8 @@ namespace UnityEngine
 		public bool dynamic { get { return true; } }
 		public string[] fontNames { get; set; }
 		public Material material { get; set; }
-		public CharacterInfo[] characterInfo { get; set; } = new CharacterInfo[0];
 
 		public int lineHeight { get { return LineHeightFor(fontSize > 0 ? fontSize : 16); } }
-		public int ascent { get { return (int)Math.Round((fontSize > 0 ? fontSize : 16) * 0.8f); } }
 
 		public Font()
 		{
@@ -31,33 +29,9 @@ namespace UnityEngine
 			fontNames = new string[] { name };
 		}
 
-		public static Font CreateDynamicFontFromOSFont(string fontname, int size)
-		{
-			Font f = new Font(fontname);
-			f.fontSize = size;
-			return f;
-		}
-
-		public static Font CreateDynamicFontFromOSFont(string[] fontnames, int size)
-		{
-			Font f = CreateDynamicFontFromOSFont(fontnames.Length > 0 ? fontnames[0] : "Arial", size);
-			f.fontNames = fontnames;
-			return f;
-		}
-
-		public static string[] GetOSInstalledFontNames()
-		{
-			return new string[] { "Arial" };
-		}
-
 		internal static int LineHeightFor(int size)
 		{
 			return (int)Math.Round(size * 1.15f);
-		}
-
-		public bool HasCharacter(char c)
-		{
-			return true;
 		}
 
 		public void RequestCharactersInTexture(string characters)
@@ -265,26 +239,14 @@ namespace UnityEngine
 		LowerRight = 8
 	}
 
-	public enum TextAlignment
-	{
-		Left = 0,
-		Center = 1,
-		Right = 2
-	}
-
 	public sealed class TextMesh : Component
 	{
 		public string text { get; set; } = "";
 		public Font font { get; set; }
 		public int fontSize { get; set; }
 		public FontStyle fontStyle { get; set; }
-		public float characterSize { get; set; } = 1f;
-		public float lineSpacing { get; set; } = 1f;
-		public float offsetZ { get; set; }
-		public float tabSize { get; set; } = 4f;
 		public bool richText { get; set; } = true;
 		public TextAnchor anchor { get; set; }
-		public TextAlignment alignment { get; set; }
 		public Color color { get; set; } = Color.white;
 	}
 }

@@ -83,7 +83,6 @@ namespace UnityEngine
 	{
 		public Texture2D background;
 		public Color textColor = Color.black;
-		public Texture2D[] scaledBackgrounds = new Texture2D[0];
 
 		internal GUIStyleState Copy()
 		{
@@ -102,12 +101,10 @@ namespace UnityEngine
 		public bool wordWrap;
 		public bool richText = true;
 		public TextClipping clipping;
-		public ImagePosition imagePosition;
 		public Vector2 contentOffset;
 		public float fixedWidth;
 		public float fixedHeight;
 		public bool stretchWidth = true;
-		public bool stretchHeight;
 		public GUIStyleState normal = new GUIStyleState();
 		public GUIStyleState hover = new GUIStyleState();
 		public GUIStyleState active = new GUIStyleState();
@@ -141,12 +138,10 @@ namespace UnityEngine
 			wordWrap = other.wordWrap;
 			richText = other.richText;
 			clipping = other.clipping;
-			imagePosition = other.imagePosition;
 			contentOffset = other.contentOffset;
 			fixedWidth = other.fixedWidth;
 			fixedHeight = other.fixedHeight;
 			stretchWidth = other.stretchWidth;
-			stretchHeight = other.stretchHeight;
 			normal = other.normal.Copy();
 			hover = other.hover.Copy();
 			active = other.active.Copy();
@@ -197,6 +192,12 @@ namespace UnityEngine
 				h = fixedHeight;
 			}
 			return new Vector2(w, h);
+		}
+
+		public void CalcMinMaxWidth(GUIContent content, out float minWidth, out float maxWidth)
+		{
+			maxWidth = CalcSize(content).x;
+			minWidth = maxWidth;
 		}
 
 		public float CalcHeight(GUIContent content, float width)
@@ -259,12 +260,6 @@ namespace UnityEngine
 			return i;
 		}
 
-		public void CalcMinMaxWidth(GUIContent content, out float minWidth, out float maxWidth)
-		{
-			maxWidth = CalcSize(content).x;
-			minWidth = maxWidth;
-		}
-
 		public override string ToString()
 		{
 			return "GUIStyle '" + name + "'";
@@ -277,21 +272,9 @@ namespace UnityEngine
 		Clip = 1
 	}
 
-	public enum ImagePosition
-	{
-		ImageLeft = 0,
-		ImageAbove = 1,
-		ImageOnly = 2,
-		TextOnly = 3
-	}
-
 	public sealed class GUISettings
 	{
-		public bool doubleClickSelectsWord = true;
-		public bool tripleClickSelectsLine = true;
 		public Color cursorColor = Color.white;
-		public float cursorFlashSpeed = -1f;
-		public Color selectionColor = new Color(0.5f, 0.5f, 1f);
 	}
 
 	public sealed class GUISkin : ScriptableObject
@@ -304,13 +287,8 @@ namespace UnityEngine
 		public GUIStyle button = new GUIStyle { name = "button" };
 		public GUIStyle toggle = new GUIStyle { name = "toggle" };
 		public GUIStyle window = new GUIStyle { name = "window" };
-		public GUIStyle horizontalSlider = new GUIStyle { name = "horizontalslider" };
-		public GUIStyle horizontalSliderThumb = new GUIStyle { name = "horizontalsliderthumb" };
-		public GUIStyle verticalSlider = new GUIStyle { name = "verticalslider" };
-		public GUIStyle verticalSliderThumb = new GUIStyle { name = "verticalsliderthumb" };
 		public GUIStyle horizontalScrollbar = new GUIStyle { name = "horizontalscrollbar" };
 		public GUIStyle verticalScrollbar = new GUIStyle { name = "verticalscrollbar" };
-		public GUIStyle scrollView = new GUIStyle { name = "scrollview" };
 		public GUIStyle[] customStyles = new GUIStyle[0];
 		public GUISettings settings = new GUISettings();
 
@@ -323,13 +301,8 @@ namespace UnityEngine
 			yield return button;
 			yield return toggle;
 			yield return window;
-			yield return horizontalSlider;
-			yield return horizontalSliderThumb;
-			yield return verticalSlider;
-			yield return verticalSliderThumb;
 			yield return horizontalScrollbar;
 			yield return verticalScrollbar;
-			yield return scrollView;
 			foreach (GUIStyle s in customStyles)
 			{
 				yield return s;
@@ -387,11 +360,9 @@ namespace UnityEngine
 
 		public static Color color { get; set; } = Color.white;
 		public static Color backgroundColor { get; set; } = Color.white;
-		public static Color contentColor { get; set; } = Color.white;
 		public static bool enabled { get; set; } = true;
 		public static bool changed { get; set; }
 		public static int depth { get; set; }
-		public static string tooltip { get; set; } = "";
 		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 
 		public static void Label(Rect position, string text) { }
@@ -410,25 +381,15 @@ namespace UnityEngine
 		public static bool Button(Rect position, GUIContent content, GUIStyle style) { return false; }
 		public static bool Button(Rect position, Texture image) { return false; }
 		public static bool Button(Rect position, Texture image, GUIStyle style) { return false; }
-		public static bool RepeatButton(Rect position, string text) { return false; }
 		public static string TextField(Rect position, string text) { return text; }
 		public static string TextField(Rect position, string text, int maxLength) { return text; }
 		public static string TextField(Rect position, string text, GUIStyle style) { return text; }
 		public static string TextField(Rect position, string text, int maxLength, GUIStyle style) { return text; }
-		public static string PasswordField(Rect position, string password, char maskChar) { return password; }
 		public static string TextArea(Rect position, string text) { return text; }
 		public static string TextArea(Rect position, string text, GUIStyle style) { return text; }
 		public static bool Toggle(Rect position, bool value, string text) { return value; }
 		public static bool Toggle(Rect position, bool value, string text, GUIStyle style) { return value; }
-		public static int Toolbar(Rect position, int selected, string[] texts) { return selected; }
-		public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount) { return selected; }
-		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) { return value; }
-		public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue) { return value; }
 		public static void DrawTexture(Rect position, Texture image) { }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect) { }
-		public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) { }
 		public static void BeginGroup(Rect position) { }
 		public static void BeginGroup(Rect position, GUIStyle style) { }
 		public static void EndGroup() { }
@@ -438,20 +399,6 @@ namespace UnityEngine
 		public static void EndScrollView() { }
 		public static void EndScrollView(bool handleScrollWheel) { }
 		public static void SetNextControlName(string name) { }
-		public static string GetNameOfFocusedControl() { return ""; }
-		public static void FocusControl(string name) { }
-		public static void DragWindow() { }
-		public static void DragWindow(Rect position) { }
-		public delegate void WindowFunction(int id);
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return clientRect; }
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style) { return clientRect; }
-	}
-
-	public enum ScaleMode
-	{
-		StretchToFill = 0,
-		ScaleAndCrop = 1,
-		ScaleToFit = 2
 	}
 
 	public static class GUILayout
@@ -461,9 +408,6 @@ namespace UnityEngine
 		public static GUILayoutOption Width(float width) { return Option(); }
 		public static GUILayoutOption Height(float height) { return Option(); }
 		public static GUILayoutOption MinWidth(float minWidth) { return Option(); }
-		public static GUILayoutOption MaxWidth(float maxWidth) { return Option(); }
-		public static GUILayoutOption MinHeight(float minHeight) { return Option(); }
-		public static GUILayoutOption MaxHeight(float maxHeight) { return Option(); }
 		public static GUILayoutOption ExpandWidth(bool expand) { return Option(); }
 		public static GUILayoutOption ExpandHeight(bool expand) { return Option(); }
 
@@ -475,9 +419,6 @@ namespace UnityEngine
 		public static void BeginHorizontal(params GUILayoutOption[] options) { }
 		public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { }
 		public static void EndHorizontal() { }
-		public static void BeginVertical(params GUILayoutOption[] options) { }
-		public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { }
-		public static void EndVertical() { }
 		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
 		public static Vector2 BeginScrollView(Vector2 scrollPosition, GUIStyle style, params GUILayoutOption[] options) { return scrollPosition; }
 		public static void EndScrollView() { }
@@ -496,9 +437,7 @@ namespace UnityEngine
 		public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) { return text; }
 		public static string TextArea(string text, params GUILayoutOption[] options) { return text; }
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
-		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return value; }
 		public static void Space(float pixels) { }
-		public static void FlexibleSpace() { }
 	}
 
 	public static class GUILayoutUtility
@@ -506,11 +445,6 @@ namespace UnityEngine
 		public static Rect GetLastRect()
 		{
 			return new Rect(0f, 0f, 1f, 1f);
-		}
-
-		public static Rect GetRect(float width, float height)
-		{
-			return new Rect(0f, 0f, width, height);
 		}
 	}
 
@@ -522,9 +456,7 @@ namespace UnityEngine
 		public Rect position;
 		public GUIStyle style = GUIStyle.none;
 		public bool multiline;
-		public Vector2 scrollOffset;
 		public Vector2 graphicalCursorPos;
-		public Vector2 graphicalSelectCursorPos;
 
 		public bool hasSelection { get { return cursorIndex != selectIndex; } }
 
@@ -543,23 +475,6 @@ namespace UnityEngine
 			cursorIndex = text.Length;
 			selectIndex = cursorIndex;
 		}
-
-		public void MoveTextStart()
-		{
-			cursorIndex = 0;
-			selectIndex = 0;
-		}
-
-		public void SelectAll()
-		{
-			selectIndex = 0;
-			cursorIndex = text.Length;
-		}
-
-		public void SelectNone()
-		{
-			selectIndex = cursorIndex;
-		}
 	}
 
 	public static class GUIUtility
@@ -567,7 +482,6 @@ namespace UnityEngine
 		static readonly Dictionary<int, object> s_StateObjects = new Dictionary<int, object>();
 
 		public static int keyboardControl { get; set; }
-		public static int hotControl { get; set; }
 
 		public static object GetStateObject(Type t, int controlID)
 		{
@@ -579,24 +493,6 @@ namespace UnityEngine
 			}
 			return o;
 		}
-
-		public static int GetControlID(FocusType focus)
-		{
-			return 0;
-		}
-
-		public static Vector2 GUIToScreenPoint(Vector2 guiPoint) { return guiPoint; }
-		public static Vector2 ScreenToGUIPoint(Vector2 screenPoint) { return screenPoint; }
-
-		public static void ExitGUI()
-		{
-		}
-	}
-
-	public enum FocusType
-	{
-		Passive = 2,
-		Keyboard = 1
 	}
 
 	public enum EventType
@@ -671,24 +567,16 @@ namespace UnityEngine
 			keyCode = other.keyCode;
 		}
 
-		public EventType rawType { get { return type; } }
 		public bool shift { get { return (modifiers & EventModifiers.Shift) != 0; } }
 		public bool control { get { return (modifiers & EventModifiers.Control) != 0; } }
 		public bool alt { get { return (modifiers & EventModifiers.Alt) != 0; } }
 		public bool command { get { return (modifiers & EventModifiers.Command) != 0; } }
-		public bool capsLock { get { return (modifiers & EventModifiers.CapsLock) != 0; } }
-		public bool functionKey { get { return (modifiers & EventModifiers.FunctionKey) != 0; } }
 		public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
 		public bool isMouse { get { return type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseMove || type == EventType.MouseDrag; } }
 
 		public void Use()
 		{
 			type = EventType.Used;
-		}
-
-		public EventType GetTypeForControl(int controlID)
-		{
-			return type;
 		}
 	}
 }

@@ -11,7 +11,6 @@ namespace UnityEngine
 		Transform m_Transform;
 
 		public int layer;
-		public bool isStatic;
 		string m_Tag = "Untagged";
 
 		public GameObject() : this("New Game Object")

@@ -18,15 +18,11 @@ namespace UnityEngine
 		static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 
 		public static bool multiTouchEnabled { get; set; }
-		public static bool simulateMouseWithTouches { get; set; } = true;
 		public static string compositionString { get { return ""; } }
 		public static IMECompositionMode imeCompositionMode { get; set; }
-		public static Vector2 compositionCursorPos { get; set; }
 		public static Vector3 acceleration { get { return Vector3.zero; } }
 		public static int touchCount { get { return 0; } }
 		public static Touch[] touches { get { return new Touch[0]; } }
-		public static bool touchSupported { get { return false; } }
-		public static bool mousePresent { get { return true; } }
 
 		public static Touch GetTouch(int index)
 		{
@@ -34,7 +30,6 @@ namespace UnityEngine
 		}
 
 		public static Vector3 mousePosition { get { return s_MousePosition; } }
-		public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
 
 		public static string inputString
 		{
@@ -109,20 +104,6 @@ namespace UnityEngine
 		{
 			float v;
 			return s_Axes.TryGetValue(axisName, out v) ? v : 0f;
-		}
-
-		public static float GetAxisRaw(string axisName)
-		{
-			return GetAxis(axisName);
-		}
-
-		public static bool GetButton(string buttonName) { return false; }
-		public static bool GetButtonDown(string buttonName) { return false; }
-		public static bool GetButtonUp(string buttonName) { return false; }
-
-		public static void ResetInputAxes()
-		{
-			s_Axes.Clear();
 		}
 
 		static bool InRange(int button)

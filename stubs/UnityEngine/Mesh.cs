@@ -29,7 +29,6 @@ namespace UnityEngine
 			m_SubMeshes = new List<int[]>(m_SubMeshes);
 		}
 
-		public bool isReadable { get { return true; } }
 		public int vertexCount { get { return m_Vertices.Length; } }
 
 		public Vector3[] vertices
@@ -44,22 +43,10 @@ namespace UnityEngine
 			set { m_Normals = value == null ? new Vector3[0] : (Vector3[])value.Clone(); }
 		}
 
-		public Vector4[] tangents
-		{
-			get { return (Vector4[])m_Tangents.Clone(); }
-			set { m_Tangents = value == null ? new Vector4[0] : (Vector4[])value.Clone(); }
-		}
-
 		public Vector2[] uv
 		{
 			get { return (Vector2[])m_UV.Clone(); }
 			set { m_UV = value == null ? new Vector2[0] : (Vector2[])value.Clone(); }
-		}
-
-		public Vector2[] uv2
-		{
-			get { return (Vector2[])m_UV2.Clone(); }
-			set { m_UV2 = value == null ? new Vector2[0] : (Vector2[])value.Clone(); }
 		}
 
 		public Color[] colors
@@ -139,26 +126,6 @@ namespace UnityEngine
 			SetTriangles(triangles.ToArray(), submesh);
 		}
 
-		public int[] GetTriangles(int submesh)
-		{
-			return (int[])m_SubMeshes[submesh].Clone();
-		}
-
-		public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
-		public void SetUVs(int channel, List<Vector2> uvs)
-		{
-			if (channel == 0)
-			{
-				uv = uvs.ToArray();
-			}
-			else
-			{
-				uv2 = uvs.ToArray();
-			}
-		}
-		public void SetColors(List<Color> inColors) { colors = inColors.ToArray(); }
-		public void SetNormals(List<Vector3> inNormals) { normals = inNormals.ToArray(); }
-
 		public void Clear()
 		{
 			Clear(true);
@@ -219,19 +186,7 @@ namespace UnityEngine
 			m_Normals = normals;
 		}
 
-		public void RecalculateTangents()
-		{
-		}
-
-		public void Optimize()
-		{
-		}
-
 		public void MarkDynamic()
-		{
-		}
-
-		public void UploadMeshData(bool markNoLongerReadable)
 		{
 		}
 	}

@@ -11,21 +11,16 @@ namespace UnityEngine
 		{
 			public Vector3 position { get; set; }
 			public Vector3 velocity { get; set; }
-			public Vector3 angularVelocity3D { get; set; }
 			public float rotation { get; set; }
-			public float angularVelocity { get; set; }
 			public float startSize { get; set; }
-			public Vector3 startSize3D { get; set; }
 			public Color32 startColor { get; set; }
 			public float remainingLifetime { get; set; }
 			public float startLifetime { get; set; }
-			public uint randomSeed { get; set; }
 		}
 
 		public bool isPlaying { get { return m_Playing && !m_Paused; } }
 		public bool isPaused { get { return m_Paused; } }
 		public bool isStopped { get { return !m_Playing; } }
-		public bool isEmitting { get { return isPlaying; } }
 		public int particleCount { get { return m_Particles.Length; } }
 		public float time { get; set; }
 		public bool loop { get; set; } = true;
@@ -34,9 +29,7 @@ namespace UnityEngine
 		public float startSpeed { get; set; } = 5f;
 		public float startLifetime { get; set; } = 5f;
 		public Color startColor { get; set; } = Color.white;
-		public float emissionRate { get; set; } = 10f;
 		public float duration { get; set; } = 5f;
-		public float playbackSpeed { get; set; } = 1f;
 		public int maxParticles { get; set; } = 1000;
 
 		public void Play() { Play(true); }
@@ -104,11 +97,6 @@ namespace UnityEngine
 		{
 			m_Particles = new Particle[System.Math.Max(0, System.Math.Min(size, particles.Length))];
 			System.Array.Copy(particles, m_Particles, m_Particles.Length);
-		}
-
-		public void Simulate(float t)
-		{
-			time += t;
 		}
 	}
 }

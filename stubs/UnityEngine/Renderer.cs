@@ -11,11 +11,6 @@ namespace UnityEngine
 		public bool enabled { get; set; } = true;
 		public bool isVisible { get { return enabled && gameObject != null && gameObject.activeInHierarchy; } }
 		public int sortingOrder { get; set; }
-		public int sortingLayerID { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public bool receiveShadows { get; set; }
-		public Rendering.ShadowCastingMode shadowCastingMode { get; set; }
-		public bool castShadows { get; set; }
 
 		internal override void OnCloned()
 		{
@@ -126,16 +121,6 @@ namespace UnityEngine
 	{
 	}
 
-	public class SkinnedMeshRenderer : Renderer
-	{
-		public Mesh sharedMesh { get; set; }
-
-		internal override Bounds LocalBounds()
-		{
-			return sharedMesh != null ? sharedMesh.bounds : new Bounds();
-		}
-	}
-
 	public sealed class MeshFilter : Component
 	{
 		Mesh m_Mesh;
@@ -185,10 +170,6 @@ namespace UnityEngine
 		public Color endColor { get; set; } = Color.white;
 		public bool useWorldSpace { get; set; } = true;
 		public bool loop { get; set; }
-		public AnimationCurve widthCurve { get; set; }
-		public float widthMultiplier { get; set; } = 1f;
-		public int numCapVertices { get; set; }
-		public int numCornerVertices { get; set; }
 
 		internal override void OnCloned()
 		{
@@ -212,12 +193,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int numPositions
-		{
-			get { return positionCount; }
-			set { positionCount = value; }
-		}
-
 		public void SetVertexCount(int count)
 		{
 			positionCount = count;
@@ -236,16 +211,6 @@ namespace UnityEngine
 		public void SetPositions(Vector3[] positions)
 		{
 			m_Positions = new List<Vector3>(positions);
-		}
-
-		public int GetPositions(Vector3[] positions)
-		{
-			int n = System.Math.Min(positions.Length, m_Positions.Count);
-			for (int i = 0; i < n; i++)
-			{
-				positions[i] = m_Positions[i];
-			}
-			return n;
 		}
 
 		public void SetWidth(float start, float end)
@@ -269,16 +234,5 @@ namespace UnityEngine
 			}
 			return b;
 		}
-	}
-}
-
-namespace UnityEngine.Rendering
-{
-	public enum ShadowCastingMode
-	{
-		Off = 0,
-		On = 1,
-		TwoSided = 2,
-		ShadowsOnly = 3
 	}
 }

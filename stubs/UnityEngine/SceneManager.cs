@@ -13,7 +13,6 @@ namespace UnityEngine.SceneManagement
 		public int buildIndex { get { return m_BuildIndex; } }
 		public bool isLoaded { get { return m_Name != null; } }
 		public bool IsValid() { return m_Name != null; }
-		public string path { get { return "Assets/" + name + ".unity"; } }
 	}
 
 	public enum LoadSceneMode
@@ -34,7 +33,6 @@ namespace UnityEngine.SceneManagement
 		public static event Action<Scene> sceneUnloaded;
 
 		public static int sceneCount { get { return s_Active.isLoaded ? 1 : 0; } }
-		public static int sceneCountInBuildSettings { get { return s_Scenes.Count; } }
 
 		public static void RegisterScene(string name, Action build)
 		{
@@ -52,11 +50,6 @@ namespace UnityEngine.SceneManagement
 		public static Scene GetActiveScene()
 		{
 			return s_Active;
-		}
-
-		public static Scene GetSceneByName(string name)
-		{
-			return s_Active.name == name ? s_Active : new Scene();
 		}
 
 		public static void LoadScene(string sceneName)

@@ -13,11 +13,6 @@ namespace UnityEngine
 		public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.Windowed;
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Landscape;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static bool autorotateToPortrait { get; set; }
-		public static bool autorotateToPortraitUpsideDown { get; set; }
-		public static bool autorotateToLandscapeLeft { get; set; }
-		public static bool autorotateToLandscapeRight { get; set; }
-		public static Rect safeArea { get { return new Rect(0f, 0f, s_Width, s_Height); } }
 
 		public static Resolution currentResolution
 		{

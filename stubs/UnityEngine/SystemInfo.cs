@@ -54,35 +54,14 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static string deviceName { get { return Environment.MachineName; } }
 		public static string deviceModel { get { return "PC"; } }
 		public static DeviceType deviceType { get { return DeviceType.Desktop; } }
 		public static string operatingSystem { get { return Environment.OSVersion.ToString() + (Environment.Is64BitOperatingSystem ? " 64bit" : ""); } }
-		public static OperatingSystemFamily operatingSystemFamily
-		{
-			get
-			{
-				switch (Environment.OSVersion.Platform)
-				{
-					case PlatformID.Win32NT:
-						return OperatingSystemFamily.Windows;
-					case PlatformID.MacOSX:
-						return OperatingSystemFamily.MacOSX;
-					default:
-						return OperatingSystemFamily.Linux;
-				}
-			}
-		}
 		public static int processorCount { get { return Environment.ProcessorCount; } }
 		public static string processorType { get { return Environment.Is64BitProcess ? "64-bit processor" : "32-bit processor"; } }
 		public static int processorFrequency { get { return 0; } }
 		public static int systemMemorySize { get { return (int)(ReadTotalMemoryKb() / 1024); } }
-		public static int graphicsMemorySize { get { return 0; } }
 		public static string graphicsDeviceName { get { return "Null Device"; } }
-		public static string graphicsDeviceVendor { get { return ""; } }
-		public static string graphicsDeviceVersion { get { return "Null"; } }
-		public static int graphicsShaderLevel { get { return 0; } }
-		public static bool supportsRenderTextures { get { return true; } }
 
 		static long ReadTotalMemoryKb()
 		{
@@ -113,13 +92,5 @@ namespace UnityEngine
 		Handheld = 1,
 		Console = 2,
 		Desktop = 3
-	}
-
-	public enum OperatingSystemFamily
-	{
-		Other = 0,
-		MacOSX = 1,
-		Windows = 2,
-		Linux = 3
 	}
 }

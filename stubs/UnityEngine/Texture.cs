@@ -12,10 +12,6 @@ namespace UnityEngine
 		public virtual int height { get { return m_Height; } set { m_Height = value; } }
 		public TextureWrapMode wrapMode { get; set; }
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public int anisoLevel { get; set; } = 1;
-		public float mipMapBias { get; set; }
-		public Vector2 texelSize { get { return new Vector2(m_Width > 0 ? 1f / m_Width : 0f, m_Height > 0 ? 1f / m_Height : 0f); } }
-		public IntPtr GetNativeTexturePtr() { return IntPtr.Zero; }
 	}
 
 	public class Texture2D : Texture
@@ -23,8 +19,6 @@ namespace UnityEngine
 		Color[] m_Pixels;
 
 		public TextureFormat format { get; private set; }
-		public int mipmapCount { get { return 1; } }
-		public bool alphaIsTransparency { get; set; }
 
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
 		{
@@ -37,35 +31,11 @@ namespace UnityEngine
 			format = textureFormat;
 		}
 
-		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) : this(width, height, textureFormat, mipChain)
-		{
-		}
-
 		internal override void OnCloned()
 		{
 			if (m_Pixels != null)
 			{
 				m_Pixels = (Color[])m_Pixels.Clone();
-			}
-		}
-
-		public static Texture2D whiteTexture
-		{
-			get
-			{
-				Texture2D t = new Texture2D(4, 4);
-				t.SetPixels(Fill(16, Color.white));
-				return t;
-			}
-		}
-
-		public static Texture2D blackTexture
-		{
-			get
-			{
-				Texture2D t = new Texture2D(4, 4);
-				t.SetPixels(Fill(16, Color.black));
-				return t;
 			}
 		}
 
@@ -100,11 +70,6 @@ namespace UnityEngine
 			x = Mathf.Clamp(x, 0, m_Width - 1);
 			y = Mathf.Clamp(y, 0, m_Height - 1);
 			return Pixels[y * m_Width + x];
-		}
-
-		public Color GetPixelBilinear(float u, float v)
-		{
-			return GetPixel((int)(u * m_Width), (int)(v * m_Height));
 		}
 
 		public void SetPixel(int x, int y, Color color)
@@ -185,22 +150,6 @@ namespace UnityEngine
 		{
 		}
 
-		public bool Resize(int width, int height)
-		{
-			m_Width = width;
-			m_Height = height;
-			m_Pixels = null;
-			return true;
-		}
-
-		public void ReadPixels(Rect source, int destX, int destY)
-		{
-		}
-
-		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
-		{
-		}
-
 		// Only the size is read (PNG IHDR or JPEG SOF header); pixels stay white.
 		public bool LoadImage(byte[] data)
 		{
@@ -220,11 +169,6 @@ namespace UnityEngine
 		{
 			return LoadImage(data);
 		}
-
-		public byte[] EncodeToPNG()
-		{
-			return ImageHeader.MinimalPng(m_Width, m_Height);
-		}
 	}
 
 	public class RenderTexture : Texture
@@ -233,9 +177,6 @@ namespace UnityEngine
 
 		public int depth { get; set; }
 		public RenderTextureFormat format { get; set; }
-		public int antiAliasing { get; set; } = 1;
-		public bool useMipMap { get; set; }
-		public bool autoGenerateMips { get; set; }
 
 		public RenderTexture(int width, int height, int depth)
 		{
@@ -251,22 +192,7 @@ namespace UnityEngine
 
 		public bool Create() { return true; }
 		public void Release() { }
-		public bool IsCreated() { return true; }
 		public void DiscardContents() { }
-
-		public static RenderTexture GetTemporary(int width, int height)
-		{
-			return new RenderTexture(width, height, 0);
-		}
-
-		public static RenderTexture GetTemporary(int width, int height, int depthBuffer)
-		{
-			return new RenderTexture(width, height, depthBuffer);
-		}
-
-		public static void ReleaseTemporary(RenderTexture temp)
-		{
-		}
 	}
 
 	public sealed class Sprite : Object
@@ -348,23 +274,6 @@ namespace UnityEngine
 		}
 
 		// A PNG signature and IHDR chunk for the size (enough for LoadImage to read back).
-		public static byte[] MinimalPng(int width, int height)
-		{
-			byte[] png = new byte[33];
-			byte[] head = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R' };
-			Array.Copy(head, png, head.Length);
-			png[16] = (byte)(width >> 24);
-			png[17] = (byte)(width >> 16);
-			png[18] = (byte)(width >> 8);
-			png[19] = (byte)width;
-			png[20] = (byte)(height >> 24);
-			png[21] = (byte)(height >> 16);
-			png[22] = (byte)(height >> 8);
-			png[23] = (byte)height;
-			png[24] = 8;
-			png[25] = 6;
-			return png;
-		}
 	}
 
 	public enum TextureFormat

@@ -75,11 +75,8 @@ namespace UnityEngine.Networking
 	public class UnityWebRequest : IDisposable
 	{
 		public const string kHttpVerbGET = "GET";
-		public const string kHttpVerbHEAD = "HEAD";
 		public const string kHttpVerbPOST = "POST";
 		public const string kHttpVerbPUT = "PUT";
-		public const string kHttpVerbCREATE = "CREATE";
-		public const string kHttpVerbDELETE = "DELETE";
 
 		public enum Result
 		{
@@ -108,8 +105,6 @@ namespace UnityEngine.Networking
 		public int redirectLimit { get; set; } = 32;
 		public bool chunkedTransfer { get; set; }
 		public bool useHttpContinue { get; set; } = true;
-		public bool disposeDownloadHandlerOnDispose { get; set; } = true;
-		public bool disposeUploadHandlerOnDispose { get; set; } = true;
 
 		public UnityWebRequest()
 		{
@@ -134,23 +129,9 @@ namespace UnityEngine.Networking
 			this.uploadHandler = uploadHandler;
 		}
 
-		public UnityWebRequest(Uri uri) : this(uri.AbsoluteUri)
-		{
-		}
-
 		public static UnityWebRequest Get(string uri)
 		{
 			return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
-		}
-
-		public static UnityWebRequest Delete(string uri)
-		{
-			return new UnityWebRequest(uri, kHttpVerbDELETE);
-		}
-
-		public static UnityWebRequest Head(string uri)
-		{
-			return new UnityWebRequest(uri, kHttpVerbHEAD);
 		}
 
 		public static UnityWebRequest Post(string uri, string postData)
@@ -208,7 +189,6 @@ namespace UnityEngine.Networking
 		}
 
 		public bool isDone { get { return m_Done; } }
-		public bool isModifiable { get { return m_Operation == null; } }
 		public string error { get { return m_Done ? m_Error : null; } }
 		public bool isNetworkError { get { return m_Done && m_NetworkError; } }
 		public bool isHttpError { get { return m_Done && !m_NetworkError && m_ResponseCode >= 400; } }
@@ -236,7 +216,6 @@ namespace UnityEngine.Networking
 		public float downloadProgress { get { return m_Done ? 1f : (m_Operation != null ? 0.5f : -1f); } }
 		public float uploadProgress { get { return m_Done ? 1f : (m_Operation != null ? 0.5f : -1f); } }
 		public ulong downloadedBytes { get { return downloadHandler != null && downloadHandler.data != null ? (ulong)downloadHandler.data.Length : 0UL; } }
-		public ulong uploadedBytes { get { return m_Done && uploadHandler != null && uploadHandler.data != null ? (ulong)uploadHandler.data.Length : 0UL; } }
 
 		public void SetRequestHeader(string name, string value)
 		{

@@ -50,10 +50,8 @@ namespace UnityEngine
 		public string url { get; private set; }
 		public bool isDone { get { return m_Request.isDone; } }
 		public float progress { get { return m_Request.isDone ? 1f : 0.5f; } }
-		public float uploadProgress { get { return m_Request.uploadProgress; } }
 		[Obsolete("use bytes.Length")]
 		public int size { get { return bytes.Length; } }
-		public int bytesDownloaded { get { return (int)m_Request.downloadedBytes; } }
 		public override bool keepWaiting { get { return !m_Request.isDone; } }
 
 		public string error
@@ -71,11 +69,6 @@ namespace UnityEngine
 			get { return m_Request.isDone ? m_Request.downloadHandler.text ?? "" : ""; }
 		}
 
-		public Dictionary<string, string> responseHeaders
-		{
-			get { return m_Request.GetResponseHeaders() ?? new Dictionary<string, string>(); }
-		}
-
 		public Texture2D texture
 		{
 			get
@@ -87,11 +80,6 @@ namespace UnityEngine
 		}
 
 		public AssetBundle assetBundle { get { return null; } }
-
-		public void LoadImageIntoTexture(Texture2D tex)
-		{
-			tex.LoadImage(bytes);
-		}
 
 		public void Dispose()
 		{
@@ -134,20 +122,6 @@ namespace UnityEngine
 		public void AddField(string fieldName, int i)
 		{
 			AddField(fieldName, i.ToString());
-		}
-
-		public void AddBinaryData(string fieldName, byte[] contents)
-		{
-			AddBinaryData(fieldName, contents, "file.dat", "application/octet-stream");
-		}
-
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
-		{
-			m_ContainsFiles = true;
-			m_Names.Add(fieldName);
-			m_Values.Add(contents ?? new byte[0]);
-			m_FileNames.Add(fileName ?? "file.dat");
-			m_Types.Add(mimeType ?? "application/octet-stream");
 		}
 
 		public Dictionary<string, string> headers
