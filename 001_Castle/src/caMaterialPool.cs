@@ -16,6 +16,10 @@ namespace Castle
 		private static Dictionary<Material, int> fontUsers = new Dictionary<Material, int>();
 		private static Dictionary<string, Material> fonts = new Dictionary<string, Material>();
 		private static Material mask;
+		private static dtFontInterface fallbackFont;
+
+		public const string DEFAULT_FONT = "DefaultFont";
+		public const string DEFAULT_FONT_PATH = "CastleResources/Fonts/Default";
 
 		private static Shader loadShader(string path)
 		{
@@ -74,6 +78,22 @@ namespace Castle
 			fontUsers.TryGetValue(material, out users);
 			fontUsers[material] = users + 1;
 			return material;
+		}
+
+		/// <summary>
+		/// The font text windows start with: the "DefaultFont" of the text manager when it has
+		/// one, else a local font at the default path.
+		/// </summary>
+		public static dtFontInterface defaultFont()
+		{
+			dtManager manager = dtManager.getDTManager();
+			dtFontInterface font = manager != null ? manager.getFont(DEFAULT_FONT) : null;
+			if (font != null) return font;
+			if (fallbackFont == null)
+			{
+				fallbackFont = dtFont.makeFont(null, DEFAULT_FONT, DEFAULT_FONT_PATH, "000000", 16);
+			}
+			return fallbackFont;
 		}
 
 		public static void depositFont(Material material)

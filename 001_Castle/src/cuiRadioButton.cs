@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Castle.Generics;
-using Castle.TextFormat;
-using Castle.Experimental.Collections;
 using Castle.Units;
 using UnityEngine;
-using Castle.View;
 
 namespace Castle
 {

@@ -266,7 +266,7 @@ namespace Castle
 		protected void removeFromCurrentSelection(cuiRadioButton button) {
 			if (radioButtonWindows.Contains(button)) {
 				// Released without events, so handleButtonClick is not entered again.
-				if (button.State != cuiButton.ButtonState.Enabled) {
+				if (button.State != cuiButton.ButtonState.Normal) {
 					button.release(false);
 				}
 
@@ -379,7 +379,7 @@ namespace Castle
 			// && binds tighter than ||, so this refuses a release under PreventRelease and any
 			// change at all under Locked.
 			return !(
-				state == cuiButton.ButtonState.Enabled
+				state == cuiButton.ButtonState.Normal
 			    && SelectionOption == SelectionOptions.MutuallyExclusive_PreventRelease
 				|| SelectionOption == SelectionOptions.Locked
 			);

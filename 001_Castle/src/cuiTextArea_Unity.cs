@@ -247,7 +247,7 @@ public class cuiTextArea_Unity : cuiTextArea {
         if (readOnly) return;
     }
 
-    protected virtual void lineShiftCursor(int direction) {
+    protected override void lineShiftCursor(int direction) {
         GUIStyle style=getRenderStyle();
         float charHeight=style.CalcHeight(new GUIContent(" "), 50);
 

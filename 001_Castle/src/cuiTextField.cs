@@ -62,12 +62,5 @@ namespace Castle
             }
             return field;
         }
-
-        public enum TextFieldMode
-        {
-            Normal,
-            Password,
-            Num_Only
-        }
     }
 }

@@ -525,8 +525,8 @@ namespace Castle
 				
 				// A copy of the font carries the alignment override, so the shared font object
 				// keeps its own alignment.
-				if (Target.OverrideFontVerticalAlignment != Defines.AlignmentVertical.DEFAULT || 
-					Target.OverrideFontHorizontalAlignment != Defines.AlignmentHorizontal.DEFAULT)
+				if (Target.OverrideFontVerticalAlignment != Defines.AlignmentVertical.NONE || 
+					Target.OverrideFontHorizontalAlignment != Defines.AlignmentHorizontal.NONE)
 				{
 					overrideFont = new dtFont(overrideFont);
 					((dtFont)overrideFont).setAlignment(Target.OverrideFontVerticalAlignment, Target.OverrideFontHorizontalAlignment);

@@ -209,8 +209,33 @@ namespace Castle
 
 		protected virtual List<cuiWindow> getBackgroundWindows()
 		{
-			return new List<cuiWindow>();
+			List<cuiWindow> windows = new List<cuiWindow>();
+			if (background != null && background.parent == this) windows.Add(background);
+			return windows;
 		}
+
+		private cuiWindow background;
+
+		/// <summary>
+		/// A child drawn first, under the other children and not offset with them; setting a new
+		/// one destroys the old one.
+		/// </summary>
+		public cuiWindow Background
+		{
+			get { return background; }
+			set
+			{
+				if (background == value) return;
+				if (background != null && background.parent == this) background.destroy();
+				background = value;
+				if (background != null) insertSubWindowAt(background, 0);
+			}
+		}
+
+		/// <summary>
+		/// The priority of the metrics events this window files.
+		/// </summary>
+		public cmEvent.EventPriority EventPriority { get; set; } = cmEvent.EventPriority.VERBOSE;
 
 		protected override void handle_OnWindowManagerChange(cuiWindowManager windowManager)
 		{

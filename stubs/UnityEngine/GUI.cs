@@ -210,6 +210,48 @@ namespace UnityEngine
 			return lineHeight * lines + padding.vertical;
 		}
 
+		/// <summary>
+		/// The pixel position of the cursor before the character at index, laid out without
+		/// wrapping, one line per '\n'.
+		/// </summary>
+		public Vector2 GetCursorPixelPosition(Rect position, GUIContent content, int cursorStringIndex)
+		{
+			string text = content != null ? content.text ?? "" : "";
+			int index = Math.Max(0, Math.Min(cursorStringIndex, text.Length));
+			int lineStart = text.LastIndexOf('\n', Math.Max(0, index - 1)) + 1;
+			if (index == 0) lineStart = 0;
+			int line = 0;
+			for (int i = 0; i < lineStart; i++)
+			{
+				if (text[i] == '\n') line++;
+			}
+			float x = Font.TextWidth(text.Substring(lineStart, index - lineStart), EffectiveSize, fontStyle);
+			return new Vector2(position.x + padding.left + x, position.y + padding.top + line * lineHeight);
+		}
+
+		/// <summary>
+		/// The index of the character nearest to the point, by the same layout as
+		/// GetCursorPixelPosition.
+		/// </summary>
+		public int GetCursorStringIndex(Rect position, GUIContent content, Vector2 cursorPixelPosition)
+		{
+			string text = content != null ? content.text ?? "" : "";
+			int best = 0;
+			float bestDistance = float.MaxValue;
+			for (int i = 0; i <= text.Length; i++)
+			{
+				Vector2 p = GetCursorPixelPosition(position, content, i);
+				float dy = Math.Abs(cursorPixelPosition.y - (p.y + lineHeight / 2f)) * 1000f;
+				float distance = dy + Math.Abs(cursorPixelPosition.x - p.x);
+				if (distance < bestDistance)
+				{
+					bestDistance = distance;
+					best = i;
+				}
+			}
+			return best;
+		}
+
 		public void CalcMinMaxWidth(GUIContent content, out float minWidth, out float maxWidth)
 		{
 			maxWidth = CalcSize(content).x;
@@ -450,6 +492,14 @@ namespace UnityEngine
 		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return value; }
 		public static void Space(float pixels) { }
 		public static void FlexibleSpace() { }
+	}
+
+	// The state of an IMGUI text control: nothing moves the cursor without a drawing engine.
+	public class TextEditor
+	{
+		public string text = "";
+		public int cursorIndex;
+		public Vector2 graphicalCursorPos;
 	}
 
 	public static class GUIUtility

@@ -33,7 +33,7 @@ namespace Castle.Operators
             {
                 cuiMouseEvent mouseEvent = (cuiMouseEvent)ev;
                 // The target is the window under the mouse position within the current top window.
-                cuiWindow window = Castle.cuiWindowManager_Unity.get().getTopWindow().getWindowByFocus(mouseEvent.Pos);
+                cuiWindow window = cuiWindowManager_Unity.get().getTopWindow().getWindowByFocus(mouseEvent.Pos);
                 return valid(ev, window);
             }
             return false;
@@ -50,7 +50,7 @@ namespace Castle.Operators
             if (ev is cuiMouseEvent)
             {
                 cuiMouseEvent mouseEvent = (cuiMouseEvent)ev;
-                cuiWindow window = Castle.cuiWindowManager_Unity.get().getTopWindow().getWindowByFocus(mouseEvent.Pos);
+                cuiWindow window = cuiWindowManager_Unity.get().getTopWindow().getWindowByFocus(mouseEvent.Pos);
                 return create(ev, window);
             }
             return null;
