@@ -193,7 +193,7 @@ namespace Castle
 
         public cuiStylerAnimation()
         {
-            animation = new cuiWindowAnimation();
+            animation = new cuiWindowAnimation(null);
             animation.OnAnimationEnd += handle_OnAnimationEnd;
         }
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using UnityEngine;
-using Castle.Collections;
 using Castle.Units;
 using Castle.Utilities;
 

@@ -44,6 +44,7 @@ namespace UnityEngine
 		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
 		public float panStereo { get; set; }
+		public float spread { get; set; }
 		public float spatialBlend { get; set; }
 		public int priority { get; set; } = 128;
 		public bool ignoreListenerPause { get; set; }

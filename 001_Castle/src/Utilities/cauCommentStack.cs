@@ -50,7 +50,7 @@ namespace Castle.Utilities {
         /// </summary>
         protected void onWindowFade(cuiWindow window, bool show) {
             foreach(cuiStylerRelativeTo styler in stylerList) {
-                styler.remove();
+                styler.destroy();
             }
             stylerList.Clear();
             if(topAnimation != null) {
