@@ -64,14 +64,6 @@ namespace UnityEngine
 			get { return m_Request.isDone && m_Request.downloadHandler.data != null ? m_Request.downloadHandler.data : new byte[0]; }
 		}
 
-		/// <summary>
-		/// Number of bytes downloaded.
-		/// </summary>
-		public int size
-		{
-			get { return bytes.Length; }
-		}
-
 		public string text
 		{
 			get { return m_Request.isDone ? m_Request.downloadHandler.text ?? "" : ""; }
