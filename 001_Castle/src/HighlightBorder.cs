@@ -1,4 +1,3 @@
-using Castle.Defines;
 using Castle.Generics;
 using System;
 using UnityEngine;

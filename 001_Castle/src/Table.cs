@@ -304,7 +304,7 @@ namespace Castle
         }
         public cuiWindow[] GetRow(Cell cell)
         {
-            return GetRow(cell.CellIndex.row);
+            return GetRow(cell.CellIndex.y);
         }
         public cuiWindow[] GetColumn(int id)
         {

@@ -106,7 +106,7 @@ namespace Castle {
             if(Disable) { return; }
             // These subscriptions last one press; onRelease removes all three, on button release
             // or pointer exit.
-            button.OnMouseEvent += _onMove;
+            if (button.WindowManager != null) button.WindowManager.OnMouseEvent += _onMove;
             button.onReleaseDelegate += onRelease;
             button.onExitDelegate += onRelease;
             // A zero prevMouse marks the first move event of a drag, which only records the
@@ -205,7 +205,7 @@ namespace Castle {
         protected void onRelease(cuiButton button) {
             // Handlers are removed before the Disable check so a drag disabled mid-way still stops
             // listening.
-            button.OnMouseEvent -= _onMove;
+            if (button.WindowManager != null) button.WindowManager.OnMouseEvent -= _onMove;
             button.onReleaseDelegate -= onRelease;
             button.onExitDelegate -= onRelease;
 

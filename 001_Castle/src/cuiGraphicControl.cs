@@ -114,7 +114,7 @@ namespace Castle{
 		}
 		
 		protected override void receiveTouchInput(cuiTouchEvent touchEvent){
-			if(ObstructInputEvents && !touchEvent.Used && containsScreenPos((Vector2i)touchEvent.Pos)){
+			if(ObstructInputEvents && !touchEvent.Used && containsScreenPos(new Vector2i(touchEvent.Pos))){
 					touchEvent.use();
 			}
 		}

@@ -127,7 +127,7 @@ namespace Castle{
 		
 		private void updateCurrentTime(){
 			if(Application.isPlaying) { 
-				if(state == cuiAnimatedTexturedWindow.AnimationState.PLAY){
+				if(state == cuiAnimatedTexturedWindow.AnimationState.PLAYING){
 					float time = CurrentTime + windowManager.getElapsedTime();
 					// A non-looping run that passes the end is stopped, then marked PAUSED on the
 					// last frame, so it holds there instead of going back to zero.

@@ -72,13 +72,11 @@ namespace Castle
 				if (Configuration.EnableMobileMoviePlugin)
 				{
 					MonoBehaviour.print(string.Format("THEORA: cuiMovieTexturedWindow.makeMovieTexturedWindow({0}, {1}, {2})", parent.Name, movieTexture, name));
-					// The Theora and Unity3D backends receive an empty path here instead of
-					// movieTexture.
-					window = cuiMovieTexturedWindow_Theora.makeMovieTexturedWindow_Theora(parent, string.Empty, name);
+					window = cuiMovieTexturedWindow_Theora.makeMovieTexturedWindow_Theora(parent, movieTexture, name);
 				}
 				else
 				{
-					window = cuiMovieTexturedWindow_Unity3D.makeMovieTexturedWindow_Unity3D(parent, string.Empty, name);
+					window = cuiMovieTexturedWindow_Unity3D.makeMovieTexturedWindow_Unity3D(parent, movieTexture, name);
 				}
 			}
 			return window;

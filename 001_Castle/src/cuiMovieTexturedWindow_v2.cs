@@ -86,13 +86,11 @@ namespace Castle
 			{
 				if (Configuration.EnableMobileMoviePlugin)
 				{
-					// The UNITY3D backends get an empty path, the same as in
-					// cuiMovieTexturedWindow.
-					window = cuiMovieTexturedWindow_v2_Theora.makeMovieTexturedWindow_Theora(parent, string.Empty, name);
+					window = cuiMovieTexturedWindow_v2_Theora.makeMovieTexturedWindow_Theora(parent, movieTexture, name);
 				}
 				else
 				{
-					window = cuiMovieTexturedWindow_v2_Unity3D.makeMovieTexturedWindow_Unity3D(parent, string.Empty, name);
+					window = cuiMovieTexturedWindow_v2_Unity3D.makeMovieTexturedWindow_Unity3D(parent, movieTexture, name);
 				}
 			}
 			return window;

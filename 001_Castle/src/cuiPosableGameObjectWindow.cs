@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Castle.TextFormat;
 using Castle.Generics;
-using Values;
-using Castle.Experimental.Collections;
 using Castle.Units;
 
 namespace Castle
@@ -248,7 +245,7 @@ namespace Castle
                             {
                                 // Momentum is the last step's raw pixel delta, which is then used
                                 // as degrees per event, not scaled by window size like the drag.
-                                velocity = (Vector2f)(lastDrag - mouseEvent.Pos);
+                                velocity = new Vector2f(lastDrag - mouseEvent.Pos);
                                 startDrag = false;
                             }
                         }

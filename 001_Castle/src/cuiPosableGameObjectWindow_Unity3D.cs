@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
-using Castle.TextFormat;
 using Castle.Generics;
-using Values;
 using Castle.Units;
 
 namespace Castle

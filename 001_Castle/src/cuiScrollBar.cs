@@ -653,7 +653,7 @@ namespace Castle
 
         public override cuiWindowDataType getWindowData()
         {
-            return getWindowData(null);
+            return getWindowData((cuiWindow)null);
         }
 
         public override cuiWindowDataType getWindowData(cuiWindow ignore)

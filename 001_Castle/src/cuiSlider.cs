@@ -1,4 +1,3 @@
-using Castle.Defines;
 using Castle.Generics;
 using Castle.Units;
 using System;

@@ -162,11 +162,11 @@ namespace Castle
 							webGLMovieTexture.Reload ();
 							
 							// trigger play again
-							this.onAnimationStateChange (target.getWindow (), target.TexturePath, cuiAnimatedTexturedWindow.AnimationState.PLAYING);
+							this.onAnimationStateChange ((AnimationController)target.getWindow (), target.TexturePath, cuiAnimatedTexturedWindow.AnimationState.PLAYING);
 						} else if (status != STATUS.DELAY_TO_PLAY) {
 							Debug.Log ("NO LOOP, just stop");
 							webGLMovieTexture.Stop ();
-							this.onAnimationStateChange (target.getWindow (), target.TexturePath, cuiAnimatedTexturedWindow.AnimationState.STOPPED);
+							this.onAnimationStateChange ((AnimationController)target.getWindow (), target.TexturePath, cuiAnimatedTexturedWindow.AnimationState.STOPPED);
 						} else {
 							Debug.Log ("cuiWebGLMovieTextureMovieWindow.updateState: Delay to play - do not invoke STOP");
 						}

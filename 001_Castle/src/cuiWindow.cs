@@ -209,7 +209,27 @@ namespace Castle
 
 		protected virtual List<cuiWindow> getBackgroundWindows()
 		{
-			return new List<cuiWindow>();
+			List<cuiWindow> ret = new List<cuiWindow>();
+			if (background != null && background.parent == this) ret.Add(background);
+			return ret;
+		}
+
+		private cuiGraphicControl background = null;
+
+		/// <summary>
+		/// A graphic drawn under the other children; setting it makes it the first child, and the
+		/// one it replaces is taken off this window.
+		/// </summary>
+		public cuiGraphicControl Background
+		{
+			get { return background; }
+			set
+			{
+				if (background == value) return;
+				if (background != null && background.parent == this) removeSubWindow(background);
+				background = value;
+				if (background != null) insertSubWindowAt(background, 0);
+			}
 		}
 
 		protected override void handle_OnWindowManagerChange(cuiWindowManager windowManager)

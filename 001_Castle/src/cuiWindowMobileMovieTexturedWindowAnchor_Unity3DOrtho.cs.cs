@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using Castle.Units;
 using Castle;
-using dtSystem;
 
 namespace Castle {
     /// <summary>
