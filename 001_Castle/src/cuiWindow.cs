@@ -209,16 +209,16 @@ namespace Castle
 
 		protected virtual List<cuiWindow> getBackgroundWindows()
 		{
-			List<cuiWindow> ret = new List<cuiWindow>();
-			if (background != null && background.parent == this) ret.Add(background);
-			return ret;
+			List<cuiWindow> windows = new List<cuiWindow>();
+			if (background != null && background.parent == this) windows.Add(background);
+			return windows;
 		}
 
-		private cuiGraphicControl background = null;
+		private cuiGraphicControl background;
 
 		/// <summary>
-		/// A graphic drawn under the other children; setting it makes it the first child, and the
-		/// one it replaces is taken off this window.
+		/// A child drawn first, under the other children and not offset with them; setting a new
+		/// one destroys the old one.
 		/// </summary>
 		public cuiGraphicControl Background
 		{
@@ -226,11 +226,16 @@ namespace Castle
 			set
 			{
 				if (background == value) return;
-				if (background != null && background.parent == this) removeSubWindow(background);
+				if (background != null && background.parent == this) background.destroy();
 				background = value;
 				if (background != null) insertSubWindowAt(background, 0);
 			}
 		}
+
+		/// <summary>
+		/// The priority of the metrics events this window files.
+		/// </summary>
+		public cmEvent.EventPriority EventPriority { get; set; } = cmEvent.EventPriority.VERBOSE;
 
 		protected override void handle_OnWindowManagerChange(cuiWindowManager windowManager)
 		{
