@@ -60,7 +60,7 @@ namespace Castle
                 target.removeStyler(animBox);
                 for (int i = 0; i < animTexts.Count; ++i)
                 {
-                    animTexts[i].remove();
+                    animTexts[i].destroy();
                 }
 
                 this.target = null;
@@ -139,7 +139,7 @@ namespace Castle
                 {
                     for (int i = 0; i < animTexts.Count; ++i)
                     {
-                        animTexts[i].remove();
+                        animTexts[i].destroy();
                     }
                     animTexts.Clear();
                     target.removeStyler(animBox);
@@ -150,7 +150,7 @@ namespace Castle
                 if (target != null)
                 {
                     // Label stylers are rebuilt from scratch, so stylers from an earlier target
-                    // are dropped without remove() unless the target was set to null first.
+                    // are dropped without destroy() unless the target was set to null first.
                     labels = target.getAllSubWindowsByType<cuiTextControl>();
                     animTexts.Clear();
                     origShowLabels.Clear();

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -222,7 +221,7 @@ namespace Castle
 		protected override void applyStop()
 		{
 			// Skips the top 4 stack frames so that the log shows who asked for the stop.
-			StackTrace stackTrace = new StackTrace(4, true);
+			System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace(4, true);
 			Debug.Log("cuiMovieTexturedWindow_WebGL apply Stop \n" + stackTrace.ToString());
 			base.state = cuiAnimatedTexturedWindow.AnimationState.STOPPED;
 		}
