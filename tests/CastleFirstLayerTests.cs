@@ -25,7 +25,7 @@ namespace Tests
 	{
 		public CastleFirstLayerTests()
 		{
-			EngineHost.Reset();
+			TestScene.Open();
 		}
 
 		static ConditionalEffect lampEffect()
@@ -111,7 +111,7 @@ namespace Tests
 		[Fact]
 		public void TextMultiMeshWrapsMarkupIntoLines()
 		{
-			dtFont font = dtFont.makeFont(null, "", "Arial", "#000000", 20);
+			dtFont font = dtFont.makeFont(null, "", "CastleResources/Fonts/Default", "#000000", 20);
 			TextDOM dom = new TextDOM("<b>Bold</b> words that wrap over a narrow window", font);
 			TextMultiMesh narrow = new TextMultiMesh(font, dom, 120, 400);
 			TextMultiMesh wide = new TextMultiMesh(font, new TextDOM("<b>Bold</b> words that wrap over a narrow window", font), 4000, 400);

@@ -39,7 +39,7 @@ namespace Castle
 			if (string.IsNullOrEmpty(path))
 				return string.Empty;
 			path = path.Replace('\\', '/');
-			int r = path.LastIndexOf("Resources/", StringComparison.Ordinal);
+			int r = ("/" + path).LastIndexOf("/Resources/", StringComparison.Ordinal);
 			if (r >= 0)
 				path = path.Substring(r + "Resources/".Length);
 			int dot = path.LastIndexOf('.');

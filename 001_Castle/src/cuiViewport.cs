@@ -24,11 +24,19 @@ namespace Castle
 		public event ViewportDelegate onViewportZoomFactorEvent;
 		public event ViewportDelegate onCastleSpaceCenterEvent;
 
+		/// <summary>
+		/// For XmlSerializer: a recorded cuiInputStream keeps the viewport it was recorded in.
+		/// </summary>
+		public cuiViewport()
+		{
+		}
+
 		public cuiViewport(cuiWindowManager windowManager)
 		{
 			this.windowManager = windowManager;
 		}
 
+		[System.Xml.Serialization.XmlIgnore]
 		public cuiWindowManager WindowManager
 		{
 			get { return windowManager; }
