@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using Castle;
 using Castle.Generics;
-using Castle.Defines;
 using Castle.Layouts;
-using Castle.Layouts.UGUI;
 using Castle.Utilities;
 using UnityEngine.Networking;
 

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Castle.Defines;
-using Castle.Utilities.casSound;
 using CyleTia;
 
 namespace CyleTia

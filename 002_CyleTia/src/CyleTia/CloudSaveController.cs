@@ -1,9 +1,7 @@
 using System;
 using Castle;
 using Castle.Generics;
-using Castle.Defines;
 using Castle.Layouts;
-using Castle.Layouts.UGUI;
 using Castle.Utilities;
 
 namespace CyleTia

@@ -2,8 +2,6 @@ using System;
 
 using Castle;
 using Castle.Utilities;
-using Castle.virtualEvidenceController;
-using Castle.cfIPad.cuiViewController;
 
 using Castle.Generics;
 

@@ -11,14 +11,12 @@ using Castle.Serialization;
 using Castle.Utilities;
 using Castle;
 using Castle.Units;
-using Castle.Defines;
+using static Castle.Defines;
 using CyleTia.References;
 using CyleTia.MenuBar;
 using CyleTia.Case;
 using CyleTia.Guide;
-using CyleTia.Guide.Graph;
 using CyleTia.Sim;
-using CyleTia.Glossary;
 using CyleTia.Configuration;
 
 namespace CyleTia
@@ -985,10 +983,10 @@ namespace CyleTia
 				Debug.LogWarning("DeserializeModules "+module.Type+" "+module.Name+" "+module.PathToModelXML+", serializeOnSave: "+module.SerializeOnSave);
 				try
 				{
-					cauSerializer.DeserializeMode mode = cauSerializer.DeserializeMode.localObject;
+					cauSerializer.DeserializeMode mode = cauSerializer.DeserializeMode.FromFile;
 					if (!module.SerializeOnSave)
 					{
-						mode = cauSerializer.DeserializeMode.importedObject;
+						mode = cauSerializer.DeserializeMode.FromResources;
 					}
 					// The case model is only loaded when running as a case player. Guide,
 					// glossary, periodic table and sim models load in every run type.
@@ -1083,23 +1081,23 @@ namespace CyleTia
 					if (RunType == Module.PlayerType.CaseModule &&
 					    (module.Type == Module.ModuleType.CaseModule || module.Type == Module.ModuleType.CaseModule_v2 || module.Type == Module.ModuleType.CaseModule_v3))
 					{						
-						casestudy = module.deserializeModel(cauSerializer.DeserializeMode.importedObject) as iCase;
+						casestudy = module.deserializeModel(cauSerializer.DeserializeMode.FromResources) as iCase;
 					}
 					else if (module.Type == Module.ModuleType.GuideModule || module.Type == Module.ModuleType.GuideModule_v2 || module.Type == Module.ModuleType.GuideModule_v3)
 					{							
-						guide = module.deserializeModel(cauSerializer.DeserializeMode.importedObject) as iGuide;
+						guide = module.deserializeModel(cauSerializer.DeserializeMode.FromResources) as iGuide;
 					}
 					else if (module.Type == Module.ModuleType.GlossaryModule)
 					{
-						glossary = module.deserializeModel(cauSerializer.DeserializeMode.importedObject) as CyleTia.References.Glossary;
+						glossary = module.deserializeModel(cauSerializer.DeserializeMode.FromResources) as CyleTia.References.Glossary;
 					}
 					else if (module.Type == Module.ModuleType.PeriodicTableModule)
 					{
-						periodicTable = module.deserializeModel(cauSerializer.DeserializeMode.importedObject) as PeriodicTableModel;
+						periodicTable = module.deserializeModel(cauSerializer.DeserializeMode.FromResources) as PeriodicTableModel;
 					}
 					else if (module.Type == Module.ModuleType.SimModule)
 					{
-						sim = module.deserializeModel(cauSerializer.DeserializeMode.importedObject) as CyleTia.Sim.Sim;
+						sim = module.deserializeModel(cauSerializer.DeserializeMode.FromResources) as CyleTia.Sim.Sim;
 					}
 				}
 				catch(Exception e)

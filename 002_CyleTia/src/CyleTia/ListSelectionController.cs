@@ -1,7 +1,5 @@
 using Castle;
 using Castle.Utilities;
-using Castle.virtualEvidenceController;
-using Castle.cfIPad.cuiViewController;
 
 using Castle.Generics;
 

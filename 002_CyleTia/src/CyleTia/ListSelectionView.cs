@@ -151,19 +151,19 @@ namespace CyleTia
         {
             if (TopWindow.Show)
             {
-                if (ev.isKey(Defines.Keycode.KEY_SUBMIT, cuiKeyEvent.KeyState.Down))
+                if (ev.isKey(Defines.Keycode.ENTER, cuiKeyEvent.KeyState.PRESS))
                 {
                     send_OnSubmit();
                 }
-                else if (ev.isKey(Defines.Keycode.KEY_BACK, cuiKeyEvent.KeyState.Down))
+                else if (ev.isKey(Defines.Keycode.ESC, cuiKeyEvent.KeyState.PRESS))
                 {
                     send_OnBack();
                 }
-                else if (ev.isKey(Defines.Keycode.KEY_CAPTURE_MODULE_BUTTONS, cuiKeyEvent.KeyState.Down))
+                else if (ev.isKey(Defines.Keycode.BACKSPACE, cuiKeyEvent.KeyState.PRESS))
                 {
                     send_OnBack();
                 }
-                else if (ev.isKey(Defines.Keycode.KEY_MOVE_LEFT, cuiKeyEvent.KeyState.Down))
+                else if (ev.isKey(Defines.Keycode.LEFT, cuiKeyEvent.KeyState.PRESS))
                 {
                     // Left moves to the previous item and wraps from the first to the last; with
                     // nothing selected it starts at the last item.
@@ -179,7 +179,7 @@ namespace CyleTia
 
                     moduleButtons[index].click(true);
                 }
-                else if (ev.isKey(Defines.Keycode.KEY_MOVE_RIGHT, cuiKeyEvent.KeyState.Down))
+                else if (ev.isKey(Defines.Keycode.RIGHT, cuiKeyEvent.KeyState.PRESS))
                 {
                     int index = 0;
                     if (this.controller.model.CurrentItem != null)

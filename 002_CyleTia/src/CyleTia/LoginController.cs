@@ -107,7 +107,7 @@ namespace CyleTia
 			//update login success / failure signal
 			Debug.Log ("Returned login " + state.ToString());
 
-			if (state == cmWebConnectionState.AUTHENTICATED)
+			if (state == cmWebConnectionState.AUTH_SUCCESS)
 			{
                 // On success the entered username is stored in the shared text entry "User.Name"
                 // before the close request is raised.
@@ -117,7 +117,7 @@ namespace CyleTia
                 if (RequestClose != null)
                     RequestClose(this);
 			}
-			else if (state == cmWebConnectionState.INVALID_LOGIN)
+			else if (state == cmWebConnectionState.AUTH_FAILED)
 			{
 				launchView.EnableLoginFields = true;
 				
@@ -145,7 +145,7 @@ namespace CyleTia
 				// The password is cleared after every failed attempt.
 				launchView.clearPassword();
 			}
-			else if (state == cmWebConnectionState.ERROR)
+			else if (state == cmWebConnectionState.CANNOT_FIND_SERVER)
 			{
 				launchView.EnableLoginFields = true;
 				launchView.Message = "Connection Error: " + connection.LastError;

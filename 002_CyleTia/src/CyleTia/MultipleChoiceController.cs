@@ -35,7 +35,7 @@ namespace CyleTia
                 {
                     // One question event is sent for each rubric ID, and the index also selects
                     // the chosen answer, so the rubric IDs must line up with the questions.
-                    cmManager.AddEvent(widget.data.questionRubricIDs[i], cmEvent.EventClass.Question, cmEvent.EventPriority.NORMAL, cmEvent.EventInstance.NoPriority, string.Empty, widget.data.getChosenAnswerForQuestion(i));
+                    cmManager.AddEvent(widget.data.questionRubricIDs[i], cmEvent.EventClass.USER_CHOICE, cmEvent.EventPriority.MID, cmEvent.EventInstance.INSTANCE, string.Empty, widget.data.getChosenAnswerForQuestion(i));
                 }
             }
         }

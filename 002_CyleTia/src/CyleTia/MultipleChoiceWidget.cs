@@ -235,7 +235,7 @@ namespace CyleTia
 			// Each group is named after its question's rubric ID in Generate_AnswerRows, so that
 			// name maps the group back to the question index.
 			var questionIndex = data.questionRubricIDs.IndexOf(sender.Name);
-			if (button.State == cuiButton.ButtonState.click)
+			if (button.State == cuiButton.ButtonState.Depressed)
 			{
 				// The answer is found by the button's message text, which holds the answer metric
 				// value set at generation time. Text not in answerMetricValues is stored as -1.
@@ -515,7 +515,7 @@ namespace CyleTia
 			{
 				// Only the explanation under a selected answer is toggled; explanations under
 				// unselected buttons keep whatever visibility they already have.
-				if (anyButton.State == cuiButton.ButtonState.click)
+				if (anyButton.State == cuiButton.ButtonState.Depressed)
 				{
 					cuiWindow w = anyButton.getWindowByName("Explanation");
 					if (w != null)

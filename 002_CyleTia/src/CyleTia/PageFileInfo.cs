@@ -46,7 +46,7 @@ namespace CyleTia
             }
         }
 
-        private cauSerializer.DeserializeMode _DeserializeMode = cauSerializer.DeserializeMode.Resources;
+        private cauSerializer.DeserializeMode _DeserializeMode = cauSerializer.DeserializeMode.FromResources;
 
         private PageContainer container;
 
@@ -165,12 +165,12 @@ namespace CyleTia
                 // the next line throws.
                 if(page == null)
                 {
-                    if (DeserializeMode == cauSerializer.DeserializeMode.File)
+                    if (DeserializeMode == cauSerializer.DeserializeMode.FromFile)
                     {
                         Debug.LogError("<color=blue>deserializePage() " + Name + " FAILED FROM FILE !! REVERTING TO RESOURCES </color>");
-                        page = cauSerializer.deserialize<Page>(cauSerializer.DeserializeMode.Resources, UnityPaths.Join(this.DirectoryPath, FilePath), null);
+                        page = cauSerializer.deserialize<Page>(cauSerializer.DeserializeMode.FromResources, UnityPaths.Join(this.DirectoryPath, FilePath), null);
                     }
-                    else if (DeserializeMode == cauSerializer.DeserializeMode.Resources)
+                    else if (DeserializeMode == cauSerializer.DeserializeMode.FromResources)
                     {
                         Debug.LogWarning("<color=blue>deserializePage() " + Name + " FAILED FROM RESOURCES !! REVERTING TO ASSETS/ PATH </color>");
                         page = cauSerializer.deserialize<Page>(DeserializeMode, UnityPaths.Join("Assets/Project", FilePath), null);
@@ -231,7 +231,7 @@ namespace CyleTia
         /// </summary>
         public void serializePageToDirectory(string directoryPath)
         {
-            this.DeserializeMode = cauSerializer.DeserializeMode.File;
+            this.DeserializeMode = cauSerializer.DeserializeMode.FromFile;
             this.DirectoryPath = directoryPath;
             serializePage();
         }

@@ -1,7 +1,6 @@
 using System;
 using Castle;
 using Castle.Layouts;
-using Castle.Defines;
 using Castle.Units;
 using System.Collections.Generic;
 using UnityEngine;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Resources;
 using CyleTia;
 using Castle;
-using Castle.Defines;
 using Castle.Units;
 using System.Xml;
 using System.Xml.Serialization;

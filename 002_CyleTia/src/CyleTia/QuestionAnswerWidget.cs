@@ -4,10 +4,8 @@ using System.Linq;
 using System.Xml.Serialization;
 using UnityEngine;
 using Castle;
-using BookEditor;
 using CyleTia;
 using Castle.Serialization;
-using Castle.Ephemera;
 using Castle.Generics;
 using Castle.Layouts;
 using Castle.Units;
@@ -605,7 +603,7 @@ namespace CyleTia
                 {
                     // An explanation is visible only while showExplanations is on and its own
                     // button is down. Buttons that are not picked always hide theirs.
-                    explanation.Show = showExplanations && button.State == cuiButton.ButtonState.Down;
+                    explanation.Show = showExplanations && button.State == cuiButton.ButtonState.Depressed;
                 }
             }
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Castle;
-using DevTools;
 
 namespace CyleTia {
 	public class QuitView {

@@ -2,8 +2,7 @@ using System;
 using UnityEngine;
 
 using Castle;
-using Castle.Defines;
-using DevTools;
+using static Castle.Defines;
 
 namespace CyleTia {
 	public class SimpleLoginView : LaunchView, IDisposable {
@@ -107,7 +106,7 @@ namespace CyleTia {
 			// Keys are ignored while the login window is hidden, so a hidden form never submits.
 			if (this.TopWindow.Show) {
 				// TAB KEY
-				if (ev.isKey(Keycode.Tab, cuiKeyEvent.KeyState.PRESSED) && !ev.keyDown(Keycode.LeftShift) && !ev.keyDown(Keycode.RightShift)) {
+				if (ev.isKey(Keycode.TAB, cuiKeyEvent.KeyState.PRESS) && !ev.keyDown(Keycode.SHIFT_LEFT) && !ev.keyDown(Keycode.SHIFT_RIGHT)) {
 					// Moves focus from username -> password -> submit button -> username
 					if (this.username.Focused) {
 						cuiWindowManager_Unity.get().setWindowFocus(this.password);
@@ -115,18 +114,18 @@ namespace CyleTia {
 						cuiWindowManager_Unity.get().setWindowFocus(this.loginButton);
 						// Marking the button pressed when it gets focus is the only sign on screen
 						// that focus is there; nothing here resets the state when focus leaves.
-						this.loginButton.State = cuiButton.ButtonState.PRESSED;
+						this.loginButton.State = cuiButton.ButtonState.Depressed;
 					} else {
 						cuiWindowManager_Unity.get().setWindowFocus(this.username);
 					}
 				} 
 
 				// TAB KEY + LEFT OR RIGHT SHIFT KEY
-				else if (ev.isKey(Keycode.Tab, cuiKeyEvent.KeyState.PRESSED) && (ev.keyDown(Keycode.LeftShift) || ev.keyDown(Keycode.RightShift))) {
+				else if (ev.isKey(Keycode.TAB, cuiKeyEvent.KeyState.PRESS) && (ev.keyDown(Keycode.SHIFT_LEFT) || ev.keyDown(Keycode.SHIFT_RIGHT))) {
 					// Moves focus from username -> submit button -> password -> username
 					if (this.username.Focused) {
 						cuiWindowManager_Unity.get().setWindowFocus(this.loginButton);
-						this.loginButton.State = cuiButton.ButtonState.PRESSED;
+						this.loginButton.State = cuiButton.ButtonState.Depressed;
 					} else if (this.password.Focused) {
 						cuiWindowManager_Unity.get().setWindowFocus(this.username);
 					} else {
@@ -134,7 +133,7 @@ namespace CyleTia {
 					}
 				}
 
-				else if (ev.isKey(Keycode.Return, cuiKeyEvent.KeyState.PRESSED)) this.login(null);
+				else if (ev.isKey(Keycode.ENTER, cuiKeyEvent.KeyState.PRESS)) this.login(null);
 			}
 		}
 
@@ -160,14 +159,14 @@ namespace CyleTia {
 		public bool EnableLoginFields {
 			// The button state alone stands for whether the fields are enabled; the ReadOnly flags
 			// are not read back.
-			get { return this.loginButton.State != cuiButton.ButtonState.DISABLED; }
+			get { return this.loginButton.State != cuiButton.ButtonState.Disabled; }
 			set {
 				if (value) {
-					this.loginButton.State = cuiButton.ButtonState.NORMAL;
+					this.loginButton.State = cuiButton.ButtonState.Normal;
 					this.username.ReadOnly = false;
 					this.password.ReadOnly = false;
 				} else {
-					this.loginButton.State = cuiButton.ButtonState.DISABLED;
+					this.loginButton.State = cuiButton.ButtonState.Disabled;
 					this.username.ReadOnly = true;
 					this.password.ReadOnly = true;
 				}

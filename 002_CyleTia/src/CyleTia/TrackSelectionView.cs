@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Castle;
-using Castle.Attributes.Reflection;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Units;
-using DevTools;
 
 namespace CyleTia {
 	public class TrackSelectionView 
@@ -184,22 +182,22 @@ namespace CyleTia {
 				if (TopWindow.Show)
 				{
 					// Submit -- selected class
-					if (ev.isKey(Keycode.Return, cuiKeyEvent.KeyState.PRESSED))
+					if (ev.isKey(Keycode.ENTER, cuiKeyEvent.KeyState.PRESS))
 					{
 						this.send_OnSubmit();
 					}
 
-					else if (ev.isKey(Keycode.Alpha8, cuiKeyEvent.KeyState.PRESSED))
+					else if (ev.isKey(Keycode.Alpha8, cuiKeyEvent.KeyState.PRESS))
 					{
 						this.send_OnBack();
 					}
-					else if (ev.isKey(Keycode.Alpha1, cuiKeyEvent.KeyState.PRESSED))
+					else if (ev.isKey(Keycode.Alpha1, cuiKeyEvent.KeyState.PRESS))
 					{
 						this.send_OnBack();
 					}
 
 					// Move left
-					else if (ev.isKey(Keycode.LeftArrow, cuiKeyEvent.KeyState.PRESSED))
+					else if (ev.isKey(Keycode.LEFT, cuiKeyEvent.KeyState.PRESS))
 					{
 						var i = moduleButtons.Count - 1;
 						
@@ -216,7 +214,7 @@ namespace CyleTia {
 					}
 
 					// Move right
-					else if (ev.isKey(Keycode.RightArrow, cuiKeyEvent.KeyState.PRESSED))
+					else if (ev.isKey(Keycode.RIGHT, cuiKeyEvent.KeyState.PRESS))
 					{
 						var i = 0;
 						

@@ -93,16 +93,16 @@ namespace CyleTia
 			{
 				if(((widget as CyleTia.Widgets.WrittenResponseWidget_v2).moduleData != null))
 				{
-					cmManager.get().addEvent(widget.data.RubricID, cmEvent.EventClass.INTERACTION, cmEvent.EventPriority.urgent, cmEvent.EventInstance.PAIR, widget.Name, (widget as CyleTia.Widgets.WrittenResponseWidget_v2).moduleData.sendMetricValue());
+					cmManager.get().addEvent(widget.data.RubricID, cmEvent.EventClass.USER_ACTION, cmEvent.EventPriority.HIGH, cmEvent.EventInstance.INSTANCE, widget.Name, (widget as CyleTia.Widgets.WrittenResponseWidget_v2).moduleData.sendMetricValue());
 				}
 				else
 				{
-					cmManager.get().addEvent(widget.data.RubricID, cmEvent.EventClass.INTERACTION, cmEvent.EventPriority.urgent, cmEvent.EventInstance.PAIR, widget.Name, widget.data.MetricValue);
+					cmManager.get().addEvent(widget.data.RubricID, cmEvent.EventClass.USER_ACTION, cmEvent.EventPriority.HIGH, cmEvent.EventInstance.INSTANCE, widget.Name, widget.data.MetricValue);
 				}
 			}
 			else
 			{
-				cmManager.get().addEvent(widget.data.RubricID, cmEvent.EventClass.INTERACTION, cmEvent.EventPriority.urgent, cmEvent.EventInstance.PAIR, widget.Name, widget.data.MetricValue);
+				cmManager.get().addEvent(widget.data.RubricID, cmEvent.EventClass.USER_ACTION, cmEvent.EventPriority.HIGH, cmEvent.EventInstance.INSTANCE, widget.Name, widget.data.MetricValue);
 			}
 		}
 	}

@@ -8,7 +8,7 @@ using System.Xml.Serialization;
 using Castle;
 using Castle.Units;
 using Castle.Generics;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Utilities;
 
 using System.Linq;
@@ -93,17 +93,17 @@ namespace ProgressBar {
             {
                 // ALWAYS mode keeps one section selected at all times, while NORMAL mode lets a
                 // second click deselect it.
-                return ht.SelectionOption == cuiRadioButtonGroup.SelectionOptions.RADIO_BUTTON_MODE_ALWAYS;
+                return ht.SelectionOption == cuiRadioButtonGroup.SelectionOptions.MutuallyExclusive_PreventRelease;
             }
             set
             {
                 if (value)
                 {
-                    ht.SelectionOption = cuiRadioButtonGroup.SelectionOptions.RADIO_BUTTON_MODE_ALWAYS;
+                    ht.SelectionOption = cuiRadioButtonGroup.SelectionOptions.MutuallyExclusive_PreventRelease;
                 }
                 else
                 {
-                    ht.SelectionOption = cuiRadioButtonGroup.SelectionOptions.RADIO_BUTTON_MODE_NORMAL;
+                    ht.SelectionOption = cuiRadioButtonGroup.SelectionOptions.MutuallyExclusive;
                 }
             }
         }
@@ -574,7 +574,7 @@ namespace ProgressBar {
                 return;
             }
 
-            if (button.State == cuiButton.ButtonState.DEPRESSED)
+            if (button.State == cuiButton.ButtonState.Depressed)
             {
                 if (expanded)
                 {
@@ -598,7 +598,7 @@ namespace ProgressBar {
 
                 // State is set to DEPRESSED again after the handlers run, so the button stays
                 // pressed even if one of them released it.
-                button.State = cuiButton.ButtonState.DEPRESSED;
+                button.State = cuiButton.ButtonState.Depressed;
             }
         }
 
@@ -644,10 +644,10 @@ namespace ProgressBar {
                             {
                                 if(toggleOn)
                                 {
-                                    toggleable.State = cuiButton.ButtonState.DEPRESSED;
+                                    toggleable.State = cuiButton.ButtonState.Depressed;
                                 }else
                                 {
-                                    toggleable.State = cuiButton.ButtonState.UP;
+                                    toggleable.State = cuiButton.ButtonState.Normal;
                                 }
                                 
                             }
@@ -660,7 +660,7 @@ namespace ProgressBar {
         }
         protected virtual void onPageClick(cuiRadioButtonGroupInterface group, cuiRadioButton button, int buttonNum)
         {
-            if (button.State == cuiButton.ButtonState.DEPRESSED)
+            if (button.State == cuiButton.ButtonState.Depressed)
             {
                 casSound sound = soundManager.getSound("ProgressBar.Sound.Page.Open");
                 if (sound != null)
@@ -800,7 +800,7 @@ namespace ProgressBar {
             cuiWindow button = ht.SubWindows.Find(sectionButton => sectionButton is cuiButton && (sectionButton as cuiButton).MessageText.RawValue == UID);
             if (button != null)
             {
-                (button as cuiButton).State = cuiButton.ButtonState.DEPRESSED;
+                (button as cuiButton).State = cuiButton.ButtonState.Depressed;
             }
         }
         public virtual void ReleaseButton(string UID)
@@ -808,7 +808,7 @@ namespace ProgressBar {
             cuiWindow button = ht.SubWindows.Find(sectionButton => sectionButton is cuiButton && (sectionButton as cuiButton).MessageText.RawValue == UID);
             if(button != null)
             {
-                (button as cuiButton).State = cuiButton.ButtonState.UP;
+                (button as cuiButton).State = cuiButton.ButtonState.Normal;
             }
         }
         public virtual void ShowButton(string UID, bool show)
@@ -897,7 +897,7 @@ namespace ProgressBar {
 
             if (disable)
             {
-                toDisable.State = cuiButton.ButtonState.DISABLED;
+                toDisable.State = cuiButton.ButtonState.Disabled;
                 toDisable.ReadOnly = true;
 
                 
@@ -915,7 +915,7 @@ namespace ProgressBar {
                 // ReadOnly is cleared before the state is set to UP, the reverse of the disable
                 // order.
                 toDisable.ReadOnly = false;
-                toDisable.State = cuiButton.ButtonState.UP;
+                toDisable.State = cuiButton.ButtonState.Normal;
 
                 cuiLabel title = toDisable.getWindowByType<cuiLabel>();
 

@@ -90,8 +90,8 @@ namespace ProgressBar
             userInputBlockerButton = cuiButton.makeButton(SectionArea, string.Empty, "UserInputBlocker.Button");
             // The blocker covers the whole section area and turns any click into
             // OnRelease_WhileReadOnly while read-only is on.
-            userInputBlockerButton.setGraphic(cuiButton.ButtonState.RELEASED, cuiGraphicControl.makeGraphicControl(null, "BookEditor_SharedAssets/Resources/Images/ProgressBar/progressbar_shadeBackground_IMAGE.png", string.Empty));
-            userInputBlockerButton.getGraphic(cuiButton.ButtonState.RELEASED).sizeRelativeToParent(1, 1);
+            userInputBlockerButton.setGraphic(cuiButton.ButtonState.Normal, cuiGraphicControl.makeGraphicControl(null, "BookEditor_SharedAssets/Resources/Images/ProgressBar/progressbar_shadeBackground_IMAGE.png", string.Empty));
+            userInputBlockerButton.getGraphic(cuiButton.ButtonState.Normal).sizeRelativeToParent(1, 1);
             userInputBlockerButton.RelativeSize = new Castle.Units.Vector2f(1f, 1f);
             userInputBlockerButton.OnReleaseDelegate += trigger_userInputBlockerButton;
 		    userInputBlockerButton.MessageText = dtText.makeText(string.Empty, "UserInputBlocker.Button", false);
@@ -179,7 +179,7 @@ namespace ProgressBar
 			group.RelativePos = new Vector2f(0, sectionY + SectionButtonHeight);
 			group.Show = false;
 			group.onButtonEvent += onPageClick;
-			group.SelectionOption = cuiRadioButtonGroup.SelectionOptions.MAINTAINONITEMSELECTED;
+			group.SelectionOption = cuiRadioButtonGroup.SelectionOptions.MutuallyExclusive_PreventRelease;
 
 			float currentPosition = 0;
 			foreach (var entry in section.Entries)
@@ -383,7 +383,7 @@ namespace ProgressBar
 				cuiRadioButton button = entryGroups[i].RadioButtonWindows.Find((cuiRadioButton) => { return cuiRadioButton.MessageText.RawValue == UID; });
 				if (button != null)
 				{
-					button.State = cuiButton.ButtonState.PRESSED;
+					button.State = cuiButton.ButtonState.Depressed;
 					break;
 				}
 			}
@@ -396,7 +396,7 @@ namespace ProgressBar
 				cuiRadioButton button = entryGroups[i].RadioButtonWindows.Find((cuiRadioButton) => { return cuiRadioButton.MessageText.RawValue == UID; });
 				if (button != null)
 				{
-					button.State = cuiButton.ButtonState.RELEASED;
+					button.State = cuiButton.ButtonState.Normal;
 					break;
 				}
 			}
@@ -408,7 +408,7 @@ namespace ProgressBar
 			int sectionButtonIndex = sections.FindIndex((section) => section.UID == UID);
 			foreach (cuiRadioButton sectionEntry in entryGroups[sectionButtonIndex].RadioButtonWindows)
 			{
-				sectionEntry.State = cuiButton.ButtonState.RELEASED;
+				sectionEntry.State = cuiButton.ButtonState.Normal;
 			}
 		}
 	}

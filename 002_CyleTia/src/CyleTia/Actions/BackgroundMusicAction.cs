@@ -3,7 +3,7 @@ using System.Xml.Serialization;
 using Castle.Generics;
 using Castle.Layouts;
 using Castle.Utilities;
-using Castle.Utilities.casSound;
+using static Castle.Utilities.casSound;
 using CyleTia.Actions;
 
 namespace CyleTia.Actions
@@ -43,11 +43,11 @@ namespace CyleTia.Actions
 			// action do not stack duplicate entries.
 			if((BackgroundMusicController.peek() == null) || (BackgroundMusicController.peek().UID != Music.UID))
 				BackgroundMusicController.push(Music);
-			if(ApplyState == SoundState.Play)
+			if(ApplyState == SoundState.PLAYING)
 				BackgroundMusicController.play();
-			else if(ApplyState == SoundState.Pause)
+			else if(ApplyState == SoundState.PAUSED)
 				BackgroundMusicController.pause();
-			else if(ApplyState == SoundState.Stop)
+			else if(ApplyState == SoundState.STOPPED)
 				BackgroundMusicController.stop();
 		}
 
@@ -57,11 +57,11 @@ namespace CyleTia.Actions
 			// this action's music.
 			if((BackgroundMusicController.peek() == null) || (BackgroundMusicController.peek().UID != Music.UID))
 				BackgroundMusicController.push(Music);
-			if(ApplyState == SoundState.Play)
+			if(ApplyState == SoundState.PLAYING)
 				BackgroundMusicController.play();
-			else if(ApplyState == SoundState.Pause)
+			else if(ApplyState == SoundState.PAUSED)
 				BackgroundMusicController.pause();
-			else if(ApplyState == SoundState.Stop)
+			else if(ApplyState == SoundState.STOPPED)
 				BackgroundMusicController.stop();
 		}
 	}

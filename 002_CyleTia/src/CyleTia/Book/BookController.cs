@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Castle;
 using Castle.Utilities;
-using Castle.Defines;
 using Castle.Units;
 
 using System.Reflection;
@@ -10,7 +9,6 @@ using System.Xml.Serialization;
 using System.IO;
 
 using CyleTia.View.MenuBar;
-using Castle.PBE.Util;
 using CyleTia.Book.View;
 
 namespace CyleTia.Book{
@@ -336,14 +334,14 @@ namespace CyleTia.Book{
 		{
 			Debug.Log ("returned login " + state.ToString ());
 			
-			if(state == cmWebConnectionState.eWSAuthConfirmed)
+			if(state == cmWebConnectionState.AUTH_SUCCESS)
 			{
 				launchView.Message = "Successful Login";
 				openTOCView();
-			}else if(state == cmWebConnectionState.eWSAuthFailed){
+			}else if(state == cmWebConnectionState.AUTH_FAILED){
 				launchView.EnableLoginFields = true;
 				launchView.Message = "Invalid Username/Password Combination.\n <u><b><color val=\"blue\"><a val=\"" + connection.ForgotPasswordURL + "\">Forget your password?</a></color></b></u>";
-			}else if(state == cmWebConnectionState.eWSConnectionFailed){
+			}else if(state == cmWebConnectionState.CANNOT_FIND_SERVER){
 				launchView.EnableLoginFields = true;
 				launchView.Message = "Connection Error: " + connection.LastError;
 			}else{

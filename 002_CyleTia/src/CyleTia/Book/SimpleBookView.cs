@@ -2,7 +2,7 @@ using System;
 using Castle;
 using Castle.Generics;
 using CyleTia.Book;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Units;
 using UnityEngine;
 
@@ -68,10 +68,10 @@ namespace CyleTia.Book {
             // A key event already used by another window is ignored, and one this view handles is
             // marked used so later handlers skip it.
             if (!ev.Used) {
-                if (ev.key(Keycode.RightArrow) == cuiKeyEvent.KeyState.Down) {
+                if (ev.key(Keycode.RIGHT) == cuiKeyEvent.KeyState.PRESS) {
                     gotoNextPage(null);
                     ev.use();
-                } else if (ev.key(Keycode.LeftArrow) == cuiKeyEvent.KeyState.Down) {
+                } else if (ev.key(Keycode.LEFT) == cuiKeyEvent.KeyState.PRESS) {
                     gotoPrevPage(null);
                     ev.use();
                 }

@@ -4,7 +4,6 @@ using Castle;
 using Castle.Units;
 using Castle.Utilities;
 
-using DevTools;
 
 namespace CyleTia.Book {
 	public class SimpleMenuBarView_Desktop : MenuBarView, IDisposable {

@@ -70,7 +70,7 @@ namespace CyleTia.Case
 			popup_SyncTutorial.HideConditions.EventPaths[1].ObservedEventPath = "window://..:..:..:SimpleMenuBar:TopBar:StatusButton#event://onReleaseDelegate";
 			popup_SyncTutorial.HideConditions.fireOnlyOnce = true;
 			popup_SyncTutorial.HideConditions.FireDelay_Sec = 0.2f;
-			popup_SyncTutorial.HideConditions.Operator = ConditionalEvent.ConditionalOperator.Or;
+			popup_SyncTutorial.HideConditions.Operator = ConditionalEvent.ConditionalOperator.OR;
 		}
 		
 		void RegisterPage(iPage page)

@@ -1,7 +1,6 @@
 using System;
 using ProgressBar;
 using Castle;
-using Castle.Defines;
 using CyleTia.Configuration;
 using CyleTia.Book;
 using Castle.Generics;
@@ -61,8 +60,8 @@ namespace CyleTia.Case {
             glossaryButton = glossaryManualGroup.getWindowByName("GlossaryTab") as cuiRadioButton;
             guideButton = glossaryManualGroup.getWindowByName("ManualTab") as cuiRadioButton;
             // make them be deselectable
-            guideButton.ActivationStyle = cuiMouseEvent.MouseState.Down;
-            glossaryButton.ActivationStyle = cuiMouseEvent.MouseState.Down;
+            guideButton.ActivationStyle = cuiMouseEvent.MouseState.DOWN;
+            glossaryButton.ActivationStyle = cuiMouseEvent.MouseState.DOWN;
             // Both tabs start hidden; these setters run before any progress bar exists, so
             // updateProgressBarHeight returns early.
             ShowGlossaryButton = false;
@@ -203,20 +202,20 @@ namespace CyleTia.Case {
         }
 
         public bool ToggleGlossaryButton {
-            get { return glossaryButton.State == cuiButton.ButtonState.Down; }
-            set { glossaryButton.State = (value) ? cuiButton.ButtonState.Down : cuiButton.ButtonState.Up; }
+            get { return glossaryButton.State == cuiButton.ButtonState.Depressed; }
+            set { glossaryButton.State = (value) ? cuiButton.ButtonState.Depressed : cuiButton.ButtonState.Normal; }
         }
         public bool TogglePeriodicTableButton {
-            get { return periodicTableButton.State == cuiButton.ButtonState.Down; }
-            set { periodicTableButton.State = (value) ? cuiButton.ButtonState.Down : cuiButton.ButtonState.Up; }
+            get { return periodicTableButton.State == cuiButton.ButtonState.Depressed; }
+            set { periodicTableButton.State = (value) ? cuiButton.ButtonState.Depressed : cuiButton.ButtonState.Normal; }
         }
         public bool ToggleGuideButton {
-            get { return guideButton.State == cuiButton.ButtonState.Down; }
-            set { guideButton.State = (value) ? cuiButton.ButtonState.Down : cuiButton.ButtonState.Up; }
+            get { return guideButton.State == cuiButton.ButtonState.Depressed; }
+            set { guideButton.State = (value) ? cuiButton.ButtonState.Depressed : cuiButton.ButtonState.Normal; }
         }
         public bool GuideButtonEnabled {
             get { return guideButton.State != cuiButton.ButtonState.Disabled; }
-            set { guideButton.State = (value) ? cuiButton.ButtonState.Up : cuiButton.ButtonState.Disabled; }
+            set { guideButton.State = (value) ? cuiButton.ButtonState.Normal : cuiButton.ButtonState.Disabled; }
         }
 
         public void HighlightAndUnlockPage(string pageUID) {
@@ -305,6 +304,16 @@ namespace CyleTia.Case {
             // Check if highlight window exists on button... and hide it
             if (button.SubWindows.Contains(glossaryGuideHighlightWindow)) {
                 glossaryGuideHighlightWindow.Show = false;
+            }
+        }
+
+        public iPage SimEndPage {
+            get {
+                if (currentCase == null || currentCase.iPages == null) { return null; }
+                for (int i = currentCase.iPages.Count - 1; i >= 0; i--) {
+                    if (currentCase.iPages[i].ShowInProgressBar) { return currentCase.iPages[i]; }
+                }
+                return null;
             }
         }
 

@@ -1,27 +1,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CyleTia.Generic;
 using Castle;
-using Castle.Animations;
-using Castle.Windows;
-using Castle.Defines;
-using Castle.Spaces;
 using Castle.Layouts;
 using Castle.Units;
-using Castle.Symbiosis.DotNET;
-using Castle.Shapes;
-using Castle.Actions;
 using Castle.Utilities;
-using Castle.Utilities.circ;
-using Castle.Utilities.dt;
-using Castle.Features.Fonts;
-using Castle.Utilities.logging;
-using Castle.Utilities.settings;
-using Castle.InputSystem;
-using Castle.Utilities.cui;
-using Castle.Symbiosis.Castle3D;
-using Castle.Utilities.uui;
 
 namespace CyleTia.Guide
 {

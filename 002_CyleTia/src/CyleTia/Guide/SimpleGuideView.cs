@@ -2,12 +2,10 @@ using UnityEngine;
 using System.Collections.Generic;
 using Castle;
 using Castle.Generics;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Units;
 using CyleTia.Configuration;
 using System.Linq;
-using DG.Tweening;
-using Gingerbread.Author;
 
 namespace CyleTia.Guide
 {
@@ -169,14 +167,14 @@ namespace CyleTia.Guide
 			// ignored. A hidden next or previous button also blocks its trigger, so
 			// DisableNextButton and DisablePrevButton cover both input paths.
 			if (TopWindow.Show && !ev.Used) {
-				if (ev.isKey(Keycode.XBOX_RIGHT_TRIGGER, cuiKeyEvent.KeyState.RELEASE)) {
+				if (ev.isKey(Keycode.RIGHT, cuiKeyEvent.KeyState.RELEASE)) {
 					
 					if (nextButton.Show) {
 						
 						send_RequestNext();
 					}
 				}
-				else if (ev.isKey(Keycode.XBOX_LEFT_TRIGGER, cuiKeyEvent.KeyState.RELEASE)) {
+				else if (ev.isKey(Keycode.LEFT, cuiKeyEvent.KeyState.RELEASE)) {
 					
 					if (prevButton.Show) {
 						
@@ -389,12 +387,12 @@ namespace CyleTia.Guide
 				
 				if (disableNextButton) {
 					
-					nextButton.State = cuiButton.ButtonState.DISABLED;
+					nextButton.State = cuiButton.ButtonState.Disabled;
 					nextButton.Show = false;
 				}
 				else {
 					
-					nextButton.State = cuiButton.ButtonState.UP;
+					nextButton.State = cuiButton.ButtonState.Normal;
 					nextButton.Show = true;
 				}
 			} 
@@ -409,12 +407,12 @@ namespace CyleTia.Guide
 				
 				if (disablePrevButton) {
 					
-					prevButton.State = cuiButton.ButtonState.DISABLED;
+					prevButton.State = cuiButton.ButtonState.Disabled;
 					prevButton.Show = false;
 				}
 				else {
 					
-					prevButton.State = cuiButton.ButtonState.UP;
+					prevButton.State = cuiButton.ButtonState.Normal;
 					prevButton.Show = true;
 				}
 			} 
@@ -429,13 +427,13 @@ namespace CyleTia.Guide
 
 				if (returnToCaseButton != null) {
 					if (disableReturnToCase == true) {
-						returnToCaseButton.State = cuiButton.ButtonState.DISABLED;
+						returnToCaseButton.State = cuiButton.ButtonState.Disabled;
 						var label = returnToCaseButton.getWindowByType<cuiLabel>();
 						if (label != null) {
 							label.Font = dtManager.getDTManager().getFont("ProgressBar.SectionTitle.Disabled");
 						}
-					} else if (returnToCaseButton.State == cuiButton.ButtonState.DISABLED) {
-						returnToCaseButton.State = cuiButton.ButtonState.UP;
+					} else if (returnToCaseButton.State == cuiButton.ButtonState.Disabled) {
+						returnToCaseButton.State = cuiButton.ButtonState.Normal;
 						var label = returnToCaseButton.getWindowByType<cuiLabel>();
 						if (label != null) {
 							label.Font = dtManager.getDTManager().getFont("ProgressBar.SectionTitle");

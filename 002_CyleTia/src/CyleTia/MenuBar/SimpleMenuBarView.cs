@@ -123,7 +123,7 @@ namespace CyleTia.MenuBar
 
             OptionTabs = topWindow.getWindowByName("OptionsTabs") as cuiRadioButtonTable;
             // The options tabs start with nothing selected.
-            OptionTabs.SelectionOption = cuiRadioButtonTable.SelectionOptions.EMPTY_NOSELECTION;
+            OptionTabs.SelectionOption = cuiRadioButtonTable.SelectionOptions.MutuallyExclusive;
 
             // Both popups start hidden. The exit setter also hides options and releases the
             // options button, so optionsButton must already be set at this point.
@@ -251,7 +251,7 @@ namespace CyleTia.MenuBar
             {
                 for (int i = musicVolumeRBT.RadioButtonWindows.Count - 1; i > 0; i--)
                 {
-                    if (musicVolumeRBT.RadioButtonWindows[i].State == cuiButton.ButtonState.SELECTED)
+                    if (musicVolumeRBT.RadioButtonWindows[i].State == cuiButton.ButtonState.Depressed)
                     {
                         return i/6f;
                     }
@@ -280,7 +280,7 @@ namespace CyleTia.MenuBar
             {
                 for (int i = sfxVolumeRBT.RadioButtonWindows.Count - 1; i > 0; i--)
                 {
-                    if (sfxVolumeRBT.RadioButtonWindows[i].State == cuiButton.ButtonState.SELECTED)
+                    if (sfxVolumeRBT.RadioButtonWindows[i].State == cuiButton.ButtonState.Depressed)
                     {
                         return i/6f;
                     }

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Cornfield.Events;
 using Castle;
 
 namespace CyleTia.MenuBar

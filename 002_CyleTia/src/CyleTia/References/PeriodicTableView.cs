@@ -2,11 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using Castle;
 using Castle.Generics;
-using Castle.Model;
 using System.Linq;
-using Gingerbread.Author;
-using CyleTia.Config;
-using MarkupSample;
 
 
 namespace CyleTia.References
@@ -34,7 +30,7 @@ namespace CyleTia.References
 
             topWindow = reader.getTopWindow();
             termGroup = topWindow.getSubWindowByName("TermGroup") as cuiRadioButtonGroup;
-            termGroup.SelectionOption = cuiRadioButtonGroup.SelectionOptions.MULTIPLE;
+            termGroup.SelectionOption = cuiRadioButtonGroup.SelectionOptions.Checkbox;
         }
 
         protected override void handlePageChange(iPage currentPage) {

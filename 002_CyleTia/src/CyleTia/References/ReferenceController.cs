@@ -1,21 +1,8 @@
 using System;
 using CyleTia;
-using CyleTia.Generic;
 using Castle;
-using Castle.Animations;
-using Castle.Windows;
-using Castle.Defines;
-using Castle.Spaces;
 using Castle.Layouts;
 using Castle.Units;
-using Castle.Symbiosis.DotNET;
-using Castle.Shapes;
-using Castle.Actions;
-using Castle.Utilities.xml;
-using Castle.Utilities.dt;
-using Castle.Symbiosis.Castle3D;
-using Castle.Features.Fonts;
-using Castle.InputSystem;
 
 namespace CyleTia.References
 {

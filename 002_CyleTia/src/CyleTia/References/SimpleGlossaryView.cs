@@ -57,7 +57,7 @@ namespace CyleTia.References
 			topWindow.Show = false;
 			entriesList = topWindow.getWindowByName("RightScrollingWindow") as cuiScrollingWindow;
 			termGroup =  entriesList.getSubWindowByName("TermGroup") as cuiRadioButtonGroup;
-			termGroup.SelectionOption = cuiRadioButtonGroup.SelectionOptions.OnePerGroup;
+			termGroup.SelectionOption = cuiRadioButtonGroup.SelectionOptions.MutuallyExclusive;
 			entryContainer = topWindow.getWindowByName("LeftScrollingWindow") as cuiScrollingWindow;
 			headerText = topWindow.getWindowByName("Guide.BodyText") as cuiLabel;
 			searchBox = topWindow.getWindowByName("TextArea") as cuiTextControlDynamic;
