@@ -9,7 +9,6 @@ using System.Xml.Serialization;
 using System.IO;
 
 using CyleTia.View.MenuBar;
-using CyleTia.Book.View;
 
 namespace CyleTia.Book{
 	public class BookController : MonoBehaviour{

@@ -3,6 +3,7 @@ using UnityEngine;
 using Castle;
 using Castle.Units;
 using Castle.Utilities;
+using CyleTia.View.MenuBar;
 
 
 namespace CyleTia.Book {
