@@ -1,5 +1,6 @@
 using UnityEngine;
 using CyleTia;
+using Castle.Utilities;
 
 namespace CyleTia
 {

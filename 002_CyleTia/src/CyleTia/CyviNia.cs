@@ -294,16 +294,16 @@ namespace CyleTia
 			logo.RelativeSize_Height = new Vector2f(1.1f,0.5f);
 			var logocuiStylerAnchor = new cuiStylerAnchor{
 				Target = logo,
-				Horizontal = AlignmentHorizontal.Center,
-				Vertical = AlignmentVertical.Middle
+				Horizontal = AlignmentHorizontal.CENTER,
+				Vertical = AlignmentVertical.MIDDLE
 			};
 
 			cuiTexturedWindow talnofenLogo = cuiTexturedWindow.makeTexturedWindow(this.bg, "BookEditor/Resources/Textures/TalnofenLogo.png", "TalnofenLogo");
 			talnofenLogo.RelativeSize_Height = new Vector2f(0.1,0.1f);
 			var talnofencuiStylerAnchor = new cuiStylerAnchor{
 				Target = talnofenLogo,
-				Horizontal = AlignmentHorizontal.Right,
-				Vertical = AlignmentVertical.Bottom,
+				Horizontal = AlignmentHorizontal.RIGHT,
+				Vertical = AlignmentVertical.BOTTOM,
 				RelativeOffset = new Vector2f(0.2f,0.2f)
 			};
 			
@@ -1213,7 +1213,7 @@ namespace CyleTia
 							requiredPaths.Add(PathUtility.getPath(project.Module[i].ModuleModel));
 						}
 					}
-					else if(project.Module[i].ModuleModel is CyleTia.Glossary.Glossary)
+					else if(project.Module[i].ModuleModel is CyleTia.References.Glossary)
 					{
 						if(glossaryController.isOpen())
 						{
@@ -1253,7 +1253,7 @@ namespace CyleTia
 			SimManager.unloadUnrequiredSims(requiredPaths);
 			Debug.Log("CyviNia.UnloadUnused before");
 			// Releases assets that the unloaded sims no longer reference.
-			Resources.UnloadUnusedAssets();
+			UnityEngine.Resources.UnloadUnusedAssets();
 		}
 
 		

@@ -217,7 +217,7 @@ namespace CyleTia
 				if (submitButtonPath == null || String.IsNullOrEmpty(submitButtonPath.str)) {
 					submitButton = TopWindow.getWindowByName ("SubmitButton") as cuiButton;
 				} else {
-					List<cuiButton> buttons = TopWindow.Parent.getAllSubWindowsByBaseType<cuiButton>();
+					List<cuiButton> buttons = TopWindow.Parent.getAllSubWindowsByType<cuiButton>();
 					List <cuiButton> sublist = new List<cuiButton>();
 
 					// A path of the form "a/b#2" picks the third button whose parent path is
@@ -521,8 +521,8 @@ namespace CyleTia
 					cuiWindow dropWindow = dropWindowReader.getTopWindow ();
 					dropWindow.Parent = destinationWindow;
 					cuiStylerAnchor anchor = new cuiStylerAnchor ();
-					anchor.Horizontal = Castle.Defines.AlignmentHorizontal.Center;
-					anchor.Vertical = Castle.Defines.AlignmentVertical.Center;
+					anchor.Horizontal = Castle.Defines.AlignmentHorizontal.CENTER;
+					anchor.Vertical = Castle.Defines.AlignmentVertical.MIDDLE;
 					anchor.Target = dropWindow;
 				}
 			}
@@ -627,7 +627,7 @@ namespace CyleTia
 		void apply_ShowInCorrectWindow(){
 			// Before the layout loads, only the flag is stored; start applies it later.
 			if (IsLoaded) {
-				cuiWindow incorrectExplanationWindow = TopWindow.getWindowByName<cuiWindow>(IncorrectWindowName);
+				cuiWindow incorrectExplanationWindow = (TopWindow.getWindowByName(IncorrectWindowName) as cuiWindow);
 				if (incorrectExplanationWindow != null){
 					incorrectExplanationWindow.Show = ShowIncorrectWindow;
 				}
@@ -636,7 +636,7 @@ namespace CyleTia
 
 		void apply_ShowCorrectWindow(){
 			if (IsLoaded) {
-				cuiWindow correctExplanationWindow = TopWindow.getWindowByName<cuiWindow>(CorrectWindowName);
+				cuiWindow correctExplanationWindow = (TopWindow.getWindowByName(CorrectWindowName) as cuiWindow);
 				if (correctExplanationWindow != null){
 					correctExplanationWindow.Show = ShowCorrectWindow;
 				}

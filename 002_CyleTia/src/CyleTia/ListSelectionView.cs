@@ -136,7 +136,9 @@ namespace CyleTia
             backButton.onReleaseDelegate += onBackButton_Release;
             backButton.Show = false;
 
-            topWindow.OnKeyEvent += onKeyStroke;
+            // Key strokes come from the window manager, which sees them all; the handler checks
+            // that the view is shown.
+            cuiWindowManager_Unity.get().OnKeyEvent += onKeyStroke;
 
             reader.loadFromResource(this.configuration.ButtonXMLPath);
             // The same reader is used again to load the button template after the view layout has

@@ -24,7 +24,7 @@ namespace CyleTia
 		private void HandleOnSubmit(MultipleChoiceWidget sender)
 		{
 			// Only pretest mode is graded here. In any other mode, submit does nothing.
-			if(sender.mode == MultipleChoiceWidget.Mode.Pretest_SingleAttempt)
+			if(sender.mode == MultipleChoiceWidget.Mode.SingleAttempt)
 			{
 				sender.LockAnswers = true;
 				widget.ShowSubmitButton = false;

@@ -365,7 +365,7 @@ namespace CyleTia
 				questionWindow.RelativePos = new Vector2f(questionWindow.RelativePos.x, q * questionHeight);
 				questionWindow.RelativeSize = new Vector2f(questionWindow.RelativeSize.x, questionHeight);
 
-				cuiLabel questionText = questionWindow.getWindowByName<cuiLabel>("line1.cuiLabel");
+				cuiLabel questionText = (questionWindow.getWindowByName("line1.cuiLabel") as cuiLabel);
 				questionText.Text = dtText.makeText(data.questionRubricIDs[q] + ".QuestionText",
 					"Question Text Here", false);
 
@@ -393,11 +393,11 @@ namespace CyleTia
 					// also used for the text IDs. Duplicate metric values would share text IDs.
 					answerWindow.Name = answerValue;
 
-					cuiRadioButton ansButton = answerWindow.getWindowByName<cuiRadioButton>("Answer");
+					cuiRadioButton ansButton = (answerWindow.getWindowByName("Answer") as cuiRadioButton);
 					ansButton.MessageText.RawValue = answerValue;
 
 
-					cuiLabel answerText = ansButton.getWindowByName<cuiLabel>("Toggle.cuiLabel");
+					cuiLabel answerText = (ansButton.getWindowByName("Toggle.cuiLabel") as cuiLabel);
 					answerText.Text = dtText.makeText(answerWindow.Name + ".AnswerText", answerValue + " text here", false);
 					etcText.Add(answerText.Text);
 

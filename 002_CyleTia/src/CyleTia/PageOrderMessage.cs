@@ -9,6 +9,9 @@ namespace CyleTia
     [XmlType("CyleTia.PageOrderMessage")]
     public class PageOrderMessage : BlockConditionMessage
     {
+        public bool ShowPopupAlert = false;
+        public string PopupAlertMessage = "Click to continue.";
+
         public PageOrderMessage()
         {
             this.Name = "Page Order Message";

@@ -217,7 +217,7 @@ namespace CyleTia
                     pageWindowCache.Remove(page);
                 }
 
-                if (page.DestroyPreference != Page.PageLayoutDestroy.Default)
+                if (page.DestroyPreference != Page.PageLayoutDestroy.Controller_Default)
                 {
                     UnityEngine.Debug.LogWarning("PageBase_View.endPreviousPage this page was flagged as : " + page.DestroyPreference + " it was destroyed:" + destroyed);
 

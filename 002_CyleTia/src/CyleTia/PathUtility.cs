@@ -229,7 +229,7 @@ namespace CyleTia
 
 		public static ObjectPath getPath(cuiWindow from, cuiWindow to)
 		{
-			ObjectPath aPath = ((ObjectPath)("window://" + from.getPathToAnyRelative(to).str));
+			ObjectPath aPath = ((ObjectPath)("window://" + from.getPathToAnyRelative(to)));
 			return aPath;
 		}
 

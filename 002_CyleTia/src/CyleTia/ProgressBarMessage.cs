@@ -14,6 +14,9 @@ namespace CyleTia
 		protected bool highlight = false;
 		protected bool showInProgressBar = true;
 
+		public bool ShowPopupAlert = false;
+		public string PopupAlertMessage = "Click to continue.";
+
 		public ProgressBarMessage()
 		{
 			Name = "Progress Message Message";

@@ -212,7 +212,7 @@ namespace CyleTia
                 }
             }
 
-            List<cuiButton> all_buttons = TopWindow.getAllSubWindowsByBaseType<cuiButton>();
+            List<cuiButton> all_buttons = TopWindow.getAllSubWindowsByType<cuiButton>();
 
             List<cuiButton> found = new List<cuiButton>();
 
@@ -420,7 +420,7 @@ namespace CyleTia
                     question.RelativeSize.x,
                     size);
 
-                cuiLabel line1 = question.getWindowByName<cuiLabel>("line1.cuiLabel");
+                cuiLabel line1 = (question.getWindowByName("line1.cuiLabel") as cuiLabel);
 
                 // Text ids are built from questionRubricID and answer values, so these must be
                 // unique for the texts to be kept apart.
@@ -448,10 +448,10 @@ namespace CyleTia
                     // button's message and the prefix of its text ids.
                     answer.Name = answerValue;
 
-                    cuiRadioButton answerButton = answer.getWindowByName<cuiRadioButton>("Answer");
+                    cuiRadioButton answerButton = (answer.getWindowByName("Answer") as cuiRadioButton);
                     answerButton.MessageText.RawValue = answerValue;
 
-                    cuiLabel answerText = answerButton.getWindowByName<cuiLabel>("Toggle.cuiLabel");
+                    cuiLabel answerText = (answerButton.getWindowByName("Toggle.cuiLabel") as cuiLabel);
                     answerText.Text = dtText.makeText(answer.Name + ".AnswerText", answerValue + " text here", false); 
 
                     etcText.Add(answerText.Text);

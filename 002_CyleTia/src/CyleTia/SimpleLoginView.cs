@@ -30,7 +30,9 @@ namespace CyleTia {
 			this.loginWindow = layoutReader.getTopWindow();
 			// Key events reach this view only through the top window, so tab and return handling
 			// depends on this subscription.
-			this.loginWindow.OnKeyEvent += this.onKeyStroke;
+			// Key strokes come from the window manager, which sees them all; the handler checks
+			// that the view is shown.
+			cuiWindowManager_Unity.get().OnKeyEvent += this.onKeyStroke;
 
 			this.loginButton = this.loginWindow.getWindowByName("SubmitButton") as cuiButton;
 			this.loginButton.onClickDelegate += this.login;
@@ -93,6 +95,7 @@ namespace CyleTia {
 		}
 
 		public virtual void Dispose() {
+			if (cuiWindowManager_Unity.get() != null) cuiWindowManager_Unity.get().OnKeyEvent -= this.onKeyStroke;
 			this.loginWindow.destroy();
 		}
 

@@ -102,7 +102,9 @@ namespace CyleTia {
 				this.backButton.Show = false;
 
 			//hotkey inputs
-				this.topWindow.OnKeyEvent					+= this.onKeyStroke;
+				// Key strokes come from the window manager, which sees them all; the handler checks
+				// that the view is shown.
+				cuiWindowManager_Unity.get().OnKeyEvent += this.onKeyStroke;
 
 
 			//Module Button Template

@@ -258,7 +258,7 @@ namespace CyleTia {
 			if(submitButtonPath == string.Empty){
 				submitButton = TopWindow.getWindowByName("SubmitButton") as cuiButton;
 			}else{
-				System.Collections.Generic.List<cuiButton> buttons = TopWindow.Parent.getAllSubWindowsByBaseType<cuiButton>();
+				System.Collections.Generic.List<cuiButton> buttons = TopWindow.Parent.getAllSubWindowsByType<cuiButton>();
 				System.Collections.Generic.List<cuiButton> foundButtons = new System.Collections.Generic.List<cuiButton>();
 				
 				// Path form is "a/b/c#n": the part before # is matched with ':' separators against

@@ -356,7 +356,7 @@ namespace ProgressBar {
             // target is whatever Parent holds at this moment.
             stylerAnchor.Target = progressBar.Parent;
             stylerAnchor.Horizontal = AlignmentHorizontal.RIGHT;
-            stylerAnchor.Vertical = AlignmentVertical.CENTER;
+            stylerAnchor.Vertical = AlignmentVertical.MIDDLE;
             stylerAnchor.RelativeOffset = new Vector2f(0.05, 0.05);
             progressBar.addStyler(stylerAnchor);
 
@@ -374,7 +374,7 @@ namespace ProgressBar {
             cuiStylerAnchor stylerAnchor_ = new cuiStylerAnchor();
             stylerAnchor_.Target = nonScrollingProgressBar.Parent;
             stylerAnchor_.Horizontal = AlignmentHorizontal.RIGHT;
-            stylerAnchor_.Vertical = AlignmentVertical.CENTER;
+            stylerAnchor_.Vertical = AlignmentVertical.MIDDLE;
             stylerAnchor_.RelativeOffset = new Vector2f(0.05, 0.05);
             nonScrollingProgressBar.addStyler(stylerAnchor_);
 

@@ -32,7 +32,9 @@ namespace CyleTia.Book {
             topWindow = layoutReader.getTopWindow();
             (topWindow.getWindowByName("NextButton") as cuiButton).onClickDelegate += this.gotoNextPage;
             (topWindow.getWindowByName("PrevButton") as cuiButton).onClickDelegate += this.gotoPrevPage;
-            topWindow.OnKeyEvent += HandleOnKeyEvent;
+            // Key strokes come from the window manager, which sees them all; the handler checks
+            // that the view is shown.
+            cuiWindowManager_Unity.get().OnKeyEvent += HandleOnKeyEvent;
             contentPane = topWindow.getWindowByName("ContentPane");
             pageBackground = topWindow.getWindowByName("PageBackgroundWindow")as cuiColorWindow;
             pageNumberBackground = topWindow.getWindowByName("PageNumberBackground") as cuiColorWindow;
@@ -59,6 +61,7 @@ namespace CyleTia.Book {
         }
 
         public virtual void Dispose() {
+            if (cuiWindowManager_Unity.get() != null) cuiWindowManager_Unity.get().OnKeyEvent -= HandleOnKeyEvent;
             // Destroying the top window takes the buttons and arrow icons with it; the delegates
             // added in the constructor are never removed.
             TopWindow.destroy();
@@ -67,7 +70,7 @@ namespace CyleTia.Book {
         private void HandleOnKeyEvent(cuiKeyEvent ev) {
             // A key event already used by another window is ignored, and one this view handles is
             // marked used so later handlers skip it.
-            if (!ev.Used) {
+            if (!ev.Used && topWindow.Show) {
                 if (ev.key(Keycode.RIGHT) == cuiKeyEvent.KeyState.PRESS) {
                     gotoNextPage(null);
                     ev.use();

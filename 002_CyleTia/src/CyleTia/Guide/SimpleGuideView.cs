@@ -45,7 +45,9 @@ namespace CyleTia.Guide
 			
 			// Trigger keys are handled on the top window so paging works without pointer focus on
 			// the buttons.
-			topWindow.OnKeyEvent += onKeyStroke;
+			// Key strokes come from the window manager, which sees them all; the handler checks
+			// that the view is shown.
+			cuiWindowManager_Unity.get().OnKeyEvent += onKeyStroke;
 			
 			if (nextButton != null) {
 				nextButton.onClickDelegate += nextButton_OnRelease;
@@ -102,6 +104,7 @@ namespace CyleTia.Guide
 		/// progressBar while it is still null.
 		/// </summary>
 		public virtual void Dispose() {
+			if (cuiWindowManager_Unity.get() != null) cuiWindowManager_Unity.get().OnKeyEvent -= onKeyStroke;
 			this.TopWindow.destroy();
 			progressBar.Dispose();
 		}

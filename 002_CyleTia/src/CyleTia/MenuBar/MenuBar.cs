@@ -1,5 +1,6 @@
 using UnityEngine;
 using Castle;
+using CyleTia.Configuration;
 
 namespace CyleTia.MenuBar
 {

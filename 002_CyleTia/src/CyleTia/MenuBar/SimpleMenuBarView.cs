@@ -137,8 +137,8 @@ namespace CyleTia.MenuBar
             // below still reads TopWindow.
             if (statusDescription.TopWindow != null)
             {
-                statusDescription.TopWindow.getWindowByType<cuiButton>().OnReleaseDelegate += new Generics.SenderDelegate<cuiButton>(statusDescription_Button_OnRelease);
-                statusDescriptionLabel = statusDescription.TopWindow.getWindowByName<cuiLabel>("[Required]Comment");
+                statusDescription.TopWindow.getWindowByType<cuiButton>().OnReleaseDelegate += new Castle.Generics.SenderDelegate<cuiButton>(statusDescription_Button_OnRelease);
+                statusDescriptionLabel = (statusDescription.TopWindow.getWindowByName("[Required]Comment") as cuiLabel);
             }
             statusDescription.WindowShowAnimationControllerType = "Castle.ExpandTop_DownWindowAnimator";
             statusDescription.TopWindow.Parent = TopWindow;

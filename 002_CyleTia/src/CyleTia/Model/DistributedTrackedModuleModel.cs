@@ -50,6 +50,7 @@ namespace CyleTia
 		public ObservableEvent<iPage> RegisterPage
 		{
 			get { return registerPage; }
+			set { registerPage = value; }
 		}
 	}
 }
