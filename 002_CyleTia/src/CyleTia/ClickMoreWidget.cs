@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using Castle.Generics;
 using Castle.Serialization;
 using Castle;
+using Castle.Layouts;
 
 namespace CyleTia
 {
@@ -14,9 +15,9 @@ namespace CyleTia
 	/// Shows a sequence of stages, advancing when each stage fires DoneEvent.
 	/// </summary>
 	[XmlType("CyleTia.ClickMoreWidget")]	
-	public class ClickMoreWidget : Widget, WidgetWithViews
+	public class ClickMoreWidget : Widget, WidgetWithViews, iContainer
 	{
-		[Attribute("EditorHide")]
+		[Castle.Serialization.Attribute("EditorHide")]
 		public Int32 CurrentStage;
 
 		public Boolean loop;

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using Castle;
+using Castle.Layouts;
 
 namespace CyleTia {
 	/// <summary>

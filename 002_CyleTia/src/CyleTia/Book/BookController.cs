@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using Castle;
 using Castle.Utilities;
+using Castle.Serialization;
 using Castle.Units;
 
 using System.Reflection;

@@ -27,9 +27,9 @@ namespace CyleTia.Book {
 			this.sections = new SectionList();
 
 			Section segment1 = new Section("1", "NewProgressBar.ProgressBarSection.Red", "1", true, false, false);
-			segment1.Entries.Add(new Entry("entry1", "none", "page1", true, false, false, "NewProgressBar.ProgressBarPage.Red", string.Empty));
-			segment1.Entries.Add(new Entry("entry2", "none", "page2", true, false, false, "NewProgressBar.ProgressBarPage.Red", string.Empty));
-			segment1.Entries.Add(new Entry("entry3", "none", "page3", true, false, false, "NewProgressBar.ProgressBarPage.Red", string.Empty));
+			segment1.Entries.Add(new global::ProgressBar.Entry("entry1", "none", "page1", true, false, false, "NewProgressBar.ProgressBarPage.Red", string.Empty));
+			segment1.Entries.Add(new global::ProgressBar.Entry("entry2", "none", "page2", true, false, false, "NewProgressBar.ProgressBarPage.Red", string.Empty));
+			segment1.Entries.Add(new global::ProgressBar.Entry("entry3", "none", "page3", true, false, false, "NewProgressBar.ProgressBarPage.Red", string.Empty));
 			this.sections.Sections.Add(segment1);
 
 			this.initProgressBar(this.sections);
@@ -166,7 +166,7 @@ namespace CyleTia.Book {
 				);
 
 				foreach (Page page in ch.Pages) {
-					section.Entries.Add(new Entry(
+					section.Entries.Add(new global::ProgressBar.Entry(
 						page.UID,
 						page.GetType().ToString(),
 						page.Name,

@@ -341,14 +341,16 @@ namespace CyleTia.Case {
                 // Hidden sections and their pages are left out of the bar, so their UIDs never
                 // reach openEntry.
                 if (_section.AccessLevel != AccessLevelRight.HIDDEN) {
-                    Section newSection = new Section(_section.UID, _section.TOC_Color, _section.Title, isFolded: true, isMutable: false);
+                    // The bar's sections start folded; a case section is neither completed,
+                    // hidden nor locked in the bar.
+                    global::ProgressBar.Section newSection = new global::ProgressBar.Section(_section.UID, _section.TOC_Color, _section.Title, false, false, false);
                     foreach (var _page in _section.iPages) {
                         if (CyviNia.RunAsBuild) {
                             // Page lock state is used only in builds; otherwise every entry is
                             // created unlocked.
-                            newSection.Entries.Add(new Entry(_page.UID, _page.GetType().ToString(), _page.Name, _page.isCompleted, false, _page.locked, _section.Entry_Color, string.Empty));
+                            newSection.Entries.Add(new global::ProgressBar.Entry(_page.UID, _page.GetType().ToString(), _page.Name, _page.isCompleted, false, _page.locked, _section.Entry_Color, string.Empty));
                         } else {
-                            newSection.Entries.Add(new Entry(_page.UID, _page.GetType().ToString(), _page.Name, _page.isCompleted, false, false, _section.Entry_Color, string.Empty));
+                            newSection.Entries.Add(new global::ProgressBar.Entry(_page.UID, _page.GetType().ToString(), _page.Name, _page.isCompleted, false, false, _section.Entry_Color, string.Empty));
                         }
                     }
                     sectionList.Sections.Add(newSection);

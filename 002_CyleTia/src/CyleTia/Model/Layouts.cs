@@ -52,7 +52,7 @@ namespace CyleTia
 	/// <summary>
 	/// A layout that builds its window data and texts in code.
 	/// </summary>
-	public interface GeneratedLayout
+	public interface GeneratedLayout : LayoutModel
 	{
 		bool CleanGenerate(out cuiWindowDataType wdt, out List<dtTextInterface> mainText, out List<dtTextInterface> etcText);
 		bool Generate(out cuiWindowDataType wdt, out List<dtTextInterface> mainText, out List<dtTextInterface> etcText);
