@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using UnityEngine;
 
 using Castle;
-using Castle.Generics;
 
 namespace CyleTia
 {

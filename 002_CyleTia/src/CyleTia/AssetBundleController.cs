@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using Castle;
-using Castle.Generics;
-using Castle.Layouts;
 using Castle.Utilities;
 using UnityEngine.Networking;
 

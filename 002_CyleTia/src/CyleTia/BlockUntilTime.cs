@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 using UnityEngine;
-using Castle.Generics;
 using Castle;
 using Castle.Utilities;
 

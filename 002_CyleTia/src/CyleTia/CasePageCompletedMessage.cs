@@ -1,7 +1,4 @@
 using Castle;
-using Castle.Generics;
-using Castle.Serialization;
-using CyleTia.Widgets;
 using System.Xml.Serialization;
 using Castle.Units;
 

@@ -1,8 +1,5 @@
 using System;
 using Castle;
-using Castle.Generics;
-using Castle.Layouts;
-using Castle.Utilities;
 
 namespace CyleTia
 {

@@ -1,5 +1,4 @@
 using Castle;
-using Castle.Units;
 
 
 namespace CyleTia

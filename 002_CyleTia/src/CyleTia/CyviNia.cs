@@ -6,7 +6,6 @@ using System.Xml;
 using System.Reflection;
 using UnityEngine;
 using Castle.Generics;
-using Castle.Layouts;
 using Castle.Serialization;
 using Castle.Utilities;
 using Castle;

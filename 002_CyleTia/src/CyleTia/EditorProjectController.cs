@@ -2,10 +2,8 @@ using UnityEngine;
 
 using System.Collections.Generic;
 using Castle.Utilities;
-using Castle.Generics;
 
 using CyleTia;
-using CyleTia.Configuration;
 
 namespace CyleTia
 {

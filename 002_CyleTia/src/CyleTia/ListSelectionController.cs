@@ -1,7 +1,5 @@
 using Castle;
-using Castle.Utilities;
 
-using Castle.Generics;
 
 using CyleTia;
 using CyleTia.Configuration;

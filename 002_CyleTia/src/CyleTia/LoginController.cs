@@ -3,7 +3,6 @@ using System;
 using UnityEngine;
 
 using Castle;
-using Castle.Generics;
 using Castle.Utilities;
 
 namespace CyleTia

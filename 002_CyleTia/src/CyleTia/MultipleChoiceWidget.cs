@@ -8,10 +8,8 @@ namespace CyleTia
 {
 	using System;
 	using Castle;
-	using Castle.Generics;
 	using Castle.Layouts;
 	using Castle.Units;
-	using UnityEngine;
 
 	#region Class Header
 	/// <summary>

@@ -8,7 +8,6 @@ using System.Xml;
 using System.Xml.Serialization;
 
 using Castle.Serialization;
-using Castle.Utilities;
 
 
 using CyleTia.Guide;

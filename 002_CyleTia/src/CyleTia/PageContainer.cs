@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Castle.Utilities;
 using System.Diagnostics;
 using Debug = UnityEngine.Debug;
 using System.Xml.Serialization;

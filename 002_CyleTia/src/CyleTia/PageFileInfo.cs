@@ -6,7 +6,6 @@ using Castle;
 using Castle.Generics;
 
 using CyleTia;
-using CyleTia.Widgets;
 using Castle.Utilities;
 using UnityEngine;
 

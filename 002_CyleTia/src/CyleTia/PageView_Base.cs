@@ -1,10 +1,8 @@
 using System;
 using Castle;
-using Castle.Layouts;
 using Castle.Units;
 using System.Collections.Generic;
 using UnityEngine;
-using Castle.Generics;
 using CyleTia.Sim;
 
 namespace CyleTia

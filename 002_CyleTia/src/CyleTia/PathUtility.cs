@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Xml.Serialization;
 using Castle.Generics;
-using Castle.Layouts;
 
 namespace CyleTia
 {

@@ -2,11 +2,9 @@ using UnityEngine;
 using System.Resources;
 using CyleTia;
 using Castle;
-using Castle.Units;
 using System.Xml;
 using System.Xml.Serialization;
 
-using Castle.Generics;
 
 namespace CyleTia
 {

@@ -1,7 +1,5 @@
 using Castle;
 using Castle.Generics;
-using Castle.Serialization;
-using CyleTia.Widgets;
 using System.Xml.Serialization;
 using System;
 

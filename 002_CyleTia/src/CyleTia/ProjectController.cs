@@ -1,10 +1,8 @@
 using System;
 using System.IO;
 
-using CyleTia.Configuration;
 using UnityEngine;
 using Castle;
-using Castle.Generics;
 using Castle.Utilities;
 
 namespace CyleTia

@@ -1,9 +1,7 @@
 using System;
 
 using Castle;
-using Castle.Utilities;
 
-using Castle.Generics;
 
 using CyleTia;
 

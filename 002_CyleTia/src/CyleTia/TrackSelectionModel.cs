@@ -1,6 +1,5 @@
 namespace CyleTia
 {
-    using Castle.Serialization;
     using System.Collections.Generic;
     using System.Xml.Serialization;
 

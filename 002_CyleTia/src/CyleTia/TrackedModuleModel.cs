@@ -1,7 +1,6 @@
 namespace CyleTia
 {
     using Castle;
-    using Castle.Serialization;
     using System;
     using System.Collections.Generic;
     using System.Xml.Serialization;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Xml.Serialization;
 using Castle.Generics;
-using Castle.Layouts;
-using Castle.Utilities;
 using static Castle.Utilities.casSound;
 using CyleTia.Actions;
 

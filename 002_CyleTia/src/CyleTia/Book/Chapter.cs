@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
-using Castle.Generics;
 namespace CyleTia.Book
 {
 	public class Chapter : ContainerModel

@@ -1,8 +1,6 @@
 using System.Xml.Serialization;
 using UnityEngine;
 using Castle;
-using Castle.Generics;
-using Castle.Layouts;
 
 namespace CyleTia.Book
 {

@@ -1,9 +1,6 @@
 using System;
-using Castle.Generics;
-using Castle.Layouts;
 using System.Xml.Serialization;
 using System.ComponentModel;
-using CyleTia.Widgets;
 
 namespace CyleTia.Book
 {

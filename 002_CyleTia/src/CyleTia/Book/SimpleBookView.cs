@@ -1,6 +1,5 @@
 using System;
 using Castle;
-using Castle.Generics;
 using CyleTia.Book;
 using static Castle.Defines;
 using Castle.Units;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Castle;
 using Castle.Units;
-using Castle.Utilities;
 using CyleTia.View.MenuBar;
 
 

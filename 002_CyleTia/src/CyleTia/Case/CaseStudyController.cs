@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Castle;
 using Castle.Generics;
-using Castle.Layouts;
 using Castle.Units;
 using Castle.Utilities;
 using CyleTia.Guide;

@@ -5,7 +5,6 @@ using UnityEngine;
 using CyleTia;
 using Castle;
 using Castle.Generics;
-using Castle.Layouts;
 
 namespace CyleTia.Case
 {

@@ -2,8 +2,6 @@ using System;
 using System.Xml.Serialization;
 using UnityEngine;
 using Castle;
-using Castle.Generics;
-using Castle.Layouts;
 
 using CyleTia;
 

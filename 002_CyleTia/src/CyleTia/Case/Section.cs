@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 
-using Castle.Generics;
-using Castle.Utilities;
 using CyleTia;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ using ProgressBar;
 using Castle;
 using CyleTia.Configuration;
 using CyleTia.Book;
-using Castle.Generics;
 using UnityEngine;
 using Castle.Units;
 using System.Linq;

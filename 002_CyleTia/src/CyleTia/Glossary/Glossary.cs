@@ -1,11 +1,9 @@
 using System.Xml.Serialization;
 
-using CyleTia;
 using CyleTia.References;
 
 using UnityEngine;
 using Castle;
-using Castle.Layouts;
 
 namespace CyleTia.Glossary
 {

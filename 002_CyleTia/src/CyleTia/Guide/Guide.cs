@@ -1,5 +1,4 @@
 using Castle;
-using Castle.Layouts;
 using CyleTia;
 using System;
 using System.Collections;

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Castle;
-using Castle.Layouts;
-using Castle.Units;
 using Castle.Utilities;
 
 namespace CyleTia.Guide

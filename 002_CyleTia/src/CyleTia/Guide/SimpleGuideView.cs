@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Castle;
-using Castle.Generics;
 using static Castle.Defines;
 using Castle.Units;
 using CyleTia.Configuration;

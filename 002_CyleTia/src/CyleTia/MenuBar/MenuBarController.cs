@@ -3,7 +3,6 @@ using System;
 using System.Xml.Serialization;
 
 using Castle;
-using CyleTia;
 using CyleTia.Configuration;
 
 namespace CyleTia.MenuBar

@@ -1,7 +1,4 @@
-using CyleTia;
 using Castle;
-using Castle.Layouts;
-using Castle.Units;
 
 namespace CyleTia.References
 {

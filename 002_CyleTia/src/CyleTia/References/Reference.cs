@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.ComponentModel.Design.Serialization;
 using System.Linq;
 using Castle;
-using Castle.Serialization;
-using Castle.Utilities;
 
 using System.Xml.Serialization;
 

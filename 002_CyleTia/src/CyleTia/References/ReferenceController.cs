@@ -1,8 +1,6 @@
 using System;
 using CyleTia;
 using Castle;
-using Castle.Layouts;
-using Castle.Units;
 
 namespace CyleTia.References
 {

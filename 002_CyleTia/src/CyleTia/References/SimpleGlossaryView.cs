@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Castle;
-using Castle.Generics;
 using Castle.Units;
 using UnityEngine;
 
