@@ -102,7 +102,7 @@ namespace CyleTia.Book{
 			launchView.onAccountCreateRequest += launchBrowser;
 
 
-			tocBackground = cuiTexturedWindow.makeTexturedWindow();
+			tocBackground = cuiTexturedWindow.makeTexturedWindow(null, string.Empty);
 			tocBackground.RelativeSize = new Vector2f(1,1);
 			
 			
