@@ -3,10 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using Castle;
-using Castle.Generics;
-using Castle.Defines;
-using Castle.Layouts;
-using Castle.Layouts.UGUI;
 using Castle.Utilities;
 using UnityEngine.Networking;
 

@@ -1,11 +1,7 @@
 using System;
 
 using Castle;
-using Castle.Utilities;
-using Castle.virtualEvidenceController;
-using Castle.cfIPad.cuiViewController;
 
-using Castle.Generics;
 
 using CyleTia;
 

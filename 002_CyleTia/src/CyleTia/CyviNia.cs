@@ -6,19 +6,16 @@ using System.Xml;
 using System.Reflection;
 using UnityEngine;
 using Castle.Generics;
-using Castle.Layouts;
 using Castle.Serialization;
 using Castle.Utilities;
 using Castle;
 using Castle.Units;
-using Castle.Defines;
+using static Castle.Defines;
 using CyleTia.References;
 using CyleTia.MenuBar;
 using CyleTia.Case;
 using CyleTia.Guide;
-using CyleTia.Guide.Graph;
 using CyleTia.Sim;
-using CyleTia.Glossary;
 using CyleTia.Configuration;
 
 namespace CyleTia
@@ -296,16 +293,16 @@ namespace CyleTia
 			logo.RelativeSize_Height = new Vector2f(1.1f,0.5f);
 			var logocuiStylerAnchor = new cuiStylerAnchor{
 				Target = logo,
-				Horizontal = AlignmentHorizontal.Center,
-				Vertical = AlignmentVertical.Middle
+				Horizontal = AlignmentHorizontal.CENTER,
+				Vertical = AlignmentVertical.MIDDLE
 			};
 
 			cuiTexturedWindow talnofenLogo = cuiTexturedWindow.makeTexturedWindow(this.bg, "BookEditor/Resources/Textures/TalnofenLogo.png", "TalnofenLogo");
 			talnofenLogo.RelativeSize_Height = new Vector2f(0.1,0.1f);
 			var talnofencuiStylerAnchor = new cuiStylerAnchor{
 				Target = talnofenLogo,
-				Horizontal = AlignmentHorizontal.Right,
-				Vertical = AlignmentVertical.Bottom,
+				Horizontal = AlignmentHorizontal.RIGHT,
+				Vertical = AlignmentVertical.BOTTOM,
 				RelativeOffset = new Vector2f(0.2f,0.2f)
 			};
 			
@@ -985,10 +982,10 @@ namespace CyleTia
 				Debug.LogWarning("DeserializeModules "+module.Type+" "+module.Name+" "+module.PathToModelXML+", serializeOnSave: "+module.SerializeOnSave);
 				try
 				{
-					cauSerializer.DeserializeMode mode = cauSerializer.DeserializeMode.localObject;
+					cauSerializer.DeserializeMode mode = cauSerializer.DeserializeMode.FromFile;
 					if (!module.SerializeOnSave)
 					{
-						mode = cauSerializer.DeserializeMode.importedObject;
+						mode = cauSerializer.DeserializeMode.FromResources;
 					}
 					// The case model is only loaded when running as a case player. Guide,
 					// glossary, periodic table and sim models load in every run type.
@@ -1083,23 +1080,23 @@ namespace CyleTia
 					if (RunType == Module.PlayerType.CaseModule &&
 					    (module.Type == Module.ModuleType.CaseModule || module.Type == Module.ModuleType.CaseModule_v2 || module.Type == Module.ModuleType.CaseModule_v3))
 					{						
-						casestudy = module.deserializeModel(cauSerializer.DeserializeMode.importedObject) as iCase;
+						casestudy = module.deserializeModel(cauSerializer.DeserializeMode.FromResources) as iCase;
 					}
 					else if (module.Type == Module.ModuleType.GuideModule || module.Type == Module.ModuleType.GuideModule_v2 || module.Type == Module.ModuleType.GuideModule_v3)
 					{							
-						guide = module.deserializeModel(cauSerializer.DeserializeMode.importedObject) as iGuide;
+						guide = module.deserializeModel(cauSerializer.DeserializeMode.FromResources) as iGuide;
 					}
 					else if (module.Type == Module.ModuleType.GlossaryModule)
 					{
-						glossary = module.deserializeModel(cauSerializer.DeserializeMode.importedObject) as CyleTia.References.Glossary;
+						glossary = module.deserializeModel(cauSerializer.DeserializeMode.FromResources) as CyleTia.References.Glossary;
 					}
 					else if (module.Type == Module.ModuleType.PeriodicTableModule)
 					{
-						periodicTable = module.deserializeModel(cauSerializer.DeserializeMode.importedObject) as PeriodicTableModel;
+						periodicTable = module.deserializeModel(cauSerializer.DeserializeMode.FromResources) as PeriodicTableModel;
 					}
 					else if (module.Type == Module.ModuleType.SimModule)
 					{
-						sim = module.deserializeModel(cauSerializer.DeserializeMode.importedObject) as CyleTia.Sim.Sim;
+						sim = module.deserializeModel(cauSerializer.DeserializeMode.FromResources) as CyleTia.Sim.Sim;
 					}
 				}
 				catch(Exception e)
@@ -1215,7 +1212,7 @@ namespace CyleTia
 							requiredPaths.Add(PathUtility.getPath(project.Module[i].ModuleModel));
 						}
 					}
-					else if(project.Module[i].ModuleModel is CyleTia.Glossary.Glossary)
+					else if(project.Module[i].ModuleModel is CyleTia.References.Glossary)
 					{
 						if(glossaryController.isOpen())
 						{
@@ -1255,7 +1252,7 @@ namespace CyleTia
 			SimManager.unloadUnrequiredSims(requiredPaths);
 			Debug.Log("CyviNia.UnloadUnused before");
 			// Releases assets that the unloaded sims no longer reference.
-			Resources.UnloadUnusedAssets();
+			UnityEngine.Resources.UnloadUnusedAssets();
 		}
 
 		

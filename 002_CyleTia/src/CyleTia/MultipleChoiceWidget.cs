@@ -8,10 +8,8 @@ namespace CyleTia
 {
 	using System;
 	using Castle;
-	using Castle.Generics;
 	using Castle.Layouts;
 	using Castle.Units;
-	using UnityEngine;
 
 	#region Class Header
 	/// <summary>
@@ -235,7 +233,7 @@ namespace CyleTia
 			// Each group is named after its question's rubric ID in Generate_AnswerRows, so that
 			// name maps the group back to the question index.
 			var questionIndex = data.questionRubricIDs.IndexOf(sender.Name);
-			if (button.State == cuiButton.ButtonState.click)
+			if (button.State == cuiButton.ButtonState.Depressed)
 			{
 				// The answer is found by the button's message text, which holds the answer metric
 				// value set at generation time. Text not in answerMetricValues is stored as -1.
@@ -365,7 +363,7 @@ namespace CyleTia
 				questionWindow.RelativePos = new Vector2f(questionWindow.RelativePos.x, q * questionHeight);
 				questionWindow.RelativeSize = new Vector2f(questionWindow.RelativeSize.x, questionHeight);
 
-				cuiLabel questionText = questionWindow.getWindowByName<cuiLabel>("line1.cuiLabel");
+				cuiLabel questionText = (questionWindow.getWindowByName("line1.cuiLabel") as cuiLabel);
 				questionText.Text = dtText.makeText(data.questionRubricIDs[q] + ".QuestionText",
 					"Question Text Here", false);
 
@@ -393,11 +391,11 @@ namespace CyleTia
 					// also used for the text IDs. Duplicate metric values would share text IDs.
 					answerWindow.Name = answerValue;
 
-					cuiRadioButton ansButton = answerWindow.getWindowByName<cuiRadioButton>("Answer");
+					cuiRadioButton ansButton = (answerWindow.getWindowByName("Answer") as cuiRadioButton);
 					ansButton.MessageText.RawValue = answerValue;
 
 
-					cuiLabel answerText = ansButton.getWindowByName<cuiLabel>("Toggle.cuiLabel");
+					cuiLabel answerText = (ansButton.getWindowByName("Toggle.cuiLabel") as cuiLabel);
 					answerText.Text = dtText.makeText(answerWindow.Name + ".AnswerText", answerValue + " text here", false);
 					etcText.Add(answerText.Text);
 
@@ -515,7 +513,7 @@ namespace CyleTia
 			{
 				// Only the explanation under a selected answer is toggled; explanations under
 				// unselected buttons keep whatever visibility they already have.
-				if (anyButton.State == cuiButton.ButtonState.click)
+				if (anyButton.State == cuiButton.ButtonState.Depressed)
 				{
 					cuiWindow w = anyButton.getWindowByName("Explanation");
 					if (w != null)

@@ -1,11 +1,8 @@
 using System;
 using Castle;
-using Castle.Layouts;
-using Castle.Defines;
 using Castle.Units;
 using System.Collections.Generic;
 using UnityEngine;
-using Castle.Generics;
 using CyleTia.Sim;
 
 namespace CyleTia
@@ -218,7 +215,7 @@ namespace CyleTia
                     pageWindowCache.Remove(page);
                 }
 
-                if (page.DestroyPreference != Page.PageLayoutDestroy.Default)
+                if (page.DestroyPreference != Page.PageLayoutDestroy.Controller_Default)
                 {
                     UnityEngine.Debug.LogWarning("PageBase_View.endPreviousPage this page was flagged as : " + page.DestroyPreference + " it was destroyed:" + destroyed);
 

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Xml.Serialization;
 using Castle.Generics;
-using Castle.Layouts;
 
 namespace CyleTia
 {
@@ -229,7 +228,7 @@ namespace CyleTia
 
 		public static ObjectPath getPath(cuiWindow from, cuiWindow to)
 		{
-			ObjectPath aPath = ((ObjectPath)("window://" + from.getPathToAnyRelative(to).str));
+			ObjectPath aPath = ((ObjectPath)("window://" + from.getPathToAnyRelative(to)));
 			return aPath;
 		}
 

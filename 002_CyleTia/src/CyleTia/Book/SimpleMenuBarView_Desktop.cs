@@ -2,9 +2,8 @@ using System;
 using UnityEngine;
 using Castle;
 using Castle.Units;
-using Castle.Utilities;
+using CyleTia.View.MenuBar;
 
-using DevTools;
 
 namespace CyleTia.Book {
 	public class SimpleMenuBarView_Desktop : MenuBarView, IDisposable {

@@ -1,10 +1,8 @@
 using System;
 using ProgressBar;
 using Castle;
-using Castle.Defines;
 using CyleTia.Configuration;
 using CyleTia.Book;
-using Castle.Generics;
 using UnityEngine;
 using Castle.Units;
 using System.Linq;
@@ -61,8 +59,8 @@ namespace CyleTia.Case {
             glossaryButton = glossaryManualGroup.getWindowByName("GlossaryTab") as cuiRadioButton;
             guideButton = glossaryManualGroup.getWindowByName("ManualTab") as cuiRadioButton;
             // make them be deselectable
-            guideButton.ActivationStyle = cuiMouseEvent.MouseState.Down;
-            glossaryButton.ActivationStyle = cuiMouseEvent.MouseState.Down;
+            guideButton.ActivationStyle = cuiMouseEvent.MouseState.DOWN;
+            glossaryButton.ActivationStyle = cuiMouseEvent.MouseState.DOWN;
             // Both tabs start hidden; these setters run before any progress bar exists, so
             // updateProgressBarHeight returns early.
             ShowGlossaryButton = false;
@@ -203,20 +201,20 @@ namespace CyleTia.Case {
         }
 
         public bool ToggleGlossaryButton {
-            get { return glossaryButton.State == cuiButton.ButtonState.Down; }
-            set { glossaryButton.State = (value) ? cuiButton.ButtonState.Down : cuiButton.ButtonState.Up; }
+            get { return glossaryButton.State == cuiButton.ButtonState.Depressed; }
+            set { glossaryButton.State = (value) ? cuiButton.ButtonState.Depressed : cuiButton.ButtonState.Normal; }
         }
         public bool TogglePeriodicTableButton {
-            get { return periodicTableButton.State == cuiButton.ButtonState.Down; }
-            set { periodicTableButton.State = (value) ? cuiButton.ButtonState.Down : cuiButton.ButtonState.Up; }
+            get { return periodicTableButton.State == cuiButton.ButtonState.Depressed; }
+            set { periodicTableButton.State = (value) ? cuiButton.ButtonState.Depressed : cuiButton.ButtonState.Normal; }
         }
         public bool ToggleGuideButton {
-            get { return guideButton.State == cuiButton.ButtonState.Down; }
-            set { guideButton.State = (value) ? cuiButton.ButtonState.Down : cuiButton.ButtonState.Up; }
+            get { return guideButton.State == cuiButton.ButtonState.Depressed; }
+            set { guideButton.State = (value) ? cuiButton.ButtonState.Depressed : cuiButton.ButtonState.Normal; }
         }
         public bool GuideButtonEnabled {
             get { return guideButton.State != cuiButton.ButtonState.Disabled; }
-            set { guideButton.State = (value) ? cuiButton.ButtonState.Up : cuiButton.ButtonState.Disabled; }
+            set { guideButton.State = (value) ? cuiButton.ButtonState.Normal : cuiButton.ButtonState.Disabled; }
         }
 
         public void HighlightAndUnlockPage(string pageUID) {
@@ -308,6 +306,16 @@ namespace CyleTia.Case {
             }
         }
 
+        public iPage SimEndPage {
+            get {
+                if (currentCase == null || currentCase.iPages == null) { return null; }
+                for (int i = currentCase.iPages.Count - 1; i >= 0; i--) {
+                    if (currentCase.iPages[i].ShowInProgressBar) { return currentCase.iPages[i]; }
+                }
+                return null;
+            }
+        }
+
         public ProgressBarController ProgressBar {
             get { return this.progressBar; }
         }
@@ -332,14 +340,16 @@ namespace CyleTia.Case {
                 // Hidden sections and their pages are left out of the bar, so their UIDs never
                 // reach openEntry.
                 if (_section.AccessLevel != AccessLevelRight.HIDDEN) {
-                    Section newSection = new Section(_section.UID, _section.TOC_Color, _section.Title, isFolded: true, isMutable: false);
+                    // The bar's sections start folded; a case section is neither completed,
+                    // hidden nor locked in the bar.
+                    global::ProgressBar.Section newSection = new global::ProgressBar.Section(_section.UID, _section.TOC_Color, _section.Title, false, false, false);
                     foreach (var _page in _section.iPages) {
                         if (CyviNia.RunAsBuild) {
                             // Page lock state is used only in builds; otherwise every entry is
                             // created unlocked.
-                            newSection.Entries.Add(new Entry(_page.UID, _page.GetType().ToString(), _page.Name, _page.isCompleted, false, _page.locked, _section.Entry_Color, string.Empty));
+                            newSection.Entries.Add(new global::ProgressBar.Entry(_page.UID, _page.GetType().ToString(), _page.Name, _page.isCompleted, false, _page.locked, _section.Entry_Color, string.Empty));
                         } else {
-                            newSection.Entries.Add(new Entry(_page.UID, _page.GetType().ToString(), _page.Name, _page.isCompleted, false, false, _section.Entry_Color, string.Empty));
+                            newSection.Entries.Add(new global::ProgressBar.Entry(_page.UID, _page.GetType().ToString(), _page.Name, _page.isCompleted, false, false, _section.Entry_Color, string.Empty));
                         }
                     }
                     sectionList.Sections.Add(newSection);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Castle;
-using Castle.Generics;
 using Castle.Units;
 using UnityEngine;
 
@@ -57,7 +56,7 @@ namespace CyleTia.References
 			topWindow.Show = false;
 			entriesList = topWindow.getWindowByName("RightScrollingWindow") as cuiScrollingWindow;
 			termGroup =  entriesList.getSubWindowByName("TermGroup") as cuiRadioButtonGroup;
-			termGroup.SelectionOption = cuiRadioButtonGroup.SelectionOptions.OnePerGroup;
+			termGroup.SelectionOption = cuiRadioButtonGroup.SelectionOptions.MutuallyExclusive;
 			entryContainer = topWindow.getWindowByName("LeftScrollingWindow") as cuiScrollingWindow;
 			headerText = topWindow.getWindowByName("Guide.BodyText") as cuiLabel;
 			searchBox = topWindow.getWindowByName("TextArea") as cuiTextControlDynamic;
