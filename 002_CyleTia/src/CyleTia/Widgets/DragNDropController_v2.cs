@@ -224,7 +224,7 @@ namespace CyleTia.Widgets
             }
             //This behavior actually should only be used by the student mode, but I think it's prudent to add it here, that way they can't set or unset the mode
             //widthout also using the Controller that implements that particular mode
-            else if (sender.mode == DragNDropWidget_v2.Mode.Student)
+            else if (sender.mode == DragNDropWidget_v2.Mode.RetryUntilCorrect)
             {
                 //Oh, they got it right, how exciting! 
                 if (correctCount == widget.dragWindows.Count || correctCount == widget.dropWindows.Count)
@@ -325,7 +325,7 @@ namespace CyleTia.Widgets
                  {
                      if (data.correctDropPaths != null && drag.SnappedTo != null)
                      {
-                        return data.correctDropPaths.Exists(path => path.str == widget.TopWindow.Parent.getPathToAnyRelative(drag.SnappedTo).str);
+                        return data.correctDropPaths.Exists(path => path.str == widget.TopWindow.Parent.getPathToAnyRelative(drag.SnappedTo));
                      }
                  }
              }

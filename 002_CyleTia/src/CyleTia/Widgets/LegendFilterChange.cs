@@ -1,6 +1,5 @@
 using Castle;
 using Castle.Layouts;
-using Cornfield.Events;
 
 namespace CyleTia.Widgets
 {

@@ -43,7 +43,7 @@ namespace CyleTia.Widgets
 	}
 
 	[XmlType("CyleTia.Widgets.LegendWidget")]
-	public class LegendWidget : CyleTia.Widgets.Widget
+	public class LegendWidget : Widget
 	{
 		[XmlElement("legendState")]
 		public LegendState legendState = new LegendState();

@@ -74,7 +74,7 @@ namespace CyleTia.Widgets
                 
                 
                 //All on one
-                if ( widget.mode == MultiSubmitableWidget.Mode.Number_Attempts ||
+                if (
                     widget.mode == MultiSubmitableWidget.Mode.Number_Attempts_UntilAllCorrect || widget.mode == MultiSubmitableWidget.Mode.Number_Correct)
                 {
 
@@ -117,7 +117,7 @@ namespace CyleTia.Widgets
                     if(allAnswered)
                     {
                         
-                        if(widget.mode == MultiSubmitableWidget.Mode.Number_Attempts)
+                        if(widget.mode == MultiSubmitableWidget.Mode.Number_Attempts_UntilAllCorrect)
                         {
                             widget.RubricData.MetricValue = numberOfAttempts.ToString();
                             cmManager.get().addEvent(widget.RubricData.RubricID, cmEvent.EventClass.Assessment, cmEvent.EventPriority.NORMAL, cmEvent.EventInstance.NoPriority, widget.Name, numberOfAttempts.ToString());

@@ -1,3 +1,4 @@
+using Castle;
 using Castle.Generics;
 using System;
 using System.Collections.Generic;

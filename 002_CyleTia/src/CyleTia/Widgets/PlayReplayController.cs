@@ -85,7 +85,7 @@ namespace CyleTia.Widgets
         {
             // Only the Completed state swaps the buttons. Other state changes leave them as they
             // are.
-            if (state == cuiAnimatedTexturedWindow.AnimationState.Completed)
+            if (state == cuiAnimatedTexturedWindow.AnimationState.STOPPED)
             {
                 if (widget.PlayButton != null)
                 {

@@ -3,7 +3,6 @@ using System;
 using System.Xml.Serialization;
 using Castle;
 using Castle.Generics;
-using Castle.Display;
 
 
 

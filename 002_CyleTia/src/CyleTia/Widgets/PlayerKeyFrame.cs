@@ -25,7 +25,7 @@ namespace CyleTia.Widgets
 		//***************************
 		public PlayerKeyFrameAction Action = PlayerKeyFrameAction.None;
 
-		private Utilities.SimpleMainThreadTimer durationTimer;
+		private Castle.Utilities.SimpleMainThreadTimer durationTimer;
 		
 		private float _ProgressValue;
 		private float _Duration;
@@ -68,7 +68,7 @@ namespace CyleTia.Widgets
 				durationTimer.stop();		
 				durationTimer=null;
 			}
-			durationTimer = new Utilities.SimpleMainThreadTimer(Duration_Sec, null);
+			durationTimer = new Castle.Utilities.SimpleMainThreadTimer(Duration_Sec, null);
 			durationTimer.onFire+=new Delegate(durationFired);
 			durationTimer.start();
 			// Fired stays true after end; only reset clears it.

@@ -2,9 +2,7 @@ using UnityEngine;
 using System.Xml.Serialization;
 using Castle;
 using Castle.Generics;
-using Castle.Display;
 using Castle.Layouts;
-using Castle.AssetBundles;
 
 namespace CyleTia.Widgets
 {	

@@ -2,12 +2,13 @@ using UnityEngine;
 using System.Collections.Generic;
 using Castle;
 using Castle.Generics;
+using Castle.Layouts;
 using System.Xml.Serialization;
 
 namespace CyleTia.Widgets
 {
 	[XmlType("CyleTia.Widgets.PopUpWidget")]
-	public class PopUpWidget : Widget, iPopupWidget
+	public class PopUpWidget : Widget, iPopupWidget, LayoutModel
 	{
 		[XmlIgnore]
 		public PopUpController Controller;

@@ -57,7 +57,7 @@ namespace CyleTia.Widgets
 					// attempt count instead.
 					cmManager.get().addEvent(widget.data.questionRubricID, cmEvent.EventClass.INTERACTION, cmEvent.EventPriority.urgent, cmEvent.EventInstance.PAIR, String.Empty, widget.data.MetricValue);
 				}
-				else if (sender.mode == QuestionAnswerWidget_v2.Mode.SubmitAndRevise)
+				else if (sender.mode == QuestionAnswerWidget_v2.Mode.RetryUntilCorrect)
 				{
 					widget.Animate_ShowExplanations();
 					
@@ -172,7 +172,7 @@ namespace CyleTia.Widgets
 
 			Debug.Log(widget.Name + " <color=orange> QAController_v2.HandleOnAnswered -> widget.data.MetricValue: " + widget.data.MetricValue + " </color>");
 			
-			if (sender.mode == QuestionAnswerWidget_v2.Mode.SubmitAndRevise && !widget.LockAnswers)
+			if (sender.mode == QuestionAnswerWidget_v2.Mode.RetryUntilCorrect && !widget.LockAnswers)
 			{
 				widget.ShowExplanations = false;
 			}

@@ -7,11 +7,8 @@ using System.Xml.Serialization;
 using CyleTia.Sim;
 using Castle;
 using Castle.Generics;
-using Castle.Defines;
 using Castle.Serialization;
-using Castle.Settings;
 using Castle.Layouts;
-using CogentTween;
 
 namespace CyleTia.Widgets
 {
@@ -178,7 +175,7 @@ public class SimWidget : Widget, iSimWidget
 	    public cuiAnimatedTexturedWindow.AnimationState State
 	    {
 		    // Stopped is reported when no scene has an AnimationController.
-		    get { for (int i=0; i<Sim.SimScenes.Count; i++) { if (Sim.SimScenes[i].AnimationController != null) { return Sim.SimScenes[i].AnimationController.State; } } return cuiAnimatedTexturedWindow.AnimationState.Stopped; }
+		    get { for (int i=0; i<Sim.SimScenes.Count; i++) { if (Sim.SimScenes[i].AnimationController != null) { return Sim.SimScenes[i].AnimationController.State; } } return cuiAnimatedTexturedWindow.AnimationState.STOPPED; }
 		    set { }
 	    }
 	
@@ -526,7 +523,7 @@ public class SimWidget : Widget, iSimWidget
         {
             _OnAnimationStateChange.fire(this, animationName, state);
 
-            if (state == cuiAnimatedTexturedWindow.AnimationState.Stopped)
+            if (state == cuiAnimatedTexturedWindow.AnimationState.STOPPED)
             {
                 _onStop.fire(this, animationName);
             }

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using Castle;
+using Castle.Generics;
 
 namespace CyleTia.Widgets
 {

@@ -3,7 +3,6 @@ using Castle;
 using Castle.Layouts;
 using Generics = Castle.Generics;
 using Castle.Serialization;
-using CyleTia.Sim.Animation;
 
 namespace CyleTia.Widgets
 {

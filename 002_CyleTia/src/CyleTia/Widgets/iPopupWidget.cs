@@ -1,5 +1,4 @@
 using Castle;
-using Cornfield.Events;
 
 namespace CyleTia.Widgets
 {

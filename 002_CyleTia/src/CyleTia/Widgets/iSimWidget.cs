@@ -1,12 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
-using FormerTest;
 using CyleTia;
 using CyleTia.Sim;
-using CyleTia.Sim.Animation;
 using Castle;
 using Castle.Layouts;
-using Cornfield.Speech;
 using Generics = Castle.Generics;
 
 namespace CyleTia.Widgets

@@ -1,8 +1,6 @@
 using UnityEngine;
 using Generics = Castle.Generics;
 using Castle.Serialization;
-using FormerTest;
-using Cornfield.Events;
 using Castle.Layouts;
 using Castle;
 
