@@ -4,13 +4,10 @@ using System.Collections.Generic;
 
 using Castle;
 using Castle.Generics;
-using Castle.Defines;
 using Castle.Utilities;
 using CyleTia;
 
-using CogentGame;
 
-using DG.Tweening;
 
 /// <summary>
 /// Admission stage of data collection, which reads admission values and then moves on to the next

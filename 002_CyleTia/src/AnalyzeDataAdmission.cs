@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 
 using Castle;
 using Castle.Generics;
-using Castle.Defines;
 using Castle.Utilities;
 using CyleTia;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using Castle;
 using Castle.Generics;
-using Castle.Defines;
 using Castle.Utilities;
 using CyleTia;
 

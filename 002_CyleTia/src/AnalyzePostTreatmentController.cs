@@ -3,11 +3,8 @@ using System.Xml.Serialization;
 
 using Castle;
 using Castle.Generics;
-using Castle.Defines;
 using CyleTia;
 using Castle.Utilities;
-using CogentGame;
-using DG.Tweening;
 
 
 public class AnalyzePostTreatmentController : AnalyzeDataController {

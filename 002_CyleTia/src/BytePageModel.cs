@@ -2,9 +2,7 @@ using UnityEngine;
 
 using Castle;
 using Castle.Utilities;
-using Castle.Miscellaneous;
 using Castle.Generics;
-using Castle.Plugins.Sable;
 
 
 

@@ -5,7 +5,6 @@ using System.Xml;
 
 using CyleTia;
 using CyleTia.Case;
-using CyleTia.Scripting;
 
 
 /// <summary>

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using Castle;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Generics;
 using Castle.Units;
 using Castle.Utilities;

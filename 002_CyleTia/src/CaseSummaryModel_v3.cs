@@ -6,7 +6,7 @@ using System.Reflection;
 using CyleTia;
 
 using Castle;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Utilities;
 using Castle.Units;
 using Castle.Generics;
@@ -15,7 +15,6 @@ using Castle.Serialization;
 using System.Xml;
 using System.Xml.Serialization;
 
-using DG.Tweening;
 
 /// <summary>
 /// Page model for the case summary. Each learner answer lives in a text area, and its saved copy

@@ -1,8 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using Castle;
-using Castle.Defines;
-using Type = Castle.Defines.Type;
+using static Castle.Defines;
 using Castle.Utilities;
 using UnityEngine;
 using Castle.Units;

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Xml.Serialization;
 
 using Castle;
-using Castle.Defines;
 using Castle.Generics;
 using Castle.Units;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 
 using Castle;
-using Castle.Defines;
 using Castle.Generics;
 
 /// <summary>

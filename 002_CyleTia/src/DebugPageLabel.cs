@@ -1,6 +1,5 @@
 using UnityEngine;
 using CyleTia.Module;
-using Castle.TimedEvent;
 using Castle;
 using CyleTia.Guide;
 using CyleTia;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Castle;
 using Castle.Generics;
-using Castle.Defines;
 
 /// <summary>
 /// Grades four stored level predictions (Low/Normal/High) against fixed answers, one check button

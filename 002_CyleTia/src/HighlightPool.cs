@@ -4,9 +4,6 @@ using UnityEngine;
 using Castle;
 using Castle.Units;
 using Castle.Generics;
-using Castle.Extensions;
-using Castle.Settings;
-using Castle.Plugins.Sable;
 
 
 /// <summary>

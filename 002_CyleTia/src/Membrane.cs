@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 using AdvancedMath;
-using AreaMethods;
 using Behaviors;
 using Behaviors.Steering;
-using TKMath;
 
 /// <summary>
 /// Holds a fixed row of transporter slots, one per magnet position, and derives its charge from the

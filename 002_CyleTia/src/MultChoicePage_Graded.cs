@@ -2,7 +2,6 @@ using UnityEngine;
 
 using Castle;
 using Castle.Generics;
-using Castle.Plugins.Sable;
 
 public class MultChoicePage_Graded : IG_MultChoicePage
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Runtime.Remoting;
 
-using CyleTia.UML;
 using Castle.Generics;
 using CyleTia;
 using Castle.Serialization;

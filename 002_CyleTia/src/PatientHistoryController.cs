@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Castle;
-using Castle.Defines;
 using Castle.Generics;
 using Castle.Utilities;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Castle;
 using Castle.Generics;
-using Castle.Defines;
 using Castle.Utilities;
 
 public class PrognosisController : PageUIModel
