@@ -1,6 +1,7 @@
 using System;
 using Castle;
 using Castle.Serialization;
+using Attribute = Castle.Serialization.Attribute;
 
 /// <summary>
 /// Rubric-keyed assessment record whose MetricValue is sent as an urgent interaction event.

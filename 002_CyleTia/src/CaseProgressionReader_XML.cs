@@ -5,6 +5,7 @@ using System.Xml;
 
 using CyleTia;
 using CyleTia.Case;
+using Page = CyleTia.Case.Page;
 
 
 /// <summary>

@@ -1,5 +1,6 @@
 using System.Xml.Serialization;
 using Castle;
+using Castle.Layouts;
 using CyleTia;
 using Castle.Generics;
 using UnityEngine;
@@ -203,25 +204,25 @@ public class DataCollectionController : PageUIModel
         }
     }
 
-    [EditorHide]
+    [Castle.Serialization.Attribute("EditorHide")]
     public ObservableEvent OnAutoPilotClick = new ObservableEvent();
-    [EditorHide]
+    [Castle.Serialization.Attribute("EditorHide")]
     public ObservableEvent NavigateSynapse = new ObservableEvent();
-    [EditorHide]
+    [Castle.Serialization.Attribute("EditorHide")]
     public ObservableEvent NavigatePostSynapse = new ObservableEvent();
-    [EditorHide]
+    [Castle.Serialization.Attribute("EditorHide")]
     public ObservableEvent NavigateBrainTissue = new ObservableEvent();
-    [EditorHide]
+    [Castle.Serialization.Attribute("EditorHide")]
     public ObservableEvent ArrivedSynaptic = new ObservableEvent();
-    [EditorHide]
+    [Castle.Serialization.Attribute("EditorHide")]
     public ObservableEvent ArrivedPostSynaptic = new ObservableEvent();
-    [EditorHide]
+    [Castle.Serialization.Attribute("EditorHide")]
     public ObservableEvent ArrivedTissue = new ObservableEvent();
 
     private string loc;
 
     private string _activePanel = string.Empty;
-    [EditorHide]
+    [Castle.Serialization.Attribute("EditorHide")]
     public string ActivePanel
     {
         get

@@ -1,5 +1,6 @@
 using CyleTia;
 using Castle;
+using static Castle.Defines;
 using Castle.Generics;
 using System.Collections.Generic;
 using UnityEngine;

@@ -6,7 +6,6 @@ using Castle.Generics;
 using CyleTia;
 using CyleTia.Actions;
 using CyleTia.Case;
-using CyleTia.Glossary;
 using CyleTia.Guide;
 using CyleTia.References;
 using CyleTia.Sim;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using CyleTia.Module;
+using static CyleTia.Module;
 using Castle;
 using CyleTia.Guide;
 using CyleTia;

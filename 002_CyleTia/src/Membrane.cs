@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using AdvancedMath;
+using static AdvancedMath;
 using Behaviors;
 using Behaviors.Steering;
 

@@ -1,10 +1,10 @@
 using UnityEngine;
-using System.Runtime.Remoting;
 
 using Castle.Generics;
 using CyleTia;
 using Castle.Serialization;
 using CyleTia.Case;
+using Page = CyleTia.Case.Page;
 
 ///<summary> PageUIModel is a page that executes methods on a page after the UI has been loaded. </summary>
 public class PageUIModel : Page
