@@ -146,7 +146,7 @@ public class AnalyzeDataController : PageUIModel {
                 if (radioButtons[i] != null) {
                     for (int b = 0; b < radioButtons[i].RadioButtonWindows.Count; b++) {
                         if (((cuiButton)radioButtons[i].RadioButtonWindows[b]).MessageText.RawValue == value[i]) {
-                            ((cuiButton)radioButtons[i].RadioButtonWindows[b]).State = cuiButton.ButtonState.Rollover;
+                            ((cuiButton)radioButtons[i].RadioButtonWindows[b]).State = cuiButton.ButtonState.Hover;
                         }
                     }
                 }
@@ -164,7 +164,7 @@ public class AnalyzeDataController : PageUIModel {
             if (_locked) {
                 for (int i = 0; i < radioButtons.Length; i++) {
                     if (radioButtons[i] != null) {
-                        radioButtons[i].SelectionOption = cuiRadioButtonTable.SelectionOptions.Lock;
+                        radioButtons[i].SelectionOption = cuiRadioButtonTable.SelectionOptions.Locked;
                     }
                 }
             }

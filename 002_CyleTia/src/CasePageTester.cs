@@ -45,7 +45,7 @@ public class CasePageTester : MonoBehaviour {
 		{
 			if (m.Type == Module.ModuleType.CaseModule)
 			{
-				_case = m.deserializeModel() as Case;
+				_case = m.deserializeModel(Castle.Utilities.cauSerializer.DeserializeMode.FromResources) as Case;
 				if (_case == null)
 				{
 					Debug.Log("no case found!");

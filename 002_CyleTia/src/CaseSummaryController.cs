@@ -368,7 +368,7 @@ public class CaseSummaryController : PageUIModel {
 	private void OnType(cuiKeyEvent ev) {
 		if (TopWindow.Show) {
 			int index = FocusedTextAreaIndex;
-			if (ev.isKey(Keycode.BACKSPACE, cuiKeyEvent.KeyState.DEPRESSED)) {
+			if (ev.isKey(Keycode.BACKSPACE, cuiKeyEvent.KeyState.DOWN)) {
 			}
 			ShowSubmit();
 			HideHelp();

@@ -232,7 +232,7 @@ public class CaseSummaryModel_v3 : Page
             {
                 anchor = new cuiStylerAnchorTo();
                 anchor.Horizontal = AlignmentHorizontal.LEFT;
-                anchor.Vertical = AlignmentVertical.BOT;
+                anchor.Vertical = AlignmentVertical.BOTTOM;
                 anchor.RelativeOffset = new Vector2f(0.0f, -1.2f);
                 anchor.Target = fields[i];
             }
@@ -262,7 +262,7 @@ public class CaseSummaryModel_v3 : Page
         {
             anchor = new cuiStylerAnchorTo();
             anchor.Horizontal = AlignmentHorizontal.LEFT;
-            anchor.Vertical = AlignmentVertical.BOT;
+            anchor.Vertical = AlignmentVertical.BOTTOM;
             anchor.RelativeOffset = new Vector2f(0.0f, 0.0f);
             anchor.Target = bottompadding;
         }
@@ -517,13 +517,13 @@ public class CaseSummaryModel_v3 : Page
         {
             int index = FocusedTextAreaIndex;
             // Tab moves focus to the next area. On the last area, focus stays where it is.
-            if (ev.isKey(Keycode.TAB, cuiKeyEvent.KeyState._DOWN))
+            if (ev.isKey(Keycode.TAB, cuiKeyEvent.KeyState.DOWN))
             {
                 int target = index;
                 if (index + 1 < textAreas.Count)
                 {
                     target = index + 1;
-                    cuiWindow.FocusedWindow = textAreas[target];
+                    textAreas[target].WindowManager.FocusedWindow = textAreas[target];
                 }
             }
             ShowSubmit();

@@ -43,9 +43,9 @@ public class ChooseTreatmentController : PageUIModel {
 	/// </summary>
 	void OnChoose(cuiButton sender) {
 		if (sender == choose1) {
-			choose2.State = cuiButton.ButtonState.DEFAULT;
+			choose2.State = cuiButton.ButtonState.Normal;
 		} else {
-			choose1.State = cuiButton.ButtonState.DEFAULT;
+			choose1.State = cuiButton.ButtonState.Normal;
 		}
 		// The grade comes from matching the button caption against the localised "Treatment.1" and
 		// "Treatment.2" texts, so a caption that matches neither leaves the grade as it was.
@@ -70,10 +70,10 @@ public class ChooseTreatmentController : PageUIModel {
 	void OnSubmit(cuiButton sender) {
 		Debug.Log("Submit!");
 		// If neither button is SELECTED, correctAns keeps its earlier value.
-		if (choose1.State == cuiButton.ButtonState.SELECTED) {
+		if (choose1.State == cuiButton.ButtonState.Depressed) {
 			correctAns = true;
 		}
-		else if (choose2.State == cuiButton.ButtonState.SELECTED) {
+		else if (choose2.State == cuiButton.ButtonState.Depressed) {
 			correctAns = false;
 		}
 		lockButtons = true;
@@ -103,8 +103,8 @@ public class ChooseTreatmentController : PageUIModel {
 			_lockButtons = value;
 			// Only locking changes the buttons; setting false does not re-enable them.
 			if(_lockButtons && choose1 != null && choose2 != null) {
-				choose1.State = cuiButton.ButtonState.DISABLED;
-				choose2.State = cuiButton.ButtonState.DISABLED;
+				choose1.State = cuiButton.ButtonState.Disabled;
+				choose2.State = cuiButton.ButtonState.Disabled;
 			}
 		}
 	}

@@ -13,11 +13,20 @@ public class ConsultBrainController : ConsultBaseController
     private SimpleMainThreadTimer animationTimer;
     private SimpleMainThreadTimer continueTimer;
     private cuiWindow Research2Tut;
+    // The stage windows, found by their names in the layout.
+    private cuiWindow PatientBrain;
+    private cuiWindow BrainSlide;
+    private cuiWindow NerveSlide;
+    private cuiWindow BoutonSlide;
 
     
     protected override void loadMyUI()
     {
         base.loadMyUI();
+        PatientBrain = TopWindow.getWindowByName("PatientBrain");
+        BrainSlide = TopWindow.getWindowByName("BrainSlide");
+        NerveSlide = TopWindow.getWindowByName("NerveSlide");
+        BoutonSlide = TopWindow.getWindowByName("BoutonSlide");
         if (continueTimer == null)
         {
             // Created only once, so repeated loads reuse one timer. It reveals the continue button

@@ -93,7 +93,7 @@ public class DataCollectionDataGraphController : BarGraphCommunicator {
             icons[i].State = cuiButton.ButtonState.Normal;
         }
         // buttonNum indexes icons directly and must stay within the three slots.
-        icons[buttonNum].State = cuiButton.ButtonState.Selected;
+        icons[buttonNum].State = cuiButton.ButtonState.Depressed;
 
         ActivePanel = button.MessageText.Value;
         if (OnAutoPilotEvent != null) {
@@ -122,7 +122,7 @@ public class DataCollectionDataGraphController : BarGraphCommunicator {
             for (int i = 0; i < autoPilotRadioButtons.RadioButtonWindows.Count; i++) {
                 cuiRadioButton button = autoPilotRadioButtons.getButton(i);
                 if (button.MessageText.Value == value) {
-                    button.State = cuiButton.ButtonState.Rollover;
+                    button.State = cuiButton.ButtonState.Hover;
                 }
                 else {
                     button.State = cuiButton.ButtonState.Normal;

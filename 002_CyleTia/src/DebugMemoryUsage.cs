@@ -99,7 +99,7 @@ public class DebugMemoryUsage : MonoBehaviour {
                     if (!theCase.iPages[pageIndex].IsLoaded)
                     {
                         AddToLog("Opening Case Page: " + page.Name + ", UID=" + page.UID);
-                        page.DestroyPreference = PageLayoutDestroy.Never_Destroy;
+                        page.DestroyPreference = CyleTia.Page.PageLayoutDestroy.Never_Destroy;
                         page.end();
                         theCase.tryGetNextPage(page, out page);
                         page.start(cyviNia.casestudyController.CaseView.ContentArea);

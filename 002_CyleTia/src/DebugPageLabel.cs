@@ -47,7 +47,7 @@ public class DebugPageLabel : MonoBehaviour
                     // that GUI event.
                     if (GUI.Button(new Rect(guiHor, 0, 100, 25), "Prev"))
                     {
-                        app.guideController.requestPrevPage();
+                        app.guideController.requestPrevPage(null);
                     }
                     else if (GUI.Button(new Rect(guiHor + 100, 0, 100, 25), "Next"))
                     {
@@ -56,7 +56,7 @@ public class DebugPageLabel : MonoBehaviour
                         if (app.guideController.currentGuide.tryGetNextPage(app.guideController.currentGuide.CurrentPageID, out p))
                         {
                             p.locked = false;
-                            app.guideController.requestNextPage();
+                            app.guideController.requestNextPage(null);
                         }
                     }
                     else if (GUI.Button(new Rect(guiHor + 200, 0, 100, 25), "Go to End"))
@@ -140,7 +140,7 @@ public class DebugPageLabel : MonoBehaviour
                         GUI.Box(new Rect(0, guiVer, Screen.width, 25), "Guide: " + app.guideController.OnGUI());
                     }
                 }
-                if (app.RunType == PlayerType.CaseStudyModule)
+                if (app.RunType == PlayerType.CaseModule)
                 {
                     if (showPageNames)
                     {

@@ -36,7 +36,7 @@ public class GuidePageTester : MonoBehaviour {
         {
             if (module.Type == CyleTia.Module.ModuleType.GuideModule)
             {
-                guide = module.deserializeModel(Castle.Utilities.cauSerializer.DeserializeMode.NON_STRICT) as Guide;
+                guide = module.deserializeModel(Castle.Utilities.cauSerializer.DeserializeMode.FromResources) as Guide;
                 if (guide == null)
                     Debug.Log("no guide found!");
             }

@@ -51,7 +51,7 @@ public class IG_MultChoicePage : BytePageModel
             _selection = value;
             if (choiceRadioTable != null)
             {
-                choiceRadioTable.RadioButtonWindows[_selection].State = cuiButton.ButtonState.Selected;
+                choiceRadioTable.RadioButtonWindows[_selection].State = cuiButton.ButtonState.Depressed;
             }
         }
     }
@@ -88,7 +88,7 @@ public class IG_MultChoicePage : BytePageModel
             // unchanged.
             if (_locked)
             {
-                choiceRadioTable.SelectionOption = cuiRadioButtonTable.SelectionOptions.sRadioButtonImmutable;
+                choiceRadioTable.SelectionOption = cuiRadioButtonTable.SelectionOptions.Locked;
             }
         }
     }
