@@ -351,8 +351,8 @@ public class ConsultController: PageUIModel
 		continueButton.Show = true;
 		step = 0;
 		// Resets the other two radios by hand so only the chosen one looks selected.
-		Radio1.State = Castle.cuiButton.ButtonState.CBS_NORMAL; 		
-		Radio2.State = Castle.cuiButton.ButtonState.CBS_NORMAL; 
+		Radio1.State = Castle.cuiButton.ButtonState.Normal; 		
+		Radio2.State = Castle.cuiButton.ButtonState.Normal; 
 	}
 	
 	private void onSchizoSelect(cuiButton sender){
@@ -369,8 +369,8 @@ public class ConsultController: PageUIModel
 		continueButton.Show = true;
 		step = 0;
 	
-		Radio0.State = Castle.cuiButton.ButtonState.CBS_NORMAL; 		
-		Radio2.State = Castle.cuiButton.ButtonState.CBS_NORMAL; 
+		Radio0.State = Castle.cuiButton.ButtonState.Normal; 		
+		Radio2.State = Castle.cuiButton.ButtonState.Normal; 
 		
 	}
 	
@@ -388,7 +388,7 @@ public class ConsultController: PageUIModel
 		continueButton.Show = true;
 		step = 0;
 	
-		Radio0.State = Castle.cuiButton.ButtonState.CBS_NORMAL; 		Radio1.State = Castle.cuiButton.ButtonState.CBS_NORMAL; 
+		Radio0.State = Castle.cuiButton.ButtonState.Normal; 		Radio1.State = Castle.cuiButton.ButtonState.Normal; 
 		
 	}
 	

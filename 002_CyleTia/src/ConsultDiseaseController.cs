@@ -222,11 +222,11 @@ public class ConsultDiseaseController : ConsultBaseController
         vesicle_Grp.Play("Base Layer.VesicleGrp");
 
 
-        if (radio1.State == cuiButton.ButtonState.down)
+        if (radio1.State == cuiButton.ButtonState.Depressed)
             OnShowWilsonInfoStart(null);
-        else if (radio2.State == cuiButton.ButtonState.down)
+        else if (radio2.State == cuiButton.ButtonState.Depressed)
             OnShowSchizoInfoStart(null);
-        else if (radio3.State == cuiButton.ButtonState.down)
+        else if (radio3.State == cuiButton.ButtonState.Depressed)
             OnShowParkinsonsInfoStart(null);
 
         ShowContinueDelay();

@@ -321,7 +321,7 @@ namespace CyleTia.Widgets
              {
                  // Both sides are compared as path strings relative to the top window's parent, so
                  // the stored paths must be written from that same root.
-                 if (data.DragWindowPath.str == widget.TopWindow.Parent.getPathToAnyRelative(drag).str)
+                 if (data.DragWindowPath.str == widget.TopWindow.Parent.getPathToAnyRelative(drag))
                  {
                      if (data.correctDropPaths != null && drag.SnappedTo != null)
                      {
@@ -337,7 +337,7 @@ namespace CyleTia.Widgets
         {
             foreach (DragNDropData_v2 data in widget.Data)
             {
-                if (data.DragWindowPath.str == widget.TopWindow.Parent.getPathToAnyRelative(drag).str)
+                if (data.DragWindowPath.str == widget.TopWindow.Parent.getPathToAnyRelative(drag))
                 {
                     return (data.correctDropPaths != null && data.correctDropPaths.Count > 0);
                 }

@@ -568,7 +568,7 @@ namespace CyleTia.Widgets
                 {
                     // Only the explanation of a selected answer is shown. The others stay hidden
                     // even while showExplanations is true.
-                    explanationWindow.Show = (showExplanations && (buttons[i].State == cuiButton.ButtonState.Down));
+                    explanationWindow.Show = (showExplanations && (buttons[i].State == cuiButton.ButtonState.Depressed));
                 }
             }
         }
