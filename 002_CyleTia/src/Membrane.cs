@@ -553,7 +553,7 @@ public class Membrane : MonoBehaviour
 	public void Deselect()
 	{
 		if(selectionHitBox != null)
-			if(SimulationManager.currentBackground != Backgrounds.MembraneOnly)
+			if(SimulationManager.currentBackground != SimulationManager.Backgrounds.MembraneOnly)
 				selectionHitBox.SetActive(true);
 	}
 	
@@ -565,7 +565,7 @@ public class Membrane : MonoBehaviour
 		if(SimulationManager.currentlySelectedMembrane != null && SimulationManager.currentlySelectedMembrane != this)
 			SimulationManager.currentlySelectedMembrane.Deselect();
 		if(selectionHitBox != null)
-			if(SimulationManager.currentBackground != Backgrounds.MembraneOnly)
+			if(SimulationManager.currentBackground != SimulationManager.Backgrounds.MembraneOnly)
 				selectionHitBox.SetActive(false);
 	    SimulationManager.currentlySelectedMembrane = this;
 	}
