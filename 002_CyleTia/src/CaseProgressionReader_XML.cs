@@ -5,7 +5,7 @@ using System.Xml;
 
 using CyleTia;
 using CyleTia.Case;
-using CyleTia.Scripting;
+using Page = CyleTia.Case.Page;
 
 
 /// <summary>

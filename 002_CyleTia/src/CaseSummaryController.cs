@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using Castle;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Generics;
 using Castle.Units;
 using Castle.Utilities;
@@ -368,7 +368,7 @@ public class CaseSummaryController : PageUIModel {
 	private void OnType(cuiKeyEvent ev) {
 		if (TopWindow.Show) {
 			int index = FocusedTextAreaIndex;
-			if (ev.isKey(Keycode.BACKSPACE, cuiKeyEvent.KeyState.DEPRESSED)) {
+			if (ev.isKey(Keycode.BACKSPACE, cuiKeyEvent.KeyState.DOWN)) {
 			}
 			ShowSubmit();
 			HideHelp();

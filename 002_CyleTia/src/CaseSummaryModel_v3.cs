@@ -6,7 +6,7 @@ using System.Reflection;
 using CyleTia;
 
 using Castle;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Utilities;
 using Castle.Units;
 using Castle.Generics;
@@ -15,7 +15,6 @@ using Castle.Serialization;
 using System.Xml;
 using System.Xml.Serialization;
 
-using DG.Tweening;
 
 /// <summary>
 /// Page model for the case summary. Each learner answer lives in a text area, and its saved copy
@@ -233,7 +232,7 @@ public class CaseSummaryModel_v3 : Page
             {
                 anchor = new cuiStylerAnchorTo();
                 anchor.Horizontal = AlignmentHorizontal.LEFT;
-                anchor.Vertical = AlignmentVertical.BOT;
+                anchor.Vertical = AlignmentVertical.BOTTOM;
                 anchor.RelativeOffset = new Vector2f(0.0f, -1.2f);
                 anchor.Target = fields[i];
             }
@@ -263,7 +262,7 @@ public class CaseSummaryModel_v3 : Page
         {
             anchor = new cuiStylerAnchorTo();
             anchor.Horizontal = AlignmentHorizontal.LEFT;
-            anchor.Vertical = AlignmentVertical.BOT;
+            anchor.Vertical = AlignmentVertical.BOTTOM;
             anchor.RelativeOffset = new Vector2f(0.0f, 0.0f);
             anchor.Target = bottompadding;
         }
@@ -518,13 +517,13 @@ public class CaseSummaryModel_v3 : Page
         {
             int index = FocusedTextAreaIndex;
             // Tab moves focus to the next area. On the last area, focus stays where it is.
-            if (ev.isKey(Keycode.TAB, cuiKeyEvent.KeyState._DOWN))
+            if (ev.isKey(Keycode.TAB, cuiKeyEvent.KeyState.DOWN))
             {
                 int target = index;
                 if (index + 1 < textAreas.Count)
                 {
                     target = index + 1;
-                    cuiWindow.FocusedWindow = textAreas[target];
+                    textAreas[target].WindowManager.FocusedWindow = textAreas[target];
                 }
             }
             ShowSubmit();

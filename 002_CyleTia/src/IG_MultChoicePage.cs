@@ -2,7 +2,6 @@ using UnityEngine;
 
 using Castle;
 using Castle.Generics;
-using Castle.Plugins.Sable;
 
 public class IG_MultChoicePage : BytePageModel
 {
@@ -52,7 +51,7 @@ public class IG_MultChoicePage : BytePageModel
             _selection = value;
             if (choiceRadioTable != null)
             {
-                choiceRadioTable.RadioButtonWindows[_selection].State = cuiButton.ButtonState.Selected;
+                choiceRadioTable.RadioButtonWindows[_selection].State = cuiButton.ButtonState.Depressed;
             }
         }
     }
@@ -89,7 +88,7 @@ public class IG_MultChoicePage : BytePageModel
             // unchanged.
             if (_locked)
             {
-                choiceRadioTable.SelectionOption = cuiRadioButtonTable.SelectionOptions.sRadioButtonImmutable;
+                choiceRadioTable.SelectionOption = cuiRadioButtonTable.SelectionOptions.Locked;
             }
         }
     }
