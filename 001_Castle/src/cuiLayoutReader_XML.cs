@@ -326,10 +326,7 @@ namespace Castle {
 							Debug.Log(string.Format("LayoutReader: could not find [{0}] in Filesystem.", path.Value));
 							Debug.Log(System.IO.Directory.GetCurrentDirectory().ToString());
 						}
-						// Falling back to the filesystem passes parent through to the child
-						// reader. When the resource is not found, the referenced windows can be
-						// added straight to parent as well as through refNode.
-						reader.loadFromPath(path.Value, parent);
+						reader.loadFromPath(path.Value);
 					}
 				
 					if (reader.getTopWindowDataType() == null)

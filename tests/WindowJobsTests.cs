@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using System.IO;
+using Castle;
+using Castle.Units;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class WindowJobsTests
+	{
+		readonly cuiWindowManagerMulti_Unity3DOrtho manager;
+
+		public WindowJobsTests()
+		{
+			manager = TestScene.Open();
+		}
+
+		static string layoutFolder
+		{
+			get { return Path.Combine(Path.Combine(TestScene.RepoRoot, "tests"), "Layouts") + Path.DirectorySeparatorChar; }
+		}
+
+		/// <summary>
+		/// A test layout from tests/Layouts, its wdt-ref and wdt-add paths pointed at that folder.
+		/// </summary>
+		static cuiLayoutReader_XML readLayout(string file)
+		{
+			cuiLayoutReader_XML reader = new cuiLayoutReader_XML();
+			reader.loadValue(File.ReadAllText(layoutFolder + file).Replace("Layouts/", layoutFolder));
+			return reader;
+		}
+
+		cuiWindow openLayout(string file)
+		{
+			cuiWindow top = readLayout(file).getTopWindow();
+			manager.addTopWindow(top);
+			EngineHost.Step(2);
+			return top;
+		}
+
+		[Fact]
+		public void LayoutXmlBecomesWindowTreePlacedByStylers()
+		{
+			cuiWindow screen = openLayout("Screen.xml");
+
+			cuiWindow left = screen.getWindowByPath("Left");
+			Assert.Equal(new Vector2i(10, 10), left.Pos);
+			Assert.Equal(new Vector2i(300, 200), left.Size);
+			Assert.Equal(new Vector2i(200, 40), left.getWindowByPath("Caption").Size);
+			Assert.Equal(new Vector2i(50, 50), left.getWindowByPath("Body:More").Size);
+			Assert.Equal(new Vector2i(1024 - 100 - 4, 768 - 50 - 8), screen.getWindowByPath("Corner").Pos);
+			Assert.Equal(new Vector2i(150, 100), screen.getWindowByPath("Half").Size);
+			cuiWindow quarter = screen.getWindowByPath("Quarter");
+			Assert.Equal(new Vector2i(256, 384), quarter.Size);
+			Assert.Equal(new Vector2i(512, 192), quarter.ScreenPos);
+		}
+	}
+}
