@@ -39,6 +39,24 @@ namespace Tests
 			return top;
 		}
 
+		/// <summary>
+		/// The mouse at a castle point (y down), as the engine's Input reads it (y up).
+		/// </summary>
+		static void mouseAt(int x, int y)
+		{
+			EngineHost.SetMousePosition(x, Screen.height - y);
+			EngineHost.Step();
+		}
+
+		static void click(int x, int y)
+		{
+			mouseAt(x, y);
+			EngineHost.SetMouseButton(0, true);
+			EngineHost.Step();
+			EngineHost.SetMouseButton(0, false);
+			EngineHost.Step();
+		}
+
 		[Fact]
 		public void LayoutXmlBecomesWindowTreePlacedByStylers()
 		{
@@ -54,6 +72,32 @@ namespace Tests
 			cuiWindow quarter = screen.getWindowByPath("Quarter");
 			Assert.Equal(new Vector2i(256, 384), quarter.Size);
 			Assert.Equal(new Vector2i(512, 192), quarter.ScreenPos);
+		}
+
+		[Fact]
+		public void ButtonClickFiresDelegateActionAndMetricsEvent()
+		{
+			dtManager.loadSourceFromValue("<castle_dynamictext><text><uid>Test.Go</uid><value>Go</value></text></castle_dynamictext>");
+			cuiButton go = (cuiButton)openLayout("Controls.xml").getWindowByPath("Go");
+			RecordingWriter writer = new RecordingWriter();
+			cmManager.AddWriter(writer);
+			int clicks = 0;
+			go.OnClickDelegate += sender => clicks++;
+			List<string> messages = new List<string>();
+			Defines.OnButtonActionEvent listen = (sender, message) => messages.Add(message);
+			cuiButton.onButtonAction += listen;
+			try
+			{
+				click(140, 115);
+			}
+			finally
+			{
+				cuiButton.onButtonAction -= listen;
+			}
+
+			Assert.Equal(1, clicks);
+			Assert.Equal(new[] { "next page" }, messages);
+			Assert.Contains(writer.events, e => e.ID == "Test.Go" && e.Description == "cuiButton.clicked");
 		}
 	}
 }
