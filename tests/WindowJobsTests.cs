@@ -99,5 +99,27 @@ namespace Tests
 			Assert.Equal(new[] { "next page" }, messages);
 			Assert.Contains(writer.events, e => e.ID == "Test.Go" && e.Description == "cuiButton.clicked");
 		}
+
+		[Fact]
+		public void RadioGroupAndTableKeepTheirSelectionModes()
+		{
+			cuiWindow radio = openLayout("Radio.xml");
+			cuiRadioButtonGroup group = (cuiRadioButtonGroup)radio.getWindowByPath("Group");
+			cuiRadioButtonTable table = (cuiRadioButtonTable)radio.getWindowByPath("Table");
+
+			click(50, 20);
+			click(250, 20);
+			click(250, 20);
+			Assert.Equal(cuiButton.ButtonState.Normal, group.getButton(0).State);
+			Assert.Equal(cuiButton.ButtonState.Depressed, group.getButton(1).State);
+			Assert.Same(group.getButton(1), group.CurrentSelection);
+
+			click(50, 120);
+			click(250, 120);
+			Assert.Equal(2, table.CurrentSelectionList.Count);
+			click(50, 120);
+			Assert.Equal(cuiButton.ButtonState.Normal, table.getButton(0).State);
+			Assert.Equal(cuiButton.ButtonState.Depressed, table.getButton(1).State);
+		}
 	}
 }
