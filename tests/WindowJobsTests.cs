@@ -48,6 +48,19 @@ namespace Tests
 			EngineHost.Step();
 		}
 
+		static void drag(int fromX, int fromY, int toX, int toY)
+		{
+			mouseAt(fromX, fromY);
+			EngineHost.SetMouseButton(0, true);
+			EngineHost.Step(2);
+			for (int i = 1; i <= 4; ++i)
+			{
+				mouseAt(fromX + (toX - fromX) * i / 4, fromY + (toY - fromY) * i / 4);
+			}
+			EngineHost.SetMouseButton(0, false);
+			EngineHost.Step();
+		}
+
 		static void click(int x, int y)
 		{
 			mouseAt(x, y);
@@ -120,6 +133,18 @@ namespace Tests
 			click(50, 120);
 			Assert.Equal(cuiButton.ButtonState.Normal, table.getButton(0).State);
 			Assert.Equal(cuiButton.ButtonState.Depressed, table.getButton(1).State);
+		}
+
+		[Fact]
+		public void SliderButtonFollowsTheMouse()
+		{
+			cuiSlider slider = (cuiSlider)openLayout("Movers.xml").getWindowByPath("Slider");
+			int start = slider.Button.Pos.x + slider.Button.Size.x / 2;
+
+			drag(start, 10, start + 100, 10);
+
+			Assert.Equal(start + 100, slider.Button.Pos.x + slider.Button.Size.x / 2);
+			Assert.Equal(75f, slider.SliderValue, 0);
 		}
 	}
 }
