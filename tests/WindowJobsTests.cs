@@ -57,6 +57,7 @@ namespace Tests
 			{
 				mouseAt(fromX + (toX - fromX) * i / 4, fromY + (toY - fromY) * i / 4);
 			}
+			mouseAt(toX, toY);
 			EngineHost.SetMouseButton(0, false);
 			EngineHost.Step();
 		}
@@ -145,6 +146,18 @@ namespace Tests
 
 			Assert.Equal(start + 100, slider.Button.Pos.x + slider.Button.Size.x / 2);
 			Assert.Equal(75f, slider.SliderValue, 0);
+		}
+
+		[Fact]
+		public void ScrollingWindowContentFollowsTheMouse()
+		{
+			cuiScrollingWindow list = (cuiScrollingWindow)openLayout("Movers.xml").getWindowByPath("List");
+			cuiWindow item = list.getWindowByPath("Item");
+
+			drag(500, 280, 500, 180);
+
+			Assert.Equal(new Vector2i(0, 100), list.ScrollPos);
+			Assert.Equal(new Vector2i(400, 0), item.ScreenPos);
 		}
 	}
 }

@@ -294,13 +294,13 @@ namespace Castle
 		
 		/// <summary>
 		/// Clamp order matters: lower bound, then MaxScrollPos, then reset to the start when the
-		/// content fits. The x axis is floored at 1, the y axis at 0.
+		/// content fits. Both axes are floored at 0.
 		/// </summary>
 		private void setScrollPos(Vector2i value)
 		{	
-			if(value.x < 1)
+			if(value.x < 0)
 			{
-				value.x = 1;
+				value.x = 0;
 			}
 			if(value.x > MaxScrollPos.x)
 			{
@@ -309,7 +309,7 @@ namespace Castle
 
 			if(ScrollSize.x <= Size.x)
 			{
-				value.x = 1;
+				value.x = 0;
 			}
 
 			if(value.y < 0)

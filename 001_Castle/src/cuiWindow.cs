@@ -37,6 +37,7 @@ namespace Castle
 		protected float rot;
 		protected int windowOrder = -1;
 		protected WindowRegion region;
+		private Vector2i reportedSize;
 		protected Vector2i childScreenOffset = new Vector2i(0, 0);
 		protected BoundingRegioni boundary;
 		protected BoundingRegioni parentBoundary;
@@ -497,15 +498,16 @@ namespace Castle
 		}
 
 		/// <summary>
-		/// Recomputes the size from the kept value; on a change it fires OnSizeEvent and updates the
-		/// children, whose relative values depend on it. True if the size changed.
+		/// Recomputes the size from the kept value; when it differs from the size last reported it
+		/// fires OnSizeEvent and updates the children, whose relative values depend on it. True if
+		/// the size changed. (The setters store the new value before calling this.)
 		/// </summary>
 		protected virtual bool updateWindowSize()
 		{
-			Vector2i oldSize = region.Size;
 			region.calculateSizeFromWindow(this);
-			if (oldSize == region.Size)
+			if (reportedSize == region.Size)
 				return false;
+			reportedSize = region.Size;
 			if (OnSizeEvent != null) OnSizeEvent(this);
 			for (int i = 0; i < subWindows.Count; ++i)
 			{
