@@ -371,11 +371,4 @@ namespace UnityEngine
 			return result;
 		}
 	}
-
-	/// <summary>Thrown on use of an engine object that has been destroyed.</summary>
-	public class MissingReferenceException : Exception
-	{
-		public MissingReferenceException() { }
-		public MissingReferenceException(string message) : base(message) { }
-	}
 }
