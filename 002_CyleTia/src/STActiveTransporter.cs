@@ -1,5 +1,4 @@
 using UnityEngine;
-using PathologicalGames;
 
 /// <summary>
 /// Transporter that binds left and right solutes into slots and animates a pass once every slot is

@@ -5,7 +5,6 @@ using Castle.Defines;
 using Castle.Generics;
 using Castle.Utilities;
 using Castle;
-using DG.Tweening;
 /// <summary>
 /// Lesson page where the student fires an action potential, watches a voltage-gated calcium channel
 /// open, and then has their earlier prediction graded.

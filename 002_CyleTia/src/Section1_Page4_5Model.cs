@@ -3,7 +3,6 @@ using Castle.Asset;
 using Castle.Defines;
 using Castle.Generics;
 using Castle.Utilities;
-using DG.Tweening;
 
 using Castle;
 /// <summary>

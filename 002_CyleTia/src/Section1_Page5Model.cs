@@ -4,7 +4,6 @@ using Castle.Asset;
 using Castle.Defines;
 using Castle.Generics;
 using Castle.Utilities;
-using DG.Tweening;
 using Castle;
 /// <summary>
 /// Ligand page: acetylcholine binds the sodium ligand channel. The step finishes either when

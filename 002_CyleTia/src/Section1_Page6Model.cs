@@ -4,7 +4,6 @@ using Castle.Defines;
 using Castle.Generics;
 using Castle.Utilities;
 using Castle;
-using DG.Tweening;
 public class Section1_Page6Model:BytePageModel {
     
     public Section1_Page6Model() {

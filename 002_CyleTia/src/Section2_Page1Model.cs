@@ -4,7 +4,6 @@ using Castle.Defines;
 using Castle.Generics;
 using Castle.Utilities;
 using Castle;
-using DG.Tweening;
 /// <summary>
 /// Intro page for section 2, marked complete as soon as it is shown.
 /// </summary>

@@ -4,7 +4,6 @@ using Castle.Asset;
 using Castle.Defines;
 using Castle.Generics;
 using Castle.Utilities;
-using DG.Tweening;
 using Castle;
 /// <summary>
 /// Action potential page. It arrows the calcium channel opening at slot 12 and completes 2 s after

@@ -4,7 +4,6 @@ using Castle.Defines;
 using Castle.Generics;
 using Castle.Utilities;
 using Castle;
-using DG.Tweening;
 /// <summary>
 /// Page that is complete on show and keeps depolarising membranes[0] while visible.
 /// </summary>

@@ -4,7 +4,6 @@ using Castle.Defines;
 using Castle.Generics;
 using Castle.Utilities;
 using Castle;
-using DG.Tweening;
 /// <summary>
 /// Complete on show. Vesicle 1 is moved to the membrane and Ca-ATPase pulling on membranes[1] is
 /// disabled while the action potential runs.

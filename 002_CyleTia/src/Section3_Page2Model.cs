@@ -4,7 +4,6 @@ using Castle.Asset;
 using Castle.Defines;
 using Castle.Generics;
 using Castle.Utilities;
-using DG.Tweening;
 
 using Castle;
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using DG.Tweening;
 using Castle;
 using Castle.Units;
 using Castle.Generics;

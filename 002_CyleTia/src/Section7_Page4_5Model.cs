@@ -4,7 +4,6 @@ using Castle.Generics;
 using Castle.Units;
 using Castle.Utilities;
 using UnityEngine;
-using DG.Tweening;
 /// <summary>
 /// Lesson page that walks one action potential through its steps: Ca channel opens, SNAREs bind,
 /// vesicle fuses, transmitter binds, Na flows. Each step's handler unhooks itself and hooks the

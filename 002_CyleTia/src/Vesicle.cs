@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Events;
-using DG.Tweening;
 
 /// <summary>
 /// A vesicle membrane that steers to a target membrane, docks through paired v- and t-SNAREs, opens

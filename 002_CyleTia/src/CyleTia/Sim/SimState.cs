@@ -4,7 +4,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using Castle.Utilities;
-using DG.Tweening;
 using Castle.Serialization;
 using CyleTia.Sim;
 
