@@ -1,6 +1,5 @@
 using UnityEngine;
 using Behaviors.Steering;
-using TKMath;
 
 /// <summary>
 /// Sits on the membrane and destroys ligands of firstSolute found in the outside region near its

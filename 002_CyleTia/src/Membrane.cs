@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
-using AdvancedMath;
-using AreaMethods;
+using static AdvancedMath;
 using Behaviors;
 using Behaviors.Steering;
-using TKMath;
 
 /// <summary>
 /// Holds a fixed row of transporter slots, one per magnet position, and derives its charge from the
@@ -555,7 +553,7 @@ public class Membrane : MonoBehaviour
 	public void Deselect()
 	{
 		if(selectionHitBox != null)
-			if(SimulationManager.currentBackground != Backgrounds.MembraneOnly)
+			if(SimulationManager.currentBackground != SimulationManager.Backgrounds.MembraneOnly)
 				selectionHitBox.SetActive(true);
 	}
 	
@@ -567,7 +565,7 @@ public class Membrane : MonoBehaviour
 		if(SimulationManager.currentlySelectedMembrane != null && SimulationManager.currentlySelectedMembrane != this)
 			SimulationManager.currentlySelectedMembrane.Deselect();
 		if(selectionHitBox != null)
-			if(SimulationManager.currentBackground != Backgrounds.MembraneOnly)
+			if(SimulationManager.currentBackground != SimulationManager.Backgrounds.MembraneOnly)
 				selectionHitBox.SetActive(false);
 	    SimulationManager.currentlySelectedMembrane = this;
 	}

@@ -16,7 +16,7 @@ public class STCaATPase : STATPase {
 		base.Start ();
 		
 		// Slot index 0 carries calcium. Index 1 keeps its default values.
-		this.soluteTypes [0] = this.soluteLeftType = ParticleFactory.ParticleEnum.Calcium;
+		this.soluteTypes [0] = this.soluteLeftType = ParticleFactory.ParticleEnum.Ca;
 
 		this.soluteBindingSlots [0] = this.soluteLeftBindingSlots = 1;
 		this.bondedSoluteLefts = new STMolecule[this.soluteLeftBindingSlots];

@@ -31,8 +31,8 @@ public class STNaKATPase : STATPase, STBlockingToxinInterface
 	{
 		base.Start ();	
 
-		soluteTypes [0] = soluteLeftType = ParticleFactory.ParticleEnum.Sodium;
-		soluteTypes [1] = soluteRightType = ParticleFactory.ParticleEnum.Potassium; 
+		soluteTypes [0] = soluteLeftType = ParticleFactory.ParticleEnum.Na;
+		soluteTypes [1] = soluteRightType = ParticleFactory.ParticleEnum.K; 
 		
 		soluteBindingSlots [0] = soluteLeftBindingSlots = 2;
 		soluteBindingSlots [1] = soluteRightBindingSlots = 3;

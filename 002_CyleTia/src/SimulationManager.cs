@@ -9,7 +9,7 @@ public class SimulationManager : MonoBehaviour {
 	public static SimulationManager singleton;
 	public static bool timerRunning = false;
 	public static bool showCharges = true;
-	public enum Backgrounds { SolutionCell, CellSolutionCell, SolutionCellSolution, Sphere, Dynamic };
+	public enum Backgrounds { SolutionCell, CellSolutionCell, SolutionCellSolution, Sphere, Dynamic, MembraneOnly };
 
 	private const float colliderPadding = 0.5f;
 	
