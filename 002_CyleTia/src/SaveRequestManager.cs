@@ -4,7 +4,6 @@ using System.IO;
 using UnityEngine;
 using System;
 using Castle;
-using Castle.ObjectPool;
 using Castle.Utilities;
 
 /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Threading;
 using Castle;
-using Castle.ObjectPool;
 using Castle.Utilities;
 
 /// <summary>

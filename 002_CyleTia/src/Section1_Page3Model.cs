@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using Castle;
-using Castle.Defines;
 using Castle.Generics;
 using WindowManager = Castle.cuiWindowManager;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Castle;
-using Castle.Defines;
 using Castle.Generics;
 using WindowManager = Castle.cuiWindowManager;
 

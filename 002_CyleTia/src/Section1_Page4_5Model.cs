@@ -1,6 +1,4 @@
 using UnityEngine;
-using Castle.Asset;
-using Castle.Defines;
 using Castle.Generics;
 using Castle.Utilities;
 

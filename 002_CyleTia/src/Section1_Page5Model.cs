@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
-using Castle.Asset;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Generics;
 using Castle.Utilities;
 using Castle;

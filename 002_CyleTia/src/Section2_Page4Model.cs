@@ -1,6 +1,5 @@
 using UnityEngine;
-using Castle.Asset;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Generics;
 using Castle.Utilities;
 using Castle;

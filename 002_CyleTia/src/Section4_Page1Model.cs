@@ -3,8 +3,6 @@ using System.Xml.Serialization;
 using Castle;
 using Castle.Generics;
 using Castle.Utilities;
-using Castle.Defines;
-using Castle.Animator;
 
 /// <summary>
 /// Read-only page: it marks itself complete as soon as it is shown and rebuilds the synapse scene

@@ -3,8 +3,6 @@ using System.Xml.Serialization;
 using Castle;
 using Castle.Generics;
 using Castle.Utilities;
-using Castle.Defines;
-using Castle.Animator;
 
 /// <summary>
 /// Guided page with two steps: the channels attract Ach once the zoom finishes, then a bind on

@@ -3,8 +3,6 @@ using System.Xml.Serialization;
 using Castle;
 using Castle.Generics;
 using Castle.Utilities;
-using Castle.Defines;
-using Castle.Animator;
 
 /// <summary>
 /// Shown-only page like Section 4 page 1, but here the six ligand channels are left pulling Ach.

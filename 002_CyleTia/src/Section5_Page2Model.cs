@@ -3,8 +3,6 @@ using System.Xml.Serialization;
 using Castle;
 using Castle.Generics;
 using Castle.Utilities;
-using Castle.Defines;
-using Castle.Animator;
 
 /// <summary>
 /// Page where a button forcibly opens voltage-gated Na channels on membrane 1, spawns Ca and raises

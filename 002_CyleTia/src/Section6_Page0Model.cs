@@ -3,8 +3,6 @@ using System.Xml.Serialization;
 using Castle;
 using Castle.Generics;
 using Castle.Utilities;
-using Castle.Defines;
-using Castle.Animator;
 
 /// <summary>
 /// Page that completes on show and adds 100 to membrane 1 charge every update while active.

@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using Castle;
 using Castle.Generics;
 using Castle.Utilities;
-using Castle.Defines;
 
 /// <summary>
 /// Membrane 0 charge rises by 100 per update until the zoom finishes, then falls by 70 per update.

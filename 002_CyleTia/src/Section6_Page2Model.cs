@@ -4,7 +4,6 @@ using UnityEngine;
 using Castle;
 using Castle.Units;
 using Castle.Generics;
-using Castle.Defines;
 using Castle.Utilities;
 
 /// <summary>

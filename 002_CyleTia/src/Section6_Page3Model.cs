@@ -2,7 +2,6 @@ using UnityEngine;
 using Castle;
 using Castle.Units;
 using Castle.Generics;
-using Castle.Defines;
 
 /// <summary>
 /// Each frame while active, the membrane 0 charge drops by 100 with no lower bound.

@@ -1,8 +1,6 @@
 using UnityEngine;
 using Castle;
 using Castle.Generics;
-using Castle.Info;
-using Castle.Defines;
 using Castle.Utilities;
 
 public class Section7_Page1Model : TextPage {

@@ -2,7 +2,6 @@ using UnityEngine;
 using Castle;
 using Castle.Units;
 using Castle.Generics;
-using Castle.Defines;
 using Castle.Utilities;
 
 public class Section7_Page3Model : SimPage {

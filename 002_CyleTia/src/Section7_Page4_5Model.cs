@@ -1,5 +1,4 @@
 using Castle;
-using Castle.Defines;
 using Castle.Generics;
 using Castle.Units;
 using Castle.Utilities;

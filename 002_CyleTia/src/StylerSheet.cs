@@ -1,12 +1,9 @@
 using UnityEngine;
 
 using Castle;
-using Castle.cauAssets;
 using Castle.Utilities;
 using Castle.Units;
-using Castle.Defines;
-using Castle.Graphics;
-using Castle.Collections;
+using static Castle.Defines;
 
 /// <summary>
 /// Static helpers that attach anchor and size stylers to windows; a styler takes effect once its
@@ -24,8 +21,8 @@ public class StylerSheet
 		if(mainMenuStyler == null)
 		{
 			mainMenuStyler = new cuiStylerAnchor();
-			mainMenuStyler.Horizontal = AlignmentHorizontal.Right;
-			mainMenuStyler.Vertical = AlignmentVertical.Top;
+			mainMenuStyler.Horizontal = AlignmentHorizontal.RIGHT;
+			mainMenuStyler.Vertical = AlignmentVertical.TOP;
 			// The parent's y position is used as the horizontal offset, so a later window with a
 			// different parent still gets the first parent's value.
 			mainMenuStyler.Offset = new Vector2i(window.Parent.Pos.y, 0);
@@ -50,8 +47,8 @@ public class StylerSheet
 		if(playPauseStyler == null)
 		{
 			playPauseStyler = new cuiStylerAnchor();
-			playPauseStyler.Horizontal = AlignmentHorizontal.Right;
-			playPauseStyler.Vertical = AlignmentVertical.Top;
+			playPauseStyler.Horizontal = AlignmentHorizontal.RIGHT;
+			playPauseStyler.Vertical = AlignmentVertical.TOP;
 			playPauseStyler.RelativeOffset = new Vector2f(0.1,0.1);
 		}
 
@@ -70,8 +67,8 @@ public class StylerSheet
 		if(source == null)
 		{
 			cuiStylerAnchor anchor = new cuiStylerAnchor();
-			anchor.Horizontal = AlignmentHorizontal.Right;
-			anchor.Vertical = AlignmentVertical.Top;
+			anchor.Horizontal = AlignmentHorizontal.RIGHT;
+			anchor.Vertical = AlignmentVertical.TOP;
 			anchor.RelativeOffset = new Vector2f(1.1f,0.1);
 			anchor.Target = window;
 
@@ -82,8 +79,8 @@ public class StylerSheet
 		else
 		{
 			cuiStylerAnchorTo anchor = new cuiStylerAnchorTo();
-			anchor.Horizontal = AlignmentHorizontal.Left;
-			anchor.Vertical = AlignmentVertical.Top;
+			anchor.Horizontal = AlignmentHorizontal.LEFT;
+			anchor.Vertical = AlignmentVertical.TOP;
 			// A relative offset of -1.1 places the label one full width plus a tenth to the left
 			// of the source.
 			anchor.RelativeOffset = new Vector2f(-1.1f,0);
@@ -103,8 +100,8 @@ public class StylerSheet
 		if(playResetStyler == null)
 		{
 			playResetStyler = new cuiStylerAnchor();
-			playResetStyler.Horizontal = AlignmentHorizontal.Right;
-			playResetStyler.Vertical = AlignmentVertical.Top;
+			playResetStyler.Horizontal = AlignmentHorizontal.RIGHT;
+			playResetStyler.Vertical = AlignmentVertical.TOP;
 			// A relative offset of 2.3 puts the reset button past the play and label buttons in
 			// the same top right row.
 			playResetStyler.RelativeOffset = new Vector2f(2.3,0.1);
@@ -154,8 +151,8 @@ public class StylerSheet
 		if(optionsRowStyler == null)
 		{
 			optionsRowStyler = new cuiStylerAnchor();
-			optionsRowStyler.Horizontal = AlignmentHorizontal.Right;
-			optionsRowStyler.Vertical = AlignmentVertical.Middle;
+			optionsRowStyler.Horizontal = AlignmentHorizontal.RIGHT;
+			optionsRowStyler.Vertical = AlignmentVertical.MIDDLE;
 			optionsRowStyler.RelativeOffset = new Vector2f(horizontalOffset,0);
 		}
 
@@ -169,8 +166,8 @@ public class StylerSheet
 		if(optionsContainerStyler == null)
 		{
 			optionsContainerStyler = new cuiStylerAnchor();
-			optionsContainerStyler.Horizontal = AlignmentHorizontal.Center;
-			optionsContainerStyler.Vertical = AlignmentVertical.Middle;
+			optionsContainerStyler.Horizontal = AlignmentHorizontal.CENTER;
+			optionsContainerStyler.Vertical = AlignmentVertical.MIDDLE;
 			optionsContainerStyler.RelativeOffset = new Vector2f(0.3f,0f);
 			// This Target is replaced on each copy below, so only the copied anchor decides
 			// placement.
@@ -235,8 +232,8 @@ public class StylerSheet
 		sizer.Target = window;
 
 		cuiStylerAnchor anchor = new cuiStylerAnchor();
-		anchor.Horizontal = AlignmentHorizontal.Right;
-		anchor.Vertical = AlignmentVertical.Bottom;
+		anchor.Horizontal = AlignmentHorizontal.RIGHT;
+		anchor.Vertical = AlignmentVertical.BOTTOM;
 		// The three web buttons share a row below the parent at x offsets 0.1, 1.2 and 2.3.
 		anchor.RelativeOffset = new Vector2f(2.3,-0.5);
 		anchor.Target = window;
@@ -250,8 +247,8 @@ public class StylerSheet
 		sizer.Target = window;
 		
 		cuiStylerAnchor anchor = new cuiStylerAnchor();
-		anchor.Horizontal = AlignmentHorizontal.Right;
-		anchor.Vertical = AlignmentVertical.Bottom;
+		anchor.Horizontal = AlignmentHorizontal.RIGHT;
+		anchor.Vertical = AlignmentVertical.BOTTOM;
 		anchor.RelativeOffset = new Vector2f(0.1,-0.5);
 		anchor.Target = window;
 	}
@@ -264,8 +261,8 @@ public class StylerSheet
 		sizer.Target = window;
 
 		cuiStylerAnchor anchor = new cuiStylerAnchor();
-		anchor.Horizontal = AlignmentHorizontal.Right;
-		anchor.Vertical = AlignmentVertical.Bottom;
+		anchor.Horizontal = AlignmentHorizontal.RIGHT;
+		anchor.Vertical = AlignmentVertical.BOTTOM;
 		anchor.RelativeOffset = new Vector2f(1.2,-0.5);
 		anchor.Target = window;
 	}
@@ -308,8 +305,8 @@ public class StylerSheet
 	public static void applyIS3DStyler(cuiWindow window)
 	{
 		cuiStylerAnchor anchor = new cuiStylerAnchor();
-		anchor.Horizontal = AlignmentHorizontal.Right;
-		anchor.Vertical = AlignmentVertical.Top;
+		anchor.Horizontal = AlignmentHorizontal.RIGHT;
+		anchor.Vertical = AlignmentVertical.TOP;
 		anchor.RelativeOffset = new Vector2f(0.1,0.1);
 		anchor.Target = window;
 
@@ -321,8 +318,8 @@ public class StylerSheet
 	public static void applyExitStyler(cuiWindow window)
 	{
 		cuiStylerAnchor anchor = new cuiStylerAnchor();
-		anchor.Horizontal = AlignmentHorizontal.Left;
-		anchor.Vertical = AlignmentVertical.Top;
+		anchor.Horizontal = AlignmentHorizontal.LEFT;
+		anchor.Vertical = AlignmentVertical.TOP;
 		anchor.RelativeOffset = new Vector2f(0.1,0.1);
 		anchor.Target = window;
 		
@@ -347,8 +344,8 @@ public class StylerSheet
 	}
 
 	public static void applyCommentArrowStyler(cuiWindow label,cuiWindow background, cuiWindow anchorSource = null
-	                                           ,AlignmentHorizontal horz = AlignmentHorizontal.Center
-	                                           ,AlignmentVertical vert = AlignmentVertical.Middle)
+	                                           ,AlignmentHorizontal horz = AlignmentHorizontal.CENTER
+	                                           ,AlignmentVertical vert = AlignmentVertical.MIDDLE)
 	{
 
 	// align to source
@@ -360,13 +357,13 @@ public class StylerSheet
 		cuiStylerAnchorTo anchorLabel = new cuiStylerAnchorTo();
 		anchorLabel.Horizontal = horz;
 		anchorLabel.Vertical = vert;
-		if(horz == AlignmentHorizontal.Right)
+		if(horz == AlignmentHorizontal.RIGHT)
 		{
 			// Left and right both give the label -1.08; only the background differs, -1.05 on the
 			// right.
 			anchorLabel.RelativeOffset = new Vector2f(-1.08f,0f);
 		}
-		else if(horz == AlignmentHorizontal.Left)
+		else if(horz == AlignmentHorizontal.LEFT)
 		{
 			anchorLabel.RelativeOffset = new Vector2f(-1.08f,0f);
 		}
@@ -375,11 +372,11 @@ public class StylerSheet
 
 		// Copies the label's alignment so only the offset and target change.
 		cuiStylerAnchorTo anchorBackground = new cuiStylerAnchorTo(anchorLabel);
-		if(horz == AlignmentHorizontal.Right)
+		if(horz == AlignmentHorizontal.RIGHT)
 		{
 			anchorBackground.RelativeOffset = new Vector2f(-1.05f,0f);
 		}
-		else if(horz == AlignmentHorizontal.Left)
+		else if(horz == AlignmentHorizontal.LEFT)
 		{
 			anchorBackground.RelativeOffset = new Vector2f(-1.08f,0f);
 		}
@@ -430,8 +427,8 @@ public static void applyMultipleChoiceLabelStyler(cuiWindow label,cuiWindow anch
 	if(anchorSource != null)
 	{
 		cuiStylerAnchor anchor = new cuiStylerAnchor();
-		anchor.Horizontal = AlignmentHorizontal.Right;
-		anchor.Vertical = AlignmentVertical.Middle;
+		anchor.Horizontal = AlignmentHorizontal.RIGHT;
+		anchor.Vertical = AlignmentVertical.MIDDLE;
 		anchor.RelativeOffset = new Vector2f(-1.01f,0f);
 		anchor.Target = label;
 		anchor.apply();

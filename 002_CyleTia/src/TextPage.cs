@@ -1,15 +1,10 @@
 using UnityEngine;
 
 using Castle;
-using Castle.cauAssets;
-using Castle.Collections;
-using Castle.Timeline;
 using Castle.Utilities;
 
 using CyleTia;
-using CyleTia.Player;
 using CyleTia.Widgets;
-using CyleTia.Input;
 
 /// <summary>
 /// Page showing a title and a text tray whose label text is loaded from dt text paths.

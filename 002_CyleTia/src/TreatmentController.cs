@@ -2,7 +2,6 @@ using UnityEngine;
 using Castle;
 using Castle.Units;
 using System;
-using CyleTia.UML;
 using CyleTia.Case;
 
 /// <summary>

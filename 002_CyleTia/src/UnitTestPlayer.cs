@@ -1,7 +1,6 @@
 using UnityEngine;
 using Castle;
 using Castle.Generics;
-using Castle.Defines;
 using Castle.Utilities;
 using CyleTia;
 using System.Collections.Generic;

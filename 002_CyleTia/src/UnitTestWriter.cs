@@ -7,9 +7,6 @@ using Castle.Utilities;
 using CyleTia;
 using CyleTia.Case;
 using CyleTia.Guide;
-using CyleTia.Glossary;
-using CyleTia.Page;
-using CyleTia.xPage;
 using CyleTia.Sim;
 
 public class UnitTestWriter : MonoBehaviour

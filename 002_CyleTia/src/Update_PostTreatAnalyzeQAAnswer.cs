@@ -5,7 +5,6 @@ using System.Xml;
 
 using Castle;
 using Castle.Utilities;
-using Castle.Timeline;
 
 using CyleTia;
 using CyleTia.Widgets;

@@ -7,8 +7,6 @@ using Castle;
 using Castle.Generics;
 using Castle.Utilities;
 using Castle.Serialization;
-using Castle.Data;
-using Castle.Translation;
 
 namespace CyleTia.Sim
 {

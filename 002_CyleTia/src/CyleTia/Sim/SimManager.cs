@@ -5,7 +5,6 @@ using System.Xml.Schema;
 using Castle;
 using Castle.Generics;
 using Castle.Utilities;
-using Castle.Xml;
 using System.Collections.Generic;
 
 namespace CyleTia.Sim

@@ -5,9 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Castle.Serialization;
 using Castle.Generics;
-using Castle.Defines;
 using Castle.Utilities;
-using Castle.cuiAnimatedTexturedWindow;
 using System.Xml.Serialization;
 
 using Castle;
@@ -1058,7 +1056,7 @@ namespace CyleTia.Sim {
 				if(animationController!=null){
 					return animationController.State;
 				}else{
-					return AnimationState.Stopped;
+					return AnimationState.STOPPED;
 				}
 			}
 		}

@@ -4,6 +4,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using Castle.Utilities;
+using Castle;
 using Castle.Serialization;
 using CyleTia.Sim;
 

@@ -1,11 +1,9 @@
 using UnityEngine;
 using System;
 using System.Xml.Serialization;
-using Cornfield.BlendAnimation;
 using Castle;
 using Castle.Layouts;
 using CyleTia.Sim;
-using CyleTia.Sim.Animation;
 
 namespace CyleTia.Sim
 {
