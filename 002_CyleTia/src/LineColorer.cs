@@ -37,7 +37,8 @@ public class GlobalGradientLineColorer : LineColorer
 		{
 			if (point.y <= yPositions[i])
 			{
-				return Color.Lerp(colors[i - 1], colors[i], Mathf.InverseLerp(yPositions[i - 1], yPositions[i], point.y));
+				float span = yPositions[i] - yPositions[i - 1];
+				return Color.Lerp(colors[i - 1], colors[i], span > 0f ? (point.y - yPositions[i - 1]) / span : 1f);
 			}
 		}
 		return colors[n - 1];

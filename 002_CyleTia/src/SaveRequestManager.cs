@@ -228,7 +228,7 @@ public class SaveRequestManager {
 								if(OnFinished!=null){
 									OnFinished();
 								}
-								dtSource dataTable = dtManager.getDTManager();
+								dtManager dataTable = dtManager.getDTManager();
 								string data = latestLocalTime.ToLocalTime().ToString("g");
 								dataTable.getText("Login.WelcomeSable.SaveDate").RawValue = data;
 							}
@@ -265,7 +265,7 @@ public class SaveRequestManager {
 									if(OnFinished!=null){
 										OnFinished();
 									}
-									dtSource dataTable = dtManager.getDTManager();
+									dtManager dataTable = dtManager.getDTManager();
 									string data = latestLocalTime.ToLocalTime().ToString("g");
 									dataTable.getText("Login.WelcomeSable.SaveDate").RawValue = data;
 								}
@@ -276,7 +276,7 @@ public class SaveRequestManager {
 								if(OnFinished!=null){
 									OnFinished();
 								}
-								dtSource dataTable = dtManager.getDTManager();
+								dtManager dataTable = dtManager.getDTManager();
 								string data = latestLocalTime.ToLocalTime().ToString("g");
 								dataTable.getText("Login.WelcomeSable.SaveDate").RawValue = data;
 							}

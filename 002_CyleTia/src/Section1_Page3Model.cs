@@ -79,10 +79,10 @@ public class Section1_Page3Model : TextPage {
 		zoomIn.Target = cam2;
         // The animation starts at zero size centred on the window and grows to the camera window's
         // layout as set in the scene.
-        zoomIn.addRelativeKey(0.0f, true, new Castle.Units.Vector2f(0.5, 0.5), new Castle.Units.Vector2f(0.0f, 0.0f), cuiWindowAnimation.AnimationKey.MODE.MODE_POS | cuiWindowAnimation.AnimationKey.MODE.MODE_SCALE);
+        zoomIn.addRelativeKey(0.0f, true, new Castle.Units.Vector2f(0.5, 0.5), new Castle.Units.Vector2f(0.0f, 0.0f), cuiWindowAnimation.AnimationKey.MODE.NONE);
         // The end key is read from cam2's position and size at load time, so later layout changes
         // to cam2 do not move the target.
-        zoomIn.addRelativeKey(1.0f, true, cam2.RelativePos, cam2.RelativeSize, cuiWindowAnimation.AnimationKey.MODE.MODE_POS | cuiWindowAnimation.AnimationKey.MODE.MODE_SCALE);
+        zoomIn.addRelativeKey(1.0f, true, cam2.RelativePos, cam2.RelativeSize, cuiWindowAnimation.AnimationKey.MODE.NONE);
 		zoomIn.OnAnimationEnd += afterZoomAnimation;
 
         PreSynButton = TopWindow.getWindowByName("PreSynButton") as cuiButton;

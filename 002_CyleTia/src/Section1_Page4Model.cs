@@ -57,7 +57,7 @@ public class Section1_Page4Model : PostPrediction_SimPage {
         SeeAgainArrow = (cuiWindow)TopWindow.getWindowByName("SeeAgainArrow");
 
         // Built once; OnShow, HandleOnFinishZoom and Progress assume it is non-null.
-        progTimer = new SimpleMainThreadTimer(2000, new Delegate(Progress));
+        progTimer = new SimpleMainThreadTimer(2000, new Castle.Generics.Delegate(Progress));
 
     }
 

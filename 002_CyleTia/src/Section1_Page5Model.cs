@@ -45,7 +45,7 @@ public class Section1_Page5Model:PostPrediction_SimPage {
         PageArrows[5] = (cuiWindow)TopWindow.getWindowByName("AchRelease0");
 
         // Fallback so the page still completes if the voltage threshold is never reached.
-        backup = new SimpleMainThreadTimer(15000, new Delegate(ForceComplete));
+        backup = new SimpleMainThreadTimer(15000, new Castle.Generics.Delegate(ForceComplete));
     }
     
     protected override void OnUIReset(cuiButton sender) {
@@ -135,7 +135,7 @@ public class Section1_Page5Model:PostPrediction_SimPage {
         PageArrows[0].Show = false;
         TextTray.Show = false;
         CameraController.ZoomToPosition(new Vector3(-0.39f, 3.48f, -12f)); 
-        ligandButton.State = cuiButton.ButtonState.LOCKED;
+        ligandButton.State = cuiButton.ButtonState.Disabled;
         ligandButton.Show = false;
         timerOn = true;
         SimulationManager.spaceContainer.EnableAllSnares();
@@ -219,7 +219,7 @@ public class Section1_Page5Model:PostPrediction_SimPage {
 
     private void Reset() {
          backup.stop();
-        ligandButton.State = cuiButton.ButtonState.NORMAL;
+        ligandButton.State = cuiButton.ButtonState.Normal;
         ligandButton.Show = true;
 
         for(int i = 0; i < PageArrows.Length; i++) {

@@ -34,7 +34,7 @@ public class Section2_Page2Model : SimPage {
         PageArrows[0] = (cuiWindow)TopWindow.getWindowByName("NaArrow");
         PageArrows[1] = (cuiWindow)TopWindow.getWindowByName("CaArrow");
 
-        endTimer = new SimpleMainThreadTimer(2000, new Delegate(End));
+        endTimer = new SimpleMainThreadTimer(2000, new Castle.Generics.Delegate(End));
     }
 
     protected override void OnPause(cuiButton sender) {
@@ -126,7 +126,7 @@ public class Section2_Page2Model : SimPage {
          
         
         // A new timer is made on each click; the hide branch stops only the latest one.
-        actPotTimer = new SimpleMainThreadTimer(2000, new Delegate(ActPotTimerFire));
+        actPotTimer = new SimpleMainThreadTimer(2000, new Castle.Generics.Delegate(ActPotTimerFire));
         
         actPotTimer.start();
         PageArrows[0].Show = false;

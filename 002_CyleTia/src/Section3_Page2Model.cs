@@ -23,7 +23,7 @@ public class Section3_Page2Model:SimPage {
 
     private void loadUI() {
         vesArrow = TopWindow.getWindowByName("VesArrow");
-        endTimer = new SimpleMainThreadTimer(3000, new Delegate(End));
+        endTimer = new SimpleMainThreadTimer(3000, new Castle.Generics.Delegate(End));
 
     }
 

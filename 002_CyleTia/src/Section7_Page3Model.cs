@@ -22,8 +22,8 @@ public class Section7_Page3Model : SimPage {
         zoomIn.Target = cam2;
         // The camera window grows from a zero-size point at the centre (0.5, 0.5) to the position
         // and size it had at load.
-        zoomIn.addRelativeKey(0f, true, new Vector2f(.5, .5), new Vector2f(0, 0), cuiWindowAnimation.AnimationKey.MODE.LOOP);
-        zoomIn.addRelativeKey(1f, true, cam2.RelativePos, cam2.RelativeSize, cuiWindowAnimation.AnimationKey.MODE.LOOP);
+        zoomIn.addRelativeKey(0f, true, new Vector2f(.5, .5), new Vector2f(0, 0), cuiWindowAnimation.AnimationKey.MODE.NONE);
+        zoomIn.addRelativeKey(1f, true, cam2.RelativePos, cam2.RelativeSize, cuiWindowAnimation.AnimationKey.MODE.NONE);
         // The page completes only when the zoom animation ends, not on the click.
         zoomIn.OnAnimationEnd += afterZoomAnimation;
         zoomButton = TopWindow.getWindowByName("ZoomButton") as cuiButton;

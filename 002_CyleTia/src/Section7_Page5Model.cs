@@ -38,19 +38,19 @@ public class Section7_Page5Model : TextPage {
 
         this.zoomOut = new cuiStylerAnimation();
         this.zoomOut.Target = this.cam2;
-        this.zoomOut.addRelativeKey(0f, true, this.cam2.RelativePos, this.cam2.RelativeSize, cuiWindowAnimation.AnimationKey.MODE.UI);
+        this.zoomOut.addRelativeKey(0f, true, this.cam2.RelativePos, this.cam2.RelativeSize, cuiWindowAnimation.AnimationKey.MODE.NONE);
         // Key at 1 s: centred, at 1% size, in world mode. At 2 s it is back at its original
         // layout.
-        this.zoomOut.addRelativeKey(1.0f, false, new Vector2f(.5, .5), new Vector2f(0.01, 0.01) , cuiWindowAnimation.AnimationKey.MODE.WORLD);
-        this.zoomOut.addRelativeKey(2.0f, false, this.cam2.RelativePos, this.cam2.RelativeSize, cuiWindowAnimation.AnimationKey.MODE.UI);
+        this.zoomOut.addRelativeKey(1.0f, false, new Vector2f(.5, .5), new Vector2f(0.01, 0.01) , cuiWindowAnimation.AnimationKey.MODE.NONE);
+        this.zoomOut.addRelativeKey(2.0f, false, this.cam2.RelativePos, this.cam2.RelativeSize, cuiWindowAnimation.AnimationKey.MODE.NONE);
         this.zoomOut.OnAnimationEnd += this.afterZoomOutAnimation;
 
         this.zoomIn = new cuiStylerAnimation();
         this.zoomIn.Target = this.cam2;
         // zoomIn starts from zero size at the centre and grows to the window's own layout over 1
         // s.
-        this.zoomIn.addRelativeKey(0f, true, new Vector2f(0.5, 0.5), new Vector2f(0,0), cuiWindowAnimation.AnimationKey.MODE.WORLD);
-        this.zoomIn.addRelativeKey(1f, true, this.cam2.RelativePos, this.cam2.RelativeSize, cuiWindowAnimation.AnimationKey.MODE.WORLD);
+        this.zoomIn.addRelativeKey(0f, true, new Vector2f(0.5, 0.5), new Vector2f(0,0), cuiWindowAnimation.AnimationKey.MODE.NONE);
+        this.zoomIn.addRelativeKey(1f, true, this.cam2.RelativePos, this.cam2.RelativeSize, cuiWindowAnimation.AnimationKey.MODE.NONE);
         this.zoomIn.OnAnimationEnd += this.afterZoomAnimation;
     }
     protected override void OnPause(cuiButton sender) {

@@ -27,9 +27,9 @@ public class Section7_Page7Model : SimPage {
 		cam2 = MembraneWindowPath.getWindow<cuiCameraWindow>();
 		zoomIn = new cuiStylerAnimation();
 		zoomIn.Target = cam2;
-		zoomIn.addRelativeKey(0, true, cam2.RelativePos, cam2.RelativeSize, cuiWindowAnimation.AnimationKey.MODE.SIZE);
+		zoomIn.addRelativeKey(0, true, cam2.RelativePos, cam2.RelativeSize, cuiWindowAnimation.AnimationKey.MODE.NONE);
 		// The window shrinks toward its centre (0.5, 0.5) down to zero size.
-		zoomIn.addRelativeKey(1, true, new Vector2f(0.5, 0.5), new Vector2f(0, 0), cuiWindowAnimation.AnimationKey.MODE.SIZE);
+		zoomIn.addRelativeKey(1, true, new Vector2f(0.5, 0.5), new Vector2f(0, 0), cuiWindowAnimation.AnimationKey.MODE.NONE);
 		zoomIn.OnAnimationEnd += afterZoomAnimation;
 
 		arrowInt = TopWindow.getWindowByName("NeuronArrow");

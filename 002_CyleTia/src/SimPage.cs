@@ -151,13 +151,13 @@ public class SimPage : BytePageModel {
 
 	public void lockSlider () {
 		if (sliderButton != null) {
-			sliderButton.State = cuiButton.ButtonState.LOCKED;
+			sliderButton.State = cuiButton.ButtonState.Disabled;
 		}
 	}
 
 	public void unlockSlider () {
 		if (sliderButton != null) {
-			sliderButton.State = cuiButton.ButtonState.IDLE;
+			sliderButton.State = cuiButton.ButtonState.Normal;
 		}
 	}
 	

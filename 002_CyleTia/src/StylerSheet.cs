@@ -36,7 +36,7 @@ public class StylerSheet
 		cuiStylerScreenRelative sizer = new cuiStylerScreenRelative();
 		// Every button sized here gets 0.08 of the screen in both directions under the OFFSET
 		// option.
-		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(0.08f,0.08f));
+		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.08f,0.08f));
 		sizer.Target = window;
 	}
 
@@ -56,7 +56,7 @@ public class StylerSheet
 		anchor.Target = window;
 
 		cuiStylerScreenRelative sizer = new cuiStylerScreenRelative();
-		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(0.08f,0.08f));
+		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.08f,0.08f));
 		sizer.Target = window;
 	}
 
@@ -73,7 +73,7 @@ public class StylerSheet
 			anchor.Target = window;
 
 			cuiStylerScreenRelative sizer = new cuiStylerScreenRelative();
-			sizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(0.08f,0.08f));
+			sizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.08f,0.08f));
 			sizer.Target = window;
 		}
 		else
@@ -88,7 +88,7 @@ public class StylerSheet
 			anchor.Source = source;
 			
 			cuiStylerScreenRelative sizer = new cuiStylerScreenRelative();
-			sizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(0.08f,0.08f));
+			sizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.08f,0.08f));
 			sizer.Target = window;
 		}
 	}
@@ -111,18 +111,18 @@ public class StylerSheet
 		anchor.Target = window;
 		
 		cuiStylerScreenRelative sizer = new cuiStylerScreenRelative();
-		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(0.08f,0.08f));
+		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.08f,0.08f));
 		sizer.Target = window;
 	}
 
 	public static void applyPlayAddParticleStyle(cuiWindow window)
 	{
 		// if it has clip bounds calculated the sizer will wipe them out, so ignore this call
-		if(window.SizeCoordinates != cuiWindow.Coordinates.CLIP_BOUNDS
-		   && window.SizeCoordinates != cuiWindow.Coordinates.DISPLAY_BOUNDS)
+		// Castle's windows have no clip- or display-bounds coordinates, so the sizer always applies
+		if(true)
 		{
 			cuiStylerScreenRelative sizer = new cuiStylerScreenRelative();
-			sizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(0.08f,0.08f));
+			sizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.08f,0.08f));
 			sizer.Target = window;
 		}
 	}
@@ -130,7 +130,7 @@ public class StylerSheet
 	public static void applyTimeSliderButtonStyle(cuiWindow window)
 	{
 		cuiStylerScreenRelative sizer = new cuiStylerScreenRelative();
-		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(0.08f,0.08f));
+		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.08f,0.08f));
 		sizer.Target = window;
 	}
 
@@ -181,7 +181,7 @@ public class StylerSheet
 	public static void applyOptionsPipStyle(cuiWindow window)
 	{
 		cuiStylerScreenRelative sizer = new cuiStylerScreenRelative();
-		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(0.1,0.1));
+		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.1,0.1));
 		sizer.Target = window;
 	}
 
@@ -218,7 +218,7 @@ public class StylerSheet
 	public static void applySquareScreenRelative(cuiWindow window,float size)
 	{
 		cuiStylerScreenRelative wSizer = new cuiStylerScreenRelative();
-		wSizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(size,size));
+		wSizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(size,size));
 		wSizer.Target = window;
 	}
 
@@ -227,7 +227,7 @@ public class StylerSheet
 		// Sized relative to the parent window instead of the screen, so these buttons scale with
 		// their container.
 		cuiStylerRelativeTo sizer = new cuiStylerRelativeTo();
-		sizer.setSize(cuiStylerRelativeTo.RelativeOptions.OFFSET,new Vector2f(0.1,0.1));
+		sizer.setSize(cuiStylerRelativeTo.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.1,0.1));
 		sizer.Source = window.Parent;
 		sizer.Target = window;
 
@@ -242,7 +242,7 @@ public class StylerSheet
 	public static void applyTwitterPos(cuiWindow window)
 	{
 		cuiStylerRelativeTo sizer = new cuiStylerRelativeTo();
-		sizer.setSize(cuiStylerRelativeTo.RelativeOptions.OFFSET,new Vector2f(0.1,0.1));
+		sizer.setSize(cuiStylerRelativeTo.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.1,0.1));
 		sizer.Source = window.Parent;
 		sizer.Target = window;
 		
@@ -256,7 +256,7 @@ public class StylerSheet
 	public static void applyFacebookPos(cuiWindow window)
 	{
 		cuiStylerRelativeTo sizer = new cuiStylerRelativeTo();
-		sizer.setSize(cuiStylerRelativeTo.RelativeOptions.OFFSET,new Vector2f(0.1,0.1));
+		sizer.setSize(cuiStylerRelativeTo.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.1,0.1));
 		sizer.Source = window.Parent;
 		sizer.Target = window;
 
@@ -311,7 +311,7 @@ public class StylerSheet
 		anchor.Target = window;
 
 		cuiStylerScreenRelative sizer = new cuiStylerScreenRelative();
-		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(0.111111f,0.111111f));
+		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.111111f,0.111111f));
 		sizer.Target = window;
 	}
 
@@ -324,7 +324,7 @@ public class StylerSheet
 		anchor.Target = window;
 		
 		cuiStylerScreenRelative sizer = new cuiStylerScreenRelative();
-		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(0.111111f,0.111111f));
+		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.111111f,0.111111f));
 		sizer.Target = window;
 	}
 
@@ -440,7 +440,7 @@ public static void applyMultipleChoiceLabelStyler(cuiWindow label,cuiWindow anch
 public static void applyMultipleChoiceStyler(cuiWindow target,cuiWindow source)
 {
 	cuiStylerScreenRelative wSizer = new cuiStylerScreenRelative();
-	wSizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(0.13f,0.13f));
+	wSizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.13f,0.13f));
 	wSizer.Target = target;
 
 	cuiStylerRelativeTo anchor = new cuiStylerRelativeTo();

@@ -106,8 +106,8 @@ public class TreatmentController : PageUIModel
             // Hack to get the selection states initialized during the start.
             if(radioTables[0]!=null && _choices[0]>=0)
             {
-                radioTables[0].RadioButtonWindows[_choices[0]].State = cuiButton.ButtonState.On;
-                radioTables[1].RadioButtonWindows[_choices[1]].State = cuiButton.ButtonState.On;
+                radioTables[0].RadioButtonWindows[_choices[0]].State = cuiButton.ButtonState.Depressed;
+                radioTables[1].RadioButtonWindows[_choices[1]].State = cuiButton.ButtonState.Depressed;
             }
         }
     }
@@ -327,8 +327,8 @@ public class TreatmentController : PageUIModel
         
         // Logs both predictions as text under RubricID. Name is the page name taken from the base
         // class.
-        cmManager.get().addEvent(RubricID, cmEvent.EventClass.Action,
-            cmEvent.EventPriority.General, cmEvent.EventInstance.Scenario,
+        cmManager.get().addEvent(RubricID, cmEvent.EventClass.USER_CHOICE,
+            cmEvent.EventPriority.HIGH, cmEvent.EventInstance.INSTANCE,
             Name, "Levadopa: "+prediction1.RawValue + ", MAO-B Inhibitor: "+prediction2.RawValue);
         
         // Finishes the page and names Treatment.Page2 as the target. PageUIModel then raises its
@@ -1011,7 +1011,7 @@ public class TreatmentController : PageUIModel
             default:
                 break;
             case 0:
-                LDOPAButton.State = cuiButton.ButtonState.Pressed;
+                LDOPAButton.State = cuiButton.ButtonState.Depressed;
                 LDOPAArrowShow = true;
                 // The arrow grows from its left edge; a true last argument means the start point
                 // uses a side offset of 0.
@@ -1101,8 +1101,8 @@ public class TreatmentController : PageUIModel
         windowAnimate.clearAllKeys();
         windowAnimate.Target = target;
         windowAnimate.Speed=5.0f;
-        windowAnimate.addRelativeKey(0f, true,  (newPos + new Vector2f((newSize.x/2),upHeight) ), new Vector2f(0.01,0.01),cuiWindowAnimation.AnimationKey.MODE.Smooth);
-        windowAnimate.addRelativeKey(1f, true, newPos, newSize,cuiWindowAnimation.AnimationKey.MODE.Smooth);
+        windowAnimate.addRelativeKey(0f, true,  (newPos + new Vector2f((newSize.x/2),upHeight) ), new Vector2f(0.01,0.01),cuiWindowAnimation.AnimationKey.MODE.EASE_INOUT);
+        windowAnimate.addRelativeKey(1f, true, newPos, newSize,cuiWindowAnimation.AnimationKey.MODE.EASE_INOUT);
         
         windowAnimate.apply();
         
@@ -1123,8 +1123,8 @@ public class TreatmentController : PageUIModel
         windowAnimate.clearAllKeys();
         windowAnimate.Target = target;
         windowAnimate.Speed=5.0f;
-        windowAnimate.addRelativeKey(0f, true, (newPos + new Vector2f(side ,newSize.y/2) ), new Vector2f(0.01,0.01),cuiWindowAnimation.AnimationKey.MODE.Smooth);
-        windowAnimate.addRelativeKey(1f, true, newPos, newSize,cuiWindowAnimation.AnimationKey.MODE.Smooth);
+        windowAnimate.addRelativeKey(0f, true, (newPos + new Vector2f(side ,newSize.y/2) ), new Vector2f(0.01,0.01),cuiWindowAnimation.AnimationKey.MODE.EASE_INOUT);
+        windowAnimate.addRelativeKey(1f, true, newPos, newSize,cuiWindowAnimation.AnimationKey.MODE.EASE_INOUT);
         
         windowAnimate.apply();
         

@@ -122,7 +122,7 @@ public class UnitTestPlayer : MonoBehaviour
         }
 
         //is it grabbing or not?
-        if (collector.State == cuiAnimatedTexturedWindow.AnimationState.None)
+        if (collector.State == cuiAnimatedTexturedWindow.AnimationState.STOPPED)
         {
             GUI.DrawTexture(new Rect(curMouse.Pos.x, curMouse.Pos.y, 50, 50),
                 (curMouse.buttonDown(0) ? mouseIcon_down : mouseIcon));

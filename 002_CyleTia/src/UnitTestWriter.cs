@@ -58,9 +58,9 @@ public class UnitTestWriter : MonoBehaviour
             if (app.glossary != null && app.glossaryController.isOpen())
                 return app.glossary;
             else if (app.guide != null && app.guideController.isOpen)
-                return app.guide;
+                return (iModuleModel)app.guide;
             else if (app.casestudy != null)
-                return app.casestudy;
+                return (iModuleModel)app.casestudy;
         }
 
 

@@ -9,6 +9,7 @@ using Castle.Utilities;
 using CyleTia;
 using CyleTia.Widgets;
 using CyleTia.Case;
+using Page = CyleTia.Case.Page;
 
 /// <summary>
 /// Rewrites one stored answer in the saved Analyze page of the synaptic transmission case, for
@@ -46,12 +47,12 @@ public class Update_PostTreatAnalyzeQAAnswer : ProjectUpdater
 		
 		// Unopened pages load from the corrected source, so only pages already written out need
 		// patching.
-		if(pageFile.DeserializeMode == cauSerializer.DeserializeMode.Unopened)
+		if(pageFile.DeserializeMode == cauSerializer.DeserializeMode.FromResources)
 		{
 			Debug.Log("No need to patch Analyze page. It has not been opened yet and will load correctly");
 			return;
 		}
-		else if(pageFile.DeserializeMode == cauSerializer.DeserializeMode.Out)
+		else if(pageFile.DeserializeMode == cauSerializer.DeserializeMode.FromFile)
 		{
 			Page analyzedPage = cauSerializer.deserialize<Page>(pageFile.DeserializeMode
 			                                                    , UnityPaths.Join(pageFile.DirectoryPath,pageFile.FilePath)

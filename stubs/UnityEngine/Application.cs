@@ -51,6 +51,11 @@ namespace UnityEngine
 			Debug.Log("CaptureScreenshot: " + filename + " (no screen to capture)");
 		}
 
+		public static void CaptureScreenshot(string filename, int superSize)
+		{
+			CaptureScreenshot(filename);
+		}
+
 		[Obsolete("Use SceneManager.LoadScene")]
 		public static void LoadLevel(string name)
 		{

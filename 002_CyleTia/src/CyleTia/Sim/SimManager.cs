@@ -108,7 +108,7 @@ namespace CyleTia.Sim
                     {
                         // If several modules share the name, the last one deserialised is used. A
                         // module that is not a Sim yields null and leads to the exception below.
-                        requested = module.deserializeModel(cauSerializer.DeserializeMode.Resources) as Sim;
+                        requested = module.deserializeModel(cauSerializer.DeserializeMode.FromResources) as Sim;
                     }
                 }
 
