@@ -214,13 +214,13 @@ namespace Castle
 			return windows;
 		}
 
-		private cuiWindow background;
+		private cuiGraphicControl background;
 
 		/// <summary>
 		/// A child drawn first, under the other children and not offset with them; setting a new
 		/// one destroys the old one.
 		/// </summary>
-		public cuiWindow Background
+		public cuiGraphicControl Background
 		{
 			get { return background; }
 			set
