@@ -3,13 +3,9 @@ using System;
 using System.Collections.Generic;
 using Castle.Layouts;
 using Castle.Generics;
-using Castle.Utilities.casSound;
 using CyleTia;
 using CyleTia.Actions;
-using CyleTia.Audio;
 using CyleTia.Case;
-using CyleTia.Page;
-using CyleTia.Glossary;
 using CyleTia.Guide;
 using CyleTia.References;
 using CyleTia.Sim;
@@ -103,7 +99,7 @@ public class DebugMemoryUsage : MonoBehaviour {
                     if (!theCase.iPages[pageIndex].IsLoaded)
                     {
                         AddToLog("Opening Case Page: " + page.Name + ", UID=" + page.UID);
-                        page.DestroyPreference = PageLayoutDestroy.Never_Destroy;
+                        page.DestroyPreference = CyleTia.Page.PageLayoutDestroy.Never_Destroy;
                         page.end();
                         theCase.tryGetNextPage(page, out page);
                         page.start(cyviNia.casestudyController.CaseView.ContentArea);

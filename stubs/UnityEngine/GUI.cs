@@ -475,6 +475,23 @@ namespace UnityEngine
 			cursorIndex = text.Length;
 			selectIndex = cursorIndex;
 		}
+
+		public void MoveTextStart()
+		{
+			cursorIndex = 0;
+			selectIndex = 0;
+		}
+
+		public void SelectAll()
+		{
+			selectIndex = 0;
+			cursorIndex = text.Length;
+		}
+
+		public void SelectNone()
+		{
+			selectIndex = cursorIndex;
+		}
 	}
 
 	public static class GUIUtility

@@ -1,7 +1,6 @@
 using UnityEngine;
-using Castle.Defines;
-using Castle.Utilities.casSound;
 using CyleTia;
+using Castle.Utilities;
 
 namespace CyleTia
 {

@@ -1,10 +1,5 @@
 using System;
 using Castle;
-using Castle.Generics;
-using Castle.Defines;
-using Castle.Layouts;
-using Castle.Layouts.UGUI;
-using Castle.Utilities;
 
 namespace CyleTia
 {

@@ -1,7 +1,5 @@
 using Castle;
 using Castle.Generics;
-using Castle.Serialization;
-using CyleTia.Widgets;
 using System.Xml.Serialization;
 using System;
 
@@ -13,6 +11,9 @@ namespace CyleTia
 		public ObjectPath PagePath = new ObjectPath("case://next");
 		protected bool highlight = false;
 		protected bool showInProgressBar = true;
+
+		public bool ShowPopupAlert = false;
+		public string PopupAlertMessage = "Click to continue.";
 
 		public ProgressBarMessage()
 		{

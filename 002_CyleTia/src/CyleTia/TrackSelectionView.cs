@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Castle;
-using Castle.Attributes.Reflection;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Units;
-using DevTools;
 
 namespace CyleTia {
 	public class TrackSelectionView 
@@ -104,7 +102,9 @@ namespace CyleTia {
 				this.backButton.Show = false;
 
 			//hotkey inputs
-				this.topWindow.OnKeyEvent					+= this.onKeyStroke;
+				// Key strokes come from the window manager, which sees them all; the handler checks
+				// that the view is shown.
+				cuiWindowManager_Unity.get().OnKeyEvent += this.onKeyStroke;
 
 
 			//Module Button Template
@@ -184,22 +184,22 @@ namespace CyleTia {
 				if (TopWindow.Show)
 				{
 					// Submit -- selected class
-					if (ev.isKey(Keycode.Return, cuiKeyEvent.KeyState.PRESSED))
+					if (ev.isKey(Keycode.ENTER, cuiKeyEvent.KeyState.PRESS))
 					{
 						this.send_OnSubmit();
 					}
 
-					else if (ev.isKey(Keycode.Alpha8, cuiKeyEvent.KeyState.PRESSED))
+					else if (ev.isKey(Keycode.Alpha8, cuiKeyEvent.KeyState.PRESS))
 					{
 						this.send_OnBack();
 					}
-					else if (ev.isKey(Keycode.Alpha1, cuiKeyEvent.KeyState.PRESSED))
+					else if (ev.isKey(Keycode.Alpha1, cuiKeyEvent.KeyState.PRESS))
 					{
 						this.send_OnBack();
 					}
 
 					// Move left
-					else if (ev.isKey(Keycode.LeftArrow, cuiKeyEvent.KeyState.PRESSED))
+					else if (ev.isKey(Keycode.LEFT, cuiKeyEvent.KeyState.PRESS))
 					{
 						var i = moduleButtons.Count - 1;
 						
@@ -216,7 +216,7 @@ namespace CyleTia {
 					}
 
 					// Move right
-					else if (ev.isKey(Keycode.RightArrow, cuiKeyEvent.KeyState.PRESSED))
+					else if (ev.isKey(Keycode.RIGHT, cuiKeyEvent.KeyState.PRESS))
 					{
 						var i = 0;
 						

@@ -1,13 +1,10 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Castle;
-using Castle.Generics;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Units;
 using CyleTia.Configuration;
 using System.Linq;
-using DG.Tweening;
-using Gingerbread.Author;
 
 namespace CyleTia.Guide
 {
@@ -47,7 +44,9 @@ namespace CyleTia.Guide
 			
 			// Trigger keys are handled on the top window so paging works without pointer focus on
 			// the buttons.
-			topWindow.OnKeyEvent += onKeyStroke;
+			// Key strokes come from the window manager, which sees them all; the handler checks
+			// that the view is shown.
+			cuiWindowManager_Unity.get().OnKeyEvent += onKeyStroke;
 			
 			if (nextButton != null) {
 				nextButton.onClickDelegate += nextButton_OnRelease;
@@ -104,6 +103,7 @@ namespace CyleTia.Guide
 		/// progressBar while it is still null.
 		/// </summary>
 		public virtual void Dispose() {
+			if (cuiWindowManager_Unity.get() != null) cuiWindowManager_Unity.get().OnKeyEvent -= onKeyStroke;
 			this.TopWindow.destroy();
 			progressBar.Dispose();
 		}
@@ -169,14 +169,14 @@ namespace CyleTia.Guide
 			// ignored. A hidden next or previous button also blocks its trigger, so
 			// DisableNextButton and DisablePrevButton cover both input paths.
 			if (TopWindow.Show && !ev.Used) {
-				if (ev.isKey(Keycode.XBOX_RIGHT_TRIGGER, cuiKeyEvent.KeyState.RELEASE)) {
+				if (ev.isKey(Keycode.RIGHT, cuiKeyEvent.KeyState.RELEASE)) {
 					
 					if (nextButton.Show) {
 						
 						send_RequestNext();
 					}
 				}
-				else if (ev.isKey(Keycode.XBOX_LEFT_TRIGGER, cuiKeyEvent.KeyState.RELEASE)) {
+				else if (ev.isKey(Keycode.LEFT, cuiKeyEvent.KeyState.RELEASE)) {
 					
 					if (prevButton.Show) {
 						
@@ -389,12 +389,12 @@ namespace CyleTia.Guide
 				
 				if (disableNextButton) {
 					
-					nextButton.State = cuiButton.ButtonState.DISABLED;
+					nextButton.State = cuiButton.ButtonState.Disabled;
 					nextButton.Show = false;
 				}
 				else {
 					
-					nextButton.State = cuiButton.ButtonState.UP;
+					nextButton.State = cuiButton.ButtonState.Normal;
 					nextButton.Show = true;
 				}
 			} 
@@ -409,12 +409,12 @@ namespace CyleTia.Guide
 				
 				if (disablePrevButton) {
 					
-					prevButton.State = cuiButton.ButtonState.DISABLED;
+					prevButton.State = cuiButton.ButtonState.Disabled;
 					prevButton.Show = false;
 				}
 				else {
 					
-					prevButton.State = cuiButton.ButtonState.UP;
+					prevButton.State = cuiButton.ButtonState.Normal;
 					prevButton.Show = true;
 				}
 			} 
@@ -429,13 +429,13 @@ namespace CyleTia.Guide
 
 				if (returnToCaseButton != null) {
 					if (disableReturnToCase == true) {
-						returnToCaseButton.State = cuiButton.ButtonState.DISABLED;
+						returnToCaseButton.State = cuiButton.ButtonState.Disabled;
 						var label = returnToCaseButton.getWindowByType<cuiLabel>();
 						if (label != null) {
 							label.Font = dtManager.getDTManager().getFont("ProgressBar.SectionTitle.Disabled");
 						}
-					} else if (returnToCaseButton.State == cuiButton.ButtonState.DISABLED) {
-						returnToCaseButton.State = cuiButton.ButtonState.UP;
+					} else if (returnToCaseButton.State == cuiButton.ButtonState.Disabled) {
+						returnToCaseButton.State = cuiButton.ButtonState.Normal;
 						var label = returnToCaseButton.getWindowByType<cuiLabel>();
 						if (label != null) {
 							label.Font = dtManager.getDTManager().getFont("ProgressBar.SectionTitle");
