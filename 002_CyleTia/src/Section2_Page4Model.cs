@@ -1,10 +1,8 @@
 using UnityEngine;
-using Castle.Asset;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Generics;
 using Castle.Utilities;
 using Castle;
-using DG.Tweening;
 /// <summary>
 /// Page that is complete on show and keeps depolarising membranes[0] while visible.
 /// </summary>

@@ -1,10 +1,8 @@
 using System;
 using UnityEngine;
-using Castle.Asset;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Generics;
 using Castle.Utilities;
-using DG.Tweening;
 
 using Castle;
 /// <summary>
@@ -25,7 +23,7 @@ public class Section3_Page2Model:SimPage {
 
     private void loadUI() {
         vesArrow = TopWindow.getWindowByName("VesArrow");
-        endTimer = new SimpleMainThreadTimer(3000, new Delegate(End));
+        endTimer = new SimpleMainThreadTimer(3000, new Castle.Generics.Delegate(End));
 
     }
 

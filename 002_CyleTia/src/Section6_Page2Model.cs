@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using DG.Tweening;
 using Castle;
 using Castle.Units;
 using Castle.Generics;
-using Castle.Defines;
 using Castle.Utilities;
 
 /// <summary>

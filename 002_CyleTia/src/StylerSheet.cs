@@ -1,12 +1,9 @@
 using UnityEngine;
 
 using Castle;
-using Castle.cauAssets;
 using Castle.Utilities;
 using Castle.Units;
-using Castle.Defines;
-using Castle.Graphics;
-using Castle.Collections;
+using static Castle.Defines;
 
 /// <summary>
 /// Static helpers that attach anchor and size stylers to windows; a styler takes effect once its
@@ -24,8 +21,8 @@ public class StylerSheet
 		if(mainMenuStyler == null)
 		{
 			mainMenuStyler = new cuiStylerAnchor();
-			mainMenuStyler.Horizontal = AlignmentHorizontal.Right;
-			mainMenuStyler.Vertical = AlignmentVertical.Top;
+			mainMenuStyler.Horizontal = AlignmentHorizontal.RIGHT;
+			mainMenuStyler.Vertical = AlignmentVertical.TOP;
 			// The parent's y position is used as the horizontal offset, so a later window with a
 			// different parent still gets the first parent's value.
 			mainMenuStyler.Offset = new Vector2i(window.Parent.Pos.y, 0);
@@ -39,7 +36,7 @@ public class StylerSheet
 		cuiStylerScreenRelative sizer = new cuiStylerScreenRelative();
 		// Every button sized here gets 0.08 of the screen in both directions under the OFFSET
 		// option.
-		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(0.08f,0.08f));
+		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.08f,0.08f));
 		sizer.Target = window;
 	}
 
@@ -50,8 +47,8 @@ public class StylerSheet
 		if(playPauseStyler == null)
 		{
 			playPauseStyler = new cuiStylerAnchor();
-			playPauseStyler.Horizontal = AlignmentHorizontal.Right;
-			playPauseStyler.Vertical = AlignmentVertical.Top;
+			playPauseStyler.Horizontal = AlignmentHorizontal.RIGHT;
+			playPauseStyler.Vertical = AlignmentVertical.TOP;
 			playPauseStyler.RelativeOffset = new Vector2f(0.1,0.1);
 		}
 
@@ -59,7 +56,7 @@ public class StylerSheet
 		anchor.Target = window;
 
 		cuiStylerScreenRelative sizer = new cuiStylerScreenRelative();
-		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(0.08f,0.08f));
+		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.08f,0.08f));
 		sizer.Target = window;
 	}
 
@@ -70,20 +67,20 @@ public class StylerSheet
 		if(source == null)
 		{
 			cuiStylerAnchor anchor = new cuiStylerAnchor();
-			anchor.Horizontal = AlignmentHorizontal.Right;
-			anchor.Vertical = AlignmentVertical.Top;
+			anchor.Horizontal = AlignmentHorizontal.RIGHT;
+			anchor.Vertical = AlignmentVertical.TOP;
 			anchor.RelativeOffset = new Vector2f(1.1f,0.1);
 			anchor.Target = window;
 
 			cuiStylerScreenRelative sizer = new cuiStylerScreenRelative();
-			sizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(0.08f,0.08f));
+			sizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.08f,0.08f));
 			sizer.Target = window;
 		}
 		else
 		{
 			cuiStylerAnchorTo anchor = new cuiStylerAnchorTo();
-			anchor.Horizontal = AlignmentHorizontal.Left;
-			anchor.Vertical = AlignmentVertical.Top;
+			anchor.Horizontal = AlignmentHorizontal.LEFT;
+			anchor.Vertical = AlignmentVertical.TOP;
 			// A relative offset of -1.1 places the label one full width plus a tenth to the left
 			// of the source.
 			anchor.RelativeOffset = new Vector2f(-1.1f,0);
@@ -91,7 +88,7 @@ public class StylerSheet
 			anchor.Source = source;
 			
 			cuiStylerScreenRelative sizer = new cuiStylerScreenRelative();
-			sizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(0.08f,0.08f));
+			sizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.08f,0.08f));
 			sizer.Target = window;
 		}
 	}
@@ -103,8 +100,8 @@ public class StylerSheet
 		if(playResetStyler == null)
 		{
 			playResetStyler = new cuiStylerAnchor();
-			playResetStyler.Horizontal = AlignmentHorizontal.Right;
-			playResetStyler.Vertical = AlignmentVertical.Top;
+			playResetStyler.Horizontal = AlignmentHorizontal.RIGHT;
+			playResetStyler.Vertical = AlignmentVertical.TOP;
 			// A relative offset of 2.3 puts the reset button past the play and label buttons in
 			// the same top right row.
 			playResetStyler.RelativeOffset = new Vector2f(2.3,0.1);
@@ -114,18 +111,18 @@ public class StylerSheet
 		anchor.Target = window;
 		
 		cuiStylerScreenRelative sizer = new cuiStylerScreenRelative();
-		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(0.08f,0.08f));
+		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.08f,0.08f));
 		sizer.Target = window;
 	}
 
 	public static void applyPlayAddParticleStyle(cuiWindow window)
 	{
 		// if it has clip bounds calculated the sizer will wipe them out, so ignore this call
-		if(window.SizeCoordinates != cuiWindow.Coordinates.CLIP_BOUNDS
-		   && window.SizeCoordinates != cuiWindow.Coordinates.DISPLAY_BOUNDS)
+		// Castle's windows have no clip- or display-bounds coordinates, so the sizer always applies
+		if(true)
 		{
 			cuiStylerScreenRelative sizer = new cuiStylerScreenRelative();
-			sizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(0.08f,0.08f));
+			sizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.08f,0.08f));
 			sizer.Target = window;
 		}
 	}
@@ -133,7 +130,7 @@ public class StylerSheet
 	public static void applyTimeSliderButtonStyle(cuiWindow window)
 	{
 		cuiStylerScreenRelative sizer = new cuiStylerScreenRelative();
-		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(0.08f,0.08f));
+		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.08f,0.08f));
 		sizer.Target = window;
 	}
 
@@ -154,8 +151,8 @@ public class StylerSheet
 		if(optionsRowStyler == null)
 		{
 			optionsRowStyler = new cuiStylerAnchor();
-			optionsRowStyler.Horizontal = AlignmentHorizontal.Right;
-			optionsRowStyler.Vertical = AlignmentVertical.Middle;
+			optionsRowStyler.Horizontal = AlignmentHorizontal.RIGHT;
+			optionsRowStyler.Vertical = AlignmentVertical.MIDDLE;
 			optionsRowStyler.RelativeOffset = new Vector2f(horizontalOffset,0);
 		}
 
@@ -169,8 +166,8 @@ public class StylerSheet
 		if(optionsContainerStyler == null)
 		{
 			optionsContainerStyler = new cuiStylerAnchor();
-			optionsContainerStyler.Horizontal = AlignmentHorizontal.Center;
-			optionsContainerStyler.Vertical = AlignmentVertical.Middle;
+			optionsContainerStyler.Horizontal = AlignmentHorizontal.CENTER;
+			optionsContainerStyler.Vertical = AlignmentVertical.MIDDLE;
 			optionsContainerStyler.RelativeOffset = new Vector2f(0.3f,0f);
 			// This Target is replaced on each copy below, so only the copied anchor decides
 			// placement.
@@ -184,7 +181,7 @@ public class StylerSheet
 	public static void applyOptionsPipStyle(cuiWindow window)
 	{
 		cuiStylerScreenRelative sizer = new cuiStylerScreenRelative();
-		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(0.1,0.1));
+		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.1,0.1));
 		sizer.Target = window;
 	}
 
@@ -221,7 +218,7 @@ public class StylerSheet
 	public static void applySquareScreenRelative(cuiWindow window,float size)
 	{
 		cuiStylerScreenRelative wSizer = new cuiStylerScreenRelative();
-		wSizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(size,size));
+		wSizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(size,size));
 		wSizer.Target = window;
 	}
 
@@ -230,13 +227,13 @@ public class StylerSheet
 		// Sized relative to the parent window instead of the screen, so these buttons scale with
 		// their container.
 		cuiStylerRelativeTo sizer = new cuiStylerRelativeTo();
-		sizer.setSize(cuiStylerRelativeTo.RelativeOptions.OFFSET,new Vector2f(0.1,0.1));
+		sizer.setSize(cuiStylerRelativeTo.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.1,0.1));
 		sizer.Source = window.Parent;
 		sizer.Target = window;
 
 		cuiStylerAnchor anchor = new cuiStylerAnchor();
-		anchor.Horizontal = AlignmentHorizontal.Right;
-		anchor.Vertical = AlignmentVertical.Bottom;
+		anchor.Horizontal = AlignmentHorizontal.RIGHT;
+		anchor.Vertical = AlignmentVertical.BOTTOM;
 		// The three web buttons share a row below the parent at x offsets 0.1, 1.2 and 2.3.
 		anchor.RelativeOffset = new Vector2f(2.3,-0.5);
 		anchor.Target = window;
@@ -245,13 +242,13 @@ public class StylerSheet
 	public static void applyTwitterPos(cuiWindow window)
 	{
 		cuiStylerRelativeTo sizer = new cuiStylerRelativeTo();
-		sizer.setSize(cuiStylerRelativeTo.RelativeOptions.OFFSET,new Vector2f(0.1,0.1));
+		sizer.setSize(cuiStylerRelativeTo.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.1,0.1));
 		sizer.Source = window.Parent;
 		sizer.Target = window;
 		
 		cuiStylerAnchor anchor = new cuiStylerAnchor();
-		anchor.Horizontal = AlignmentHorizontal.Right;
-		anchor.Vertical = AlignmentVertical.Bottom;
+		anchor.Horizontal = AlignmentHorizontal.RIGHT;
+		anchor.Vertical = AlignmentVertical.BOTTOM;
 		anchor.RelativeOffset = new Vector2f(0.1,-0.5);
 		anchor.Target = window;
 	}
@@ -259,13 +256,13 @@ public class StylerSheet
 	public static void applyFacebookPos(cuiWindow window)
 	{
 		cuiStylerRelativeTo sizer = new cuiStylerRelativeTo();
-		sizer.setSize(cuiStylerRelativeTo.RelativeOptions.OFFSET,new Vector2f(0.1,0.1));
+		sizer.setSize(cuiStylerRelativeTo.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.1,0.1));
 		sizer.Source = window.Parent;
 		sizer.Target = window;
 
 		cuiStylerAnchor anchor = new cuiStylerAnchor();
-		anchor.Horizontal = AlignmentHorizontal.Right;
-		anchor.Vertical = AlignmentVertical.Bottom;
+		anchor.Horizontal = AlignmentHorizontal.RIGHT;
+		anchor.Vertical = AlignmentVertical.BOTTOM;
 		anchor.RelativeOffset = new Vector2f(1.2,-0.5);
 		anchor.Target = window;
 	}
@@ -308,26 +305,26 @@ public class StylerSheet
 	public static void applyIS3DStyler(cuiWindow window)
 	{
 		cuiStylerAnchor anchor = new cuiStylerAnchor();
-		anchor.Horizontal = AlignmentHorizontal.Right;
-		anchor.Vertical = AlignmentVertical.Top;
+		anchor.Horizontal = AlignmentHorizontal.RIGHT;
+		anchor.Vertical = AlignmentVertical.TOP;
 		anchor.RelativeOffset = new Vector2f(0.1,0.1);
 		anchor.Target = window;
 
 		cuiStylerScreenRelative sizer = new cuiStylerScreenRelative();
-		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(0.111111f,0.111111f));
+		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.111111f,0.111111f));
 		sizer.Target = window;
 	}
 
 	public static void applyExitStyler(cuiWindow window)
 	{
 		cuiStylerAnchor anchor = new cuiStylerAnchor();
-		anchor.Horizontal = AlignmentHorizontal.Left;
-		anchor.Vertical = AlignmentVertical.Top;
+		anchor.Horizontal = AlignmentHorizontal.LEFT;
+		anchor.Vertical = AlignmentVertical.TOP;
 		anchor.RelativeOffset = new Vector2f(0.1,0.1);
 		anchor.Target = window;
 		
 		cuiStylerScreenRelative sizer = new cuiStylerScreenRelative();
-		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(0.111111f,0.111111f));
+		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.111111f,0.111111f));
 		sizer.Target = window;
 	}
 
@@ -347,8 +344,8 @@ public class StylerSheet
 	}
 
 	public static void applyCommentArrowStyler(cuiWindow label,cuiWindow background, cuiWindow anchorSource = null
-	                                           ,AlignmentHorizontal horz = AlignmentHorizontal.Center
-	                                           ,AlignmentVertical vert = AlignmentVertical.Middle)
+	                                           ,AlignmentHorizontal horz = AlignmentHorizontal.CENTER
+	                                           ,AlignmentVertical vert = AlignmentVertical.MIDDLE)
 	{
 
 	// align to source
@@ -360,13 +357,13 @@ public class StylerSheet
 		cuiStylerAnchorTo anchorLabel = new cuiStylerAnchorTo();
 		anchorLabel.Horizontal = horz;
 		anchorLabel.Vertical = vert;
-		if(horz == AlignmentHorizontal.Right)
+		if(horz == AlignmentHorizontal.RIGHT)
 		{
 			// Left and right both give the label -1.08; only the background differs, -1.05 on the
 			// right.
 			anchorLabel.RelativeOffset = new Vector2f(-1.08f,0f);
 		}
-		else if(horz == AlignmentHorizontal.Left)
+		else if(horz == AlignmentHorizontal.LEFT)
 		{
 			anchorLabel.RelativeOffset = new Vector2f(-1.08f,0f);
 		}
@@ -375,11 +372,11 @@ public class StylerSheet
 
 		// Copies the label's alignment so only the offset and target change.
 		cuiStylerAnchorTo anchorBackground = new cuiStylerAnchorTo(anchorLabel);
-		if(horz == AlignmentHorizontal.Right)
+		if(horz == AlignmentHorizontal.RIGHT)
 		{
 			anchorBackground.RelativeOffset = new Vector2f(-1.05f,0f);
 		}
-		else if(horz == AlignmentHorizontal.Left)
+		else if(horz == AlignmentHorizontal.LEFT)
 		{
 			anchorBackground.RelativeOffset = new Vector2f(-1.08f,0f);
 		}
@@ -430,8 +427,8 @@ public static void applyMultipleChoiceLabelStyler(cuiWindow label,cuiWindow anch
 	if(anchorSource != null)
 	{
 		cuiStylerAnchor anchor = new cuiStylerAnchor();
-		anchor.Horizontal = AlignmentHorizontal.Right;
-		anchor.Vertical = AlignmentVertical.Middle;
+		anchor.Horizontal = AlignmentHorizontal.RIGHT;
+		anchor.Vertical = AlignmentVertical.MIDDLE;
 		anchor.RelativeOffset = new Vector2f(-1.01f,0f);
 		anchor.Target = label;
 		anchor.apply();
@@ -443,7 +440,7 @@ public static void applyMultipleChoiceLabelStyler(cuiWindow label,cuiWindow anch
 public static void applyMultipleChoiceStyler(cuiWindow target,cuiWindow source)
 {
 	cuiStylerScreenRelative wSizer = new cuiStylerScreenRelative();
-	wSizer.setSize(cuiStylerScreenRelative.RelativeOptions.OFFSET,new Vector2f(0.13f,0.13f));
+	wSizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.13f,0.13f));
 	wSizer.Target = target;
 
 	cuiStylerRelativeTo anchor = new cuiStylerRelativeTo();
