@@ -159,5 +159,30 @@ namespace Tests
 			Assert.Equal(new Vector2i(0, 100), list.ScrollPos);
 			Assert.Equal(new Vector2i(400, 0), item.ScreenPos);
 		}
+
+		[Fact]
+		public void SnappableWindowFollowsTheMouseAndSnapsOrGoesBack()
+		{
+			cuiWindow movers = openLayout("Movers.xml");
+			cuiSnappableDraggableWindow tile = (cuiSnappableDraggableWindow)movers.getWindowByPath("Tile");
+			cuiWindow slot = movers.getWindowByPath("Slot");
+			tile.snapWindows.Add(slot);
+			List<cuiWindow> snaps = new List<cuiWindow>();
+			tile.OnWindowSnap += (sender, to) => snaps.Add(to);
+
+			mouseAt(130, 430);
+			EngineHost.SetMouseButton(0, true);
+			EngineHost.Step();
+			mouseAt(400, 300);
+			Assert.Equal(new Vector2i(370, 270), tile.ScreenPos);
+			mouseAt(620, 420);
+			EngineHost.SetMouseButton(0, false);
+			EngineHost.Step();
+			Assert.Equal(new Vector2i(610, 410), tile.ScreenPos);
+
+			drag(640, 440, 300, 100);
+			Assert.Equal(new Vector2i(100, 400), tile.ScreenPos);
+			Assert.Equal(new[] { slot, null }, snaps);
+		}
 	}
 }
