@@ -184,5 +184,56 @@ namespace Tests
 			Assert.Equal(new Vector2i(100, 400), tile.ScreenPos);
 			Assert.Equal(new[] { slot, null }, snaps);
 		}
+
+		static string writeLayout(cuiWindow top, string file)
+		{
+			cuiLayoutWriter_XML writer = new cuiLayoutWriter_XML();
+			writer.write(top.getWindowData());
+			writer.saveToPath(file);
+			return File.ReadAllText(file);
+		}
+
+		static void assertSameTree(cuiWindow expected, cuiWindow actual)
+		{
+			Assert.Equal(expected.Name, actual.Name);
+			Assert.Equal(expected.GetType(), actual.GetType());
+			Assert.Equal(expected.ScreenPos, actual.ScreenPos);
+			Assert.Equal(expected.Size, actual.Size);
+			Assert.Equal(expected.stylers.Count, actual.stylers.Count);
+			Assert.Equal(expected.SubWindows.Count, actual.SubWindows.Count);
+			for (int i = 0; i < expected.SubWindows.Count; ++i)
+			{
+				assertSameTree(expected.SubWindows[i], actual.SubWindows[i]);
+			}
+		}
+
+		void assertRoundTrip(string layout)
+		{
+			cuiWindow first = openLayout(layout);
+			string file = Path.Combine(Application.persistentDataPath, "Written" + layout);
+			string written = writeLayout(first, file);
+			manager.removeTopWindow(first);
+
+			cuiLayoutReader_XML reader = new cuiLayoutReader_XML();
+			reader.loadFromPath(file);
+			cuiWindow again = reader.getTopWindow();
+			manager.addTopWindow(again);
+			EngineHost.Step(2);
+
+			assertSameTree(first, again);
+			Assert.Equal(written, writeLayout(again, file));
+		}
+
+		[Fact]
+		public void WindowTreeWrittenToLayoutXmlReadsBackTheSame()
+		{
+			assertRoundTrip("Screen.xml");
+		}
+
+		[Fact]
+		public void RadioControlsWriteBackUnderTheTypeNamesLayoutsUse()
+		{
+			assertRoundTrip("Radio.xml");
+		}
 	}
 }

@@ -56,6 +56,13 @@ public class cuiButton_Unity3D : cuiButton_Unity, cuiAnchoredTextWindow {
 
     protected override void drawThis() {
     }
+
+    /**
+     * Retrieve the unity type associated with this window: the type layouts name.
+     */
+    public override System.Type getUnityType() {
+        return typeof(cuiButton);
+    }
     
     public cuiAnchoredWindow Parent {
         get {

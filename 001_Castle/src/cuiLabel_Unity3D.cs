@@ -71,6 +71,13 @@ namespace Castle {
             // anchor will draw
         }
 
+        /**
+         * Retrieve the unity type associated with this window: the type layouts name.
+         */
+        public override System.Type getUnityType() {
+            return typeof(cuiLabel);
+        }
+
         protected override void drawBorder() {
             base.drawBorder();
         }

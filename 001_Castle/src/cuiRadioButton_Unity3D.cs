@@ -49,6 +49,14 @@ namespace Castle
         }
 
         /// <summary>
+        /// The type layouts name.
+        /// </summary>
+        public override System.Type getUnityType()
+        {
+            return typeof(cuiRadioButton);
+        }
+
+        /// <summary>
         /// A get accesor on the parent casted to Window.
         /// </summary>
         public cuiAnchoredWindow Parent { get { return (parent is cuiAnchoredWindow) ? (cuiAnchoredWindow)parent : null; } }
