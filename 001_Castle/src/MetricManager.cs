@@ -484,7 +484,7 @@ public class MetricManager : cmWriter
         {
             if (allMetrics[i].assignmentAttemptID == ID)
             {
-                allMetrics[i].events.Add(new KeyValuePair<cmEvent, bool>(newEvent, status));
+                allMetrics[i].events.Add(new MetricWriter.savedEvent(newEvent, status));
             }
         }
     }
@@ -501,7 +501,7 @@ public class MetricManager : cmWriter
                     {
                         // The stored event is replaced whole, so the new event's fields overwrite
                         // the old ones, not only the sent flag.
-                        allMetrics[i].events[j] = new KeyValuePair<cmEvent, bool>(changedEvent, changedStatus);
+                        allMetrics[i].events[j] = new MetricWriter.savedEvent(changedEvent, changedStatus);
                     }
                 }
             }
@@ -556,7 +556,7 @@ public class MetricManager : cmWriter
             {
                 for (int j = 0; j < allMetrics[i].events.Count; j++)
                 {
-                    KeyValuePair<cmEvent, bool> metric = allMetrics[i].events[j];
+                    MetricWriter.savedEvent metric = allMetrics[i].events[j];
                     if (!metric.Value)
                     {
                         failedPackets.Add(allMetrics[i].events[j].Key);
@@ -579,7 +579,7 @@ public class MetricManager : cmWriter
             {
                 for (int j=0; j<allMetrics[i].events.Count; j++)
                 {
-                    KeyValuePair<cmEvent, bool> found = allMetrics[i].events[j];
+                    MetricWriter.savedEvent found = allMetrics[i].events[j];
                     if (found.Key.eID == metricID)
                     {
                         return allMetrics[i].events[j].Key;

@@ -73,7 +73,7 @@ namespace Castle
                     events = new List<cmEvent>();
                     for (int j = 0; j < this.deserializedPackets[i].events.Count; j++)
                     {
-                        KeyValuePair<cmEvent, bool> eventFound = this.deserializedPackets[i].events[j];
+                        MetricWriter.savedEvent eventFound = this.deserializedPackets[i].events[j];
                         if (eventFound.Value == false)
                             events.Add(this.deserializedPackets[i].events[j].Key);
                     }

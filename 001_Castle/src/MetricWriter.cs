@@ -7,12 +7,28 @@ namespace Castle
     public class MetricWriter
     {
 
+        /// <summary>
+        /// One saved event and whether the server has it. KeyValuePair's Key and Value are read-only,
+        /// so XmlSerializer would write it empty; this pair has the same members as fields.
+        /// </summary>
+        public struct savedEvent
+        {
+            public cmEvent Key;
+            public bool Value;
+
+            public savedEvent(cmEvent key, bool value)
+            {
+                Key = key;
+                Value = value;
+            }
+        }
+
         public class savedPackets : iSerializable
         {
             public string assignmentAttemptID = "";
             public string applicationID = "";
             public string rubricVersionID = "";
-            public List<KeyValuePair<cmEvent, bool>> events;
+            public List<savedEvent> events;
 
             /// <summary>
             /// Leaves events null. Reader loops would throw on such a packet unless events is set.
@@ -30,7 +46,7 @@ namespace Castle
                 this.applicationID = applicationID;
                 this.rubricVersionID = rubricVersionID; 
 
-                this.events = new List<KeyValuePair<cmEvent, bool>>();
+                this.events = new List<savedEvent>();
             }
         }
 

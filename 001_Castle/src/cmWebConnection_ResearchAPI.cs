@@ -278,7 +278,7 @@ namespace Castle
 
     public void close()
     {
-
+      onShutdown();
     }  
   }
 }

@@ -18,7 +18,7 @@ public class cmWebConnection_SableAPI_v1 : cmWebConnectionInterface, cmWriter
 	private bool authenticationSuccess = false;
 	private string authenticationMessage = string.Empty;
 	private cmWebConnectionState authenticationStatus = cmWebConnectionState.NOT_AUTH; 
-	protected cmHTTPPostJSONRequest_ThreadSafe connection = new cmHTTPPostJSONRequest_ThreadSafe(3000, string.Empty);
+	protected cmHTTPPostJSONRequest_ThreadSafe connection;
 	
 	private bool failedToConnect = false;
 

@@ -223,19 +223,15 @@ namespace Castle {
 			} else {
 				authenticationSuccess = false;
 				if (sender.ReplyException != null) {
-					// This cast assumes any exception on the reply is a WebException.
-					Debug.Log("failed auth: reply message: " + authenticationReply.message.ToLower() + ", exception type: " + ((System.Net.WebException)sender.ReplyException).Status.ToString());
+					Debug.Log("failed auth: reply message: " + authenticationReply.message.ToLower() + ", exception type: " + sender.ReplyException.GetType().Name);
 				} else {
 					Debug.Log("failed auth: reply message: " + authenticationReply.message.ToLower());
 				}
-				// Checked in order: an explicit "failed" message, then an HTTP protocol error,
-				// then transport failures.
+				// Checked in order: an explicit "failed" message, then transport failures, whose
+				// error body (an HTTP protocol error's) names the reason.
 				if (authenticationReply.message.ToLower() == "failed") {
 					Debug.LogWarning("cmWebConnect.authenticate failed for unknown reason, bad user/pw");
 					authenticationStatus = cmWebConnectionState.AUTH_FAILED;
-				} else if (sender.ReplyStatus == "ProtocolError") {
-					authenticationStatus = cmWebConnectionState.AUTH_FAILED;//this might not be an auth failure. We may have sent a .cs credential and the backend only accepts .haw
-					Debug.Log("ProtocolError " + config.AuthenticationURL);
 				} else if (sender.ReplyException != null && sender.ReplyException is System.Net.WebException) {
 					System.Net.WebException exception = (System.Net.WebException)sender.ReplyException;
 					// Connection and DNS failures both map to CANNOT_FIND_SERVER, together with a
@@ -250,7 +246,7 @@ namespace Castle {
 						System.IO.Stream stream = response.GetResponseStream();
 						System.IO.StreamReader reader = new System.IO.StreamReader(stream);
 						// The error body is parsed as JSON, and its message text picks the state;
-						// an unknown message leaves the status at ATTEMPT_AUTH.
+						// an unknown message is an auth failure.
 						cmSableAPI_v2.ExceptionPacketReply message = cmSableAPI_v2.parseExceptionReply(reader.ReadToEnd());
 						switch (message.message) {
 							case "User not found":
@@ -263,6 +259,7 @@ namespace Castle {
 								authenticationStatus = cmWebConnectionState.NO_LICENSE;
 								break;
 							default:
+								authenticationStatus = cmWebConnectionState.AUTH_FAILED;//this might not be an auth failure. We may have sent a .cs credential and the backend only accepts .haw
 								Debug.LogError(message.message);
 								break;
 						}
@@ -322,10 +319,10 @@ namespace Castle {
 			if (sender.Status == cmPacket.STATUS.SUCCESS && reply.message.ToLower() == "success") {
 				AssignmentID = reply.assignment_id;
 				Debug.Log ("OnUpdateOnce handleRequestAssignmentID " + sender.Status);
+				requestedAssignmentID = true;
 				// The assignment id replaces the session log's id, so later logs and metrics share
 				// it.
 				SessionLogManager.SessionID = AssignmentID;
-				requestedAssignmentID = true;
 				if (onAssignmentRequestReply != null) {
 					onAssignmentRequestReply(this, true, AssignmentID);
 				}
