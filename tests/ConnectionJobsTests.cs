@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using Castle;
 using Castle.Serialization;
@@ -105,6 +106,12 @@ namespace Tests
 		public ConnectionJobsTests()
 		{
 			TestScene.Open();
+			// Each test is a fresh program run: Castle's process-wide event log (with the writers
+			// earlier tests registered), coroutine agent (on the last scene's destroyed manager)
+			// and session id start anew.
+			BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static;
+			typeof(cmManager).GetField("cm", hidden).SetValue(null, null);
+			typeof(Castle.Utilities.CoroutineManager).GetField("self", hidden).SetValue(null, null);
 			SessionLogManager.SessionID = null;
 		}
 
