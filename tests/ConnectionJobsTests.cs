@@ -105,14 +105,20 @@ namespace Tests
 
 		public ConnectionJobsTests()
 		{
+			freshRun();
+			SessionLogManager.SessionID = null;
+		}
+
+		/// <summary>
+		/// A fresh program run: a new scene, and Castle's process-wide event log (with the writers
+		/// earlier runs registered) and coroutine agent (on the last scene's destroyed manager) anew.
+		/// </summary>
+		static void freshRun()
+		{
 			TestScene.Open();
-			// Each test is a fresh program run: Castle's process-wide event log (with the writers
-			// earlier tests registered), coroutine agent (on the last scene's destroyed manager)
-			// and session id start anew.
 			BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static;
 			typeof(cmManager).GetField("cm", hidden).SetValue(null, null);
 			typeof(Castle.Utilities.CoroutineManager).GetField("self", hidden).SetValue(null, null);
-			SessionLogManager.SessionID = null;
 		}
 
 		public void Dispose()
@@ -253,6 +259,55 @@ namespace Tests
 				server.Start();
 				Assert.True(waitFor(() => server.Metrics.Contains("Q2"), 20));
 				metrics.WebConnectionForOld.close();
+			}
+		}
+
+		[Fact]
+		public void UnsentMetricsInAllMetricsAreSentAfterARestart()
+		{
+			using (OwnSableServer server = new OwnSableServer(8133))
+			{
+				string assets = server.MakeAssets("SABLEv2", "v2");
+				string local = Path.Combine(server.DataDir, "local");
+				Directory.CreateDirectory(local);
+				cmWebConnection_SableAPI_v2 web = connect<cmWebConnection_SableAPI_v2>(assets);
+				web.RubricVersionID = "7";
+				signIn(web);
+				MetricManager metrics = new MetricManager(web, local);
+				bool granted = false;
+				metrics.onAssignIdUpdate += m => granted = true;
+				metrics.StartFresh();
+				Assert.True(waitFor(() => granted));
+				server.Stop();
+				cmManager.AddEvent("R1", cmEvent.EventClass.USER_CHOICE, cmEvent.EventPriority.HIGH, cmEvent.EventInstance.INSTANCE, "restart", "C");
+				web.close();
+
+				server.Start();
+				freshRun();
+				web = signIn(connect<cmWebConnection_SableAPI_v2>(assets));
+				metrics = new MetricManager(web, local);
+				Assert.True(waitFor(() => server.Metrics.Contains("R1"), 20));
+				metrics.WebConnectionForOld.close();
+			}
+		}
+
+		[Fact]
+		public void FailedRepliesEndInAStateAndAFailedAttemptReply()
+		{
+			using (OwnSableServer server = new OwnSableServer(8134))
+			{
+				cmWebConnection_SableAPI_v2 web = signIn(connect<cmWebConnection_SableAPI_v2>(server.MakeAssets("SABLEv2", "v2")));
+				server.Stop();
+
+				Assert.Equal("failed", requestAttempt(web));
+				signIn(web);
+				Assert.Equal(cmWebConnectionState.CANNOT_FIND_SERVER, web.AuthenticationStatus);
+				Assert.Equal("Cannot find Server. Please check your internet connection.", web.AuthenticationMessage);
+
+				// A transport fault that is no WebException (an address that is not http).
+				web.Configuration.AuthenticationURL = "ftp://127.0.0.1:" + server.Port + "/v2/auth";
+				signIn(web);
+				Assert.Equal(cmWebConnectionState.AUTH_ERROR, web.AuthenticationStatus);
 			}
 		}
 
