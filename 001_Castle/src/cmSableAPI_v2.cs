@@ -474,7 +474,6 @@ public class cmSableAPI_v2
     public static AssignmentPacketReply parseAssignmentRequestPacket(string reply, string status)
     {
         AssignmentPacketReply packet = new AssignmentPacketReply();
-        packet.message = string.Empty;
         JSONObject obj = new JSONObject(reply, -2, false, false);
 
         runParseAssignmentPacketReply(obj, ref packet);
