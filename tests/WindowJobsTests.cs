@@ -235,5 +235,37 @@ namespace Tests
 		{
 			assertRoundTrip("Radio.xml");
 		}
+
+		[Fact]
+		public void RecordedInputReplaysWithTheSameResult()
+		{
+			cuiSlider slider = (cuiSlider)openLayout("Movers.xml").getWindowByPath("Slider");
+			cuiInputStream recording = new cuiInputStream(manager);
+			recording.StartRecording();
+			drag(50, 10, 150, 10);
+			recording.StopRecording();
+			float recorded = slider.SliderValue;
+			string file = Path.Combine(Application.persistentDataPath, "Recorded.xml");
+			Castle.Utilities.cauSerializer.serializeToFile<cuiInputStream>(recording, file, null);
+
+			cuiWindowManagerMulti_Unity3DOrtho replayManager = TestScene.Open();
+			cuiWindow movers = readLayout("Movers.xml").getTopWindow();
+			cuiSlider replayed = (cuiSlider)movers.getWindowByPath("Slider");
+			replayManager.addTopWindow(movers);
+			EngineHost.Step(2);
+			cuiInputCollector_InputStream player = new cuiInputCollector_InputStream();
+			player.stream = Castle.Utilities.cauSerializer.deserializeFromFile<cuiInputStream>(file);
+			replayManager.InputCollector = player;
+			player.play();
+			// The player keeps the recording's own clock, so frames run until it has played all.
+			System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+			while (player.State != cuiAnimatedTexturedWindow.AnimationState.STOPPED && clock.ElapsedMilliseconds < 10000)
+			{
+				EngineHost.Step();
+			}
+
+			Assert.Equal(75f, recorded, 0);
+			Assert.Equal(recorded, replayed.SliderValue, 0);
+		}
 	}
 }

@@ -8,6 +8,7 @@ namespace Castle
 	/// the cameras look at. Converts engine input and window coordinates (y up) to castle space
 	/// (y down, from the region's corner).
 	/// </summary>
+	[System.Xml.Serialization.XmlInclude(typeof(cuiViewport_Unity))]
 	public class cuiViewport
 	{
 		public delegate void ViewportDelegate(cuiViewport sender);
