@@ -4,6 +4,7 @@ using System.IO;
 using Castle;
 using Castle.Serialization;
 using Castle.Units;
+using CyleTia;
 using UnityEngine;
 
 namespace Start
@@ -13,7 +14,7 @@ namespace Start
 	/// steps frames while it reads an input script from standard input, one command a line:
 	/// wait N | mouse X Y | click X Y | click WINDOW/PATH | key KEYCODE | type TEXT | dump | quit.
 	/// Coordinates are Castle's: pixels from the screen's top left.
-	/// Options: --width W --height H --persistent DIR --data DIR.
+	/// Options: --width W --height H --persistent DIR --data DIR --run-type PLAYERTYPE --no-auth.
 	/// </summary>
 	public static class Program
 	{
@@ -22,10 +23,24 @@ namespace Start
 		public static int Main(string[] args)
 		{
 			int width = 1024, height = 768;
-			for (int i = 0; i + 1 < args.Length; i += 2)
+			bool runAuth = true;
+			Module.PlayerType runType = Module.PlayerType.GuideModule;
+			for (int i = 0; i < args.Length; i += 2)
 			{
+				if (args[i] == "--no-auth")
+				{
+					runAuth = false;
+					i--;
+					continue;
+				}
+				if (i + 1 >= args.Length)
+				{
+					Console.Error.WriteLine("missing value for " + args[i]);
+					return 2;
+				}
 				switch (args[i])
 				{
+					case "--run-type": runType = (Module.PlayerType)Enum.Parse(typeof(Module.PlayerType), args[i + 1], true); break;
 					case "--width": width = int.Parse(args[i + 1]); break;
 					case "--height": height = int.Parse(args[i + 1]); break;
 					case "--persistent": EngineHost.PersistentDataPath = args[i + 1]; break;
@@ -37,7 +52,12 @@ namespace Start
 
 			GameObject scene = new GameObject("Castle");
 			mgr = scene.AddComponent<cuiWindowManagerMulti_Unity3DOrtho>();
-			scene.AddComponent<CastleSetup>();
+			CastleSetup sable = scene.AddComponent<CastleSetup>();
+			CyviNia shell = scene.AddComponent<CyviNia>();
+			shell.mgr = mgr;
+			shell.sable = sable;
+			shell.RunType = runType;
+			shell.runAuth = runAuth;
 			EngineHost.Step();
 
 			string line;

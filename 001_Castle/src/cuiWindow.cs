@@ -83,6 +83,8 @@ namespace Castle
 		public event Defines.OnWindowFocus onWindowFocus;
 		public event Defines.ChildWindowDelegate OnAddSubWindow;
 		public event Defines.ChildWindowDelegate OnRemoveSubWindow;
+		public event Defines.KeyEventDelegate OnKeyEvent;
+		public event Defines.BasicWindowDelegate onWindowShowTrue;
 
 		/// <summary>
 		/// Fired with the window and its effective visibility whenever that visibility changes.
@@ -614,6 +616,7 @@ namespace Castle
 					handle_SelfOnWindowShow(windowShow);
 					if (OnShowEvent != null) OnShowEvent(this, windowShow);
 					if (_onWindowShowEvent != null) _onWindowShowEvent.fire(this, windowShow);
+					if (windowShow && onWindowShowTrue != null) onWindowShowTrue(this);
 				}
 				for (int i = 0; i < subWindows.Count; ++i)
 				{
@@ -920,6 +923,7 @@ namespace Castle
 				}
 				else if (ev is cuiKeyEvent)
 				{
+					if (OnKeyEvent != null) OnKeyEvent((cuiKeyEvent)ev);
 					receiveKeyInput((cuiKeyEvent)ev);
 				}
 				else if (ev is cuiTouchGroupEvent)

@@ -47,6 +47,6 @@ public class AssessmentData : iSerializable
 	/// </summary>
 	virtual public void sendMetricValue()
 	{
-		cmManager.get().addEvent(RubricID, cmEvent.EventClass.INTERACTION, cmEvent.EventPriority.urgent, cmEvent.EventInstance.PAIR, String.Empty, MetricValue);
+		cmManager.get().addEvent(RubricID, cmEvent.EventClass.USER_ACTION, cmEvent.EventPriority.HIGH, cmEvent.EventInstance.INSTANCE, String.Empty, MetricValue);
 	}
 }

@@ -185,15 +185,15 @@ public class CaseSummaryController : PageUIModel {
 			this.animBox.Speed = 5;
 			// Grows the label from a 0.01 x 0.01 point up to 0.17 x 0.16 of the parent while
 			// shifting it slightly, in relative coordinates.
-			animBox.addRelativeKey(0.0f, true, new Vector2f(0.36, 0), new Vector2f(0.01, 0.01), Castle.cuiWindowAnimation.AnimationKey.MODE.LINEAR);
-			animBox.addRelativeKey(1.0f, true, new Vector2f(0.32, -0.02), new Vector2f(0.17, 0.16), Castle.cuiWindowAnimation.AnimationKey.MODE.LINEAR);
+			animBox.addRelativeKey(0.0f, true, new Vector2f(0.36, 0), new Vector2f(0.01, 0.01), Castle.cuiWindowAnimation.AnimationKey.MODE.NONE);
+			animBox.addRelativeKey(1.0f, true, new Vector2f(0.32, -0.02), new Vector2f(0.17, 0.16), Castle.cuiWindowAnimation.AnimationKey.MODE.NONE);
 			animBox.apply();
 			
 			animText.clearAllKeys();
 			animText.Target = FillWindow.getWindowByName("Comment");
 			animText.Speed = 5;
-			animText.addRelativeKey(0.0f, false, new Vector2f(0.03f, 0.07f), new Vector2f(0.95f, 1f), Castle.cuiWindowAnimation.AnimationKey.MODE.LINEAR);
-			animText.addRelativeKey(1.0f, true, new Vector2f(0.03f, 0.07f), new Vector2f(0.95f, 1f), Castle.cuiWindowAnimation.AnimationKey.MODE.LINEAR);
+			animText.addRelativeKey(0.0f, false, new Vector2f(0.03f, 0.07f), new Vector2f(0.95f, 1f), Castle.cuiWindowAnimation.AnimationKey.MODE.NONE);
+			animText.addRelativeKey(1.0f, true, new Vector2f(0.03f, 0.07f), new Vector2f(0.95f, 1f), Castle.cuiWindowAnimation.AnimationKey.MODE.NONE);
 			animText.apply();
 			fillBoxShown = true;
 		}	
@@ -205,15 +205,15 @@ public class CaseSummaryController : PageUIModel {
 			animBox.clearAllKeys();
 			animBox.Target = ScrollWindow;
 			this.animBox.Speed = 5;
-			animBox.addRelativeKey(0.0f, true, new Vector2f(0.8, 0.85), new Vector2f(0.01, 0.01), Castle.cuiWindowAnimation.AnimationKey.MODE.LINEAR);
-			animBox.addRelativeKey(1.0f, true, new Vector2f(0.78, 0.82), new Vector2f(0.17, 0.16), Castle.cuiWindowAnimation.AnimationKey.MODE.LINEAR);
+			animBox.addRelativeKey(0.0f, true, new Vector2f(0.8, 0.85), new Vector2f(0.01, 0.01), Castle.cuiWindowAnimation.AnimationKey.MODE.NONE);
+			animBox.addRelativeKey(1.0f, true, new Vector2f(0.78, 0.82), new Vector2f(0.17, 0.16), Castle.cuiWindowAnimation.AnimationKey.MODE.NONE);
 			animBox.apply();
 			
 			animText.clearAllKeys();
 			animText.Target = ScrollWindow.getWindowByName("Comment");
 			animText.Speed = 5;
-			animText.addRelativeKey(0.0f, false, new Vector2f(0.03f, 0.07f), new Vector2f(0.95f, 1f), Castle.cuiWindowAnimation.AnimationKey.MODE.LINEAR);
-			animText.addRelativeKey(1.0f, true, new Vector2f(0.03f, 0.07f), new Vector2f(0.95f, 1f), Castle.cuiWindowAnimation.AnimationKey.MODE.LINEAR);
+			animText.addRelativeKey(0.0f, false, new Vector2f(0.03f, 0.07f), new Vector2f(0.95f, 1f), Castle.cuiWindowAnimation.AnimationKey.MODE.NONE);
+			animText.addRelativeKey(1.0f, true, new Vector2f(0.03f, 0.07f), new Vector2f(0.95f, 1f), Castle.cuiWindowAnimation.AnimationKey.MODE.NONE);
 			animText.apply();
 			scrollBoxShown = true;
 		}	
@@ -227,8 +227,8 @@ public class CaseSummaryController : PageUIModel {
 			this.animSection.Speed = 5;
 			// Starts as a tiny box at the middle of the label's right edge (x + width, y + height
 			// / 2) and grows to the label's own layout position and size.
-			animSection.addRelativeKey(0.0f, true, ReviewWindow.RelativePos + new Vector2f(ReviewWindow.RelativeSize.x, ReviewWindow.RelativeSize.y / 2), new Vector2f(0.01, 0.01), Castle.cuiWindowAnimation.AnimationKey.MODE.LINEAR);
-			animSection.addRelativeKey(1.0f, true, ReviewWindow.RelativePos, ReviewWindow.RelativeSize, Castle.cuiWindowAnimation.AnimationKey.MODE.LINEAR);
+			animSection.addRelativeKey(0.0f, true, ReviewWindow.RelativePos + new Vector2f(ReviewWindow.RelativeSize.x, ReviewWindow.RelativeSize.y / 2), new Vector2f(0.01, 0.01), Castle.cuiWindowAnimation.AnimationKey.MODE.NONE);
+			animSection.addRelativeKey(1.0f, true, ReviewWindow.RelativePos, ReviewWindow.RelativeSize, Castle.cuiWindowAnimation.AnimationKey.MODE.NONE);
 			// The label's inner "Comment" window is only revealed when the grow animation
 			// finishes, so the text does not draw inside a half-sized box.
 			animSection.OnAnimationEnd += OnAnimEnd;

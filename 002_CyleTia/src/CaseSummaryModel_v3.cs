@@ -337,8 +337,8 @@ public class CaseSummaryModel_v3 : Page
             animBox.clearAllKeys();
             animBox.Target = ReviewWindow;
             animBox.Speed = 5.0f;
-            animBox.addRelativeKey(0.0f, true, ReviewWindow.RelativePos + new Vector2f(ReviewWindow.RelativeSize.x, 0.0f), new Vector2f(0.01, 0.01), cuiWindowAnimation.AnimationKey.MODE.STAY);
-            animBox.addRelativeKey(1.0f, true, ReviewWindow.RelativePos, ReviewWindow.RelativeSize, cuiWindowAnimation.AnimationKey.MODE.STAY);
+            animBox.addRelativeKey(0.0f, true, ReviewWindow.RelativePos + new Vector2f(ReviewWindow.RelativeSize.x, 0.0f), new Vector2f(0.01, 0.01), cuiWindowAnimation.AnimationKey.MODE.NONE);
+            animBox.addRelativeKey(1.0f, true, ReviewWindow.RelativePos, ReviewWindow.RelativeSize, cuiWindowAnimation.AnimationKey.MODE.NONE);
             animBox.OnAnimationEnd += OnTutorialBoxAnimFinished;
             animBox.apply();
             reviewBoxShown = true;
@@ -360,8 +360,8 @@ public class CaseSummaryModel_v3 : Page
             animBox.Speed = 5.0f;
             // The start key uses RelativeSize plus an offset as a position, unlike the other two
             // labels, which start from RelativePos.
-            animBox.addRelativeKey(0.0f, true, FillWindow.RelativeSize + new Vector2f(FillWindow.RelativeSize.x / 2.0f, FillWindow.RelativeSize.y), new Vector2f(0.01, 0.01), cuiWindowAnimation.AnimationKey.MODE.STAY);
-            animBox.addRelativeKey(1.0f, true, FillWindow.RelativePos, FillWindow.RelativeSize, cuiWindowAnimation.AnimationKey.MODE.STAY);
+            animBox.addRelativeKey(0.0f, true, FillWindow.RelativeSize + new Vector2f(FillWindow.RelativeSize.x / 2.0f, FillWindow.RelativeSize.y), new Vector2f(0.01, 0.01), cuiWindowAnimation.AnimationKey.MODE.NONE);
+            animBox.addRelativeKey(1.0f, true, FillWindow.RelativePos, FillWindow.RelativeSize, cuiWindowAnimation.AnimationKey.MODE.NONE);
             animBox.OnAnimationEnd += OnTutorialBoxAnimFinished;
             animBox.apply();
             fillBoxShown = true;
@@ -374,8 +374,8 @@ public class CaseSummaryModel_v3 : Page
             animBox.clearAllKeys();
             animBox.Target = ScrollWindow;
             animBox.Speed = 5.0f;
-            animBox.addRelativeKey(0.0f, true, ScrollWindow.RelativePos + new Vector2f(ScrollWindow.RelativeSize.x / 2.0f, ScrollWindow.RelativeSize.y / 2.0f), new Vector2f(0.01, 0.01), cuiWindowAnimation.AnimationKey.MODE.STAY);
-            animBox.addRelativeKey(1.0f, true, ScrollWindow.RelativePos, ScrollWindow.RelativeSize, cuiWindowAnimation.AnimationKey.MODE.STAY);
+            animBox.addRelativeKey(0.0f, true, ScrollWindow.RelativePos + new Vector2f(ScrollWindow.RelativeSize.x / 2.0f, ScrollWindow.RelativeSize.y / 2.0f), new Vector2f(0.01, 0.01), cuiWindowAnimation.AnimationKey.MODE.NONE);
+            animBox.addRelativeKey(1.0f, true, ScrollWindow.RelativePos, ScrollWindow.RelativeSize, cuiWindowAnimation.AnimationKey.MODE.NONE);
             animBox.OnAnimationEnd += OnTutorialBoxAnimFinished;
             animBox.apply();
             scrollBoxShown = true;
@@ -708,9 +708,9 @@ public class CaseSummaryModel_v3 : Page
     private void SendMetric()
     {
         cmManager.get().addEvent(metricUID,
-            cmEvent.EventClass.START_ACTIVITY,
-            cmEvent.EventPriority.NORMAL,
-            cmEvent.EventInstance.GROUP,
+            cmEvent.EventClass.USER_PROGRESS,
+            cmEvent.EventPriority.MID,
+            cmEvent.EventInstance.CUMULATIVE,
             "case summary ",
             combinedResponses
         );

@@ -211,8 +211,8 @@ public class ConsultBaseController : PageUIModel {
 			this.animBox.Speed = 5;
 			// Grows the brain label from a 0.01 point up to 0.26 x 0.19 of the parent, in relative
 			// coordinates.
-			animBox.addRelativeKey(0.0f, true, new Vector2f(0.415, 0.425), new Vector2f(0.01, 0.01), Castle.cuiWindowAnimation.AnimationKey.MODE.LINEAR);
-			animBox.addRelativeKey(1.0f, true, new Vector2f(0.395, 0.395), new Vector2f(0.26, 0.19), Castle.cuiWindowAnimation.AnimationKey.MODE.LINEAR);
+			animBox.addRelativeKey(0.0f, true, new Vector2f(0.415, 0.425), new Vector2f(0.01, 0.01), Castle.cuiWindowAnimation.AnimationKey.MODE.NONE);
+			animBox.addRelativeKey(1.0f, true, new Vector2f(0.395, 0.395), new Vector2f(0.26, 0.19), Castle.cuiWindowAnimation.AnimationKey.MODE.NONE);
 			animBox.apply();
 			brainLabelBoxShown = true;
 		}	

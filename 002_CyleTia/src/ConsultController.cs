@@ -328,8 +328,8 @@ public class ConsultController: PageUIModel
 			animBox.clearAllKeys();
 			animBox.Target = WilsonsOne;
 			animBox.Speed = 5f;
-			animBox.addRelativeKey(0.0f,true, new Vector2f(0.415,0.425), new Vector2f(0.01,0.01), cuiWindowAnimation.AnimationKey.MODE.SMOOTH);
-				    					animBox.addRelativeKey(1.0f,true, new Vector2f(0.395,0.395), new Vector2f(0.26,0.19), cuiWindowAnimation.AnimationKey.MODE.SMOOTH);
+			animBox.addRelativeKey(0.0f,true, new Vector2f(0.415,0.425), new Vector2f(0.01,0.01), cuiWindowAnimation.AnimationKey.MODE.EASE_INOUT);
+				    					animBox.addRelativeKey(1.0f,true, new Vector2f(0.395,0.395), new Vector2f(0.26,0.19), cuiWindowAnimation.AnimationKey.MODE.EASE_INOUT);
 				    					animBox.apply();
 			brainLabelBoxShown = true;
 		}	

@@ -350,7 +350,7 @@ public class DifferentialDiagnosisController : PageUIModel
         }
         Debug.Log(sendText);
 
-        cmManager.get().addEvent(RubricID, cmEvent.EventClass.Text, cmEvent.EventPriority.normal, cmEvent.EventInstance.finish, Name, sendText);
+        cmManager.get().addEvent(RubricID, cmEvent.EventClass.USER_ACTION, cmEvent.EventPriority.MID, cmEvent.EventInstance.END, Name, sendText);
     }
 
     public string currentHypothesis

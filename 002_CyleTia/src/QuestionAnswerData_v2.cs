@@ -17,7 +17,6 @@ public class QuestionAnswerData_v2 : AssessmentData, iQuestionAnswerData
 		
 	}
 
-	[XmlElement("questionRubricID")]
 	public override string RubricID { 
 		get {
 			return base.RubricID;

@@ -29,6 +29,8 @@ namespace CyleTia.Sim
 		public bool AutoPlay;
 		public bool PlayAll;
 		public bool Loop;
+		public bool playOnStart { get { return AutoPlay; } }
+		public bool loopAnimation { get { return Loop; } }
 
 		private SimState simState;
 		private Animation animation;

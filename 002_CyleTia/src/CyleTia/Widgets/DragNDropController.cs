@@ -187,7 +187,7 @@ namespace CyleTia.Widgets
                     Debug.LogError("ERROR! DnDWidget does not have a RubricID defined");
                 }
 
-                cmManager.AddEvent(cmEvent.makeEvent(widget.Assessment.RubricID, cmEvent.EventClass.Assessment, cmEvent.EventPriority.NORMAL, cmEvent.EventInstance.NoPriority, string.Empty, widget.Assessment.MetricValue));
+                cmManager.AddEvent(cmEvent.makeEvent(widget.Assessment.RubricID, cmEvent.EventClass.USER_CHOICE, cmEvent.EventPriority.MID, cmEvent.EventInstance.INSTANCE, string.Empty, widget.Assessment.MetricValue));
                 widget.setDone();
             }
             //This behavior actually should only be used by the student mode, but I think it's prudent to add it here, that way they can't set or unset the mode
@@ -212,7 +212,7 @@ namespace CyleTia.Widgets
                         Debug.LogError("ERROR! DnDWidget does not have a RubricID defined");
                     }
 
-                    cmEvent tempEvent = cmEvent.makeEvent(widget.Assessment.RubricID, cmEvent.EventClass.Assessment, cmEvent.EventPriority.NORMAL, cmEvent.EventInstance.SubmitA, string.Empty, widget.Assessment.MetricValue);
+                    cmEvent tempEvent = cmEvent.makeEvent(widget.Assessment.RubricID, cmEvent.EventClass.USER_CHOICE, cmEvent.EventPriority.MID, cmEvent.EventInstance.INSTANCE, string.Empty, widget.Assessment.MetricValue);
 
                     Debug.Log("send event: " + tempEvent);
                     cmManager.AddEvent(tempEvent);

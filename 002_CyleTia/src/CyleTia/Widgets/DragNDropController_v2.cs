@@ -216,7 +216,7 @@ namespace CyleTia.Widgets
                     Debug.LogError("ERROR! DnDWidget does not have a RubricID defined");
                 }
 
-                cmManager.AddEvent(cmEvent.makeEvent(widget.Assessment.RubricID, cmEvent.EventClass.Assessment, cmEvent.EventPriority.NORMAL, cmEvent.EventInstance.NoPriority, string.Empty, widget.Assessment.MetricValue));
+                cmManager.AddEvent(cmEvent.makeEvent(widget.Assessment.RubricID, cmEvent.EventClass.USER_CHOICE, cmEvent.EventPriority.MID, cmEvent.EventInstance.INSTANCE, string.Empty, widget.Assessment.MetricValue));
 
                 widget.ShowCorrectWindow = (correctCount == widget.dragWindows.Count);
                 widget.ShowIncorrectWindow = !(correctCount == widget.dragWindows.Count);
@@ -238,7 +238,7 @@ namespace CyleTia.Widgets
                         Debug.LogError("ERROR! DnDWidget does not have a RubricID defined");
                     }
 
-                    cmEvent tempEvent = cmEvent.makeEvent(widget.Assessment.RubricID, cmEvent.EventClass.Assessment, cmEvent.EventPriority.NORMAL, cmEvent.EventInstance.SubmitA, string.Empty, widget.Assessment.MetricValue);
+                    cmEvent tempEvent = cmEvent.makeEvent(widget.Assessment.RubricID, cmEvent.EventClass.USER_CHOICE, cmEvent.EventPriority.MID, cmEvent.EventInstance.INSTANCE, string.Empty, widget.Assessment.MetricValue);
 
                     cmManager.AddEvent(tempEvent);
 

@@ -120,18 +120,18 @@ namespace CyleTia.Widgets
                         if(widget.mode == MultiSubmitableWidget.Mode.Number_Attempts_UntilAllCorrect)
                         {
                             widget.RubricData.MetricValue = numberOfAttempts.ToString();
-                            cmManager.get().addEvent(widget.RubricData.RubricID, cmEvent.EventClass.Assessment, cmEvent.EventPriority.NORMAL, cmEvent.EventInstance.NoPriority, widget.Name, numberOfAttempts.ToString());
+                            cmManager.get().addEvent(widget.RubricData.RubricID, cmEvent.EventClass.USER_CHOICE, cmEvent.EventPriority.MID, cmEvent.EventInstance.INSTANCE, widget.Name, numberOfAttempts.ToString());
                         }
                         else if(widget.mode == MultiSubmitableWidget.Mode.Number_Correct)
                         {
                             widget.RubricData.MetricValue = correctCount.ToString();
-                            cmManager.get().addEvent(widget.RubricData.RubricID, cmEvent.EventClass.Assessment, cmEvent.EventPriority.NORMAL, cmEvent.EventInstance.NoPriority, widget.Name, correctCount.ToString());
+                            cmManager.get().addEvent(widget.RubricData.RubricID, cmEvent.EventClass.USER_CHOICE, cmEvent.EventPriority.MID, cmEvent.EventInstance.INSTANCE, widget.Name, correctCount.ToString());
                         }
                         else if(widget.mode == MultiSubmitableWidget.Mode.Number_Attempts_UntilAllCorrect)
                         {
                             // This mode reports the group's own submit count, not the sum of the
                             // children's attempts.
-                            cmManager.get().addEvent(widget.RubricData.RubricID, cmEvent.EventClass.Assessment, cmEvent.EventPriority.NORMAL, cmEvent.EventInstance.NoPriority, widget.Name, widget.RubricData.numberOfAttempts.ToString());
+                            cmManager.get().addEvent(widget.RubricData.RubricID, cmEvent.EventClass.USER_CHOICE, cmEvent.EventPriority.MID, cmEvent.EventInstance.INSTANCE, widget.Name, widget.RubricData.numberOfAttempts.ToString());
                         }
                     }
                     

@@ -55,7 +55,7 @@ namespace CyleTia.Widgets
 					widget.Done.fire(widget);
 					// Single-attempt mode reports the chosen answer texts; revise mode reports the
 					// attempt count instead.
-					cmManager.get().addEvent(widget.data.questionRubricID, cmEvent.EventClass.INTERACTION, cmEvent.EventPriority.urgent, cmEvent.EventInstance.PAIR, String.Empty, widget.data.MetricValue);
+					cmManager.get().addEvent(widget.data.questionRubricID, cmEvent.EventClass.USER_ACTION, cmEvent.EventPriority.HIGH, cmEvent.EventInstance.INSTANCE, String.Empty, widget.data.MetricValue);
 				}
 				else if (sender.mode == QuestionAnswerWidget_v2.Mode.RetryUntilCorrect)
 				{
@@ -72,7 +72,7 @@ namespace CyleTia.Widgets
 							widget.OnCorrect.fire(widget);
 						
 						widget.Done.fire(widget);
-						cmManager.get().addEvent(widget.data.questionRubricID, cmEvent.EventClass.INTERACTION, cmEvent.EventPriority.urgent, cmEvent.EventInstance.PAIR, String.Empty, widget.data.numberOfAttempts.ToString());
+						cmManager.get().addEvent(widget.data.questionRubricID, cmEvent.EventClass.USER_ACTION, cmEvent.EventPriority.HIGH, cmEvent.EventInstance.INSTANCE, String.Empty, widget.data.numberOfAttempts.ToString());
 					}
 					else
 					{

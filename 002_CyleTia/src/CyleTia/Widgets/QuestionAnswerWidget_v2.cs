@@ -175,7 +175,7 @@ namespace CyleTia.Widgets
 				Question.RelativePos = new Vector2f(Question.RelativePos.x,i * block_height);
 				Question.RelativeSize = new Vector2f(Question.RelativeSize.x,block_height);
 				
-				cuiLabel QuestionLabel = Question.getWindowByName<cuiLabel>("line1.cuiLabel");
+				cuiLabel QuestionLabel = Question.getWindowByName("line1.cuiLabel") as cuiLabel;
 				QuestionLabel.Text = dtText.makeText(data.questionRubricID + ".QuestionText", "Question Text Here", false);
 				etcText.Add(QuestionLabel.Text);
 				
@@ -191,10 +191,10 @@ namespace CyleTia.Widgets
 					cuiWindow AnswerWindow = cuiFactory.make(AnswerBlock,MultipleChoice);
 					AnswerWindow.Name = metric;
 					
-					cuiRadioButton AnswerButton = AnswerWindow.getWindowByName<cuiRadioButton>("Answer");
+					cuiRadioButton AnswerButton = AnswerWindow.getWindowByName("Answer") as cuiRadioButton;
 					AnswerButton.MessageText.RawValue = metric;
 					
-					cuiLabel ButtonLabel = AnswerButton.getWindowByName<cuiLabel>("Toggle.cuiLabel");					
+					cuiLabel ButtonLabel = AnswerButton.getWindowByName("Toggle.cuiLabel") as cuiLabel;					
 					ButtonLabel.Text = dtText.makeText(AnswerWindow.Name + ".AnswerText", metric + " text here", false);
 					etcText.Add(ButtonLabel.Text);
 					
