@@ -20,6 +20,7 @@ namespace CyleTia
 	{
 		public string StyleSheet = "BookEditor/Resources/Layouts/Widgets/DragNDrop/ListStyle_Green.xml";
 
+		[System.Xml.Serialization.XmlType("CyleTia.DragNDropWidget_v2.Mode")]
 		public enum Mode {
 			RetryUntilCorrect, Pretest_SingleAttempt
 		}

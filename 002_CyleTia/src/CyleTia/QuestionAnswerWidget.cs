@@ -28,6 +28,7 @@ namespace CyleTia
         /// this mode dictates the behavior once the user submits his/her answer.
         /// </summary>
         public Mode mode;
+        [System.Xml.Serialization.XmlType("CyleTia.QuestionAnswerWidget.Mode")]
         public enum Mode
         {
             RetryUntilCorrect,      // in this mode, the quesiton will reset itself if the user answers incorrectly so that the user can try again.
@@ -35,6 +36,7 @@ namespace CyleTia
         }
 
         public Style style;
+        [System.Xml.Serialization.XmlType("CyleTia.QuestionAnswerWidget.Style")]
         public enum Style
         {
             AnswerRows, AnswerColumns

@@ -19,6 +19,7 @@ namespace CyleTia {
 		WidgetWithViews,
 		iWrittenResponseWidget 
 	{
+		[System.Xml.Serialization.XmlType("CyleTia.WrittenResponseWidget.Mode")]
 		public enum Mode{
 			NoSubmit,
 			SingleSubmit,

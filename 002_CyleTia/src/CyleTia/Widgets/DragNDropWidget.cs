@@ -13,6 +13,7 @@ namespace CyleTia.Widgets
 	[XmlType("CyleTia.Widgets.DragNDropWidget")]
 	public class DragNDropWidget : LayoutWidget, iDragNDropWidget
 	{
+		[System.Xml.Serialization.XmlType("CyleTia.DragNDropWidget.Mode")]
 		public enum Mode
 		{
 			Student, Pretest_SingleAttempt

@@ -19,6 +19,7 @@ namespace CyleTia.Widgets
 		/// <summary>
 		/// Mode that the widget is in
 		/// </summary>
+		[System.Xml.Serialization.XmlType("CyleTia.MultiSubmitableWidget_v1.Mode")]
 		public enum Mode
 		{
 			/// <summary>

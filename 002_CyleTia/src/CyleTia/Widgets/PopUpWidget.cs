@@ -28,6 +28,7 @@ namespace CyleTia.Widgets
 		public float Timer_BlockForSec;
 		public float Hide_BlockForSec;
 
+		[System.Xml.Serialization.XmlType("CyleTia.PopUpWidget.EventFireType")]
 		public enum EventFireType
 		{
 			AND,

@@ -30,6 +30,7 @@ namespace CyleTia.Widgets
         public string StyleSheet = "BookEditor/Resources/Layouts/Widgets/MultipleChoice/ListStyle_Blue.xml";
 
 		// differentiated attempt modes
+		[System.Xml.Serialization.XmlType("CyleTia.QuestionAnswerWidget_v2.Mode")]
 		public enum Mode
 		{
 			RetryUntilCorrect = 0,
@@ -38,6 +39,7 @@ namespace CyleTia.Widgets
 		}
 		public Mode mode = 0;
 
+		[System.Xml.Serialization.XmlType("CyleTia.QuestionAnswerWidget_v2.Style")]
 		public enum Style
 		{
 			AnswerRows = 0,

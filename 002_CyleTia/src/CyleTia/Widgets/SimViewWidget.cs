@@ -346,6 +346,7 @@ namespace CyleTia.Widgets
 			get{return typeof(ContainerModel);}
 		}
 
+        [System.Xml.Serialization.XmlType("CyleTia.Widgets.SimViewWidget.StateEvent")]
         public class StateEvent
         {
             public string ObservedEventPath;
