@@ -234,13 +234,13 @@ namespace Castle
         }
 
         /// <summary>
-        /// Does nothing while the box animation is STOPPED. Otherwise it reverses the show keys:
+        /// Does nothing while the window is hidden. Otherwise it reverses the show keys:
         /// key 0 keeps the current visibility at full size, key 1 hides it at the collapsed size.
         /// </summary>
         public void AnimateHide()
         {
             if (Target == null) { throw new System.Exception("PopoutWindowAnimator.TopWindow must be not be NULL before AnimateHide()"); }
-            if (this.animBox.animation.State != cuiAnimatedTexturedWindow.AnimationState.STOPPED)
+            if (Target.Show)
             {
                 animBox.clearAllKeys();
                 animBox.Target = Target;

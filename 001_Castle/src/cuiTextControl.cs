@@ -22,7 +22,6 @@ namespace Castle
 		protected TextWrappingOptions textWrappingMode = TextWrappingOptions.WRAPPING;
 		protected Defines.AlignmentHorizontal overrideFontHorizontalAlignment = Defines.AlignmentHorizontal.NONE;
 		protected Defines.AlignmentVertical overrideFontVerticalAlignment = Defines.AlignmentVertical.NONE;
-		private int lastRequiredHeight = -1;
 
 		/// <summary>
 		/// An &lt;a&gt; anchor was picked in any text control: sender, character index, anchor value.
@@ -201,13 +200,11 @@ namespace Castle
 		}
 
 		/// <summary>
-		/// Tells onRequiredHeightUpdate listeners when the required height has changed.
+		/// Tells onRequiredHeightUpdate listeners that the required height may have changed (a
+		/// text mesh anchor calls it while it is being made, before the window holds it).
 		/// </summary>
 		public void sendNewRequiredHeight()
 		{
-			int height = getRequiredHeight();
-			if (height == lastRequiredHeight) return;
-			lastRequiredHeight = height;
 			if (onRequiredHeightUpdate != null) onRequiredHeightUpdate(this);
 		}
 		#endregion

@@ -34,6 +34,7 @@ namespace UnityEngine
 		static bool s_GameObjectsDirty;
 		static bool s_BehavioursDirty;
 		static GameObject s_MouseDownTarget;
+		static readonly System.Diagnostics.Stopwatch s_FrameClock = System.Diagnostics.Stopwatch.StartNew();
 
 		sealed class InvokeEntry
 		{
@@ -125,6 +126,15 @@ namespace UnityEngine
 
 		public static void Step()
 		{
+			// A player's frame takes real time, and code that times itself by the clock
+			// (DateTime.Now) sees it pass: a frame lasts at least FrameStep.
+			int wait = (int)(FrameStep * 1000f) - (int)s_FrameClock.ElapsedMilliseconds;
+			if (wait > 0)
+			{
+				System.Threading.Thread.Sleep(wait);
+			}
+			s_FrameClock.Reset();
+			s_FrameClock.Start();
 			s_StepIndex++;
 			DrainCompletions();
 			MonoBehaviour[] behaviours = s_Behaviours.ToArray();

@@ -1,0 +1,219 @@
+using System.Collections.Generic;
+using System.IO;
+using Castle;
+using Castle.Units;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class GraphicsJobsTests
+	{
+		readonly cuiWindowManagerMulti_Unity3DOrtho manager;
+
+		public GraphicsJobsTests()
+		{
+			manager = TestScene.Open();
+		}
+
+		cuiWindow layout(string file)
+		{
+			cuiLayoutReader_XML reader = new cuiLayoutReader_XML();
+			reader.loadFromPath(Path.Combine(TestScene.RepoRoot, "tests", "Layouts", file));
+			cuiWindow top = reader.getTopWindow();
+			manager.addTopWindow(top);
+			return top;
+		}
+
+		cuiWindow topWindow(string name, int width, int height)
+		{
+			cuiWindow top = cuiWindow.makeWindow(null, name);
+			top.Size = new Vector2i(width, height);
+			manager.addTopWindow(top);
+			return top;
+		}
+
+		// A press and release of the left button at a point in castle space (origin top left).
+		static void click(int x, int y)
+		{
+			EngineHost.SetMousePosition(x, Screen.height - y);
+			EngineHost.Step();
+			EngineHost.SetMouseButton(0, true);
+			EngineHost.Step();
+			EngineHost.SetMouseButton(0, false);
+			EngineHost.Step();
+		}
+
+		// Job 1: colour and textured windows from a layout; a graphic control picks its kind by path.
+		[Fact]
+		public void LayoutMakesColourAndFittedTexturedWindows()
+		{
+			cuiWindow screen = layout("Graphics.xml");
+
+			cuiColorWindow shade = Assert.IsAssignableFrom<cuiColorWindow>(screen.getSubWindowByName("Shade"));
+			Assert.Equal(Color.red, shade.Color);
+			cuiTexturedWindow picture = Assert.IsAssignableFrom<cuiTexturedWindow>(screen.getSubWindowByName("Picture"));
+			Assert.Equal(new Vector2i(64, 32), picture.getNativeSize());
+			Assert.Equal(new Vector2i(32, 16), picture.getRenderSize());
+
+			Assert.IsAssignableFrom<cuiColorWindow>(cuiGraphicControl.makeGraphicControl(screen, "#00FF00"));
+			cuiGraphicControl byExtension = cuiGraphicControl.makeGraphicControl(screen, "CastleResources/Textures/Play.png");
+			Assert.Equal(new Vector2i(32, 32), Assert.IsAssignableFrom<cuiTexturedWindow>(byExtension).Size);
+			cuiGraphicControl byAsset = cuiGraphicControl.makeGraphicControl(screen, "CastleResources/Textures/shadeBackground");
+			Assert.False(byAsset is cuiColorWindow);
+			Assert.Equal(new Vector2i(64, 32), Assert.IsAssignableFrom<cuiTexturedWindow>(byAsset).getNativeSize());
+		}
+
+		// Job 1: an image sequence shows one frame at a time at its frame rate, and holds the last.
+		[Fact]
+		public void ImageSequenceStepsThroughFramesAtItsFrameRate()
+		{
+			cuiImageSequenceWindow flipbook = Assert.IsAssignableFrom<cuiImageSequenceWindow>(layout("Graphics.xml").getSubWindowByName("Flipbook"));
+			Assert.Equal(3, flipbook.FrameCount);
+			flipbook.play();
+
+			EngineHost.Step(4);
+			Assert.Equal(1, flipbook.CurrentFrame);
+			Assert.True(flipbook.getFrame(1).Show);
+			Assert.False(flipbook.getFrame(0).Show);
+
+			EngineHost.Step(10);
+			Assert.Equal(2, flipbook.CurrentFrame);
+			Assert.Equal(cuiAnimatedTexturedWindow.AnimationState.PAUSED, flipbook.State);
+			Assert.True(flipbook.getFrame(2).Show);
+		}
+
+		// Job 2: a window animation moves and resizes its window over frames and reports its end.
+		[Fact]
+		public void WindowAnimationMovesAndResizesThenEnds()
+		{
+			cuiWindow box = topWindow("Box", 10, 10);
+			cuiWindowAnimation animation = new cuiWindowAnimation(box);
+			animation.addKey(new cuiWindowAnimation.AnimationKey(0f, true, new Vector2i(0, 0), new Vector2i(10, 10)));
+			animation.addKey(new cuiWindowAnimation.AnimationKey(1f, true, new Vector2i(300, 60), new Vector2i(110, 30)));
+			int ended = 0;
+			animation.OnAnimationEnd += sender => ended++;
+			animation.play();
+
+			EngineHost.Step(15);
+			Assert.InRange(box.Pos.x, 100, 200);
+			Assert.InRange(box.Size.x, 40, 80);
+			Assert.Equal(0, ended);
+
+			EngineHost.Step(20);
+			Assert.Equal(new Vector2i(300, 60), box.Pos);
+			Assert.Equal(new Vector2i(110, 30), box.Size);
+			Assert.Equal(1, ended);
+			Assert.Equal(cuiAnimatedTexturedWindow.AnimationState.STOPPED, animation.State);
+		}
+
+		// Job 2: a styler animation on a window inside a parent, keyed relative to the parent.
+		[Fact]
+		public void StylerAnimationMovesWindowRelativeToParentAndEnds()
+		{
+			cuiWindow parent = topWindow("Parent", 400, 200);
+			cuiWindow box = cuiWindow.makeWindow(parent, "Box");
+			cuiStylerAnimation styler = new cuiStylerAnimation();
+			styler.Target = box;
+			styler.addRelativeKey(0f, true, new Vector2f(0f, 0f), new Vector2f(0.1f, 0.1f));
+			styler.addRelativeKey(0.5f, true, new Vector2f(0.5f, 0.5f), new Vector2f(0.5f, 0.25f));
+			int ended = 0;
+			styler.OnAnimationEnd += sender => ended++;
+			styler.apply();
+
+			EngineHost.Step(20);
+			Assert.Equal(new Vector2i(200, 100), box.Pos);
+			Assert.Equal(new Vector2i(200, 50), box.Size);
+			Assert.Equal(1, ended);
+			Assert.Equal(cuiWindow.Coordinates.LocalRelative, box.SizeCoordinates);
+		}
+
+		// Job 2: the expand animator grows a pop-up into view and shrinks it away again.
+		[Fact]
+		public void ExpandAnimatorShowsAndHidesPopUp()
+		{
+			cuiWindow parent = topWindow("Parent", 400, 200);
+			cuiWindow popup = cuiWindow.makeWindow(parent, "PopUp");
+			popup.RelativePos = new Vector2f(0.25f, 0.25f);
+			popup.RelativeSize = new Vector2f(0.5f, 0.5f);
+			ExpandCenter_OutWindowAnimator animator = new ExpandCenter_OutWindowAnimator();
+			animator.Target = popup;
+			int stops = 0;
+			animator.OnStop += (sender, name) => stops++;
+
+			animator.AnimateShow();
+			EngineHost.Step(2);
+			Assert.True(popup.Size.x < 200);
+			EngineHost.Step(10);
+			Assert.True(popup.Show);
+			Assert.Equal(new Vector2i(100, 50), popup.Pos);
+			Assert.Equal(new Vector2i(200, 100), popup.Size);
+
+			animator.AnimateHide();
+			EngineHost.Step(15);
+			Assert.False(popup.Show);
+			Assert.True(stops >= 2);
+		}
+	
+		// Job 3: a pop-up button opens its modal window; a press outside dismisses it.
+		[Fact]
+		public void PopupButtonOpensModalAndPressOutsideDismissesIt()
+		{
+			cuiWindow screen = topWindow("Screen", 1024, 768);
+			cuiPopupButton button = cuiPopupButton.makePopupButton(screen, "Menu");
+			button.Pos = new Vector2i(100, 100);
+			button.Size = new Vector2i(200, 100);
+			int opened = 0, dismissed = 0;
+			button.onOpen += sender => opened++;
+			EngineHost.Step(2);
+			button.ModalWindow.onDismiss += sender => dismissed++;
+
+			click(150, 150);
+			Assert.Equal(1, opened);
+			Assert.Equal(cuiModalWindow.ModalWindowState.Open, button.ModalWindow.State);
+			Assert.True(button.ModalWindow.WindowShow);
+
+			click(600, 500);
+			Assert.Equal(cuiModalWindow.ModalWindowState.Closed, button.ModalWindow.State);
+			Assert.False(button.ModalWindow.WindowShow);
+			Assert.Equal(1, dismissed);
+		}
+
+		// Job 3: a pop-up from a layout slides in, with its text, when the window it watches shows.
+		[Fact]
+		public void PopUpSlidesInOnItsShowEvent()
+		{
+			cuiWindow screen = layout("PopUps.xml");
+			cuiPopUp tip = Assert.IsAssignableFrom<cuiPopUp>(screen.getSubWindowByName("Tip"));
+			cuiWindow trigger = screen.getSubWindowByName("Trigger");
+			dtText words = dtText.makeText(string.Empty, "Look here");
+			tip.SetShowEvent(new Vector2f(0.5f, 0.25f), words, new Vector2f(0.25f, 0.5f), trigger, "OnShowEvent", (Defines.OnWindowShow)null);
+
+			trigger.Show = true;
+			EngineHost.Step(3);
+			Assert.True(tip.Size.x < 250);
+			EngineHost.Step(10);
+			Assert.True(tip.WindowShow);
+			Assert.Equal(new Vector2i(500, 200), tip.Pos);
+			Assert.Equal(new Vector2i(250, 400), tip.Size);
+			cuiLabel label = Assert.IsAssignableFrom<cuiLabel>(tip.getWindowByName("Words"));
+			Assert.True(label.WindowShow);
+			Assert.Equal("Look here", label.Value);
+		}
+
+		// Job 3: a dialog reports the button pressed.
+		[Fact]
+		public void DialogReturnsTheButtonPressed()
+		{
+			cuiWindow screen = topWindow("Screen", 1024, 768);
+			cuiDialog dialog = cuiDialog.makeDialog(screen, "Save the page?", cuiDialog.DialogType.YES_NO, "Ask");
+			List<cuiDialog.DialogResponse> answers = new List<cuiDialog.DialogResponse>();
+			dialog.OnDialogClose = (sender, response) => answers.Add(response);
+			EngineHost.Step();
+
+			click(750, 675);
+			click(450, 675);
+			Assert.Equal(new[] { cuiDialog.DialogResponse.NO, cuiDialog.DialogResponse.YES }, answers.ToArray());
+		}
+	}
+}
