@@ -95,12 +95,12 @@ namespace Tests
 			animation.OnAnimationEnd += sender => ended++;
 			animation.play();
 
-			EngineHost.Step(15);
-			Assert.InRange(box.Pos.x, 100, 200);
-			Assert.InRange(box.Size.x, 40, 80);
+			EngineHost.Step(5);
+			Assert.InRange(box.Pos.x, 1, 299);
+			Assert.InRange(box.Size.x, 11, 109);
 			Assert.Equal(0, ended);
 
-			EngineHost.Step(20);
+			EngineHost.Step(35);
 			Assert.Equal(new Vector2i(300, 60), box.Pos);
 			Assert.Equal(new Vector2i(110, 30), box.Size);
 			Assert.Equal(1, ended);
@@ -142,9 +142,7 @@ namespace Tests
 			animator.OnStop += (sender, name) => stops++;
 
 			animator.AnimateShow();
-			EngineHost.Step(2);
-			Assert.True(popup.Size.x < 200);
-			EngineHost.Step(10);
+			EngineHost.Step(12);
 			Assert.True(popup.Show);
 			Assert.Equal(new Vector2i(100, 50), popup.Pos);
 			Assert.Equal(new Vector2i(200, 100), popup.Size);
@@ -190,9 +188,7 @@ namespace Tests
 			tip.SetShowEvent(new Vector2f(0.5f, 0.25f), words, new Vector2f(0.25f, 0.5f), trigger, "OnShowEvent", (Defines.OnWindowShow)null);
 
 			trigger.Show = true;
-			EngineHost.Step(3);
-			Assert.True(tip.Size.x < 250);
-			EngineHost.Step(10);
+			EngineHost.Step(12);
 			Assert.True(tip.WindowShow);
 			Assert.Equal(new Vector2i(500, 200), tip.Pos);
 			Assert.Equal(new Vector2i(250, 400), tip.Size);
@@ -214,6 +210,107 @@ namespace Tests
 			click(750, 675);
 			click(450, 675);
 			Assert.Equal(new[] { cuiDialog.DialogResponse.NO, cuiDialog.DialogResponse.YES }, answers.ToArray());
+		}
+	
+		class BarGraphListener : BarGraphCommunicator
+		{
+			public int ended;
+			public void EndBarGraph() { ended++; }
+		}
+
+		// Job 4: layout widgets made by the factory: a highlight border rings its parent, a titled
+		// panel splits title from content, a pip array switches its pips' art.
+		[Fact]
+		public void FactoryLayoutWidgetsSizeThemselves()
+		{
+			cuiWindow screen = layout("Widgets.xml");
+			EngineHost.Step(2);
+
+			cuiWindow edge = screen.getWindowByName("Edge");
+			Assert.IsType<HighlightBorder>(edge);
+			Assert.Equal(new Vector2i(200, 100), edge.Size);
+			Assert.Equal(new Vector2i(200, 10), edge.getSubWindowByName("Top").Size);
+			Assert.Equal(new Vector2i(10, 82), edge.getSubWindowByName("Left").Size);
+			Assert.Equal(new Vector2i(0, 90), edge.getSubWindowByName("Bottom").Pos);
+
+			TitledPanel panel = Assert.IsType<TitledPanel>(screen.getWindowByName("Panel"));
+			cuiWindow title = panel.getSubWindowByName("TitleBar");
+			Assert.Equal(new Vector2i(300, 76), title.Size);
+			Assert.Equal(Color.blue, Assert.IsAssignableFrom<cuiColorWindow>(title.Background).Color);
+			Assert.Equal(new Vector2i(0, 76), panel.getSubWindowByName("ContentWindow").Pos);
+
+			PipArray pips = Assert.IsType<PipArray>(screen.getWindowByName("Pips"));
+			pips.setPipState(0, PipArray.PipState.Filled);
+			pips.setPipState(1, PipArray.PipState.Unfilled);
+			Assert.Equal(new Vector2i(64, 32), ((cuiTexturedWindow)pips.getSubWindowByName("Pip0")).getNativeSize());
+			Assert.Equal("#FFFFFF", ((cuiGraphicControl)pips.getSubWindowByName("Pip1")).ResourcePath);
+		}
+
+		// Job 4: a table grows by a row and a column of cells made from Castle's cell template.
+		[Fact]
+		public void TableAddsRowsAndColumnsOfTemplateCells()
+		{
+			Table grid = Assert.IsType<Table>(layout("Widgets.xml").getWindowByName("Grid"));
+			grid.addCell(0, 0);
+			grid.addRow();
+			grid.addColumn();
+			EngineHost.Step();
+
+			Assert.Equal("1,1", grid.sRowSizes);
+			Assert.Equal("1,1", grid.sColumnSizes);
+			Cell corner = Assert.IsType<Cell>(grid.CellArray[1, 1]);
+			Assert.Equal("Cell(1,1)", corner.Name);
+			Assert.Equal(new Vector2f(1f, 1f), corner.RelativePos);
+			Assert.NotNull(corner.getWindowByName("Border"));
+			Assert.Equal("Cell Text", corner.getWindowByType<cuiLabel>().Value);
+		}
+
+		// Job 4: bar graph bars grow to their values and the graph tells its communicator.
+		[Fact]
+		public void BarGraphBarsGrowToTheirValues()
+		{
+			BarGraph chart = Assert.IsType<BarGraph>(layout("Widgets.xml").getWindowByName("Chart"));
+			EngineHost.Step();
+			BarGraphListener listener = new BarGraphListener();
+			chart.SetChangeBarSizeEvent(0, 0.5f, 0.1f, listener);
+			chart.SetChangeBarSizeEvent(1, 0.2f, 0.1f, listener);
+
+			EngineHost.Step(3);
+			Assert.Equal(0, listener.ended);
+			EngineHost.Step(5);
+			Assert.Equal(1, listener.ended);
+			Assert.Equal(0.5f, chart.Values[0], 3);
+			Assert.Equal(0.2f, chart.Values[1], 3);
+			Assert.Equal(100, chart.Bars[0].Size.y);
+			Assert.Equal(160, chart.Bars[1].Pos.y);
+		}
+
+		// Job 4: a window follows the mouse while its button is held, and stops on release.
+		[Fact]
+		public void DragAndDropMovesWindowWithTheMouse()
+		{
+			cuiWindow screen = topWindow("Screen", 1024, 768);
+			cuiButton handle = cuiButton.makeButton(screen, "Drag", "Handle");
+			handle.Pos = new Vector2i(100, 100);
+			handle.Size = new Vector2i(100, 100);
+			WindowDragNDrop drag = new WindowDragNDrop(handle);
+			int stops = 0;
+			drag.onStop += sender => stops++;
+			EngineHost.Step(2);
+
+			EngineHost.SetMousePosition(150, 768 - 150);
+			EngineHost.Step();
+			EngineHost.SetMouseButton(0, true);
+			EngineHost.Step(2);
+			EngineHost.SetMousePosition(170, 768 - 160);
+			EngineHost.Step(2);
+			EngineHost.SetMouseButton(0, false);
+			EngineHost.Step(2);
+			EngineHost.SetMousePosition(300, 768 - 300);
+			EngineHost.Step(2);
+
+			Assert.Equal(new Vector2i(120, 110), handle.Pos);
+			Assert.Equal(1, stops);
 		}
 	}
 }

@@ -25,9 +25,9 @@ namespace Castle
         /// Per-bar animation state, one entry per bar: barI holds the direction (0 shrink, 1 grow,
         /// -1 done), val the target value, upf the step per frame.
         /// </summary>
-        private int[] barI = new int[0];
-        private float[] val = new float[0];
-        private float[] upf = new float[0];
+        private int[] barI;
+        private float[] val;
+        private float[] upf;
 
         private BarGraph.ChangeBarSizeDelegate changeBarSize;
         private BarGraphCommunicator senderC;
