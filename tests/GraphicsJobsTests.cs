@@ -312,5 +312,104 @@ namespace Tests
 			Assert.Equal(new Vector2i(120, 110), handle.Pos);
 			Assert.Equal(1, stops);
 		}
+	
+		// Job 5: a GameObject shown in a window is held by the window's scene node, scaled to it.
+		[Fact]
+		public void GameObjectWindowScalesItsObjectToTheWindow()
+		{
+			cuiWindow screen = topWindow("Screen", 1024, 768);
+			GameObject model = new GameObject("Model");
+			cuiGameObjectWindow window = cuiGameObjectWindow.makeGameObjectWindow(screen, model, "ModelWindow");
+			window.Pos = new Vector2i(100, 100);
+			window.Size = new Vector2i(256, 384);
+			EngineHost.Step(2);
+
+			Assert.Same(model, window.UnityGameObject);
+			Assert.NotNull(model.transform.parent);
+			Assert.Equal(0.5f, model.transform.parent.localScale.y, 3);
+		}
+
+		// Job 5: dragging across a turnable window turns its object (a full window width is a turn).
+		[Fact]
+		public void PosableWindowTurnsItsObjectWhenDragged()
+		{
+			cuiWindow screen = topWindow("Screen", 1024, 768);
+			GameObject model = new GameObject("Model");
+			cuiPosableGameObjectWindow window = cuiPosableGameObjectWindow.makePosableGameObjectWindow(screen, model, "Turntable");
+			window.Pos = new Vector2i(100, 100);
+			window.Size = new Vector2i(200, 200);
+			window.Turnable = true;
+			window.IgnoreVerticalTurn = true;
+			EngineHost.Step(2);
+
+			EngineHost.SetMousePosition(200, 768 - 200);
+			EngineHost.Step();
+			EngineHost.SetMouseButton(0, true);
+			EngineHost.Step(2);
+			EngineHost.SetMousePosition(150, 768 - 200);
+			EngineHost.Step();
+			EngineHost.SetMouseButton(0, false);
+			EngineHost.Step();
+
+			float turned = model.transform.eulerAngles.y;
+			Assert.Equal(90f, Mathf.Min(turned, 360f - turned), 0);
+		}
+
+		// Job 5: a camera window makes its camera draw into the window's part of the screen.
+		[Fact]
+		public void CameraWindowPointsItsCameraAtTheWindow()
+		{
+			cuiWindow screen = topWindow("Screen", 1024, 768);
+			Camera sceneCamera = new GameObject("SceneCamera").AddComponent<Camera>();
+			cuiCameraWindow view = cuiCameraWindow.makeCameraWindow(screen, sceneCamera, "View");
+			view.Pos = new Vector2i(100, 200);
+			view.Size = new Vector2i(300, 100);
+			EngineHost.Step(2);
+
+			Assert.Equal(new Rect(100, 468, 300, 100), sceneCamera.pixelRect);
+			view.Show = false;
+			EngineHost.Step();
+			Assert.False(sceneCamera.enabled);
+		}
+
+		// Job 6: a movie window made by path plays, pauses and stops.
+		[Fact]
+		public void MovieWindowPlaysPausesAndStops()
+		{
+			cuiWindow screen = topWindow("Screen", 1024, 768);
+			cuiGraphicControl graphic = cuiGraphicControl.makeGraphicControl(screen, "StreamingAssets/Intro.ogv", "Movie");
+			cuiMovieTexturedWindow movie = Assert.IsAssignableFrom<cuiMovieTexturedWindow>(graphic);
+			Assert.Equal("StreamingAssets/Intro.ogv", movie.TexturePath);
+			EngineHost.Step(2);
+
+			movie.play();
+			EngineHost.Step(2);
+			Assert.Equal(cuiMovieTexturedWindow.MovieState.PLAYING, movie.State);
+			movie.pause();
+			EngineHost.Step();
+			Assert.Equal(cuiMovieTexturedWindow.MovieState.PAUSED, movie.State);
+			movie.stop();
+			EngineHost.Step();
+			Assert.Equal(cuiMovieTexturedWindow.MovieState.STOPPED, movie.State);
+		}
+
+		// Job 6: the movie controller's play button starts the movie; another press pauses it.
+		[Fact]
+		public void MovieControllerPlayButtonTogglesThePlay()
+		{
+			cuiWindow screen = topWindow("Screen", 1024, 768);
+			cuiMovieController player = cuiMovieController.makeMovieController(screen, "StreamingAssets/Intro.ogv", "Player");
+			player.Pos = new Vector2i(100, 100);
+			player.Size = new Vector2i(400, 300);
+			EngineHost.Step(2);
+			Assert.Equal(cuiAnimatedTexturedWindow.AnimationState.STOPPED, player.State);
+
+			click(300, 250);
+			EngineHost.Step();
+			Assert.Equal(cuiAnimatedTexturedWindow.AnimationState.PLAYING, player.State);
+			click(300, 250);
+			EngineHost.Step();
+			Assert.Equal(cuiAnimatedTexturedWindow.AnimationState.PAUSED, player.State);
+		}
 	}
 }

@@ -35,8 +35,29 @@ namespace Castle
 					camera = newCamera;
 					if (camera != null) cameraName = camera.name;
 					distributeOnCameraChange();
+					changeAll();
 				}
 			}
+		}
+
+		/// <summary>
+		/// The camera draws into the window's screen rectangle (engine pixels, origin bottom left).
+		/// </summary>
+		protected override void updatePixelRect()
+		{
+			if (camera == null || WindowManager == null) return;
+			cuiViewport viewport = WindowManager.getViewport();
+			Castle.Units.Vector2i bottomLeft = viewport.transformCastleSpaceToUnityInput(new Castle.Units.Vector2i(ScreenPos.x, ScreenPos.y + Size.y));
+			Castle.Units.Vector2i topRight = viewport.transformCastleSpaceToUnityInput(new Castle.Units.Vector2i(ScreenPos.x + Size.x, ScreenPos.y));
+			camera.pixelRect = new Rect(bottomLeft.x, bottomLeft.y, topRight.x - bottomLeft.x, topRight.y - bottomLeft.y);
+		}
+
+		/// <summary>
+		/// The camera draws only while the window shows.
+		/// </summary>
+		protected override void updateShow()
+		{
+			if (camera != null) camera.enabled = WindowShow;
 		}
 
 		/// <summary>
