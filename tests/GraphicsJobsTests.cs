@@ -329,7 +329,8 @@ namespace Tests
 			Assert.Equal(0.5f, model.transform.parent.localScale.y, 3);
 		}
 
-		// Job 5: dragging across a turnable window turns its object (a full window width is a turn).
+		// Job 5: dragging across a turnable window turns its object (a full window width is a turn);
+		// the drag starts once the press is older than a double click.
 		[Fact]
 		public void PosableWindowTurnsItsObjectWhenDragged()
 		{
@@ -345,7 +346,7 @@ namespace Tests
 			EngineHost.SetMousePosition(200, 768 - 200);
 			EngineHost.Step();
 			EngineHost.SetMouseButton(0, true);
-			EngineHost.Step(2);
+			EngineHost.Step(10);
 			EngineHost.SetMousePosition(150, 768 - 200);
 			EngineHost.Step();
 			EngineHost.SetMouseButton(0, false);

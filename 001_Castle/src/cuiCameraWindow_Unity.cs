@@ -52,6 +52,20 @@ namespace Castle
 			camera.pixelRect = new Rect(bottomLeft.x, bottomLeft.y, topRight.x - bottomLeft.x, topRight.y - bottomLeft.y);
 		}
 
+		protected override bool updateWindowPos()
+		{
+			bool changed = base.updateWindowPos();
+			updatePixelRect();
+			return changed;
+		}
+
+		protected override bool updateWindowSize()
+		{
+			bool changed = base.updateWindowSize();
+			updatePixelRect();
+			return changed;
+		}
+
 		/// <summary>
 		/// The camera draws only while the window shows.
 		/// </summary>

@@ -31,7 +31,7 @@ namespace Castle
 				{
 					textured.OnChangeTexture -= onChangeTexture;
 					textured.OnChangeTexture += onChangeTexture;
-					onChangeTexture();
+					setTexture(textured.getTexture());
 				}
 			}
 		}
