@@ -1,11 +1,9 @@
 using System;
 using UnityEngine;
-using Castle.Asset;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Generics;
 using Castle.Utilities;
 using Castle;
-using DG.Tweening;
 /// <summary>
 /// Lesson page where the student fires an action potential, watches a voltage-gated calcium channel
 /// open, and then has their earlier prediction graded.
@@ -59,7 +57,7 @@ public class Section1_Page4Model : PostPrediction_SimPage {
         SeeAgainArrow = (cuiWindow)TopWindow.getWindowByName("SeeAgainArrow");
 
         // Built once; OnShow, HandleOnFinishZoom and Progress assume it is non-null.
-        progTimer = new SimpleMainThreadTimer(2000, new Delegate(Progress));
+        progTimer = new SimpleMainThreadTimer(2000, new Castle.Generics.Delegate(Progress));
 
     }
 

@@ -1,9 +1,6 @@
 using UnityEngine;
-using Castle.Asset;
-using Castle.Defines;
 using Castle.Generics;
 using Castle.Utilities;
-using DG.Tweening;
 
 using Castle;
 /// <summary>

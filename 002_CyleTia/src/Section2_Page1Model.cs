@@ -1,10 +1,7 @@
 using UnityEngine;
-using Castle.Asset;
-using Castle.Defines;
 using Castle.Generics;
 using Castle.Utilities;
 using Castle;
-using DG.Tweening;
 /// <summary>
 /// Intro page for section 2, marked complete as soon as it is shown.
 /// </summary>
