@@ -412,5 +412,33 @@ namespace Tests
 			EngineHost.Step();
 			Assert.Equal(cuiAnimatedTexturedWindow.AnimationState.PAUSED, player.State);
 		}
+	
+		// Job 5: a mesh button on a prefab shown in a window is clicked in the scene.
+		[Fact]
+		public void MeshButtonInGameObjectWindowIsClickedInTheScene()
+		{
+			cuiWindow screen = topWindow("Screen", 1024, 768);
+			GameObject console = new GameObject("Console");
+			GameObject knob = new GameObject("Knob");
+			knob.transform.parent = console.transform;
+			knob.AddComponent<MeshRenderer>();
+			knob.AddComponent<BoxCollider>();
+			knob.AddComponent<cuiMeshButton_UnityMono>();
+			caResourcePool.contribute("Models/Console.prefab", console);
+			cuiGameObjectWindow window = cuiGameObjectWindow.makeGameObjectWindow(screen, "Models/Console.prefab", "ConsoleWindow");
+			window.Pos = new Vector2i(300, 200);
+			window.Size = new Vector2i(400, 400);
+			EngineHost.Step(2);
+
+			cuiMeshButton button = window.getWindowByType<cuiMeshButton>();
+			int clicks = 0;
+			button.OnClickDelegate += sender => clicks++;
+			Transform shownKnob = window.UnityGameObject.transform.Find("Knob");
+			Vector3 onScreen = manager.camera.WorldToScreenPoint(shownKnob.position);
+			click((int)onScreen.x, Screen.height - (int)onScreen.y);
+			click(10, 10);
+
+			Assert.Equal(1, clicks);
+		}
 	}
 }
