@@ -70,6 +70,7 @@ namespace Tests
 		{
 			cuiImageSequenceWindow flipbook = Assert.IsAssignableFrom<cuiImageSequenceWindow>(layout("Graphics.xml").getSubWindowByName("Flipbook"));
 			Assert.Equal(3, flipbook.FrameCount);
+			EngineHost.Step();
 			flipbook.play();
 
 			EngineHost.Step(4);
