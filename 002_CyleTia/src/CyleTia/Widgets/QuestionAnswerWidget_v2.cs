@@ -30,6 +30,7 @@ namespace CyleTia.Widgets
         public string StyleSheet = "BookEditor/Resources/Layouts/Widgets/MultipleChoice/ListStyle_Blue.xml";
 
 		// differentiated attempt modes
+		[System.Xml.Serialization.XmlType("CyleTia.QuestionAnswerWidget_v2.Mode")]
 		public enum Mode
 		{
 			RetryUntilCorrect = 0,
@@ -38,6 +39,7 @@ namespace CyleTia.Widgets
 		}
 		public Mode mode = 0;
 
+		[System.Xml.Serialization.XmlType("CyleTia.QuestionAnswerWidget_v2.Style")]
 		public enum Style
 		{
 			AnswerRows = 0,
@@ -175,7 +177,7 @@ namespace CyleTia.Widgets
 				Question.RelativePos = new Vector2f(Question.RelativePos.x,i * block_height);
 				Question.RelativeSize = new Vector2f(Question.RelativeSize.x,block_height);
 				
-				cuiLabel QuestionLabel = Question.getWindowByName<cuiLabel>("line1.cuiLabel");
+				cuiLabel QuestionLabel = Question.getWindowByName("line1.cuiLabel") as cuiLabel;
 				QuestionLabel.Text = dtText.makeText(data.questionRubricID + ".QuestionText", "Question Text Here", false);
 				etcText.Add(QuestionLabel.Text);
 				
@@ -191,10 +193,10 @@ namespace CyleTia.Widgets
 					cuiWindow AnswerWindow = cuiFactory.make(AnswerBlock,MultipleChoice);
 					AnswerWindow.Name = metric;
 					
-					cuiRadioButton AnswerButton = AnswerWindow.getWindowByName<cuiRadioButton>("Answer");
+					cuiRadioButton AnswerButton = AnswerWindow.getWindowByName("Answer") as cuiRadioButton;
 					AnswerButton.MessageText.RawValue = metric;
 					
-					cuiLabel ButtonLabel = AnswerButton.getWindowByName<cuiLabel>("Toggle.cuiLabel");					
+					cuiLabel ButtonLabel = AnswerButton.getWindowByName("Toggle.cuiLabel") as cuiLabel;					
 					ButtonLabel.Text = dtText.makeText(AnswerWindow.Name + ".AnswerText", metric + " text here", false);
 					etcText.Add(ButtonLabel.Text);
 					
