@@ -89,6 +89,17 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AnchoredWindowStaysAnchoredWhenItsSizeChanges()
+		{
+			cuiWindow corner = openLayout("Screen.xml").getWindowByPath("Corner");
+
+			corner.Size = new Vector2i(200, 100);
+			EngineHost.Step();
+
+			Assert.Equal(new Vector2i(1024 - 200 - 4, 768 - 100 - 8), corner.Pos);
+		}
+
+		[Fact]
 		public void ButtonClickFiresDelegateActionAndMetricsEvent()
 		{
 			dtManager.loadSourceFromValue("<castle_dynamictext><text><uid>Test.Go</uid><value>Go</value></text></castle_dynamictext>");

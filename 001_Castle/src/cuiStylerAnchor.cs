@@ -214,7 +214,7 @@ namespace Castle
 		{
 			addParentEvents(target.Parent);
 			
-			base.removeTargetEvents(target);
+			base.addTargetEvents(target);
 		}
 		
 		protected void addParentEvents(cuiWindow parent)
