@@ -22,12 +22,13 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// A test layout from tests/Layouts, its wdt-ref and wdt-add paths pointed at that folder.
+		/// A test layout from tests/Layouts, its wdt-ref and wdt-add paths under TESTS/ pointed at that
+		/// folder.
 		/// </summary>
 		static cuiLayoutReader_XML readLayout(string file)
 		{
 			cuiLayoutReader_XML reader = new cuiLayoutReader_XML();
-			reader.loadValue(File.ReadAllText(layoutFolder + file).Replace("Layouts/", layoutFolder));
+			reader.loadValue(File.ReadAllText(layoutFolder + file).Replace("TESTS/", layoutFolder));
 			return reader;
 		}
 
@@ -81,6 +82,7 @@ namespace Tests
 			Assert.Equal(new Vector2i(300, 200), left.Size);
 			Assert.Equal(new Vector2i(200, 40), left.getWindowByPath("Caption").Size);
 			Assert.Equal(new Vector2i(50, 50), left.getWindowByPath("Body:More").Size);
+			Assert.IsAssignableFrom<cuiLabel>(screen.getWindowByPath("Page:Title"));
 			Assert.Equal(new Vector2i(1024 - 100 - 4, 768 - 50 - 8), screen.getWindowByPath("Corner").Pos);
 			Assert.Equal(new Vector2i(150, 100), screen.getWindowByPath("Half").Size);
 			cuiWindow quarter = screen.getWindowByPath("Quarter");
