@@ -280,5 +280,32 @@ namespace Tests
 			Assert.Equal(75f, recorded, 0);
 			Assert.Equal(recorded, replayed.SliderValue, 0);
 		}
+
+		[Fact]
+		public void RadioSelectionLetsGoOfReleasedButtons()
+		{
+			cuiWindow radio = openLayout("Radio.xml");
+			cuiRadioButtonGroup group = (cuiRadioButtonGroup)radio.getWindowByPath("Group");
+			cuiRadioButtonTable table = (cuiRadioButtonTable)radio.getWindowByPath("Table");
+			table.SelectionOption = cuiRadioButtonTable.SelectionOptions.MutuallyExclusive;
+
+			group.SelectionOption = cuiRadioButtonGroup.SelectionOptions.MutuallyExclusive;
+			click(50, 20);
+			click(250, 20);
+			click(250, 20);
+			Assert.Null(group.CurrentSelection);
+
+			group.SelectionOption = cuiRadioButtonGroup.SelectionOptions.Checkbox;
+			click(50, 20);
+			click(250, 20);
+			click(50, 20);
+			click(250, 20);
+			Assert.Null(group.CurrentSelection);
+
+			click(50, 120);
+			click(250, 120);
+			click(250, 120);
+			Assert.Null(table.CurrentSelection);
+		}
 	}
 }

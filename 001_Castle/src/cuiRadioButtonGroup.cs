@@ -346,6 +346,7 @@ namespace Castle
 								} else {
 									other.release(false);
 								}
+								currentSelectionList.Remove(other);
 							} catch (Exception ex) {
 								UnityEngine.Debug.LogException(ex);
 							}
@@ -359,7 +360,7 @@ namespace Castle
 			if (SelectionOption != SelectionOptions.Locked) {
 				if (sender.State == cuiButton.ButtonState.Depressed) {
 					CurrentSelection = sender;
-				} else if(CurrentSelection == sender) {
+				} else if(currentSelectionList.Contains(sender)) {
 					removeFromCurrentSelection(sender);
 				}
 				

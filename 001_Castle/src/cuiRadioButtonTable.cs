@@ -399,6 +399,7 @@ namespace Castle
                         if (button != rb)
                         {
                             rb.release(false);
+                            currentSelectionList.Remove(rb);
                         }
                     }
                 }
