@@ -60,6 +60,12 @@ namespace CyleTia
 		public Project Project;
 
 		/// <summary>
+		/// The folder the model was last read from Resources: saving moves DirectoryPath to the user
+		/// folder, and a fresh start reads the Resources copy again from here.
+		/// </summary>
+		private string resourceDirectoryPath = null;
+
+		/// <summary>
 		/// The model last read or given to this module.
 		/// </summary>
 		[XmlIgnore]
@@ -96,7 +102,8 @@ namespace CyleTia
 		/// Reads the model from a file (FromFile) or from Resources (FromResources), links it to
 		/// the project, initializes it and keeps it in ModuleModel. A module whose Resources copy
 		/// is not at DirectoryPath (a saved project points every module at the user folder) is read
-		/// from the Resources project's module of the same name. Null when nothing could be read.
+		/// from where the Resources project's module of the same name was last read. Null when
+		/// nothing could be read.
 		/// </summary>
 		public ModuleModel deserializeModel(cauSerializer.DeserializeMode mode)
 		{
@@ -110,13 +117,17 @@ namespace CyleTia
 			else if (mode == cauSerializer.DeserializeMode.FromResources)
 			{
 				model = readResource(type, PathToModel);
-				if (model == null)
+				if (model != null)
+				{
+					resourceDirectoryPath = DirectoryPath;
+				}
+				else
 				{
 					Project resourceProject = ProjectController.ResourceProject;
 					Module source = resourceProject != null ? resourceProject.getModuleByName(Name) : null;
-					if (source != null && source != this)
+					if (source != null)
 					{
-						model = readResource(type, source.PathToModel);
+						model = readResource(type, UnityPaths.Join(source.resourceDirectoryPath ?? source.DirectoryPath, source.PathToModelXML));
 					}
 				}
 			}
