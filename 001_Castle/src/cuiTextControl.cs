@@ -98,7 +98,7 @@ namespace Castle
 		{
 			if (onSetText != null) onSetText(textValue);
 			if (onTextEditDelegate != null) onTextEditDelegate(this, Value);
-			sendNewRequiredHeight();
+			checkRequiredHeight();
 		}
 		#endregion
 
@@ -111,7 +111,7 @@ namespace Castle
 				if (font == value) return;
 				font = value;
 				if (onSetFont != null) onSetFont(font);
-				sendNewRequiredHeight();
+				checkRequiredHeight();
 			}
 		}
 
@@ -201,14 +201,23 @@ namespace Castle
 		}
 
 		/// <summary>
-		/// Tells onRequiredHeightUpdate listeners when the required height has changed.
+		/// Tells onRequiredHeightUpdate listeners that the required height has changed; a text mesh
+		/// anchor calls it from its own constructor, before the window holds the anchor.
 		/// </summary>
 		public void sendNewRequiredHeight()
+		{
+			if (onRequiredHeightUpdate != null) onRequiredHeightUpdate(this);
+		}
+
+		/// <summary>
+		/// Sends onRequiredHeightUpdate when a text or font change has changed the required height.
+		/// </summary>
+		protected void checkRequiredHeight()
 		{
 			int height = getRequiredHeight();
 			if (height == lastRequiredHeight) return;
 			lastRequiredHeight = height;
-			if (onRequiredHeightUpdate != null) onRequiredHeightUpdate(this);
+			sendNewRequiredHeight();
 		}
 		#endregion
 
