@@ -44,6 +44,7 @@ namespace Tests
 		const string Texts =
 			"<castle_dynamictext>" +
 			"<font><uid>Test.Body</uid><file>CastleResources/Fonts/Default</file><size>20</size><color>#000000</color></font>" +
+			"<text><uid>Test.Title</uid><value>Lactase breaks lactose down</value></text>" +
 			"<text><uid>Test.Enzyme</uid><value>lactase</value></text>" +
 			"<text><uid>Test.Body</uid><value>The enzyme <b>$Test.Enzyme</b> breaks lactose into glucose and galactose in the gut</value></text>" +
 			"</castle_dynamictext>";
@@ -57,7 +58,7 @@ namespace Tests
 				"<wdt name=\"Body\" type=\"cuiLabel\"><wdt-attr key=\"Size\">200,400</wdt-attr>" +
 				"<wdt-attr key=\"dtText\">Test.Body</wdt-attr><wdt-attr key=\"Font\">Test.Body</wdt-attr></wdt>" +
 				"<wdt name=\"Fit\" type=\"cuiLabel\"><wdt-attr key=\"Pos\">300,0</wdt-attr><wdt-attr key=\"Size\">200,40</wdt-attr>" +
-				"<wdt-attr key=\"dtText\">Test.Body</wdt-attr><wdt-attr key=\"Font\">Test.Body</wdt-attr>" +
+				"<wdt-attr key=\"dtText\">Test.Title</wdt-attr><wdt-attr key=\"Font\">Test.Body</wdt-attr>" +
 				"<wdt-styler type=\"cuiStylerFontFitToSize\"><wdt-attr key=\"Source\"></wdt-attr></wdt-styler></wdt>" +
 				"</wdt></castleUiLayout>");
 			mgr.setTopWindow(page);
