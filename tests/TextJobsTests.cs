@@ -75,5 +75,52 @@ namespace Tests
 			Assert.True(fit.Font.FontSize < 20);
 			Assert.True(fit.getRequiredHeight() <= 40);
 		}
+			static Vector2i centre(cuiWindow win)
+		{
+			return win.getScreenPos() + new Vector2i(win.Size.x / 2, win.Size.y / 2);
+		}
+
+		const string Form =
+			"<castleUiLayout><wdt name=\"Form\" type=\"cuiWindow\"><wdt-attr key=\"Size\">1024,768</wdt-attr>" +
+			"<wdt name=\"Name\" type=\"cuiTextField\"><wdt-attr key=\"Pos\">10,10</wdt-attr><wdt-attr key=\"Size\">300,30</wdt-attr></wdt>" +
+			"<wdt name=\"Code\" type=\"cuiTextField\"><wdt-attr key=\"Pos\">10,60</wdt-attr><wdt-attr key=\"Size\">300,30</wdt-attr><wdt-attr key=\"Text\">A-1</wdt-attr></wdt>" +
+			"<wdt name=\"Answer\" type=\"cuiTextGroup\"><wdt-attr key=\"Pos\">10,200</wdt-attr><wdt-attr key=\"Size\">400,200</wdt-attr>" +
+			"<wdt name=\"TextField\" type=\"cuiTextArea\"><wdt-attr key=\"Size\">400,200</wdt-attr></wdt></wdt>" +
+			"</wdt></castleUiLayout>";
+
+		[Fact]
+		public void LearnerTypesIntoFieldAndArea()
+		{
+			cuiWindow form = loadLayout(Form);
+			mgr.setTopWindow(form);
+			EngineHost.Step(2);
+			cuiTextField name = (cuiTextField)form.getWindowByName("Name");
+			cuiTextField code = (cuiTextField)form.getWindowByName("Code");
+			cuiTextArea answer = (cuiTextArea)form.getWindowByPath("Answer:TextField");
+			List<string> changes = new List<string>();
+			name.onValueChange += changes.Add;
+			code.ReadOnly = true;
+
+			click(centre(name));
+			Assert.True(name.Focused);
+			type("Adx\bda");
+			Assert.Equal("Adda", name.Value);
+			Assert.Equal(4, name.CursorPosition);
+			Assert.Equal("Adda", changes[changes.Count - 1]);
+
+			click(centre(code));
+			type("Z");
+			Assert.Equal("A-1", code.Value);
+
+			click(centre(answer));
+			Assert.True(answer.Focused);
+			type("Lactase\nbreaks lactose");
+			Assert.Equal("Lactase\nbreaks lactose", answer.Value);
+			Assert.Equal(answer.Value.Length, answer.CursorPosition);
+			Assert.Equal("Adda", name.Value);
+
+			click(new Vector2i(900, 700));
+			Assert.False(answer.Focused);
+		}
 	}
 }

@@ -257,6 +257,7 @@ namespace UnityEngine
 				s_MouseDown[i] = false;
 				s_MouseUp[i] = false;
 			}
+			TouchScreenKeyboard.Type(s_InputString);
 			s_InputString = "";
 			foreach (KeyCode key in s_ReleaseAfterFrame)
 			{
@@ -269,6 +270,7 @@ namespace UnityEngine
 		{
 			s_MousePosition = Vector3.zero;
 			s_InputString = "";
+			TouchScreenKeyboard.s_Open = null;
 			s_Held.Clear();
 			s_Down.Clear();
 			s_Up.Clear();
