@@ -4,7 +4,6 @@ using System.IO;
 using UnityEngine;
 using System;
 using Castle;
-using Castle.ObjectPool;
 using Castle.Utilities;
 
 /// <summary>
@@ -229,7 +228,7 @@ public class SaveRequestManager {
 								if(OnFinished!=null){
 									OnFinished();
 								}
-								dtSource dataTable = dtManager.getDTManager();
+								dtManager dataTable = dtManager.getDTManager();
 								string data = latestLocalTime.ToLocalTime().ToString("g");
 								dataTable.getText("Login.WelcomeSable.SaveDate").RawValue = data;
 							}
@@ -266,7 +265,7 @@ public class SaveRequestManager {
 									if(OnFinished!=null){
 										OnFinished();
 									}
-									dtSource dataTable = dtManager.getDTManager();
+									dtManager dataTable = dtManager.getDTManager();
 									string data = latestLocalTime.ToLocalTime().ToString("g");
 									dataTable.getText("Login.WelcomeSable.SaveDate").RawValue = data;
 								}
@@ -277,7 +276,7 @@ public class SaveRequestManager {
 								if(OnFinished!=null){
 									OnFinished();
 								}
-								dtSource dataTable = dtManager.getDTManager();
+								dtManager dataTable = dtManager.getDTManager();
 								string data = latestLocalTime.ToLocalTime().ToString("g");
 								dataTable.getText("Login.WelcomeSable.SaveDate").RawValue = data;
 							}

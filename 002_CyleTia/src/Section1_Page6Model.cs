@@ -1,10 +1,7 @@
 using UnityEngine;
-using Castle.Asset;
-using Castle.Defines;
 using Castle.Generics;
 using Castle.Utilities;
 using Castle;
-using DG.Tweening;
 public class Section1_Page6Model:BytePageModel {
     
     public Section1_Page6Model() {

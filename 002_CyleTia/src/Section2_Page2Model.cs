@@ -1,10 +1,8 @@
 using System;
 using UnityEngine;
-using Castle.Asset;
-using Castle.Defines;
+using static Castle.Defines;
 using Castle.Generics;
 using Castle.Utilities;
-using DG.Tweening;
 using Castle;
 /// <summary>
 /// Action potential page. It arrows the calcium channel opening at slot 12 and completes 2 s after
@@ -36,7 +34,7 @@ public class Section2_Page2Model : SimPage {
         PageArrows[0] = (cuiWindow)TopWindow.getWindowByName("NaArrow");
         PageArrows[1] = (cuiWindow)TopWindow.getWindowByName("CaArrow");
 
-        endTimer = new SimpleMainThreadTimer(2000, new Delegate(End));
+        endTimer = new SimpleMainThreadTimer(2000, new Castle.Generics.Delegate(End));
     }
 
     protected override void OnPause(cuiButton sender) {
@@ -128,7 +126,7 @@ public class Section2_Page2Model : SimPage {
          
         
         // A new timer is made on each click; the hide branch stops only the latest one.
-        actPotTimer = new SimpleMainThreadTimer(2000, new Delegate(ActPotTimerFire));
+        actPotTimer = new SimpleMainThreadTimer(2000, new Castle.Generics.Delegate(ActPotTimerFire));
         
         actPotTimer.start();
         PageArrows[0].Show = false;
