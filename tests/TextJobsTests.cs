@@ -122,5 +122,32 @@ namespace Tests
 			click(new Vector2i(900, 700));
 			Assert.False(answer.Focused);
 		}
+			[Fact]
+		public void ClickOnAnchorInLabelFiresAnchorPick()
+		{
+			dtManager.loadSourceFromValue("<castle_dynamictext><text><uid>Test.Link</uid>" +
+				"<value><a href=\"Glossary.Lactase\">lactase</a> digests milk sugar</value></text></castle_dynamictext>");
+			cuiWindow page = cuiWindow.makeWindow(null, "Page");
+			page.Size = new Vector2i(1024, 768);
+			cuiLabel link = cuiLabel.makeLabel(page, dtManager.getDTManager().getText("Test.Link"), "Link");
+			link.Pos = new Vector2i(100, 100);
+			link.Size = new Vector2i(400, 100);
+			mgr.setTopWindow(page);
+			EngineHost.Step(2);
+			List<string> picked = new List<string>();
+			Defines.TextPickDelegate listen = (sender, index, phrase) => picked.Add(phrase);
+			cuiTextControl.onAllAnchorPick += listen;
+			try
+			{
+				click(new Vector2i(380, 110));
+				Assert.Empty(picked);
+				click(new Vector2i(110, 110));
+				Assert.Equal(new[] { "Glossary.Lactase" }, picked);
+			}
+			finally
+			{
+				cuiTextControl.onAllAnchorPick -= listen;
+			}
+		}
 	}
 }

@@ -129,11 +129,11 @@ namespace Castle
 		public virtual int returnStringIndex (Vector2i pt)
 		{
 			LetterMesh letter = getLetterAtPoint (pt);
-			// Points that hit no letter map to index 0.
+			// Points that hit no letter give -1, as cuiTextControl's callers expect.
 			if (letter != null)
 				return letter.totalPosition;
 			else
-				return 0;
+				return -1;
 		}
 		
 		public UnityEngine.Vector3 PointToLocal3D (Vector2i mousePoint)

@@ -502,10 +502,12 @@ namespace Castle
 		/// </summary>
 		protected virtual bool updateWindowSize()
 		{
-			Vector2i oldSize = region.Size;
+			// Compared with the size last reported: the Size setter and the layout attributes
+			// store the new value in the region before this runs.
 			region.calculateSizeFromWindow(this);
-			if (oldSize == region.Size)
+			if (reportedSize == region.Size)
 				return false;
+			reportedSize = region.Size;
 			if (OnSizeEvent != null) OnSizeEvent(this);
 			for (int i = 0; i < subWindows.Count; ++i)
 			{
@@ -514,6 +516,8 @@ namespace Castle
 			}
 			return true;
 		}
+
+		private Vector2i reportedSize = new Vector2i(0, 0);
 
 		/// <summary>
 		/// Called on each child after this window's size changed (and the child was laid out again).
