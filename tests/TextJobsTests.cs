@@ -7,6 +7,49 @@ using Xunit;
 
 namespace Tests
 {
+	// The server's side of a sign-in, answered by the test: it keeps what it was asked and
+	// reports the state the test gives it.
+	class ScriptedConnection : cmWebConnectionInterface
+	{
+		public List<string> logins = new List<string>();
+		public cmWebConnectionState state = cmWebConnectionState.NOT_AUTH;
+		public string message = string.Empty;
+
+		public event AuthenticationDelegate onAuthentication { add { } remove { } }
+		public event AssignmentDelegate onAssignmentRequestReply { add { } remove { } }
+		public bool AuthenticationDone { get { return state != cmWebConnectionState.ATTEMPT_AUTH; } }
+		public bool AuthenticationSuccess { get { return state == cmWebConnectionState.AUTH_SUCCESS; } }
+		public cmWebConnectionState AuthenticationStatus { get { return state; } }
+		public string AuthenticationMessage { get { return message; } }
+		public bool FailedToConnect { get { return state == cmWebConnectionState.CANNOT_FIND_SERVER; } }
+		public string URLServer { get { return "http://127.0.0.1:8123/v2"; } }
+		public string AuthURL { get { return URLServer + "/auth"; } }
+		public string AssignmentURL { get { return URLServer + "/assignment"; } }
+		public string MetricURL { get { return URLServer + "/metrics"; } }
+		public string ForgotPasswordURL { get { return URLServer + "/forgot"; } }
+		public string ApplicationID { get; set; }
+		public string AssignmentID { get; set; }
+		public string SessionToken { get; set; }
+		public string AppVersion { get; set; }
+		public string CourseSectionID { get; set; }
+		public string ProxyServer { get; set; }
+		public string Role { get { return "student"; } }
+		public string Database { get { return string.Empty; } }
+		public string LastError { get { return string.Empty; } }
+		public int PacketQueueLength { get { return 0; } }
+
+		public void startAuthenication(string username, string password)
+		{
+			logins.Add(username + "|" + password);
+			state = cmWebConnectionState.ATTEMPT_AUTH;
+		}
+
+		public void requestAssignmentID() { }
+		public void assignAssignmentID(string id) { }
+		public bool sendURL(string page, string param, out string responseStr, out string status) { responseStr = status = string.Empty; return false; }
+		public void close() { }
+	}
+
 	public class TextJobsTests
 	{
 		const int ScreenHeight = 768;
@@ -148,6 +191,40 @@ namespace Tests
 			{
 				cuiTextControl.onAllAnchorPick -= listen;
 			}
+		}
+			[Fact]
+		public void SignInWindowSendsTypedLoginAndShowsResult()
+		{
+			ScriptedConnection server = new ScriptedConnection();
+			GameObject scene = new GameObject("Setup");
+			CastleSetup setup = scene.AddComponent<CastleSetup>();
+			setup.castleConnection = server;
+			AuthenticateUser_Starter starter = scene.AddComponent<AuthenticateUser_Starter>();
+			starter.manager = mgr;
+			starter.castleSetup = setup;
+			EngineHost.Step(2);
+
+			cuiWindow top = mgr.getTopWindow().getWindowByName("Authentication.TopWindow");
+			Assert.True(top.WindowShow);
+			cuiTextField email = (cuiTextField)top.getWindowByName("Authentication.Username");
+			cuiTextField password = (cuiTextField)top.getWindowByName("Authentication.Password");
+			cuiLabel status = (cuiLabel)top.getWindowByName("Authentication.ErrorLabel");
+			Assert.True(email.Focused);
+			type(" student@example.com");
+			EngineHost.PressKey(KeyCode.Tab);
+			EngineHost.Step(2);
+			Assert.True(password.Focused);
+			type("student1");
+			Assert.Equal("********", password.DrawValue);
+
+			click(centre(top.getWindowByName("Authenication.Login")));
+			Assert.Equal(new[] { "student@example.com|student1" }, server.logins);
+			Assert.StartsWith("Connecting", status.Value);
+
+			server.state = cmWebConnectionState.AUTH_SUCCESS;
+			EngineHost.Step(2);
+			Assert.Equal("Connected!", status.Value);
+			Assert.False(top.Show);
 		}
 	}
 }

@@ -64,13 +64,22 @@ public class AuthenticateUser_GUI
 	/// </summary>
 	public void start(string message)
 	{
-		// Must be read before setTopWindow replaces it.
-		this.prevTopWindow = this.mgr.getTopWindow();
-		this.mgr.setTopWindow(this.topWindow);
-		if(this.prevTopWindow != null)
+		// A manager of several top windows keeps the others under its root: the form goes on top
+		// of them.
+		if (this.mgr is cuiWindowManagerMulti)
 		{
-			this.prevTopWindow.Parent = this.topWindow;
-			this.prevTopWindow.Show = false;
+			((cuiWindowManagerMulti)this.mgr).addTopWindow(this.topWindow);
+		}
+		else
+		{
+			// Must be read before setTopWindow replaces it.
+			this.prevTopWindow = this.mgr.getTopWindow();
+			this.mgr.setTopWindow(this.topWindow);
+			if(this.prevTopWindow != null)
+			{
+				this.prevTopWindow.Parent = this.topWindow;
+				this.prevTopWindow.Show = false;
+			}
 		}
 		
 		this.topWindow.Show = true;
@@ -90,6 +99,12 @@ public class AuthenticateUser_GUI
 	/// </summary>
 	public void end()
 	{	
+		if (this.mgr is cuiWindowManagerMulti)
+		{
+			((cuiWindowManagerMulti)this.mgr).removeTopWindow(this.topWindow);
+			this.topWindow.Show = false;
+			return;
+		}
 		if (this.prevTopWindow != null)
 		{
 			this.prevTopWindow.Parent = null; // unlinks us
