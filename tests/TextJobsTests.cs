@@ -192,10 +192,9 @@ namespace Tests
 				cuiTextControl.onAllAnchorPick -= listen;
 			}
 		}
-			[Fact]
-		public void SignInWindowSendsTypedLoginAndShowsResult()
+			// The scene's setup object holding the connection, and the starter joined to it.
+		cuiWindow openSignIn(ScriptedConnection server)
 		{
-			ScriptedConnection server = new ScriptedConnection();
 			GameObject scene = new GameObject("Setup");
 			CastleSetup setup = scene.AddComponent<CastleSetup>();
 			setup.castleConnection = server;
@@ -203,8 +202,14 @@ namespace Tests
 			starter.manager = mgr;
 			starter.castleSetup = setup;
 			EngineHost.Step(2);
+			return mgr.getTopWindow().getWindowByName("Authentication.TopWindow");
+		}
 
-			cuiWindow top = mgr.getTopWindow().getWindowByName("Authentication.TopWindow");
+		[Fact]
+		public void SignInWindowSendsTypedLoginAndShowsResult()
+		{
+			ScriptedConnection server = new ScriptedConnection();
+			cuiWindow top = openSignIn(server);
 			Assert.True(top.WindowShow);
 			cuiTextField email = (cuiTextField)top.getWindowByName("Authentication.Username");
 			cuiTextField password = (cuiTextField)top.getWindowByName("Authentication.Password");
@@ -225,6 +230,30 @@ namespace Tests
 			EngineHost.Step(2);
 			Assert.Equal("Connected!", status.Value);
 			Assert.False(top.Show);
+		}
+			[Fact]
+		public void FailedSignInKeepsFormOpenWithTheReason()
+		{
+			ScriptedConnection server = new ScriptedConnection();
+			cuiWindow top = openSignIn(server);
+			cuiLabel status = (cuiLabel)top.getWindowByName("Authentication.ErrorLabel");
+
+			click(centre(top.getWindowByName("Authenication.Login")));
+			server.state = cmWebConnectionState.AUTH_FAILED;
+			EngineHost.Step(2);
+			Assert.Equal("Error: Your login name and password do not match.", status.Value);
+			Assert.True(top.WindowShow);
+
+			click(centre(top.getWindowByName("Authentication.Username")));
+			type("student@example.com");
+			EngineHost.PressKey(KeyCode.Return);
+			EngineHost.Step(2);
+			server.message = "You do not have access to this resource.";
+			server.state = cmWebConnectionState.NO_LICENSE;
+			EngineHost.Step(2);
+			Assert.Equal(new[] { "|", "student@example.com|" }, server.logins);
+			Assert.Equal("Error: You do not have access to this resource.", status.Value);
+			Assert.True(top.WindowShow);
 		}
 	}
 }

@@ -122,7 +122,7 @@ public class AuthenticateUser_GUI
 	public bool ShowQuit
 	{
 		set {
-				showQuit = true;
+				showQuit = value;
 				if (quitButton != null)
 					quitButton.Show = showQuit;
 			}
@@ -297,9 +297,14 @@ public class AuthenticateUser_GUI
 					errorWindow.Value = "Error: Could not connect to server [" + this.connection.URLServer + "] \n Check Internet Connection.";
 				}
 			}
+			else
+			{
+				// NO_LICENSE, AUTH_ERROR: the connection's own message.
+				this.status = AuthenticationStatus.FAILED;
+				errorWindow.Value = "Error: " + this.connection.AuthenticationMessage;
+			}
 			
-			// Handlers fire for any final state. For a state other than the three above, status
-			// and text stay as they were.
+			// Handlers fire for any final state.
 			if (this.authenticationHandlers != null)
 			{
 				this.authenticationHandlers(this.connection.AuthenticationSuccess);
