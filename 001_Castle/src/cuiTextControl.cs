@@ -22,7 +22,6 @@ namespace Castle
 		protected TextWrappingOptions textWrappingMode = TextWrappingOptions.WRAPPING;
 		protected Defines.AlignmentHorizontal overrideFontHorizontalAlignment = Defines.AlignmentHorizontal.NONE;
 		protected Defines.AlignmentVertical overrideFontVerticalAlignment = Defines.AlignmentVertical.NONE;
-		private int lastRequiredHeight = -1;
 
 		/// <summary>
 		/// An &lt;a&gt; anchor was picked in any text control: sender, character index, anchor value.
@@ -98,7 +97,7 @@ namespace Castle
 		{
 			if (onSetText != null) onSetText(textValue);
 			if (onTextEditDelegate != null) onTextEditDelegate(this, Value);
-			checkRequiredHeight();
+			sendNewRequiredHeight();
 		}
 		#endregion
 
@@ -111,7 +110,7 @@ namespace Castle
 				if (font == value) return;
 				font = value;
 				if (onSetFont != null) onSetFont(font);
-				checkRequiredHeight();
+				sendNewRequiredHeight();
 			}
 		}
 
@@ -201,23 +200,12 @@ namespace Castle
 		}
 
 		/// <summary>
-		/// Tells onRequiredHeightUpdate listeners that the required height has changed; a text mesh
-		/// anchor calls it from its own constructor, before the window holds the anchor.
+		/// Tells onRequiredHeightUpdate listeners that the required height may have changed (a
+		/// text mesh anchor calls it while it is being made, before the window holds it).
 		/// </summary>
 		public void sendNewRequiredHeight()
 		{
 			if (onRequiredHeightUpdate != null) onRequiredHeightUpdate(this);
-		}
-
-		/// <summary>
-		/// Sends onRequiredHeightUpdate when a text or font change has changed the required height.
-		/// </summary>
-		protected void checkRequiredHeight()
-		{
-			int height = getRequiredHeight();
-			if (height == lastRequiredHeight) return;
-			lastRequiredHeight = height;
-			sendNewRequiredHeight();
 		}
 		#endregion
 
