@@ -84,6 +84,11 @@ namespace Tests
 			EngineHost.Step(2);
 		}
 
+		static Vector2i centre(cuiWindow win)
+		{
+			return win.getScreenPos() + new Vector2i(win.Size.x / 2, win.Size.y / 2);
+		}
+
 		const string Texts =
 			"<castle_dynamictext>" +
 			"<font><uid>Test.Body</uid><file>CastleResources/Fonts/Default</file><size>20</size><color>#000000</color></font>" +
@@ -117,10 +122,6 @@ namespace Tests
 			cuiLabel fit = (cuiLabel)page.getWindowByName("Fit");
 			Assert.True(fit.Font.FontSize < 20);
 			Assert.True(fit.getRequiredHeight() <= 40);
-		}
-			static Vector2i centre(cuiWindow win)
-		{
-			return win.getScreenPos() + new Vector2i(win.Size.x / 2, win.Size.y / 2);
 		}
 
 		const string Form =
@@ -165,7 +166,8 @@ namespace Tests
 			click(new Vector2i(900, 700));
 			Assert.False(answer.Focused);
 		}
-			[Fact]
+
+		[Fact]
 		public void ClickOnAnchorInLabelFiresAnchorPick()
 		{
 			dtManager.loadSourceFromValue("<castle_dynamictext><text><uid>Test.Link</uid>" +
@@ -192,7 +194,8 @@ namespace Tests
 				cuiTextControl.onAllAnchorPick -= listen;
 			}
 		}
-			// The scene's setup object holding the connection, and the starter joined to it.
+
+		// The scene's setup object holding the connection, and the starter joined to it.
 		cuiWindow openSignIn(ScriptedConnection server)
 		{
 			GameObject scene = new GameObject("Setup");
@@ -231,7 +234,8 @@ namespace Tests
 			Assert.Equal("Connected!", status.Value);
 			Assert.False(top.Show);
 		}
-			[Fact]
+
+		[Fact]
 		public void FailedSignInKeepsFormOpenWithTheReason()
 		{
 			ScriptedConnection server = new ScriptedConnection();
