@@ -37,7 +37,6 @@ namespace Castle
 		protected float rot;
 		protected int windowOrder = -1;
 		protected WindowRegion region;
-		private Vector2i reportedSize;
 		protected Vector2i childScreenOffset = new Vector2i(0, 0);
 		protected BoundingRegioni boundary;
 		protected BoundingRegioni parentBoundary;
@@ -500,12 +499,13 @@ namespace Castle
 		}
 
 		/// <summary>
-		/// Recomputes the size from the kept value; when it differs from the size last reported it
-		/// fires OnSizeEvent and updates the children, whose relative values depend on it. True if
-		/// the size changed. (The setters store the new value before calling this.)
+		/// Recomputes the size from the kept value; on a change it fires OnSizeEvent and updates the
+		/// children, whose relative values depend on it. True if the size changed.
 		/// </summary>
 		protected virtual bool updateWindowSize()
 		{
+			// Compared with the size last reported: the Size setter and the layout attributes
+			// store the new value in the region before this runs.
 			region.calculateSizeFromWindow(this);
 			if (reportedSize == region.Size)
 				return false;
@@ -518,6 +518,8 @@ namespace Castle
 			}
 			return true;
 		}
+
+		private Vector2i reportedSize = new Vector2i(0, 0);
 
 		/// <summary>
 		/// Called on each child after this window's size changed (and the child was laid out again).
