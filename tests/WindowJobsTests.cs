@@ -49,6 +49,9 @@ namespace Tests
 			EngineHost.Step();
 		}
 
+		/// <summary>
+		/// Press, a frame held, four steps to the end point, a frame held there, release.
+		/// </summary>
 		static void drag(int fromX, int fromY, int toX, int toY)
 		{
 			mouseAt(fromX, fromY);
