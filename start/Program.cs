@@ -70,6 +70,8 @@ namespace Start
 				if (!run(line))
 					break;
 			}
+			// The player's process ends here, with any worker threads the program left running.
+			Environment.Exit(0);
 			return 0;
 		}
 

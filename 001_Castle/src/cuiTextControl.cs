@@ -201,14 +201,17 @@ namespace Castle
 		}
 
 		/// <summary>
-		/// Tells onRequiredHeightUpdate listeners when the required height has changed.
+		/// Tells onRequiredHeightUpdate listeners when the required height has changed. The height
+		/// is asked only when someone listens: a text anchor calls this from its own constructor,
+		/// before the control holds it.
 		/// </summary>
 		public void sendNewRequiredHeight()
 		{
+			if (onRequiredHeightUpdate == null) return;
 			int height = getRequiredHeight();
 			if (height == lastRequiredHeight) return;
 			lastRequiredHeight = height;
-			if (onRequiredHeightUpdate != null) onRequiredHeightUpdate(this);
+			onRequiredHeightUpdate(this);
 		}
 		#endregion
 
