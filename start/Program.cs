@@ -124,8 +124,13 @@ namespace Start
 
 		static void steps(int frames)
 		{
+			// A frame takes its step of real time, as in the player, so that the server's
+			// replies and the program's worker threads keep pace with the frames.
 			for (int i = 0; i < frames && !EngineHost.QuitRequested; i++)
+			{
 				EngineHost.Step();
+				System.Threading.Thread.Sleep((int)(EngineHost.FrameStep * 1000));
+			}
 		}
 
 		/// <summary>

@@ -58,5 +58,13 @@ namespace Castle
 			Vector2i pos = getScreenPos();
 			return getStyle().GetCursorStringIndex(new Rect(pos.x, pos.y, Size.x, Size.y), new GUIContent(DrawValue), new Vector2(pt.x, pt.y));
 		}
+
+		/// <summary>
+		/// Layout data names the platform-free type, which the factory makes.
+		/// </summary>
+		public override System.Type getUnityType()
+		{
+			return typeof(cuiLabel);
+		}
 	}
 }
