@@ -1621,7 +1621,8 @@ namespace CyleTia
 				if (connection != null){
 					session.rubric_version_id = connection.RubricVersionID;
 				}
-				cauSerializer.serializeToFile(session,serializeDataPath+"/"+"sessionInfo.xml");
+				// A new attempt has just deleted the user folder when metrics ask for this.
+				cauSerializer.serializeToFile(session,serializeDataPath+"/"+"sessionInfo.xml", null, true);
 			}
 			else if (runAuth)
 			{
