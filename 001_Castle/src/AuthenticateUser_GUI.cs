@@ -64,13 +64,22 @@ public class AuthenticateUser_GUI
 	/// </summary>
 	public void start(string message)
 	{
-		// Must be read before setTopWindow replaces it.
-		this.prevTopWindow = this.mgr.getTopWindow();
-		this.mgr.setTopWindow(this.topWindow);
-		if(this.prevTopWindow != null)
+		// A manager of several top windows keeps the others under its root: the form goes on top
+		// of them.
+		if (this.mgr is cuiWindowManagerMulti)
 		{
-			this.prevTopWindow.Parent = this.topWindow;
-			this.prevTopWindow.Show = false;
+			((cuiWindowManagerMulti)this.mgr).addTopWindow(this.topWindow);
+		}
+		else
+		{
+			// Must be read before setTopWindow replaces it.
+			this.prevTopWindow = this.mgr.getTopWindow();
+			this.mgr.setTopWindow(this.topWindow);
+			if(this.prevTopWindow != null)
+			{
+				this.prevTopWindow.Parent = this.topWindow;
+				this.prevTopWindow.Show = false;
+			}
 		}
 		
 		this.topWindow.Show = true;
@@ -90,6 +99,12 @@ public class AuthenticateUser_GUI
 	/// </summary>
 	public void end()
 	{	
+		if (this.mgr is cuiWindowManagerMulti)
+		{
+			((cuiWindowManagerMulti)this.mgr).removeTopWindow(this.topWindow);
+			this.topWindow.Show = false;
+			return;
+		}
 		if (this.prevTopWindow != null)
 		{
 			this.prevTopWindow.Parent = null; // unlinks us
@@ -107,7 +122,7 @@ public class AuthenticateUser_GUI
 	public bool ShowQuit
 	{
 		set {
-				showQuit = true;
+				showQuit = value;
 				if (quitButton != null)
 					quitButton.Show = showQuit;
 			}
@@ -282,9 +297,14 @@ public class AuthenticateUser_GUI
 					errorWindow.Value = "Error: Could not connect to server [" + this.connection.URLServer + "] \n Check Internet Connection.";
 				}
 			}
+			else
+			{
+				// NO_LICENSE, AUTH_ERROR: the connection's own message.
+				this.status = AuthenticationStatus.FAILED;
+				errorWindow.Value = "Error: " + this.connection.AuthenticationMessage;
+			}
 			
-			// Handlers fire for any final state. For a state other than the three above, status
-			// and text stay as they were.
+			// Handlers fire for any final state.
 			if (this.authenticationHandlers != null)
 			{
 				this.authenticationHandlers(this.connection.AuthenticationSuccess);

@@ -22,7 +22,6 @@ namespace Castle
 		protected TextWrappingOptions textWrappingMode = TextWrappingOptions.WRAPPING;
 		protected Defines.AlignmentHorizontal overrideFontHorizontalAlignment = Defines.AlignmentHorizontal.NONE;
 		protected Defines.AlignmentVertical overrideFontVerticalAlignment = Defines.AlignmentVertical.NONE;
-		private int lastRequiredHeight = -1;
 
 		/// <summary>
 		/// An &lt;a&gt; anchor was picked in any text control: sender, character index, anchor value.
@@ -201,17 +200,12 @@ namespace Castle
 		}
 
 		/// <summary>
-		/// Tells onRequiredHeightUpdate listeners when the required height has changed. The height
-		/// is asked only when someone listens: a text anchor calls this from its own constructor,
-		/// before the control holds it.
+		/// Tells onRequiredHeightUpdate listeners that the required height may have changed (a
+		/// text mesh anchor calls it while it is being made, before the window holds it).
 		/// </summary>
 		public void sendNewRequiredHeight()
 		{
-			if (onRequiredHeightUpdate == null) return;
-			int height = getRequiredHeight();
-			if (height == lastRequiredHeight) return;
-			lastRequiredHeight = height;
-			onRequiredHeightUpdate(this);
+			if (onRequiredHeightUpdate != null) onRequiredHeightUpdate(this);
 		}
 		#endregion
 
