@@ -22,6 +22,12 @@ namespace Tests
 			if (sable != null && sable.castleConnection != null)
 				sable.castleConnection.close();
 			try { Directory.Delete(persistent, true); } catch (IOException) { }
+			// The run changed the process-wide project (configs, module models): the next run
+			// loads it anew, as a new process would.
+			BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static;
+			typeof(ProjectController).GetField("resourceProject", hidden).SetValue(null, null);
+			typeof(ProjectController).GetField("_CurrentProject", hidden).SetValue(null, null);
+			typeof(EditorProjectController).GetField("currentProject", hidden).SetValue(null, null);
 		}
 
 		/// <summary>
