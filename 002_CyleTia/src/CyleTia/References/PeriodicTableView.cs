@@ -30,6 +30,7 @@ namespace CyleTia.References
             topWindow = reader.getTopWindow();
             termGroup = topWindow.getSubWindowByName("TermGroup") as cuiRadioButtonGroup;
             termGroup.SelectionOption = cuiRadioButtonGroup.SelectionOptions.Checkbox;
+            entryContainer = topWindow.getWindowByName("LeftScrollingWindow") as cuiScrollingWindow;
         }
 
         protected override void handlePageChange(iPage currentPage) {
