@@ -92,8 +92,9 @@ namespace Start
 					if (!moveTo(rest))
 						break;
 					steps(1);
+					// A click holds the button for two frames, as a hand does: it is pressed, then held.
 					EngineHost.SetMouseButton(0, true);
-					steps(1);
+					steps(2);
 					EngineHost.SetMouseButton(0, false);
 					steps(1);
 					break;
