@@ -34,7 +34,7 @@ namespace Tests
 		/// The scene as start/ makes it: the window manager, CastleSetup and CyviNia on one
 		/// GameObject, signing in (runAuth), on a fresh engine and fresh process-wide Castle state.
 		/// </summary>
-		void startProgram()
+		void startProgram(CyleTia.Module.PlayerType runType = CyleTia.Module.PlayerType.GuideModule)
 		{
 			mgr = TestScene.Open();
 			EngineHost.PersistentDataPath = persistent;
@@ -45,7 +45,7 @@ namespace Tests
 			CyviNia shell = mgr.gameObject.AddComponent<CyviNia>();
 			shell.mgr = mgr;
 			shell.sable = sable;
-			shell.RunType = CyleTia.Module.PlayerType.GuideModule;
+			shell.RunType = runType;
 			shell.runAuth = true;
 			EngineHost.Step(40);
 		}
@@ -64,7 +64,7 @@ namespace Tests
 			EngineHost.SetMousePosition(centre.x, Screen.height - centre.y);
 			EngineHost.Step();
 			EngineHost.SetMouseButton(0, true);
-			EngineHost.Step();
+			EngineHost.Step(2);
 			EngineHost.SetMouseButton(0, false);
 			EngineHost.Step();
 		}
@@ -87,6 +87,43 @@ namespace Tests
 				Thread.Sleep(20);
 			}
 			return done();
+		}
+		bool shows(string path)
+		{
+			cuiWindow w = find(path);
+			return w != null && w.WindowShow;
+		}
+
+		/// <summary>
+		/// Signs in as the learner; the stand-in server may hold an attempt from an earlier test,
+		/// in which case the learner starts over (two clicks) unless told to continue.
+		/// </summary>
+		void signIn(CyleTia.Module.PlayerType runType, string module, bool startOver = true)
+		{
+			startProgram(runType);
+			click(find("Login/SableAccount/User/UserField"));
+			type("student@example.com");
+			EngineHost.PressKey(KeyCode.Tab);
+			EngineHost.Step();
+			type("student1");
+			EngineHost.PressKey(KeyCode.Return);
+			EngineHost.Step();
+			Assert.True(waitFor(() => shows(module) || shows("ContinueCaseView")));
+			if (startOver && shows("ContinueCaseView"))
+			{
+				click(find("ContinueCaseView/StartOverFirstButton"));
+				click(find("ContinueCaseView/StartOverButton"));
+			}
+			Assert.True(waitFor(() => shows(module) || shows("ContinueCaseView")));
+		}
+
+		/// <summary>
+		/// The page shown in a view's content area: its page window is "PageGroup.NAME".
+		/// </summary>
+		string page(string contentArea)
+		{
+			cuiWindow w = find(contentArea).SubWindows.Find(sub => sub.Name.StartsWith("PageGroup."));
+			return w == null ? null : w.Name.Substring("PageGroup.".Length);
 		}
 
 		[Fact]
@@ -155,6 +192,80 @@ namespace Tests
 			Assert.True(waitFor(() => message.Value.StartsWith("Invalid Username/Password")));
 			Assert.True(find("Login").Show);
 			Assert.Equal(string.Empty, ((cuiTextControl)find("Login/SableAccount/Pass/PassField")).Value);
+		}
+
+		// The module tests need the stand-in server on 8123 (.ci/run starts it).
+		[Fact]
+		public void TheCaseOpensOnItsFirstPageAndItsNextAndPreviousButtonsMoveThroughIt()
+		{
+			signIn(CyleTia.Module.PlayerType.CaseModule, "CaseStudy");
+
+			Assert.True(waitFor(() => page("CaseStudy/ContentPane") == "Meet the patient"));
+			click(find("CaseStudy/NextButton"));
+			Assert.Equal("History", page("CaseStudy/ContentPane"));
+			click(find("CaseStudy/NextButton"));
+			click(find("CaseStudy/PrevButton"));
+			Assert.Equal("History", page("CaseStudy/ContentPane"));
+		}
+
+		[Fact]
+		public void TheGuideRunOpensTheGuideAndItsNextAndPreviousButtonsMoveThroughIt()
+		{
+			signIn(CyleTia.Module.PlayerType.GuideModule, "Guide");
+
+			Assert.True(waitFor(() => page("Guide/ContentPane/ManualContentParent") == "Welcome"));
+			click(find("Guide/NextPage.cuiButton"));
+			Assert.Equal("Moving on", page("Guide/ContentPane/ManualContentParent"));
+			click(find("Guide/PreviousPage.cuiButton"));
+			Assert.Equal("Welcome", page("Guide/ContentPane/ManualContentParent"));
+		}
+
+		[Fact]
+		public void TheCasesGlossaryTabOpensTheGlossaryOnItsFirstTerm()
+		{
+			signIn(CyleTia.Module.PlayerType.CaseModule, "CaseStudy");
+			Assert.False(shows("Glossary"));
+
+			click(find("CaseStudy/ProgressBarArea/NonScrollingProceduralProgressBar/GlossaryManualRadioGroup/GlossaryTab"));
+
+			Assert.True(shows("Glossary"));
+			Assert.Equal("Axon", ((cuiLabel)find("Glossary/Guide.BodyText")).Value);
+			Assert.Equal("Axon", page("Glossary/LeftScrollingWindow"));
+		}
+
+		[Fact]
+		public void TheMenuBarsExitAsksFirstAndNoKeepsTheProgramRunning()
+		{
+			signIn(CyleTia.Module.PlayerType.CaseModule, "CaseStudy");
+
+			click(find("MenuBar/QuitButton"));
+			Assert.True(shows("MenuBar/ExitBG"));
+			Assert.Equal("Are you sure you want to exit?", ((cuiLabel)find("MenuBar/ExitBG/ExitQuestion")).Value);
+			click(find("MenuBar/ExitBG/NoButton"));
+			Assert.False(shows("MenuBar/ExitBG"));
+			Assert.False(EngineHost.QuitRequested);
+		}
+
+		[Fact]
+		public void ASecondRunOffersToContinueAndContinueOpensTheCaseOnTheSyncedPage()
+		{
+			signIn(CyleTia.Module.PlayerType.CaseModule, "CaseStudy");
+			Assert.True(waitFor(() => page("CaseStudy/ContentPane") == "Meet the patient"));
+			click(find("CaseStudy/NextButton"));
+			// The page's save syncs at once when no sync has been made yet; a later one asks the
+			// learner to sync from the status button.
+			cuiLabel status = (cuiLabel)find("MenuBar/StatusButton/StatusLabel");
+			Assert.True(waitFor(() => status.Value == "Synced." || status.Value == "Sync"));
+			if (status.Value == "Sync")
+				click(find("MenuBar/StatusButton"));
+			Assert.True(waitFor(() => status.Value == "Synced."));
+			sable.castleConnection.close();
+
+			signIn(CyleTia.Module.PlayerType.CaseModule, "CaseStudy", false);
+			Assert.True(shows("ContinueCaseView/StartOverFirstButton"));
+			click(find("ContinueCaseView/ContinueButton"));
+
+			Assert.True(waitFor(() => page("CaseStudy/ContentPane") == "History"));
 		}
 
 		[Fact]
