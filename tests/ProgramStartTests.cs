@@ -41,6 +41,11 @@ namespace Tests
 			BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static;
 			typeof(cmManager).GetField("cm", hidden).SetValue(null, null);
 			typeof(Castle.Utilities.CoroutineManager).GetField("self", hidden).SetValue(null, null);
+			// A case controller listens to every button and anchor through static events for
+			// the life of the process: a new run starts with none listening.
+			typeof(cuiButton).GetField("onButtonActionEvent", hidden).SetValue(null, null);
+			typeof(cuiTextControl).GetField("onAllAnchorPick", hidden).SetValue(null, null);
+			SimClickable.OnSimActionEvent = new Castle.Generics.ObservableEvent<string>();
 			sable = mgr.gameObject.AddComponent<CastleSetup>();
 			CyviNia shell = mgr.gameObject.AddComponent<CyviNia>();
 			shell.mgr = mgr;
@@ -251,6 +256,9 @@ namespace Tests
 		{
 			signIn(CyleTia.Module.PlayerType.CaseModule, "CaseStudy");
 			Assert.True(waitFor(() => page("CaseStudy/ContentPane") == "Meet the patient"));
+			// A save syncs only once the server has given the new attempt its id.
+			cmWebConnection_SableAPI_v2 connection = (cmWebConnection_SableAPI_v2)sable.castleConnection;
+			Assert.True(waitFor(() => int.TryParse(connection.AssignmentID, out _)));
 			click(find("CaseStudy/NextButton"));
 			// The page's save syncs at once when no sync has been made yet; a later one asks the
 			// learner to sync from the status button.
