@@ -1,4 +1,3 @@
-using UnityEngine;
 using Castle.Units;
 
 namespace Castle
@@ -35,28 +34,19 @@ namespace Castle
 			return new cuiLabel_Unity(parent, text, name);
 		}
 
-		protected GUIStyle getStyle()
-		{
-			GUIStyle style = Font != null ? dtFactory.makeGUIStyle(Font) : new GUIStyle(GUIStyle.none);
-			style.wordWrap = TextWrappingMode == TextWrappingOptions.WRAPPING;
-			return style;
-		}
-
 		protected override void drawThis()
 		{
-			Vector2i pt = getScreenPos();
-			GUI.Label(new Rect(pt.x, pt.y, Size.x, Size.y), DrawValue, getStyle());
+			drawGUIText();
 		}
 
 		public override int getRequiredHeight()
 		{
-			return (int)getStyle().CalcHeight(new GUIContent(DrawValue), Size.x);
+			return getGUIRequiredHeight();
 		}
 
 		protected override int returnStringIndex(Vector2i pt)
 		{
-			Vector2i pos = getScreenPos();
-			return getStyle().GetCursorStringIndex(new Rect(pos.x, pos.y, Size.x, Size.y), new GUIContent(DrawValue), new Vector2(pt.x, pt.y));
+			return getGUIStringIndex(pt);
 		}
 
 		/// <summary>

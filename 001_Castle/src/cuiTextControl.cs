@@ -209,6 +209,40 @@ namespace Castle
 		}
 		#endregion
 
+		#region IMGUI back ends
+		/// <summary>
+		/// The style the IMGUI (UNITY_GUI) back ends draw and measure with: a copy of the font's
+		/// style, wrapping as TextWrappingMode says.
+		/// </summary>
+		protected UnityEngine.GUIStyle getGUIStyle()
+		{
+			UnityEngine.GUIStyle style = new UnityEngine.GUIStyle(Font != null ? Font.UnityStyle : UnityEngine.GUIStyle.none);
+			style.wordWrap = TextWrappingMode == TextWrappingOptions.WRAPPING;
+			return style;
+		}
+
+		protected UnityEngine.Rect getGUIRect()
+		{
+			Vector2i pt = getScreenPos();
+			return new UnityEngine.Rect(pt.x, pt.y, Size.x, Size.y);
+		}
+
+		protected void drawGUIText()
+		{
+			UnityEngine.GUI.Label(getGUIRect(), DrawValue, getGUIStyle());
+		}
+
+		protected int getGUIRequiredHeight()
+		{
+			return (int)getGUIStyle().CalcHeight(new UnityEngine.GUIContent(DrawValue), Size.x);
+		}
+
+		protected int getGUIStringIndex(Vector2i pt)
+		{
+			return getGUIStyle().GetCursorStringIndex(getGUIRect(), new UnityEngine.GUIContent(DrawValue), new UnityEngine.Vector2(pt.x, pt.y));
+		}
+		#endregion
+
 		#region input
 		/// <summary>
 		/// The character index at a screen point; -1 when the back end cannot tell.
