@@ -33,17 +33,6 @@ namespace Tests
 			return top;
 		}
 
-		// A press and release of the left button at a point in castle space (origin top left).
-		static void click(int x, int y)
-		{
-			EngineHost.SetMousePosition(x, Screen.height - y);
-			EngineHost.Step();
-			EngineHost.SetMouseButton(0, true);
-			EngineHost.Step();
-			EngineHost.SetMouseButton(0, false);
-			EngineHost.Step();
-		}
-
 		// Job 1: colour and textured windows from a layout; a graphic control picks its kind by path.
 		[Fact]
 		public void LayoutMakesColourAndFittedTexturedWindows()
@@ -167,12 +156,12 @@ namespace Tests
 			EngineHost.Step(2);
 			button.ModalWindow.onDismiss += sender => dismissed++;
 
-			click(150, 150);
+			TestScene.Click(150, 150);
 			Assert.Equal(1, opened);
 			Assert.Equal(cuiModalWindow.ModalWindowState.Open, button.ModalWindow.State);
 			Assert.True(button.ModalWindow.WindowShow);
 
-			click(600, 500);
+			TestScene.Click(600, 500);
 			Assert.Equal(cuiModalWindow.ModalWindowState.Closed, button.ModalWindow.State);
 			Assert.False(button.ModalWindow.WindowShow);
 			Assert.Equal(1, dismissed);
@@ -208,8 +197,8 @@ namespace Tests
 			dialog.OnDialogClose = (sender, response) => answers.Add(response);
 			EngineHost.Step();
 
-			click(750, 675);
-			click(450, 675);
+			TestScene.Click(750, 675);
+			TestScene.Click(450, 675);
 			Assert.Equal(new[] { cuiDialog.DialogResponse.NO, cuiDialog.DialogResponse.YES }, answers.ToArray());
 		}
 	
@@ -406,10 +395,10 @@ namespace Tests
 			EngineHost.Step(2);
 			Assert.Equal(cuiAnimatedTexturedWindow.AnimationState.STOPPED, player.State);
 
-			click(300, 250);
+			TestScene.Click(300, 250);
 			EngineHost.Step();
 			Assert.Equal(cuiAnimatedTexturedWindow.AnimationState.PLAYING, player.State);
-			click(300, 250);
+			TestScene.Click(300, 250);
 			EngineHost.Step();
 			Assert.Equal(cuiAnimatedTexturedWindow.AnimationState.PAUSED, player.State);
 		}
@@ -436,8 +425,8 @@ namespace Tests
 			button.OnClickDelegate += sender => clicks++;
 			Transform shownKnob = window.UnityGameObject.transform.Find("Knob");
 			Vector3 onScreen = manager.camera.WorldToScreenPoint(shownKnob.position);
-			click((int)onScreen.x, Screen.height - (int)onScreen.y);
-			click(10, 10);
+			TestScene.Click((int)onScreen.x, Screen.height - (int)onScreen.y);
+			TestScene.Click(10, 10);
 
 			Assert.Equal(1, clicks);
 		}

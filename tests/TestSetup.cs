@@ -1,5 +1,6 @@
 using System.IO;
 using Castle;
+using Castle.Units;
 using UnityEngine;
 using Xunit;
 
@@ -34,6 +35,32 @@ namespace Tests
 			cuiWindowManagerMulti_Unity3DOrtho mgr = new GameObject("Castle").AddComponent<cuiWindowManagerMulti_Unity3DOrtho>();
 			EngineHost.Step();
 			return mgr;
+		}
+
+		/// <summary>
+		/// The mouse at a castle point (pixels from the top left); the engine's Input has y up.
+		/// </summary>
+		public static void MouseAt(int x, int y)
+		{
+			EngineHost.SetMousePosition(x, Screen.height - y);
+			EngineHost.Step();
+		}
+
+		/// <summary>
+		/// A press and release of the left button at a castle point.
+		/// </summary>
+		public static void Click(int x, int y)
+		{
+			MouseAt(x, y);
+			EngineHost.SetMouseButton(0, true);
+			EngineHost.Step();
+			EngineHost.SetMouseButton(0, false);
+			EngineHost.Step();
+		}
+
+		public static void Click(Vector2i castlePoint)
+		{
+			Click(castlePoint.x, castlePoint.y);
 		}
 	}
 }

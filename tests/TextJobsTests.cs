@@ -67,17 +67,6 @@ namespace Tests
 			return reader.getTopWindow();
 		}
 
-		// Castle space has y down; the engine's mouse has y up.
-		static void click(Vector2i castlePoint)
-		{
-			EngineHost.SetMousePosition(castlePoint.x, ScreenHeight - castlePoint.y);
-			EngineHost.Step();
-			EngineHost.SetMouseButton(0, true);
-			EngineHost.Step();
-			EngineHost.SetMouseButton(0, false);
-			EngineHost.Step();
-		}
-
 		static void type(string text)
 		{
 			EngineHost.TypeText(text);
@@ -145,25 +134,25 @@ namespace Tests
 			name.onValueChange += changes.Add;
 			code.ReadOnly = true;
 
-			click(centre(name));
+			TestScene.Click(centre(name));
 			Assert.True(name.Focused);
 			type("Adx\bda");
 			Assert.Equal("Adda", name.Value);
 			Assert.Equal(4, name.CursorPosition);
 			Assert.Equal("Adda", changes[changes.Count - 1]);
 
-			click(centre(code));
+			TestScene.Click(centre(code));
 			type("Z");
 			Assert.Equal("A-1", code.Value);
 
-			click(centre(answer));
+			TestScene.Click(centre(answer));
 			Assert.True(answer.Focused);
 			type("Lactase\nbreaks lactose");
 			Assert.Equal("Lactase\nbreaks lactose", answer.Value);
 			Assert.Equal(answer.Value.Length, answer.CursorPosition);
 			Assert.Equal("Adda", name.Value);
 
-			click(new Vector2i(900, 700));
+			TestScene.Click(new Vector2i(900, 700));
 			Assert.False(answer.Focused);
 		}
 
@@ -184,9 +173,9 @@ namespace Tests
 			cuiTextControl.onAllAnchorPick += listen;
 			try
 			{
-				click(new Vector2i(380, 110));
+				TestScene.Click(new Vector2i(380, 110));
 				Assert.Empty(picked);
-				click(new Vector2i(110, 110));
+				TestScene.Click(new Vector2i(110, 110));
 				Assert.Equal(new[] { "Glossary.Lactase" }, picked);
 			}
 			finally
@@ -225,7 +214,7 @@ namespace Tests
 			type("student1");
 			Assert.Equal("********", password.DrawValue);
 
-			click(centre(top.getWindowByName("Authenication.Login")));
+			TestScene.Click(centre(top.getWindowByName("Authenication.Login")));
 			Assert.Equal(new[] { "student@example.com|student1" }, server.logins);
 			Assert.StartsWith("Connecting", status.Value);
 
@@ -242,13 +231,13 @@ namespace Tests
 			cuiWindow top = openSignIn(server);
 			cuiLabel status = (cuiLabel)top.getWindowByName("Authentication.ErrorLabel");
 
-			click(centre(top.getWindowByName("Authenication.Login")));
+			TestScene.Click(centre(top.getWindowByName("Authenication.Login")));
 			server.state = cmWebConnectionState.AUTH_FAILED;
 			EngineHost.Step(2);
 			Assert.Equal("Error: Your login name and password do not match.", status.Value);
 			Assert.True(top.WindowShow);
 
-			click(centre(top.getWindowByName("Authentication.Username")));
+			TestScene.Click(centre(top.getWindowByName("Authentication.Username")));
 			type("student@example.com");
 			EngineHost.PressKey(KeyCode.Return);
 			EngineHost.Step(2);

@@ -41,36 +41,18 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// The mouse at a castle point (y down), as the engine's Input reads it (y up).
-		/// </summary>
-		static void mouseAt(int x, int y)
-		{
-			EngineHost.SetMousePosition(x, Screen.height - y);
-			EngineHost.Step();
-		}
-
-		/// <summary>
 		/// Press, a frame held, four steps to the end point, a frame held there, release.
 		/// </summary>
 		static void drag(int fromX, int fromY, int toX, int toY)
 		{
-			mouseAt(fromX, fromY);
+			TestScene.MouseAt(fromX, fromY);
 			EngineHost.SetMouseButton(0, true);
 			EngineHost.Step(2);
 			for (int i = 1; i <= 4; ++i)
 			{
-				mouseAt(fromX + (toX - fromX) * i / 4, fromY + (toY - fromY) * i / 4);
+				TestScene.MouseAt(fromX + (toX - fromX) * i / 4, fromY + (toY - fromY) * i / 4);
 			}
-			mouseAt(toX, toY);
-			EngineHost.SetMouseButton(0, false);
-			EngineHost.Step();
-		}
-
-		static void click(int x, int y)
-		{
-			mouseAt(x, y);
-			EngineHost.SetMouseButton(0, true);
-			EngineHost.Step();
+			TestScene.MouseAt(toX, toY);
 			EngineHost.SetMouseButton(0, false);
 			EngineHost.Step();
 		}
@@ -118,7 +100,7 @@ namespace Tests
 			cuiButton.onButtonAction += listen;
 			try
 			{
-				click(140, 115);
+				TestScene.Click(140, 115);
 			}
 			finally
 			{
@@ -137,17 +119,17 @@ namespace Tests
 			cuiRadioButtonGroup group = (cuiRadioButtonGroup)radio.getWindowByPath("Group");
 			cuiRadioButtonTable table = (cuiRadioButtonTable)radio.getWindowByPath("Table");
 
-			click(50, 20);
-			click(250, 20);
-			click(250, 20);
+			TestScene.Click(50, 20);
+			TestScene.Click(250, 20);
+			TestScene.Click(250, 20);
 			Assert.Equal(cuiButton.ButtonState.Normal, group.getButton(0).State);
 			Assert.Equal(cuiButton.ButtonState.Depressed, group.getButton(1).State);
 			Assert.Same(group.getButton(1), group.CurrentSelection);
 
-			click(50, 120);
-			click(250, 120);
+			TestScene.Click(50, 120);
+			TestScene.Click(250, 120);
 			Assert.Equal(2, table.CurrentSelectionList.Count);
-			click(50, 120);
+			TestScene.Click(50, 120);
 			Assert.Equal(cuiButton.ButtonState.Normal, table.getButton(0).State);
 			Assert.Equal(cuiButton.ButtonState.Depressed, table.getButton(1).State);
 		}
@@ -186,12 +168,12 @@ namespace Tests
 			List<cuiWindow> snaps = new List<cuiWindow>();
 			tile.OnWindowSnap += (sender, to) => snaps.Add(to);
 
-			mouseAt(130, 430);
+			TestScene.MouseAt(130, 430);
 			EngineHost.SetMouseButton(0, true);
 			EngineHost.Step();
-			mouseAt(400, 300);
+			TestScene.MouseAt(400, 300);
 			Assert.Equal(new Vector2i(370, 270), tile.ScreenPos);
-			mouseAt(620, 420);
+			TestScene.MouseAt(620, 420);
 			EngineHost.SetMouseButton(0, false);
 			EngineHost.Step();
 			Assert.Equal(new Vector2i(610, 410), tile.ScreenPos);
@@ -293,21 +275,21 @@ namespace Tests
 			table.SelectionOption = cuiRadioButtonTable.SelectionOptions.MutuallyExclusive;
 
 			group.SelectionOption = cuiRadioButtonGroup.SelectionOptions.MutuallyExclusive;
-			click(50, 20);
-			click(250, 20);
-			click(250, 20);
+			TestScene.Click(50, 20);
+			TestScene.Click(250, 20);
+			TestScene.Click(250, 20);
 			Assert.Null(group.CurrentSelection);
 
 			group.SelectionOption = cuiRadioButtonGroup.SelectionOptions.Checkbox;
-			click(50, 20);
-			click(250, 20);
-			click(50, 20);
-			click(250, 20);
+			TestScene.Click(50, 20);
+			TestScene.Click(250, 20);
+			TestScene.Click(50, 20);
+			TestScene.Click(250, 20);
 			Assert.Null(group.CurrentSelection);
 
-			click(50, 120);
-			click(250, 120);
-			click(250, 120);
+			TestScene.Click(50, 120);
+			TestScene.Click(250, 120);
+			TestScene.Click(250, 120);
 			Assert.Null(table.CurrentSelection);
 		}
 	}
