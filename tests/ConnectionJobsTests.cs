@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
 using Castle;
 using Castle.Serialization;
@@ -105,20 +104,8 @@ namespace Tests
 
 		public ConnectionJobsTests()
 		{
-			freshRun();
-			SessionLogManager.SessionID = null;
-		}
-
-		/// <summary>
-		/// A fresh program run: a new scene, and Castle's process-wide event log (with the writers
-		/// earlier runs registered) and coroutine agent (on the last scene's destroyed manager) anew.
-		/// </summary>
-		static void freshRun()
-		{
 			TestScene.Open();
-			BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static;
-			typeof(cmManager).GetField("cm", hidden).SetValue(null, null);
-			typeof(Castle.Utilities.CoroutineManager).GetField("self", hidden).SetValue(null, null);
+			SessionLogManager.SessionID = null;
 		}
 
 		public void Dispose()
@@ -283,7 +270,7 @@ namespace Tests
 				web.close();
 
 				server.Start();
-				freshRun();
+				TestScene.Open();
 				web = signIn(connect<cmWebConnection_SableAPI_v2>(assets));
 				metrics = new MetricManager(web, local);
 				Assert.True(waitFor(() => server.Metrics.Contains("R1"), 20));

@@ -38,13 +38,6 @@ namespace Tests
 		{
 			mgr = TestScene.Open();
 			EngineHost.PersistentDataPath = persistent;
-			BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static;
-			typeof(cmManager).GetField("cm", hidden).SetValue(null, null);
-			typeof(Castle.Utilities.CoroutineManager).GetField("self", hidden).SetValue(null, null);
-			// A case controller listens to every button and anchor through static events for
-			// the life of the process: a new run starts with none listening.
-			typeof(cuiButton).GetField("onButtonActionEvent", hidden).SetValue(null, null);
-			typeof(cuiTextControl).GetField("onAllAnchorPick", hidden).SetValue(null, null);
 			SimClickable.OnSimActionEvent = new Castle.Generics.ObservableEvent<string>();
 			sable = mgr.gameObject.AddComponent<CastleSetup>();
 			CyviNia shell = mgr.gameObject.AddComponent<CyviNia>();

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using Castle;
 using Castle.Units;
 using UnityEngine;
@@ -11,7 +12,8 @@ namespace Tests
 {
 	/// <summary>
 	/// The scene every Castle program has: a GameObject holding the window manager, on a fresh
-	/// engine whose data folder is the program's Assets.
+	/// engine whose data folder is the program's Assets, with Castle's process-wide state anew as
+	/// in a new process.
 	/// </summary>
 	public static class TestScene
 	{
@@ -32,6 +34,14 @@ namespace Tests
 			EngineHost.DataPath = Path.Combine(RepoRoot, "002_CyleTia", "Assets");
 			EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "CastleTests");
 			EngineHost.SetScreenSize(width, height);
+			// The event log (with the writers earlier runs registered), the coroutine agent (on the
+			// last scene's destroyed manager), and the static button and anchor events that
+			// controllers listen to for the life of a process.
+			BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static;
+			typeof(cmManager).GetField("cm", hidden).SetValue(null, null);
+			typeof(Castle.Utilities.CoroutineManager).GetField("self", hidden).SetValue(null, null);
+			typeof(cuiButton).GetField("onButtonActionEvent", hidden).SetValue(null, null);
+			typeof(cuiTextControl).GetField("onAllAnchorPick", hidden).SetValue(null, null);
 			cuiWindowManagerMulti_Unity3DOrtho mgr = new GameObject("Castle").AddComponent<cuiWindowManagerMulti_Unity3DOrtho>();
 			EngineHost.Step();
 			return mgr;
