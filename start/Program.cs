@@ -14,7 +14,7 @@ namespace Start
 	/// steps frames while it reads an input script from standard input, one command a line:
 	/// wait N | mouse X Y | click X Y | click WINDOW/PATH | key KEYCODE | type TEXT | dump | quit.
 	/// Coordinates are Castle's: pixels from the screen's top left.
-	/// Options: --width W --height H --persistent DIR --data DIR --run-type PLAYERTYPE --no-auth.
+	/// Options: --width W --height H --persistent DIR --data DIR --run-type PLAYERTYPE --no-auth --run-as-build.
 	/// </summary>
 	public static class Program
 	{
@@ -24,12 +24,19 @@ namespace Start
 		{
 			int width = 1024, height = 768;
 			bool runAuth = true;
+			bool runAsBuild = false;
 			Module.PlayerType runType = Module.PlayerType.GuideModule;
 			for (int i = 0; i < args.Length; i += 2)
 			{
 				if (args[i] == "--no-auth")
 				{
 					runAuth = false;
+					i--;
+					continue;
+				}
+				if (args[i] == "--run-as-build")
+				{
+					runAsBuild = true;
 					i--;
 					continue;
 				}
@@ -58,6 +65,7 @@ namespace Start
 			shell.sable = sable;
 			shell.RunType = runType;
 			shell.runAuth = runAuth;
+			shell.runAsBuild = runAsBuild;
 			EngineHost.Step();
 
 			string line;
@@ -169,6 +177,8 @@ namespace Start
 			if (w == null || !w.WindowShow)
 				return;
 			string text = w is cuiTextControl ? " \"" + ((cuiTextControl)w).Value + "\"" : string.Empty;
+			if (w is cuiButton && ((cuiButton)w).State != cuiButton.ButtonState.Normal)
+				text += " (" + ((cuiButton)w).State + ")";
 			Console.WriteLine(new string(' ', depth * 2) + w.Name + " [" + w.GetType().Name + "] " + w.ScreenPos + " " + w.Size + text);
 			foreach (cuiWindow sub in w.SubWindows)
 				dump(sub, depth + 1);

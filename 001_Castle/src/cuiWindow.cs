@@ -827,7 +827,8 @@ namespace Castle
 
 		/// <summary>
 		/// Follows a ':'-separated path of child names from this window; ".." steps to the parent.
-		/// With includesThis the first name is this window's own. Null if any step is missing.
+		/// With includesThis the first name may be this window's own (the paths a unit's event and
+		/// object paths hold start below it). Null if any step is missing.
 		/// </summary>
 		public cuiWindow getWindowByPath(WindowPath path, bool includesThis = false, bool logMissing = false)
 		{
@@ -835,11 +836,8 @@ namespace Castle
 			string[] names = path.List;
 			cuiWindow current = this;
 			int start = 0;
-			if (includesThis)
-			{
-				if (names.Length == 0 || names[0] != Name) return null;
+			if (includesThis && names.Length > 0 && names[0] == Name)
 				start = 1;
-			}
 			for (int i = start; i < names.Length && current != null; ++i)
 			{
 				if (names[i] == string.Empty) continue;

@@ -44,6 +44,7 @@ namespace UnityEngine
 		public static void OpenURL(string url)
 		{
 			Console.Out.WriteLine("OpenURL: " + url);
+			EngineHost.OpenedURLs.Add(url);
 		}
 
 		public static void CaptureScreenshot(string filename)

@@ -46,6 +46,11 @@ namespace UnityEngine
 
 		public static bool QuitRequested { get { return s_QuitRequested; } }
 
+		/// <summary>
+		/// The addresses Application.OpenURL was asked to open, in order.
+		/// </summary>
+		public static readonly List<string> OpenedURLs = new List<string>();
+
 		public static string DataPath
 		{
 			get
@@ -204,6 +209,7 @@ namespace UnityEngine
 			s_MouseDownTarget = null;
 			s_QuitRequested = false;
 			s_CancelQuit = false;
+			OpenedURLs.Clear();
 			Time.ResetClock();
 			Input.ResetState();
 			PlayerPrefs.ClearCache();
@@ -249,6 +255,11 @@ namespace UnityEngine
 		internal static void RegisterGameObject(GameObject go)
 		{
 			s_GameObjects.Add(go);
+		}
+
+		internal static void UnregisterGameObject(GameObject go)
+		{
+			s_GameObjects.Remove(go);
 		}
 
 		internal static List<GameObject> LiveGameObjects()

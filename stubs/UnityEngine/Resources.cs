@@ -180,6 +180,13 @@ namespace UnityEngine
 			{
 				return new Font(Path.GetFileNameWithoutExtension(file));
 			}
+			if (ext == ".prefab" && type.IsAssignableFrom(typeof(GameObject)))
+			{
+				// A prefab is an asset, not an object of the scene; Instantiate puts its copies there.
+				GameObject prefab = new GameObject(Path.GetFileNameWithoutExtension(file));
+				EngineHost.UnregisterGameObject(prefab);
+				return prefab;
+			}
 			if (ext == ".mat" && type.IsAssignableFrom(typeof(Material)))
 			{
 				return new Material(Shader.Find("Standard"));

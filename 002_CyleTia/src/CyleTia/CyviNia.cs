@@ -229,6 +229,9 @@ namespace CyleTia
 				{
 					casestudy.tryGetNextPage(nextPage, out nextPage);
 				}while(nextPage != null && !nextPage.ShowInProgressBar);
+				// On the last page there is no next page to unlock.
+				if (nextPage == null)
+					return;
 				
 				b.Message.Add(new CasePageCompletedMessage("case://"+nextPage.UID));
 				// The synthesized block condition goes through the normal page handler, as if the
