@@ -1,0 +1,263 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Xml.Linq;
+using Castle;
+using Castle.Serialization;
+using Castle.Units;
+using CyleTia;
+using CyleTia.Case;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// The case study as a learner meets it, started as start/ starts the program and signed in
+	/// against the stand-in server on 8123: the progress bar, the pages' texts, links and page
+	/// completion. Build runs (runAsBuild) keep locked and hidden entries shut.
+	/// </summary>
+	public class CaseJobsTests : IDisposable
+	{
+		const string Bar = "CaseStudy/ProgressBarArea/NonScrollingProceduralProgressBar/SectionRadioGroup/";
+		readonly string persistent = Path.Combine(Path.GetTempPath(), "CaseJobs_" + Guid.NewGuid().ToString("N"));
+		cuiWindowManagerMulti_Unity3DOrtho mgr;
+		CastleSetup sable;
+
+		public void Dispose()
+		{
+			if (sable != null && sable.castleConnection != null)
+				sable.castleConnection.close();
+			try { Directory.Delete(persistent, true); } catch (IOException) { }
+			BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static;
+			typeof(ProjectController).GetField("resourceProject", hidden).SetValue(null, null);
+			typeof(ProjectController).GetField("_CurrentProject", hidden).SetValue(null, null);
+			typeof(EditorProjectController).GetField("currentProject", hidden).SetValue(null, null);
+		}
+
+		/// <summary>
+		/// Starts the program on the case, signs in and starts over any earlier attempt; back on
+		/// the case's first page.
+		/// </summary>
+		void openCase(bool runAsBuild)
+		{
+			mgr = TestScene.Open();
+			EngineHost.PersistentDataPath = persistent;
+			SimClickable.OnSimActionEvent = new Castle.Generics.ObservableEvent<string>();
+			sable = mgr.gameObject.AddComponent<CastleSetup>();
+			CyviNia shell = mgr.gameObject.AddComponent<CyviNia>();
+			shell.mgr = mgr;
+			shell.sable = sable;
+			shell.RunType = CyleTia.Module.PlayerType.CaseModule;
+			shell.runAsBuild = runAsBuild;
+			EngineHost.Step(40);
+			click("Login/SableAccount/User/UserField");
+			foreach (char c in "student@example.com\tstudent1")
+			{
+				if (c == '\t')
+					EngineHost.PressKey(KeyCode.Tab);
+				else
+					EngineHost.TypeText(c.ToString());
+				EngineHost.Step();
+			}
+			EngineHost.PressKey(KeyCode.Return);
+			Assert.True(waitFor(() => shows("CaseStudy") || shows("ContinueCaseView")));
+			if (shows("ContinueCaseView"))
+			{
+				click("ContinueCaseView/StartOverFirstButton");
+				click("ContinueCaseView/StartOverButton");
+			}
+			Assert.True(waitFor(() => page() == "Meet the patient"));
+		}
+
+		cuiWindow find(string path)
+		{
+			cuiWindow w = mgr.getTopWindow();
+			foreach (string name in path.Split('/'))
+				w = w == null ? null : w.getWindowByName(name);
+			return w;
+		}
+
+		bool shows(string path)
+		{
+			cuiWindow w = find(path);
+			return w != null && w.WindowShow;
+		}
+
+		/// <summary>
+		/// A click a little inside the window's top left corner (where a link's text starts).
+		/// </summary>
+		void click(string path)
+		{
+			cuiWindow w = find(path);
+			Assert.True(w != null, "no window " + path);
+			TestScene.MouseAt(w.ScreenPos.x + 5, w.ScreenPos.y + 5);
+			EngineHost.SetMouseButton(0, true);
+			EngineHost.Step(2);
+			EngineHost.SetMouseButton(0, false);
+			EngineHost.Step(2);
+		}
+
+		static bool waitFor(Func<bool> done, double seconds = 15)
+		{
+			DateTime end = DateTime.Now.AddSeconds(seconds);
+			while (!done() && DateTime.Now < end)
+			{
+				EngineHost.Step();
+				Thread.Sleep(20);
+			}
+			return done();
+		}
+
+		string page()
+		{
+			cuiWindow pane = find("CaseStudy/ContentPane");
+			cuiWindow w = pane == null ? null : pane.SubWindows.Find(sub => sub.Name.StartsWith("PageGroup."));
+			return w == null ? null : w.Name.Substring("PageGroup.".Length);
+		}
+
+		cuiButton.ButtonState state(string path)
+		{
+			return ((cuiButton)find(path)).State;
+		}
+
+		iPage casePage(string uid)
+		{
+			iPage p;
+			Assert.True(CyviNia.inst.casestudyController.CaseStudy.tryGetPageByUID(uid, out p));
+			return p;
+		}
+
+		[Fact]
+		public void TheProgressBarUnfoldsASectionOpensUnlockedPagesAndKeepsHiddenAndLockedOnesOut()
+		{
+			openCase(true);
+
+			Assert.True(find(Bar + "PresentationEntries/Meet the patientEntryButton").Size.y > 0);
+			Assert.Null(find(Bar + "HiddenSection"));
+			Assert.Equal(cuiButton.ButtonState.Disabled, state(Bar + "LinksEntries/LinksEntryButton"));
+			click(Bar + "Work-upSection");
+			Assert.True(shows(Bar + "Work-upEntries"));
+			Assert.False(shows(Bar + "PresentationEntries"));
+			Assert.False(shows(Bar + "Work-upEntries/Lab resultsEntryButton"));
+			click(Bar + "Work-upEntries/DiagnosisEntryButton");
+			Assert.Equal("Meet the patient", page());
+
+			// The first page's block unlocks and highlights the next after a second.
+			Assert.True(waitFor(() => state(Bar + "PresentationEntries/HistoryEntryButton") != cuiButton.ButtonState.Disabled));
+			click(Bar + "PresentationSection");
+			click(Bar + "PresentationEntries/HistoryEntryButton");
+			Assert.Equal("History", page());
+		}
+
+		[Fact]
+		public void ACasePagesOwnTitleAndBodyShowInsideThePage()
+		{
+			openCase(false);
+
+			cuiLabel title = (cuiLabel)find("CaseStudy/ContentPane/PageGroup.Meet the patient/Page/Title");
+			cuiLabel body = (cuiLabel)find("CaseStudy/ContentPane/PageGroup.Meet the patient/Page/Body");
+			Assert.Equal("Case study", title.Value);
+			Assert.Equal("Read the page, then go on.", body.Value);
+			Assert.True(title.Size.x > 0 && title.Size.y > 0 && body.Size.x > 0 && body.Size.y > 0);
+			Assert.True(body.ScreenPos.y >= title.ScreenPos.y + title.Size.y);
+		}
+
+		[Fact]
+		public void LinksInAPagesTextOpenCasePagesAndWebLinksGoToTheBrowser()
+		{
+			openCase(false);
+			const string links = "CaseStudy/ContentPane/PageGroup.Links/Page/";
+			click(Bar + "LinksSection");
+			click(Bar + "LinksEntries/LinksEntryButton");
+			Assert.Equal("Links", page());
+
+			click(links + "PrevLink");
+			Assert.Equal("Diagnosis", page());
+			click("CaseStudy/NextButton");
+			click(links + "NextLink");
+			Assert.Equal("One event", page());
+			click("CaseStudy/PrevButton");
+			click(links + "FirstLink");
+			Assert.Equal("Meet the patient", page());
+			click(Bar + "LinksSection");
+			click(Bar + "LinksEntries/LinksEntryButton");
+			click(links + "HiddenLink");
+			Assert.Equal("Hidden page", page());
+
+			click(Bar + "LinksSection");
+			click(Bar + "LinksEntries/LinksEntryButton");
+			click(links + "WebLink");
+			click(links + "WebButton");
+			Assert.Equal(new[] { "https://example.org/", "http://example.org/case" }, EngineHost.OpenedURLs);
+			Assert.Equal("Links", page());
+		}
+
+		[Fact]
+		public void EachBlockConditionSendsItsMessagesToTheCaseAndEachCompletionIsSaved()
+		{
+			openCase(true);
+			const string events = "CaseStudy/ContentPane/PageGroup.{0}/Page/{1}";
+			string user = Path.Combine(persistent, ProjectController.ResourceProject.sable_game_name, "student@example.com");
+			CaseStudyView view = CyviNia.inst.casestudyController.CaseView;
+
+			// F5 unlocks the next page the bar shows, past the hidden lab results.
+			click("CaseStudy/NextButton");
+			click(Bar + "Work-upSection");
+			Assert.Equal(cuiButton.ButtonState.Disabled, state(Bar + "Work-upEntries/DiagnosisEntryButton"));
+			EngineHost.PressKey(KeyCode.F5);
+			EngineHost.Step();
+			Assert.NotEqual(cuiButton.ButtonState.Disabled, state(Bar + "Work-upEntries/DiagnosisEntryButton"));
+
+			// An immediate block (links page), then one event: complete, unlock and highlight the
+			// next page with a pop-up.
+			for (int i = 0; i < 4; i++)
+				click("CaseStudy/NextButton");
+			Assert.Equal("One event", page());
+			click(string.Format(events, "One event", "DoneButton"));
+			Assert.True(casePage("case-event").isCompleted);
+			Assert.False(casePage("case-events").locked);
+			Assert.Same(find(Bar + "EventsEntries/Two eventsEntryButton"), find(Bar + "EventsEntries/Two eventsEntryButton/highlightWindow").Parent);
+			Assert.True(shows("CaseStudy/PopupAlert"));
+			Assert.Contains("<isCompleted>true</isCompleted>", pageXml(user, "case-event"));
+
+			// OR on either button starts the guide; AND on both ends it, completing this page
+			// and unlocking the next.
+			click("CaseStudy/NextButton");
+			click(string.Format(events, "Two events", "AButton"));
+			Assert.True(view.GuideButtonEnabled);
+			Assert.True(casePage("case-bar").locked);
+			click(string.Format(events, "Two events", "BButton"));
+			Assert.True(casePage("case-events").isCompleted);
+			Assert.False(casePage("case-bar").locked);
+
+			// The bar stays read-only until Done; then the hidden page shows, the end page moves
+			// first in its section and is unlocked.
+			click("CaseStudy/NextButton");
+			Assert.True(view.ReadOnlyProgressBar);
+			click(Bar + "PresentationSection");
+			Assert.Equal("Press Done first.", ((cuiLabel)find("CaseStudy/PopupAlert/Message")).Value);
+			click(string.Format(events, "Progress bar", "DoneButton"));
+			Assert.False(view.ReadOnlyProgressBar);
+			Assert.True(casePage("p3").ShowInProgressBar);
+			cuiWindow progress = find(Bar + "ProgressEntries");
+			Assert.Equal("The endEntryButton", progress.SubWindows[0].Name);
+			Assert.True(progress.SubWindows[0].RelativePos.y < progress.SubWindows[1].RelativePos.y);
+			Assert.False(casePage("case-end").locked);
+
+			// F5 on the last page the bar shows does nothing.
+			click(Bar + "ProgressEntries/The endEntryButton");
+			Assert.Equal("The end", page());
+			CyviNia.inst.unlockNextPage();
+			Assert.Equal("The end", page());
+		}
+
+		static string pageXml(string user, string uid)
+		{
+			XDocument saved = XDocument.Load(Path.Combine(user, "case_v2.xml"));
+			return saved.Descendants("Page").First(p => (string)p.Attribute("UID") == uid).ToString();
+		}
+	}
+}
