@@ -58,6 +58,7 @@ namespace CyleTia.Case {
             glossaryManualGroup = topWindow.getWindowByName("GlossaryManualRadioGroup");
             glossaryButton = glossaryManualGroup.getWindowByName("GlossaryTab") as cuiRadioButton;
             guideButton = glossaryManualGroup.getWindowByName("ManualTab") as cuiRadioButton;
+            periodicTableButton = topWindow.getWindowByName("PeriodicTableTab") as cuiRadioButton;
             // make them be deselectable
             guideButton.ActivationStyle = cuiMouseEvent.MouseState.DOWN;
             glossaryButton.ActivationStyle = cuiMouseEvent.MouseState.DOWN;

@@ -15,6 +15,7 @@ namespace CyleTia.Guide
 	{
 		private Legend _legend;
 		private cuiWindow legendWindow;
+		private cuiWindow fullLegendWindow;
 		private LegendState legendState = new LegendState();
 		private Dictionary<string, bool> filters = new Dictionary<string, bool>();
 
@@ -41,22 +42,22 @@ namespace CyleTia.Guide
 		}
 
 		/// <summary>
-		/// Showing the legend the first time starts its mini page in a window over the guide.
+		/// The full legend, in its own window over the guide; started the first time it shows.
+		/// A page change closes it (GuideController), while the mini legend stays.
 		/// </summary>
 		public bool ShowLegend
 		{
-			get { return legendWindow != null && legendWindow.Show; }
+			get { return fullLegendWindow != null && fullLegendWindow.Show; }
 			set
 			{
-				if (value && legendWindow == null && _legend != null && _legend.miniLegend != null && TopWindow != null)
+				if (value && fullLegendWindow == null && _legend != null && _legend.fullLegend != null && TopWindow != null)
 				{
-					legendWindow = cuiWindow.makeWindow(TopWindow, "Legend");
-					_legend.miniLegend.start(legendWindow);
-					applyLegendState();
+					fullLegendWindow = cuiWindow.makeWindow(TopWindow, "FullLegend");
+					_legend.fullLegend.start(fullLegendWindow);
 				}
-				if (legendWindow != null)
+				if (fullLegendWindow != null)
 				{
-					legendWindow.Show = value;
+					fullLegendWindow.Show = value;
 				}
 			}
 		}
@@ -75,8 +76,8 @@ namespace CyleTia.Guide
 		}
 
 		/// <summary>
-		/// Takes the segment (clamped to the legend's segments) and switches the named filters, then
-		/// shows the legend.
+		/// Takes the segment (clamped to the legend's segments) and switches the named filters on the
+		/// mini legend, which the first call starts in a window over the guide.
 		/// </summary>
 		public void SetLegendState(LegendState state)
 		{
@@ -95,7 +96,11 @@ namespace CyleTia.Guide
 				LegendFilterState f = state.legendFilterStates[i];
 				filters[f.filterName] = (f.change == LegendFilterChange.TurnOn);
 			}
-			ShowLegend = true;
+			if (legendWindow == null && _legend != null && _legend.miniLegend != null && TopWindow != null)
+			{
+				legendWindow = cuiWindow.makeWindow(TopWindow, "Legend");
+				_legend.miniLegend.start(legendWindow);
+			}
 			applyLegendState();
 		}
 

@@ -31,6 +31,12 @@ namespace CyleTia.References
             termGroup = topWindow.getSubWindowByName("TermGroup") as cuiRadioButtonGroup;
             termGroup.SelectionOption = cuiRadioButtonGroup.SelectionOptions.Checkbox;
             entryContainer = topWindow.getWindowByName("LeftScrollingWindow") as cuiScrollingWindow;
+            (topWindow.getWindowByName("CloseButton") as cuiButton).onReleaseDelegate += closeTable;
+        }
+
+        private void closeTable(cuiButton sender) {
+            if (requestClose != null)
+                requestClose(this);
         }
 
         protected override void handlePageChange(iPage currentPage) {
