@@ -14,7 +14,8 @@ namespace Start
 	/// steps frames while it reads an input script from standard input, one command a line:
 	/// wait N | mouse X Y | click X Y | click WINDOW/PATH | key KEYCODE | type TEXT | dump | quit.
 	/// Coordinates are Castle's: pixels from the screen's top left.
-	/// Options: --width W --height H --persistent DIR --data DIR --run-type PLAYERTYPE --no-auth.
+	/// Options: --width W --height H --persistent DIR --data DIR --run-type PLAYERTYPE --no-auth
+	/// --book (a BookController in place of CyviNia).
 	/// </summary>
 	public static class Program
 	{
@@ -23,13 +24,19 @@ namespace Start
 		public static int Main(string[] args)
 		{
 			int width = 1024, height = 768;
-			bool runAuth = true;
+			bool runAuth = true, book = false;
 			Module.PlayerType runType = Module.PlayerType.GuideModule;
 			for (int i = 0; i < args.Length; i += 2)
 			{
 				if (args[i] == "--no-auth")
 				{
 					runAuth = false;
+					i--;
+					continue;
+				}
+				if (args[i] == "--book")
+				{
+					book = true;
 					i--;
 					continue;
 				}
@@ -53,11 +60,22 @@ namespace Start
 			GameObject scene = new GameObject("Castle");
 			mgr = scene.AddComponent<cuiWindowManagerMulti_Unity3DOrtho>();
 			CastleSetup sable = scene.AddComponent<CastleSetup>();
-			CyviNia shell = scene.AddComponent<CyviNia>();
-			shell.mgr = mgr;
-			shell.sable = sable;
-			shell.RunType = runType;
-			shell.runAuth = runAuth;
+			if (book)
+			{
+				// The book player's scene holds a BookController in place of CyviNia.
+				CyleTia.Book.BookController reader = scene.AddComponent<CyleTia.Book.BookController>();
+				reader.mgr = mgr;
+				reader.sable = sable;
+				reader.runAuth = runAuth;
+			}
+			else
+			{
+				CyviNia shell = scene.AddComponent<CyviNia>();
+				shell.mgr = mgr;
+				shell.sable = sable;
+				shell.RunType = runType;
+				shell.runAuth = runAuth;
+			}
 			EngineHost.Step();
 
 			string line;

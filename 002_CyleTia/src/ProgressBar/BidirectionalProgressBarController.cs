@@ -15,6 +15,7 @@ namespace ProgressBar
 	{
 		private cuiWindow entryArea;
 		private string focusedEntryUID = string.Empty;
+		private List<cuiRadioButtonGroup> entryGroups = new List<cuiRadioButtonGroup>();
 
 		public BidirectionalProgressBarController(List<Section> sections) : base(sections)
 		{
@@ -55,6 +56,54 @@ namespace ProgressBar
 						focusedEntryUID = uid;
 						return;
 					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Each section's entries are radio buttons in a group under its section button, shown
+		/// while that section is open; a pressed entry raises toggleButtonEvent with its UID.
+		/// </summary>
+		protected override void createSectionEntries(Section section, cuiWindow groupParent, float sectionY)
+		{
+			cuiRadioButtonGroup group = cuiRadioButtonGroup.makeRadioButtonGroup(groupParent, string.Empty, section.Name + "Entries");
+			group.RelativeSize = new Vector2f(1, EntryRelativeHeight * section.Entries.Count);
+			group.Show = false;
+			group.onButtonEvent += onPageClick;
+			group.SelectionOption = cuiRadioButtonGroup.SelectionOptions.MutuallyExclusive_PreventRelease;
+			for (int i = 0; i < section.Entries.Count; i++)
+			{
+				layoutReader.loadFromResource(source.getTextValue(section.Entries[i].ButtonRef), null);
+				cuiRadioButton button = layoutReader.getTopWindow() as cuiRadioButton;
+				button.Name = section.Entries[i].Name + "EntryButton";
+				button.RelativeSize = new Vector2f(1, 1f / section.Entries.Count);
+				button.RelativePos = new Vector2f(0, button.RelativeSize.y * i);
+				button.MessageText.RawValue = section.Entries[i].UID;
+				(button.getSubWindowByName("PageTitle") as cuiLabel).Text.RawValue = section.Entries[i].Name;
+				group.addSubWindow(button);
+			}
+			entryGroups.Add(group);
+		}
+
+		/// <summary>Height of one entry button, relative to the bar.</summary>
+		public float EntryRelativeHeight = 0.06f;
+
+		/// <summary>
+		/// The open section's entries show under its button and push the later sections down.
+		/// </summary>
+		protected override void UnfoldMenu(int senderIndex, cuiRadioButton sender, int startKey = 0)
+		{
+			base.UnfoldMenu(senderIndex, sender, startKey);
+			float y = sectionButtonList[0].RelativePos.y;
+			for (int i = 0; i < sectionButtonList.Count; i++)
+			{
+				sectionButtonList[i].RelativePos = new Vector2f(0, y);
+				y += sectionButtonList[i].RelativeSize.y;
+				entryGroups[i].Show = (i == senderIndex);
+				if (i == senderIndex)
+				{
+					entryGroups[i].RelativePos = new Vector2f(0, y);
+					y += entryGroups[i].RelativeSize.y;
 				}
 			}
 		}
