@@ -58,12 +58,12 @@ namespace Tests
 			CyviNia player = casePlayer();
 			player.DeserializeFreshModules();
 
-			Assert.Equal(4, player.project.Module.Count);
+			Assert.Equal(5, player.project.Module.Count);
 			Assert.Equal(2, ((iTrackable)player.casestudy).Tracks.Count);
 			Assert.Equal(2, player.casestudy.iSections.Count);
-			Assert.Equal(4, player.casestudy.iPages.Count);
-			Assert.Equal(2, player.guide.iPages.Count);
-			Assert.Equal(2, player.glossary.iEntries.Count);
+			Assert.Equal(5, player.casestudy.iPages.Count);
+			Assert.Equal(5, player.guide.iPages.Count);
+			Assert.Equal(3, player.glossary.iEntries.Count);
 			Assert.Equal(2, player.periodicTable.iEntries.Count);
 		}
 
@@ -119,7 +119,7 @@ namespace Tests
 			Assert.Equal("short-p4", back.casestudy.CurrentPageID);
 			Assert.True(back.casestudy.iPages[0].isCompleted);
 			Assert.False(back.casestudy.iPages[1].isCompleted);
-			Assert.Equal(2, back.glossary.iEntries.Count);
+			Assert.Equal(3, back.glossary.iEntries.Count);
 			Assert.Equal(2, back.periodicTable.iEntries.Count);
 		}
 
