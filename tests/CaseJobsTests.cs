@@ -175,7 +175,7 @@ namespace Tests
 			Assert.Equal("Links", page());
 
 			click(links + "PrevLink");
-			Assert.Equal("Diagnosis", page());
+			Assert.Equal("References", page());
 			click("CaseStudy/NextButton");
 			click(links + "NextLink");
 			Assert.Equal("One event", page());
@@ -213,7 +213,7 @@ namespace Tests
 
 			// An immediate block (links page), then one event: complete, unlock and highlight the
 			// next page with a pop-up.
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < 5; i++)
 				click("CaseStudy/NextButton");
 			Assert.Equal("One event", page());
 			click(string.Format(events, "One event", "DoneButton"));
