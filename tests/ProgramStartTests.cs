@@ -152,7 +152,7 @@ namespace Tests
 			Assert.IsAssignableFrom<cuiTextControlDynamic>(find("Login/SableAccount/Pass/PassField"));
 			Assert.IsAssignableFrom<cuiButton>(find("Login/SableAccount/SubmitButton"));
 			Assert.False(find("Loading Screen").Show);
-			Assert.Equal("v" + ProjectController.ResourceProject.version, ((cuiLabel)find("MenuBar/VersionLabel")).Value);
+			Assert.Equal("v" + ProjectController.ResourceProject.version, ((cuiLabel)find("SimpleMenuBar/VersionLabel")).Value);
 		}
 
 		// Needs the stand-in server on 8123 (.ci/run starts it).
@@ -172,7 +172,7 @@ namespace Tests
 			Assert.True(waitFor(() => File.Exists(Path.Combine(user, "sessionInfo.xml"))));
 			Assert.False(find("Login").Show);
 			Assert.Equal("student@example.com", dtManager.getDTManager().getText("User.Name", true).Value);
-			Assert.Equal("student@example.com", ((cuiLabel)find("MenuBar/UserName")).Value);
+			Assert.Equal("student@example.com", ((cuiLabel)find("SimpleMenuBar/UserName")).Value);
 		}
 
 		[Fact]
@@ -236,11 +236,11 @@ namespace Tests
 		{
 			signIn(CyleTia.Module.PlayerType.CaseModule, "CaseStudy");
 
-			click(find("MenuBar/QuitButton"));
-			Assert.True(shows("MenuBar/ExitBG"));
-			Assert.Equal("Are you sure you want to exit?", ((cuiLabel)find("MenuBar/ExitBG/ExitQuestion")).Value);
-			click(find("MenuBar/ExitBG/NoButton"));
-			Assert.False(shows("MenuBar/ExitBG"));
+			click(find("SimpleMenuBar/QuitButton"));
+			Assert.True(shows("SimpleMenuBar/ExitBG"));
+			Assert.Equal("Are you sure you want to exit?", ((cuiLabel)find("SimpleMenuBar/ExitBG/ExitQuestion")).Value);
+			click(find("SimpleMenuBar/ExitBG/NoButton"));
+			Assert.False(shows("SimpleMenuBar/ExitBG"));
 			Assert.False(EngineHost.QuitRequested);
 		}
 
@@ -255,10 +255,10 @@ namespace Tests
 			click(find("CaseStudy/NextButton"));
 			// The page's save syncs at once when no sync has been made yet; a later one asks the
 			// learner to sync from the status button.
-			cuiLabel status = (cuiLabel)find("MenuBar/StatusButton/StatusLabel");
+			cuiLabel status = (cuiLabel)find("SimpleMenuBar/StatusButton/StatusLabel");
 			Assert.True(waitFor(() => status.Value == "Synced." || status.Value == "Sync"));
 			if (status.Value == "Sync")
-				click(find("MenuBar/StatusButton"));
+				click(find("SimpleMenuBar/StatusButton"));
 			Assert.True(waitFor(() => status.Value == "Synced."));
 			sable.castleConnection.close();
 

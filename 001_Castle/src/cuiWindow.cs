@@ -827,7 +827,8 @@ namespace Castle
 
 		/// <summary>
 		/// Follows a ':'-separated path of child names from this window; ".." steps to the parent.
-		/// With includesThis the first name is this window's own. Null if any step is missing.
+		/// With includesThis the path may begin with this window's own name. Null if any step is
+		/// missing.
 		/// </summary>
 		public cuiWindow getWindowByPath(WindowPath path, bool includesThis = false, bool logMissing = false)
 		{
@@ -835,9 +836,8 @@ namespace Castle
 			string[] names = path.List;
 			cuiWindow current = this;
 			int start = 0;
-			if (includesThis)
+			if (includesThis && names.Length > 0 && names[0] == Name)
 			{
-				if (names.Length == 0 || names[0] != Name) return null;
 				start = 1;
 			}
 			for (int i = start; i < names.Length && current != null; ++i)

@@ -347,7 +347,7 @@ namespace CyleTia
 					trackSelectionController.model.trackList.Add(EditorProjectController.CurrentProject.TrackGroups[i]);
 				}
 			}
-			this.trackSelectionController.view.trackList = trackSelectionController.model.trackList = ProjectController.CurrentProject.TrackGroups;
+			this.trackSelectionController.view.trackList = trackSelectionController.model.trackList;
 			
 			
 			this.trackSelectionController.RequestOpen = TrackSelection_OpenRequest;
