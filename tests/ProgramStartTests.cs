@@ -106,11 +106,18 @@ namespace Tests
 			type("student1");
 			EngineHost.PressKey(KeyCode.Return);
 			EngineHost.Step();
-			Assert.True(waitFor(() => shows(module) || shows("ContinueCaseView")));
+			Assert.True(waitFor(() => shows("TrackSelectionView") || shows("ContinueCaseView")));
 			if (startOver && shows("ContinueCaseView"))
 			{
 				click(find("ContinueCaseView/StartOverFirstButton"));
 				click(find("ContinueCaseView/StartOverButton"));
+				Assert.True(waitFor(() => shows("TrackSelectionView")));
+			}
+			// A new attempt asks for the track group first: the full case.
+			if (shows("TrackSelectionView"))
+			{
+				click(find("TrackSelectionView/Full CaseButton"));
+				click(find("TrackSelectionView/SubmitButton"));
 			}
 			Assert.True(waitFor(() => shows(module) || shows("ContinueCaseView")));
 		}
@@ -169,7 +176,14 @@ namespace Tests
 			EngineHost.Step();
 
 			string user = Path.Combine(persistent, ProjectController.ResourceProject.sable_game_name, "student@example.com");
-			Assert.True(waitFor(() => File.Exists(Path.Combine(user, "sessionInfo.xml"))));
+			string session = Path.Combine(user, "sessionInfo.xml");
+			Assert.True(waitFor(() => shows("TrackSelectionView") || File.Exists(session)));
+			if (shows("TrackSelectionView"))
+			{
+				click(find("TrackSelectionView/Full CaseButton"));
+				click(find("TrackSelectionView/SubmitButton"));
+			}
+			Assert.True(waitFor(() => File.Exists(session)));
 			Assert.False(find("Login").Show);
 			Assert.Equal("student@example.com", dtManager.getDTManager().getText("User.Name", true).Value);
 			Assert.Equal("student@example.com", ((cuiLabel)find("SimpleMenuBar/UserName")).Value);

@@ -269,9 +269,9 @@ namespace CyleTia.MenuBar
                     volLVL = 0;
 
                 cuiRadioButton radioButtonToChange = musicVolumeRBT.getButton(volLVL);
-                // release(true) selects the button, which may raise onButtonEvent and so send a
+                // click(true) selects the button, which may raise onButtonEvent and so send a
                 // volume request back out.
-                radioButtonToChange.release(true);
+                radioButtonToChange.click(true);
             }
         }
         public float SFXVolume
@@ -297,7 +297,7 @@ namespace CyleTia.MenuBar
                     volLVL = 0;
 
                 cuiRadioButton radioButtonToChange = sfxVolumeRBT.getButton(volLVL);
-                radioButtonToChange.release(true);
+                radioButtonToChange.click(true);
             }
         }
 
