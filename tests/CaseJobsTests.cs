@@ -63,12 +63,15 @@ namespace Tests
 				EngineHost.Step();
 			}
 			EngineHost.PressKey(KeyCode.Return);
-			Assert.True(waitFor(() => shows("CaseStudy") || shows("ContinueCaseView")));
+			Assert.True(waitFor(() => shows("TrackSelectionView") || shows("ContinueCaseView")));
 			if (shows("ContinueCaseView"))
 			{
 				click("ContinueCaseView/StartOverFirstButton");
 				click("ContinueCaseView/StartOverButton");
+				Assert.True(waitFor(() => shows("TrackSelectionView")));
 			}
+			click("TrackSelectionView/Full CaseButton");
+			click("TrackSelectionView/SubmitButton");
 			Assert.True(waitFor(() => page() == "Meet the patient"));
 		}
 

@@ -117,12 +117,15 @@ namespace Tests
 			type("student1");
 			EngineHost.PressKey(KeyCode.Return);
 			EngineHost.Step();
-			Assert.True(waitFor(() => shows("CaseStudy") || shows("ContinueCaseView")));
+			Assert.True(waitFor(() => shows("TrackSelectionView") || shows("ContinueCaseView")));
 			if (shows("ContinueCaseView"))
 			{
 				click("ContinueCaseView/StartOverFirstButton");
 				click("ContinueCaseView/StartOverButton");
+				Assert.True(waitFor(() => shows("TrackSelectionView")));
 			}
+			click("TrackSelectionView/Full CaseButton");
+			click("TrackSelectionView/SubmitButton");
 			Assert.True(waitFor(() => page("CaseStudy/ContentPane") == "Meet the patient"));
 		}
 
