@@ -3,10 +3,11 @@ using Castle.Generics;
 namespace CyleTia.Widgets
 {
 	/// <summary>
-	/// Binds a PopUpWidget_v2's ShowConditions and HideConditions to Show and Hide. Hiding a
-	/// showing pop-up marks it shown (so a ShowOnce pop-up stays hidden); with HidePreventsShow a
-	/// hide marks it shown even before it showed; with DismissOnlyIfVisible the hide conditions
-	/// act only while it shows. start may run again: it rebinds to the widget given.
+	/// Shows a PopUpWidget_v2's window as its saved isShowing says and binds its ShowConditions and
+	/// HideConditions to Show and Hide. Hiding a showing pop-up marks it shown (so a ShowOnce
+	/// pop-up stays hidden); with HidePreventsShow a hide marks it shown even before it showed;
+	/// with DismissOnlyIfVisible the hide conditions act only while it shows. start may run again:
+	/// it rebinds to the widget given.
 	/// </summary>
 	public class PopUpController_v2
 	{
@@ -20,6 +21,8 @@ namespace CyleTia.Widgets
 		{
 			unbind();
 			this.widget = widget;
+			// The window starts as the saved state left it.
+			widget.TopWindow.Show = widget.isShowing;
 			if (widget.ShowConditions != null)
 			{
 				widget.ShowConditions.resolve(widget.ObservableEventPathResolverDel);

@@ -8,7 +8,7 @@ using System.Xml.Serialization;
 namespace CyleTia.Widgets
 {
 	[XmlType("CyleTia.Widgets.PopUpWidget")]
-	public class PopUpWidget : Widget, iPopupWidget, LayoutModel
+	public class PopUpWidget : Widget, iPopupWidget, LayoutModel, WidgetWithViews
 	{
 		[XmlIgnore]
 		public PopUpController Controller;

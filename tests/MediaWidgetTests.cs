@@ -1,0 +1,158 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using Castle;
+using Castle.Serialization;
+using Castle.Units;
+using CyleTia;
+using CyleTia.Case;
+using Page = CyleTia.Page;
+using CyleTia.Widgets;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// Pop-ups, players and utility widgets on the case's "Media" pages (m-*) and the guide's
+	/// legend page, started as start/ starts the program.
+	/// </summary>
+	public class MediaWidgetTests : IDisposable
+	{
+		readonly string persistent = Path.Combine(Path.GetTempPath(), "MediaWidgets_" + Guid.NewGuid().ToString("N"));
+		cuiWindowManagerMulti_Unity3DOrtho mgr;
+		CastleSetup sable;
+
+		public void Dispose()
+		{
+			if (sable != null && sable.castleConnection != null)
+				sable.castleConnection.close();
+			try { Directory.Delete(persistent, true); } catch (IOException) { }
+			BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static;
+			typeof(ProjectController).GetField("resourceProject", hidden).SetValue(null, null);
+			typeof(ProjectController).GetField("_CurrentProject", hidden).SetValue(null, null);
+			typeof(EditorProjectController).GetField("currentProject", hidden).SetValue(null, null);
+		}
+
+		// Needs the stand-in server on 8123 (.ci/run starts it).
+		void signIn(CyleTia.Module.PlayerType runType, string module)
+		{
+			mgr = TestScene.Open();
+			EngineHost.PersistentDataPath = persistent;
+			SimClickable.OnSimActionEvent = new Castle.Generics.ObservableEvent<string>();
+			sable = mgr.gameObject.AddComponent<CastleSetup>();
+			CyviNia shell = mgr.gameObject.AddComponent<CyviNia>();
+			shell.mgr = mgr;
+			shell.sable = sable;
+			shell.RunType = runType;
+			shell.runAuth = true;
+			EngineHost.Step(40);
+			click(find("Login/SableAccount/User/UserField"));
+			type("student@example.com");
+			EngineHost.PressKey(KeyCode.Tab);
+			EngineHost.Step();
+			type("student1");
+			EngineHost.PressKey(KeyCode.Return);
+			EngineHost.Step();
+			Assert.True(waitFor(() => shows(module) || shows("ContinueCaseView")));
+			if (shows("ContinueCaseView"))
+			{
+				click(find("ContinueCaseView/StartOverFirstButton"));
+				click(find("ContinueCaseView/StartOverButton"));
+			}
+			Assert.True(waitFor(() => shows(module)));
+		}
+
+		/// <summary>
+		/// Signs in to the case and has its controller open a page, as a progress-bar click does.
+		/// </summary>
+		Page openCasePage(string uid, string name)
+		{
+			signIn(CyleTia.Module.PlayerType.CaseModule, "CaseStudy");
+			Assert.True(waitFor(() => CaseStudyController.inst.Count > 0 && find("CaseStudy/ContentPane/PageGroup.Meet the patient") != null));
+			CaseStudyController controller = CaseStudyController.inst[0];
+			typeof(CaseStudyController).GetMethod("requestChangePage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(controller, new object[] { null, uid });
+			Assert.True(waitFor(() => shows("CaseStudy/ContentPane/PageGroup." + name)));
+			iPage page;
+			Assert.True(controller.CaseStudy.tryGetPageByUID(uid, out page));
+			return page is PageRef ? ((PageRef)page).PageValue : (Page)page;
+		}
+
+		cuiWindow find(string path)
+		{
+			cuiWindow w = mgr.getTopWindow();
+			foreach (string name in path.Split('/'))
+				w = w == null ? null : w.getWindowByName(name);
+			return w;
+		}
+
+		void click(cuiWindow w)
+		{
+			Vector2i centre = w.ScreenPos + w.Size / 2;
+			EngineHost.SetMousePosition(centre.x, Screen.height - centre.y);
+			EngineHost.Step();
+			EngineHost.SetMouseButton(0, true);
+			EngineHost.Step(2);
+			EngineHost.SetMouseButton(0, false);
+			EngineHost.Step();
+		}
+
+		static void type(string text)
+		{
+			foreach (char c in text)
+			{
+				EngineHost.TypeText(c.ToString());
+				EngineHost.Step();
+			}
+		}
+
+		static bool waitFor(Func<bool> done, double seconds = 15)
+		{
+			DateTime end = DateTime.Now.AddSeconds(seconds);
+			while (!done() && DateTime.Now < end)
+			{
+				EngineHost.Step();
+				Thread.Sleep(20);
+			}
+			return done();
+		}
+
+		bool shows(string path)
+		{
+			cuiWindow w = find(path);
+			return w != null && w.WindowShow;
+		}
+
+		const string popups = "CaseStudy/ContentPane/PageGroup.Pop-ups/";
+
+		[Fact]
+		public void PopUpsShowAndHideFromThePageButtonsAndTheNoteDismissesItself()
+		{
+			Page page = openCasePage("m-popups", "Pop-ups");
+			Assert.False(shows(popups + "PopUp"));
+			Assert.False(shows(popups + "PopUpV2"));
+			Assert.False(shows(popups + "Note"));
+
+			click(find(popups + "Page/ShowButton"));
+			click(find(popups + "Page/ShowV2Button"));
+			click(find(popups + "Page/ShowNoteButton"));
+			EngineHost.Step(30);
+			Assert.True(shows(popups + "PopUp/Message"));
+			Assert.True(shows(popups + "PopUpV2/Message"));
+			Assert.True(shows(popups + "Note/Button"));
+			Assert.True(page.getWidgetByName<PopUpWidget_v2>("PopUpV2").isShowing);
+
+			int dismissed = 0;
+			page.getWidgetByName<DismissablePopUpWidget>("Note").OnDismissed += w => dismissed++;
+			click(find(popups + "Page/HideButton"));
+			click(find(popups + "Page/HideV2Button"));
+			click(find(popups + "Note/Button"));
+			EngineHost.Step(30);
+			Assert.False(shows(popups + "PopUp"));
+			Assert.False(shows(popups + "PopUpV2"));
+			Assert.False(shows(popups + "Note"));
+			Assert.Equal(1, dismissed);
+		}
+	}
+}
