@@ -71,7 +71,8 @@ namespace Tests
 		{
 			signIn(CyleTia.Module.PlayerType.CaseModule, "CaseStudy");
 			Assert.True(waitFor(() => CaseStudyController.inst.Count > 0 && find("CaseStudy/ContentPane/PageGroup.Meet the patient") != null));
-			CaseStudyController controller = CaseStudyController.inst[0];
+			// A controller of an earlier run in this process stays in the list ahead of this run's.
+			CaseStudyController controller = CaseStudyController.inst[CaseStudyController.inst.Count - 1];
 			typeof(CaseStudyController).GetMethod("requestChangePage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(controller, new object[] { null, uid });
 			Assert.True(waitFor(() => shows("CaseStudy/ContentPane/PageGroup." + name)));
 			iPage page;
@@ -153,6 +154,38 @@ namespace Tests
 			Assert.False(shows(popups + "PopUpV2"));
 			Assert.False(shows(popups + "Note"));
 			Assert.Equal(1, dismissed);
+		}
+		const string players = "CaseStudy/ContentPane/PageGroup.Players/";
+
+		[Fact]
+		public void PlayersPlayPauseStopAndReplayTheirFlipbooksAndAKeyFrameHoldsItsPlayer()
+		{
+			openCasePage("m-players", "Players");
+			cuiImageSequenceWindow flipbook = (cuiImageSequenceWindow)find(players + "Player/Flipbook");
+			click(find(players + "Player/PlayButton"));
+			Assert.True(waitFor(() => flipbook.State == cuiAnimatedTexturedWindow.AnimationState.PLAYING));
+			click(find(players + "Player/PauseButton"));
+			Assert.True(waitFor(() => flipbook.State == cuiAnimatedTexturedWindow.AnimationState.PAUSED));
+			click(find(players + "Player/StopButton"));
+			Assert.True(waitFor(() => flipbook.State == cuiAnimatedTexturedWindow.AnimationState.STOPPED));
+
+			// The keyed player holds its flipbook for the key frame's half second, then plays on.
+			cuiImageSequenceWindow keyed = (cuiImageSequenceWindow)find(players + "KeyedPlayer/Flipbook");
+			Assert.True(shows(players + "KeyedPlayer"));
+			Assert.Equal(cuiAnimatedTexturedWindow.AnimationState.STOPPED, keyed.State);
+			click(find(players + "KeyedPlayer/PlayButton"));
+			Assert.True(waitFor(() => keyed.State == cuiAnimatedTexturedWindow.AnimationState.PAUSED));
+			Assert.True(waitFor(() => keyed.State == cuiAnimatedTexturedWindow.AnimationState.PLAYING));
+
+			// Play gives way to replay once the flipbook has run to its end.
+			cuiImageSequenceWindow replayed = (cuiImageSequenceWindow)find(players + "PlayReplay/Flipbook");
+			Assert.True(shows(players + "PlayReplay/PlayButton"));
+			Assert.False(shows(players + "PlayReplay/ReplayButton"));
+			click(find(players + "PlayReplay/PlayButton"));
+			Assert.True(waitFor(() => shows(players + "PlayReplay/ReplayButton")));
+			Assert.False(shows(players + "PlayReplay/PlayButton"));
+			click(find(players + "PlayReplay/ReplayButton"));
+			Assert.True(waitFor(() => replayed.State == cuiAnimatedTexturedWindow.AnimationState.PLAYING));
 		}
 	}
 }

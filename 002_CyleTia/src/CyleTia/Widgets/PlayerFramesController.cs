@@ -4,9 +4,9 @@ using Castle;
 namespace CyleTia.Widgets
 {
 	/// <summary>
-	/// Runs a keyframed player's keyframes: each frame update, a keyframe whose ProgressValue the
-	/// animation has reached starts once; a Freeze keyframe pauses the animation until the
-	/// keyframe ends. Stopping the animation re-arms every keyframe.
+	/// Runs a keyframed player's keyframes: each frame update while the animation plays, a
+	/// keyframe whose ProgressValue it has reached starts once; a Freeze keyframe pauses the
+	/// animation until the keyframe ends. Stopping the animation re-arms every keyframe.
 	/// </summary>
 	public class PlayerFramesController : IDisposable
 	{
@@ -53,7 +53,7 @@ namespace CyleTia.Widgets
 		private void onUpdate()
 		{
 			AnimationController animation = widget.AnimatedController;
-			if (animation == null)
+			if (animation == null || animation.State != cuiAnimatedTexturedWindow.AnimationState.PLAYING)
 			{
 				return;
 			}
