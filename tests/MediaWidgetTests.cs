@@ -187,5 +187,50 @@ namespace Tests
 			click(find(players + "PlayReplay/ReplayButton"));
 			Assert.True(waitFor(() => replayed.State == cuiAnimatedTexturedWindow.AnimationState.PLAYING));
 		}
+		const string utilities = "CaseStudy/ContentPane/PageGroup.Utilities/";
+
+		[Fact]
+		public void TheUtilitiesPageRunsItsClocksFillsItsTableAndStepsThroughItsStages()
+		{
+			Page page = openCasePage("m-utility", "Utilities");
+
+			// Clocks tick ten times a second from their start times: the alarm rings at 08:00:03 and
+			// the timer runs out after three ticks, each showing its pop-up.
+			Assert.True(waitFor(() => shows(utilities + "Alarm/Message") && shows(utilities + "TimeUp/Message")));
+			FieldInfo now = typeof(Clock_UtilityWidget).GetField("currentTime", BindingFlags.NonPublic | BindingFlags.Instance);
+			Clock24TimeStamp clock = (Clock24TimeStamp)now.GetValue(page.getWidgetByName("Clock"));
+			Assert.Equal(8, clock.Hour);
+			Assert.True(clock.Second >= 3);
+
+			Assert.Equal("Sodium", ((cuiLabel)find(utilities + "Table/Cell00/Text")).Value);
+			Assert.Equal("4.1", ((cuiLabel)find(utilities + "Table/Cell11/Text")).Value);
+			Assert.True(shows(utilities + "Notes/Note"));
+
+			Assert.False(shows(utilities + "StageOne/Text"));
+			Assert.False(shows(utilities + "StageTwo"));
+			click(find(utilities + "StageOne/MoreButton"));
+			Assert.True(shows(utilities + "StageOne/Text"));
+			Assert.True(shows(utilities + "StageTwo/MoreButton"));
+			int done = 0;
+			page.getWidgetByName("Steps").Done += w => done++;
+			click(find(utilities + "StageTwo/MoreButton"));
+			Assert.True(shows(utilities + "StageTwo/Text"));
+			Assert.Equal(1, done);
+		}
+
+		[Fact]
+		public void ThePatientHistoryShowsTheSickInfantForTheSickAnswerOnly()
+		{
+			openCasePage("m-history", "Patient history");
+			const string history = "CaseStudy/ContentPane/PageGroup.Patient history/";
+			click(find(history + "BirthStage/MoreButton"));
+			click(find(history + "SickStage/MoreButton"));
+			Assert.True(shows(history + "SickStage/BlueBaby"));
+
+			click(find(history + "BirthStage/BirthAnswer"));
+			Assert.False(shows(history + "SickStage/BlueBaby"));
+			click(find(history + "SickStage/SickAnswer"));
+			Assert.True(shows(history + "SickStage/BlueBaby"));
+		}
 	}
 }
