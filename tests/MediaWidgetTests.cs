@@ -232,5 +232,24 @@ namespace Tests
 			click(find(history + "SickStage/SickAnswer"));
 			Assert.True(shows(history + "SickStage/BlueBaby"));
 		}
+		[Fact]
+		public void TheGuidesLegendPageSetsTheLegendsSegmentAndFilters()
+		{
+			signIn(CyleTia.Module.PlayerType.GuideModule, "Guide");
+			click(find("Guide/NextPage.cuiButton"));
+			click(find("Guide/NextPage.cuiButton"));
+			Assert.True(waitFor(() => shows("Guide/ContentPane/ManualContentParent/PageGroup.Legend")));
+
+			// The guide folds its legend away on each page change; shown, it has the page's state.
+			CyleTia.Guide.GuideWithLegendView view = (CyleTia.Guide.GuideWithLegendView)CyleTia.Guide.GuideController.guideView;
+			Assert.Equal(1, view.Segment);
+			Assert.True(view.isFilterOn("Arteries"));
+			Assert.False(view.isFilterOn("Veins"));
+			view.ShowLegend = true;
+			Assert.True(shows("Guide/Legend/Segment1"));
+			Assert.False(shows("Guide/Legend/Segment0"));
+			Assert.True(shows("Guide/Legend/Arteries"));
+			Assert.False(shows("Guide/Legend/Veins"));
+		}
 	}
 }
