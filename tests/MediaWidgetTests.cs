@@ -251,5 +251,48 @@ namespace Tests
 			Assert.True(shows("Guide/Legend/Arteries"));
 			Assert.False(shows("Guide/Legend/Veins"));
 		}
+		[Fact]
+		public void APopUpShownOnceStaysHiddenAndHideConditionsWaitForItToShowWhenTold()
+		{
+			mgr = TestScene.Open();
+			const string layouts = "BookEditor/Resources/Layouts/Widgets/PopupWidget/";
+			PopUpWidget_v2 v2 = new PopUpWidget_v2();
+			v2.LayoutPath = layouts + "PopupWidget_v2.xml";
+			v2.DismissOnlyIfVisible = true;
+			v2.start();
+			Assert.False(v2.TopWindow.Show);
+			v2.HideConditions.Event.fire(v2.HideConditions);
+			Assert.False(v2.shown);
+			v2.ShowConditions.Event.fire(v2.ShowConditions);
+			Assert.True(v2.TopWindow.Show);
+			v2.HideConditions.Event.fire(v2.HideConditions);
+			Assert.False(v2.TopWindow.Show);
+			Assert.True(v2.isDone);
+			v2.ShowConditions.Event.fire(v2.ShowConditions);
+			Assert.False(v2.TopWindow.Show);
+
+			// Without DismissOnlyIfVisible, HidePreventsShow lets a hide before any show keep it away.
+			PopUpWidget_v2 prevented = new PopUpWidget_v2();
+			prevented.LayoutPath = layouts + "PopupWidget_v2.xml";
+			prevented.HidePreventsShow = true;
+			prevented.start();
+			prevented.HideConditions.Event.fire(prevented.HideConditions);
+			prevented.ShowConditions.Event.fire(prevented.ShowConditions);
+			Assert.False(prevented.TopWindow.Show);
+
+			// The first pop-up is shown once by default too; a saved showing one starts open.
+			PopUpWidget v1 = new PopUpWidget();
+			v1.LayoutPath = layouts + "PopupWidget.xml";
+			v1.isShowing = true;
+			v1.TopWindow.Parent = mgr.getTopWindow();
+			v1.start();
+			Assert.True(v1.TopWindow.Show);
+			v1.Hide();
+			EngineHost.Step(30);
+			Assert.False(v1.TopWindow.Show);
+			v1.Show();
+			EngineHost.Step(30);
+			Assert.False(v1.TopWindow.Show);
+		}
 	}
 }
