@@ -12,7 +12,7 @@ namespace Start
 	/// <summary>
 	/// Does what the program's main scene and the player would: makes the scene's objects, then
 	/// steps frames while it reads an input script from standard input, one command a line:
-	/// wait N | mouse X Y | click X Y | click WINDOW/PATH | key KEYCODE | type TEXT | dump | quit.
+	/// wait N | mouse X Y | click X Y | click WINDOW/PATH | drag FROM to TO | key KEYCODE | type TEXT | dump | quit.
 	/// Coordinates are Castle's: pixels from the screen's top left.
 	/// Options: --width W --height H --persistent DIR --data DIR --run-type PLAYERTYPE --no-auth.
 	/// </summary>
@@ -95,6 +95,19 @@ namespace Start
 					// A click holds the button for two frames, as a hand does: it is pressed, then held.
 					EngineHost.SetMouseButton(0, true);
 					steps(2);
+					EngineHost.SetMouseButton(0, false);
+					steps(1);
+					break;
+				case "drag":
+					// "drag FROM to TO": pressed at FROM, carried to TO with the button held, released.
+					string[] ends = rest.Split(new string[] { " to " }, 2, StringSplitOptions.None);
+					if (ends.Length < 2 || !moveTo(ends[0]))
+						break;
+					steps(1);
+					EngineHost.SetMouseButton(0, true);
+					steps(2);
+					if (moveTo(ends[1]))
+						steps(2);
 					EngineHost.SetMouseButton(0, false);
 					steps(1);
 					break;
