@@ -10,7 +10,7 @@ using Castle.Layouts;
 namespace CyleTia.Widgets
 {
 	[XmlType("CyleTia.Widgets.LayoutWidget")]
-	public class LayoutWidget : Widget, TemplatableLayout
+	public class LayoutWidget : Widget, TemplatableLayout, WidgetWithViews
 	{		
 		/// <summary>
 		/// Not serialized; set by whoever hosts the widget in a container.
