@@ -75,7 +75,7 @@ namespace CyleTia.Widgets
                 
                 //All on one
                 if (
-                    widget.mode == MultiSubmitableWidget.Mode.Number_Attempts_UntilAllCorrect || widget.mode == MultiSubmitableWidget.Mode.Number_Correct)
+                    widget.mode == MultiSubmitableWidget.Mode.AggregateAnswers || widget.mode == MultiSubmitableWidget.Mode.Number_Attempts_UntilAllCorrect || widget.mode == MultiSubmitableWidget.Mode.Number_Correct)
                 {
 
                     int numberOfAttempts = 0;
