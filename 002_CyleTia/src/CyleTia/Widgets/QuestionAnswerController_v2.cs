@@ -39,6 +39,15 @@ namespace CyleTia.Widgets
 				widget.data.numberOfAttempts++;
 				widget.ShowSubmitButton = false;
 
+				// ModuleDataRevisionIndex is set before the add, so it points at the revision
+				// being appended, e.g. 0 for the first submit. Both come before the grading, so a
+				// save set off by Done holds this answer.
+				if (widget.moduleData != null)
+				{
+					widget.ModuleDataRevisionIndex = widget.moduleData.Revisions.Count;
+					widget.moduleData.Revisions.Add(widget.data.chosenAnswers.ToList());
+				}
+
 				if (sender.mode == QuestionAnswerWidget_v2.Mode.SingleAttempt)
 				{
 					sender.LockAnswers = true;
@@ -82,14 +91,6 @@ namespace CyleTia.Widgets
 
 				}
 				
-				// ModuleDataRevisionIndex is set before the add, so it points at the revision
-				// being appended, e.g. 0 for the first submit.
-				if (widget.moduleData != null)
-				{
-					widget.ModuleDataRevisionIndex = widget.moduleData.Revisions.Count;
-					widget.moduleData.Revisions.Add(widget.data.chosenAnswers.ToList());
-				}
-
 				widget.CorrectTally.RawValue = countCorrect().ToString();
 				// Incorrect is the number of correct answers not counted by countCorrect, not a
 				// count of wrong picks.
