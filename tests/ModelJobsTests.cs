@@ -60,8 +60,8 @@ namespace Tests
 
 			Assert.Equal(4, player.project.Module.Count);
 			Assert.Equal(2, ((iTrackable)player.casestudy).Tracks.Count);
-			Assert.Equal(2, player.casestudy.iSections.Count);
-			Assert.Equal(4, player.casestudy.iPages.Count);
+			Assert.Equal(3, player.casestudy.iSections.Count);
+			Assert.Equal(12, player.casestudy.iPages.Count);
 			Assert.Equal(2, player.guide.iPages.Count);
 			Assert.Equal(2, player.glossary.iEntries.Count);
 			Assert.Equal(2, player.periodicTable.iEntries.Count);
