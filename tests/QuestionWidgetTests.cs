@@ -60,16 +60,22 @@ namespace Tests
 			type("student1");
 			EngineHost.PressKey(KeyCode.Return);
 			EngineHost.Step();
-			Assert.True(waitFor(() => shows("CaseStudy") || shows("ContinueCaseView")));
+			Assert.True(waitFor(() => shows("TrackSelectionView") || shows("ContinueCaseView")));
 			if (shows("ContinueCaseView"))
 			{
 				if (startOver)
 				{
 					click("ContinueCaseView/StartOverFirstButton");
 					click("ContinueCaseView/StartOverButton");
+					Assert.True(waitFor(() => shows("TrackSelectionView")));
 				}
 				else
 					click("ContinueCaseView/ContinueButton");
+			}
+			if (shows("TrackSelectionView"))
+			{
+				click("TrackSelectionView/Full CaseButton");
+				click("TrackSelectionView/SubmitButton");
 			}
 			Assert.True(waitFor(() => shows("CaseStudy")));
 			cmManager.AddWriter(metrics);
@@ -222,10 +228,10 @@ namespace Tests
 			click("QuestionAnswer/SubmitButton");
 			click("QuestionAnswer/Heart");
 			click("QuestionAnswer/SubmitButton");
-			cuiLabel status = (cuiLabel)find("MenuBar/StatusButton/StatusLabel");
+			cuiLabel status = (cuiLabel)find("SimpleMenuBar/StatusButton/StatusLabel");
 			Assert.True(waitFor(() => status.Value == "Synced." || status.Value == "Sync"));
 			if (status.Value == "Sync")
-				click("MenuBar/StatusButton");
+				click("SimpleMenuBar/StatusButton");
 			Assert.True(waitFor(() => status.Value == "Synced."));
 			sable.castleConnection.close();
 
