@@ -127,6 +127,7 @@ public class SaveRequestManager {
 	
 	public void InitiateSaveRequest()
 	{
+		ignore = false;
 		status = SaveRequestStatus.GettingAttempts;
 		connection.requestDataStoreList(OnGetSavedAttemptsReply);
 	}
@@ -440,8 +441,8 @@ public class SaveRequestManager {
 	}
 
 	/// <summary>
-	/// Runs synchronously on the calling thread. The threaded subclass overrides this to hand the
-	/// work to its worker.
+	/// Runs synchronously on the calling thread, or on a later frame while another owner holds the
+	/// directory lock. The threaded subclass overrides this to hand the work to its worker.
 	/// </summary>
 	protected virtual void CompressSavedData(string directoryToCompress, string saveLocation){
 		if (tryLockDirectory (this)) {
@@ -449,6 +450,8 @@ public class SaveRequestManager {
 			status = SaveRequestStatus.SuccessCompressingSavedData;
 			OnFinishCompression (saveLocation);
 			tryUnlockDirectory (this);
+		} else {
+			cuiWindowManager_Unity.get().OnNextFrameUpdate += ()=>CompressSavedData(directoryToCompress, saveLocation);
 		}
 	}
 
@@ -586,9 +589,10 @@ public class SaveRequestManager {
 	
 	public void CancelConnections(cuiButton sender)
 	{
-		// Replies that arrive after this are dropped. Nothing in this class clears the flag except
-		// the retry coroutine.
+		// Replies to the requests cancelled here are dropped; the next save request takes replies
+		// again, and a cloud save may start.
 		ignore = true;
+		status = SaveRequestStatus.Finished;
 		if(OnFinished != null)
 		{
 			OnFinished();
