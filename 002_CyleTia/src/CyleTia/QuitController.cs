@@ -66,8 +66,8 @@ namespace CyleTia
 
 
         /// <summary>
-        /// If there is no save manager, or InitiateCloudSave returns false, the app quits at once
-        /// without waiting.
+        /// If there is no save manager, or no cloud save starts or is on its way, the app quits at
+        /// once without waiting.
         /// </summary>
         private void startToQuit()
         {
@@ -79,7 +79,9 @@ namespace CyleTia
                 // Adds a handler on every attempt, so after retries one success event runs the
                 // handler, and performQuit, more than once.
                 Model.SaveRequestManager.OnStatusChange += new SaveRequestManager.StatusDelegate(suspendQuit_UntilSuccess);
-                success = Model.SaveRequestManager.InitiateCloudSave();
+                // A cloud save already on its way (a sync) is waited for as well.
+                success = Model.SaveRequestManager.InitiateCloudSave() ||
+                    (!Model.SaveRequestManager.ReadyToCloudSave && Model.SaveRequestManager.Status >= SaveRequestManager.SaveRequestStatus.CompressingSavedData);
             }
             if (!success)
             {
