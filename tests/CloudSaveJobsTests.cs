@@ -326,7 +326,8 @@ namespace Tests
 				string user = Path.Combine(persistent, "CyleTiaDemo", "student@example.com");
 				run.Send("wait 40", "click Login/SableAccount/User/UserField", "type student@example.com", "key Tab", "type student1", "key Return");
 				Assert.True(run.RunUntil(() => hasAttemptId(user) && Regex.IsMatch(run.Output, "SaveRequestManager (Failed|Success)SendingSave")));
-				run.Send("click CaseStudy/NextButton", "wait 5");
+				run.Send("click CaseStudy/NextButton");
+				Assert.True(run.RunUntil(() => Regex.IsMatch(run.Output, "StatusLabel \\[.*\"Sync\""), true));
 				server.Stop();
 
 				// Exit right after the status button's sync began: the quit waits for it, and it fails.
