@@ -261,6 +261,7 @@ namespace Tests
 		{
 			readonly Process proc;
 			readonly StringBuilder output = new StringBuilder();
+			int waits;
 
 			public StartRun(OwnSableServer server, string persistent)
 			{
@@ -279,7 +280,15 @@ namespace Tests
 				info.RedirectStandardInput = true;
 				info.RedirectStandardOutput = true;
 				proc = Process.Start(info);
-				proc.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+				proc.OutputDataReceived += (s, e) =>
+				{
+					lock (output)
+					{
+						output.AppendLine(e.Data);
+						if (e.Data == "> wait 2")
+							waits++;
+					}
+				};
 				proc.BeginOutputReadLine();
 				proc.StandardInput.AutoFlush = true;
 			}
@@ -288,6 +297,16 @@ namespace Tests
 
 			public string Output { get { lock (output) return output.ToString(); } }
 
+			/// <summary>
+			/// Output from here on only.
+			/// </summary>
+			public void Forget()
+			{
+				lock (output) output.Clear();
+			}
+
+			int Waits { get { lock (output) return waits; } }
+
 			public void Send(params string[] lines)
 			{
 				foreach (string line in lines)
@@ -295,15 +314,18 @@ namespace Tests
 			}
 
 			/// <summary>
-			/// Lets frames run (with a dump each time when asked) until done holds or the run ends.
+			/// Lets frames run (after a dump each time when asked) until done holds or the run ends;
+			/// each "wait 2" is sent once the program has taken the last.
 			/// </summary>
-			public bool RunUntil(Func<bool> done, bool dump = false, double seconds = 20)
+			public bool RunUntil(Func<bool> done, bool dump = false, double seconds = 30)
 			{
 				DateTime end = DateTime.Now.AddSeconds(seconds);
 				while (!done() && !proc.HasExited && DateTime.Now < end)
 				{
-					try { Send(dump ? "wait 2\ndump" : "wait 2"); } catch (IOException) { }
-					Thread.Sleep(50);
+					int taken = Waits;
+					try { Send(dump ? "dump\nwait 2" : "wait 2"); } catch (IOException) { }
+					while (Waits == taken && !proc.HasExited && DateTime.Now < end)
+						Thread.Sleep(20);
 				}
 				return done();
 			}
@@ -326,11 +348,13 @@ namespace Tests
 				string user = Path.Combine(persistent, "CyleTiaDemo", "student@example.com");
 				run.Send("wait 40", "click Login/SableAccount/User/UserField", "type student@example.com", "key Tab", "type student1", "key Return");
 				Assert.True(run.RunUntil(() => hasAttemptId(user) && Regex.IsMatch(run.Output, "SaveRequestManager (Failed|Success)SendingSave")));
+				run.Forget();
 				run.Send("click CaseStudy/NextButton");
 				Assert.True(run.RunUntil(() => Regex.IsMatch(run.Output, "StatusLabel \\[.*\"Sync\""), true));
 				server.Stop();
 
 				// Exit right after the status button's sync began: the quit waits for it, and it fails.
+				run.Forget();
 				run.Send("click MenuBar/StatusButton", "click MenuBar/QuitButton", "click MenuBar/ExitBG/YesButton");
 				Assert.True(run.RunUntil(() => run.Output.Contains(QuitView.FailedMessage.Split('\n')[0]), true));
 				string failed = run.Output.Substring(run.Output.IndexOf(QuitView.FailedMessage.Split('\n')[0]));
