@@ -153,6 +153,11 @@ namespace Tests
 			click(Bar + "PresentationSection");
 			click(Bar + "PresentationEntries/HistoryEntryButton");
 			Assert.Equal("History", page());
+
+			// The last section's last entry fits on the bar.
+			click(Bar + "QuestionsSection");
+			cuiWindow last = find(Bar + "QuestionsEntries/Group submitEntryButton"), bar = find(Bar.TrimEnd('/'));
+			Assert.True(last.Size.y > 0 && last.ScreenPos.y + last.Size.y <= bar.ScreenPos.y + bar.Size.y);
 		}
 
 		[Fact]
