@@ -160,10 +160,9 @@ namespace ProgressBar
 
 		public float EntryRelativeHeight
 		{
-			// Entry height scales inversely with the group height around 0.34: at 0.34 the result
-			// is the default height, at 0.17 it is 1.5 times the default, and a group height of
-			// 0.68 or more gives zero or less.
-			get { return DefaultEntryRelativeHeight * (2 - (EntryGroupRelativeSize.y / 0.34f)); }
+			// Entry height scales inversely with the group height around 0.34, so that entries keep
+			// one height on screen: at 0.34 the result is the default height.
+			get { return DefaultEntryRelativeHeight * (0.34f / EntryGroupRelativeSize.y); }
 		}
 
 		public override cuiWindow getEntry(string uid)
