@@ -210,6 +210,15 @@ namespace Start
 			string text = w is cuiTextControl ? " \"" + ((cuiTextControl)w).Value + "\"" : string.Empty;
 			if (w is cuiButton && ((cuiButton)w).State != cuiButton.ButtonState.Normal)
 				text += " (" + ((cuiButton)w).State + ")";
+			cuiAnimatedGameObjectWindow animated = w as cuiAnimatedGameObjectWindow;
+			if (animated != null && animated.UnityGameObject != null && animated.UnityGameObject.GetComponent<Animation>() != null)
+			{
+				text += " (" + animated.State;
+				foreach (string clip in animated.Animations)
+					if (animated.UnityGameObject.GetComponent<Animation>().IsPlaying(clip))
+						text += " " + clip;
+				text += ")";
+			}
 			Console.WriteLine(new string(' ', depth * 2) + w.Name + " [" + w.GetType().Name + "] " + w.ScreenPos + " " + w.Size + text);
 			foreach (cuiWindow sub in w.SubWindows)
 				dump(sub, depth + 1);

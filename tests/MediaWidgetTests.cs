@@ -190,7 +190,66 @@ namespace Tests
 			click(find(players + "PlayReplay/ReplayButton"));
 			Assert.True(waitFor(() => replayed.State == cuiAnimatedTexturedWindow.AnimationState.PLAYING));
 		}
+		static bool playing(cuiWindow heart, string clip)
+		{
+			cuiAnimatedGameObjectWindow w = (cuiAnimatedGameObjectWindow)heart;
+			return w.State == cuiAnimatedTexturedWindow.AnimationState.PLAYING && w.UnityGameObject.GetComponent<Animation>().IsPlaying(clip);
+		}
+
+		[Fact]
+		public void PlayerV2PlaysItsPrefabsFirstClipUntilTheClipEnds()
+		{
+			openCasePage("m-players", "Players");
+			cuiAnimatedGameObjectWindow heart = (cuiAnimatedGameObjectWindow)find(players + "PlayerV2/Heart");
+			Assert.Equal(new[] { "Fill", "Pump" }, heart.Animations);
+			Assert.Equal(cuiAnimatedTexturedWindow.AnimationState.STOPPED, heart.State);
+			click(find(players + "PlayerV2/PlayButton"));
+			Assert.True(waitFor(() => playing(heart, "Fill")));
+			Assert.True(waitFor(() => heart.State == cuiAnimatedTexturedWindow.AnimationState.STOPPED));
+			Assert.False(heart.UnityGameObject.GetComponent<Animation>().isPlaying);
+		}
+
+		[Fact]
+		public void PlayReplayV2PlaysReplaysAndStepsThroughItsClipsAndResetShowsPlayAgain()
+		{
+			openCasePage("m-players", "Players");
+			const string v2 = players + "PlayReplayV2/";
+			cuiWindow heart = find(v2 + "Heart");
+			Assert.False(shows(v2 + "ReplayButton"));
+			click(find(v2 + "PlayButton"));
+			Assert.True(playing(heart, "Fill"));
+			Assert.True(shows(v2 + "ReplayButton"));
+			Assert.False(shows(v2 + "PlayButton"));
+
+			click(find(v2 + "NextButton"));
+			Assert.True(playing(heart, "Pump"));
+			Assert.True(waitFor(() => !playing(heart, "Pump")));
+			click(find(v2 + "ReplayButton"));
+			Assert.True(playing(heart, "Pump"));
+			click(find(v2 + "PrevButton"));
+			Assert.True(playing(heart, "Fill"));
+
+			click(find(v2 + "NextButton"));
+			click(find(v2 + "ResetButton"));
+			Assert.True(shows(v2 + "PlayButton"));
+			Assert.False(shows(v2 + "ReplayButton"));
+			click(find(v2 + "PlayButton"));
+			Assert.True(playing(heart, "Fill"));
+		}
 		const string utilities = "CaseStudy/ContentPane/PageGroup.Utilities/";
+
+		[Fact]
+		public void AnimationClickMorePlaysEachDoneStagesClipAndAStageReplaysItsOwn()
+		{
+			openCasePage("m-utility", "Utilities");
+			cuiWindow heart = find(utilities + "Heart");
+			click(find(utilities + "StageOne/MoreButton"));
+			Assert.True(playing(heart, "Fill"));
+			click(find(utilities + "StageTwo/MoreButton"));
+			Assert.True(playing(heart, "Pump"));
+			click(find(utilities + "StageOne/ReplayButton"));
+			Assert.True(playing(heart, "Fill"));
+		}
 
 		[Fact]
 		public void TheUtilitiesPageRunsItsClocksFillsItsTableAndStepsThroughItsStages()

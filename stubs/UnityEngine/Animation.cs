@@ -43,11 +43,22 @@ namespace UnityEngine
 
 	public sealed class Animation : Behaviour, IEnumerable, IEngineTick
 	{
-		readonly List<AnimationState> m_States = new List<AnimationState>();
+		List<AnimationState> m_States = new List<AnimationState>();
 
 		public AnimationClip clip { get; set; }
 		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
+
+		// A copy made by Instantiate keeps states of its own.
+		internal override void OnCloned()
+		{
+			List<AnimationState> states = m_States;
+			m_States = new List<AnimationState>();
+			foreach (AnimationState s in states)
+			{
+				AddClip(s.clip, s.name);
+			}
+		}
 
 		public AnimationState this[string name]
 		{

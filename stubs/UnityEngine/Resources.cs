@@ -185,6 +185,20 @@ namespace UnityEngine
 				// A prefab is an asset, not an object of the scene; Instantiate puts its copies there.
 				GameObject prefab = new GameObject(Path.GetFileNameWithoutExtension(file));
 				EngineHost.UnregisterGameObject(prefab);
+				// A placeholder prefab may name the legacy Animation clips it carries, one a line:
+				// "Animation CLIPNAME LENGTHSECONDS".
+				foreach (string line in File.ReadAllLines(file))
+				{
+					string[] words = line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+					if (words.Length == 3 && words[0] == "Animation")
+					{
+						Animation animation = prefab.GetComponent<Animation>() ?? prefab.AddComponent<Animation>();
+						AnimationClip clip = new AnimationClip();
+						clip.name = words[1];
+						clip.length = float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture);
+						animation.AddClip(clip, clip.name);
+					}
+				}
 				return prefab;
 			}
 			if (ext == ".mat" && type.IsAssignableFrom(typeof(Material)))
