@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using System.Xml.Linq;
 using Castle;
 using Castle.Serialization;
@@ -11,6 +9,7 @@ using CyleTia;
 using CyleTia.Case;
 using UnityEngine;
 using Xunit;
+using static Tests.ProgramRun;
 
 namespace Tests
 {
@@ -23,18 +22,10 @@ namespace Tests
 	{
 		const string Bar = "CaseStudy/ProgressBarArea/NonScrollingProceduralProgressBar/SectionRadioGroup/";
 		readonly string persistent = Path.Combine(Path.GetTempPath(), "CaseJobs_" + Guid.NewGuid().ToString("N"));
-		cuiWindowManagerMulti_Unity3DOrtho mgr;
-		CastleSetup sable;
 
 		public void Dispose()
 		{
-			if (sable != null && sable.castleConnection != null)
-				sable.castleConnection.close();
-			try { Directory.Delete(persistent, true); } catch (IOException) { }
-			BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static;
-			typeof(ProjectController).GetField("resourceProject", hidden).SetValue(null, null);
-			typeof(ProjectController).GetField("_CurrentProject", hidden).SetValue(null, null);
-			typeof(EditorProjectController).GetField("currentProject", hidden).SetValue(null, null);
+			End(persistent);
 		}
 
 		/// <summary>
@@ -43,50 +34,9 @@ namespace Tests
 		/// </summary>
 		void openCase(bool runAsBuild)
 		{
-			mgr = TestScene.Open();
-			EngineHost.PersistentDataPath = persistent;
-			SimClickable.OnSimActionEvent = new Castle.Generics.ObservableEvent<string>();
-			sable = mgr.gameObject.AddComponent<CastleSetup>();
-			CyviNia shell = mgr.gameObject.AddComponent<CyviNia>();
-			shell.mgr = mgr;
-			shell.sable = sable;
-			shell.RunType = CyleTia.Module.PlayerType.CaseModule;
-			shell.runAsBuild = runAsBuild;
-			EngineHost.Step(40);
-			click("Login/SableAccount/User/UserField");
-			foreach (char c in "student@example.com\tstudent1")
-			{
-				if (c == '\t')
-					EngineHost.PressKey(KeyCode.Tab);
-				else
-					EngineHost.TypeText(c.ToString());
-				EngineHost.Step();
-			}
-			EngineHost.PressKey(KeyCode.Return);
-			Assert.True(waitFor(() => shows("TrackSelectionView") || shows("ContinueCaseView")));
-			if (shows("ContinueCaseView"))
-			{
-				click("ContinueCaseView/StartOverFirstButton");
-				click("ContinueCaseView/StartOverButton");
-				Assert.True(waitFor(() => shows("TrackSelectionView")));
-			}
-			click("TrackSelectionView/Full CaseButton");
-			click("TrackSelectionView/SubmitButton");
-			Assert.True(waitFor(() => page() == "Meet the patient"));
-		}
-
-		cuiWindow find(string path)
-		{
-			cuiWindow w = mgr.getTopWindow();
-			foreach (string name in path.Split('/'))
-				w = w == null ? null : w.getWindowByName(name);
-			return w;
-		}
-
-		bool shows(string path)
-		{
-			cuiWindow w = find(path);
-			return w != null && w.WindowShow;
+			Start(CyleTia.Module.PlayerType.CaseModule, persistent, runAsBuild);
+			SignIn();
+			Assert.True(WaitFor(() => page() == "Meet the patient"));
 		}
 
 		/// <summary>
@@ -94,36 +44,20 @@ namespace Tests
 		/// </summary>
 		void click(string path)
 		{
-			cuiWindow w = find(path);
+			cuiWindow w = Find(path);
 			Assert.True(w != null, "no window " + path);
-			TestScene.MouseAt(w.ScreenPos.x + 5, w.ScreenPos.y + 5);
-			EngineHost.SetMouseButton(0, true);
-			EngineHost.Step(2);
-			EngineHost.SetMouseButton(0, false);
-			EngineHost.Step(2);
-		}
-
-		static bool waitFor(Func<bool> done, double seconds = 15)
-		{
-			DateTime end = DateTime.Now.AddSeconds(seconds);
-			while (!done() && DateTime.Now < end)
-			{
-				EngineHost.Step();
-				Thread.Sleep(20);
-			}
-			return done();
+			ClickAt(w.ScreenPos + new Vector2i(5, 5));
+			EngineHost.Step();
 		}
 
 		string page()
 		{
-			cuiWindow pane = find("CaseStudy/ContentPane");
-			cuiWindow w = pane == null ? null : pane.SubWindows.Find(sub => sub.Name.StartsWith("PageGroup."));
-			return w == null ? null : w.Name.Substring("PageGroup.".Length);
+			return PageIn("CaseStudy/ContentPane");
 		}
 
 		cuiButton.ButtonState state(string path)
 		{
-			return ((cuiButton)find(path)).State;
+			return ((cuiButton)Find(path)).State;
 		}
 
 		iPage casePage(string uid)
@@ -138,18 +72,18 @@ namespace Tests
 		{
 			openCase(true);
 
-			Assert.True(find(Bar + "PresentationEntries/Meet the patientEntryButton").Size.y > 0);
-			Assert.Null(find(Bar + "HiddenSection"));
+			Assert.True(Find(Bar + "PresentationEntries/Meet the patientEntryButton").Size.y > 0);
+			Assert.Null(Find(Bar + "HiddenSection"));
 			Assert.Equal(cuiButton.ButtonState.Disabled, state(Bar + "LinksEntries/LinksEntryButton"));
 			click(Bar + "Work-upSection");
-			Assert.True(shows(Bar + "Work-upEntries"));
-			Assert.False(shows(Bar + "PresentationEntries"));
-			Assert.False(shows(Bar + "Work-upEntries/Lab resultsEntryButton"));
+			Assert.True(Shows(Bar + "Work-upEntries"));
+			Assert.False(Shows(Bar + "PresentationEntries"));
+			Assert.False(Shows(Bar + "Work-upEntries/Lab resultsEntryButton"));
 			click(Bar + "Work-upEntries/DiagnosisEntryButton");
 			Assert.Equal("Meet the patient", page());
 
 			// The first page's block unlocks and highlights the next after a second.
-			Assert.True(waitFor(() => state(Bar + "PresentationEntries/HistoryEntryButton") != cuiButton.ButtonState.Disabled));
+			Assert.True(WaitFor(() => state(Bar + "PresentationEntries/HistoryEntryButton") != cuiButton.ButtonState.Disabled));
 			click(Bar + "PresentationSection");
 			click(Bar + "PresentationEntries/HistoryEntryButton");
 			Assert.Equal("History", page());
@@ -160,8 +94,8 @@ namespace Tests
 		{
 			openCase(false);
 
-			cuiLabel title = (cuiLabel)find("CaseStudy/ContentPane/PageGroup.Meet the patient/Page/Title");
-			cuiLabel body = (cuiLabel)find("CaseStudy/ContentPane/PageGroup.Meet the patient/Page/Body");
+			cuiLabel title = (cuiLabel)Find("CaseStudy/ContentPane/PageGroup.Meet the patient/Page/Title");
+			cuiLabel body = (cuiLabel)Find("CaseStudy/ContentPane/PageGroup.Meet the patient/Page/Body");
 			Assert.Equal("Case study", title.Value);
 			Assert.Equal("Read the page, then go on.", body.Value);
 			Assert.True(title.Size.x > 0 && title.Size.y > 0 && body.Size.x > 0 && body.Size.y > 0);
@@ -222,8 +156,8 @@ namespace Tests
 			click(string.Format(events, "One event", "DoneButton"));
 			Assert.True(casePage("case-event").isCompleted);
 			Assert.False(casePage("case-events").locked);
-			Assert.Same(find(Bar + "EventsEntries/Two eventsEntryButton"), find(Bar + "EventsEntries/Two eventsEntryButton/highlightWindow").Parent);
-			Assert.True(shows("CaseStudy/PopupAlert"));
+			Assert.Same(Find(Bar + "EventsEntries/Two eventsEntryButton"), Find(Bar + "EventsEntries/Two eventsEntryButton/highlightWindow").Parent);
+			Assert.True(Shows("CaseStudy/PopupAlert"));
 			Assert.Contains("<isCompleted>true</isCompleted>", pageXml(user, "case-event"));
 
 			// OR on either button starts the guide; AND on both ends it, completing this page
@@ -241,11 +175,11 @@ namespace Tests
 			click("CaseStudy/NextButton");
 			Assert.True(view.ReadOnlyProgressBar);
 			click(Bar + "PresentationSection");
-			Assert.Equal("Press Done first.", ((cuiLabel)find("CaseStudy/PopupAlert/Message")).Value);
+			Assert.Equal("Press Done first.", ((cuiLabel)Find("CaseStudy/PopupAlert/Message")).Value);
 			click(string.Format(events, "Progress bar", "DoneButton"));
 			Assert.False(view.ReadOnlyProgressBar);
 			Assert.True(casePage("p3").ShowInProgressBar);
-			cuiWindow progress = find(Bar + "ProgressEntries");
+			cuiWindow progress = Find(Bar + "ProgressEntries");
 			Assert.Equal("The endEntryButton", progress.SubWindows[0].Name);
 			Assert.True(progress.SubWindows[0].RelativePos.y < progress.SubWindows[1].RelativePos.y);
 			Assert.False(casePage("case-end").locked);

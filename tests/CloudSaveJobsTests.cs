@@ -2,17 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Castle;
 using Castle.Serialization;
-using Castle.Units;
 using CyleTia;
 using CyleTia.Configuration;
 using UnityEngine;
 using Xunit;
+using static Tests.ProgramRun;
 
 namespace Tests
 {
@@ -24,7 +23,6 @@ namespace Tests
 	public class CloudSaveJobsTests : IDisposable
 	{
 		readonly string persistent = Path.Combine(Path.GetTempPath(), "CloudSave_" + Guid.NewGuid().ToString("N"));
-		cuiWindowManagerMulti_Unity3DOrtho mgr;
 		cmWebConnectionInterface connection;
 		cuiLabel statusLabel;
 		readonly List<string> statuses = new List<string>();
@@ -33,19 +31,7 @@ namespace Tests
 		{
 			if (connection != null)
 				connection.close();
-			try { Directory.Delete(persistent, true); } catch (IOException) { }
-			resetProject();
-		}
-
-		/// <summary>
-		/// A run changes the process-wide project; a new run loads it anew, as a new process would.
-		/// </summary>
-		static void resetProject()
-		{
-			BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static;
-			typeof(ProjectController).GetField("resourceProject", hidden).SetValue(null, null);
-			typeof(ProjectController).GetField("_CurrentProject", hidden).SetValue(null, null);
-			typeof(EditorProjectController).GetField("currentProject", hidden).SetValue(null, null);
+			End(persistent);
 		}
 
 		/// <summary>
@@ -56,51 +42,21 @@ namespace Tests
 		{
 			if (connection != null)
 				connection.close();
-			resetProject();
-			mgr = TestScene.Open();
-			EngineHost.PersistentDataPath = Path.Combine(persistent, machine);
-			SimClickable.OnSimActionEvent = new Castle.Generics.ObservableEvent<string>();
-			CastleSetup sable = mgr.gameObject.AddComponent<CastleSetup>();
-			cmConfiguration config;
-			Assert.True(cmConfiguration.Read(Path.Combine(server.MakeAssets("SABLEv2", "v2"), "server.conf"), out config));
-			sable.castleConnection = connection = cmFactory.make(sable.applicationName, string.Empty, config);
-			CyviNia shell = mgr.gameObject.AddComponent<CyviNia>();
-			shell.mgr = mgr;
-			shell.sable = sable;
-			shell.RunType = CyleTia.Module.PlayerType.CaseModule;
-			shell.runAuth = true;
-			EngineHost.Step(40);
-			statusLabel = (cuiLabel)find("SimpleMenuBar/StatusButton/StatusLabel");
-			statuses.Clear();
-		}
-
-		void signIn()
-		{
-			click(find("Login/SableAccount/User/UserField"));
-			foreach (char c in "student@example.com")
-				typeKey(c);
-			EngineHost.PressKey(KeyCode.Tab);
-			frame();
-			foreach (char c in "student1")
-				typeKey(c);
-			EngineHost.PressKey(KeyCode.Return);
-			frame();
-			// A new attempt asks for the track group first: the full case.
-			if (waitFor(() => shows("TrackSelectionView") || shows("ContinueCaseView")) && shows("TrackSelectionView"))
+			ResetProject();
+			Start(CyleTia.Module.PlayerType.CaseModule, Path.Combine(persistent, machine), setUp: sable =>
 			{
-				click(find("TrackSelectionView/Full CaseButton"));
-				click(find("TrackSelectionView/SubmitButton"));
-			}
-		}
-
-		void typeKey(char c)
-		{
-			EngineHost.TypeText(c.ToString());
-			frame();
+				cmConfiguration config;
+				Assert.True(cmConfiguration.Read(Path.Combine(server.MakeAssets("SABLEv2", "v2"), "server.conf"), out config));
+				sable.castleConnection = connection = cmFactory.make(sable.applicationName, string.Empty, config);
+			});
+			statusLabel = (cuiLabel)Find("SimpleMenuBar/StatusButton/StatusLabel");
+			statuses.Clear();
+			Frame = frame;
 		}
 
 		/// <summary>
-		/// One frame; the menu bar's status label is noted each time it changes.
+		/// One frame of the run's clicks, typing and waits; the menu bar's status label is noted
+		/// each time it changes.
 		/// </summary>
 		void frame()
 		{
@@ -109,47 +65,9 @@ namespace Tests
 				statuses.Add(statusLabel.Value);
 		}
 
-		cuiWindow find(string path)
-		{
-			cuiWindow w = mgr.getTopWindow();
-			foreach (string name in path.Split('/'))
-				w = w == null ? null : w.getWindowByName(name);
-			return w;
-		}
-
-		bool shows(string path)
-		{
-			cuiWindow w = find(path);
-			return w != null && w.WindowShow;
-		}
-
-		void click(cuiWindow w)
-		{
-			Vector2i centre = w.ScreenPos + w.Size / 2;
-			EngineHost.SetMousePosition(centre.x, Screen.height - centre.y);
-			frame();
-			EngineHost.SetMouseButton(0, true);
-			frame();
-			frame();
-			EngineHost.SetMouseButton(0, false);
-			frame();
-		}
-
-		bool waitFor(Func<bool> done, double seconds = 15)
-		{
-			DateTime end = DateTime.Now.AddSeconds(seconds);
-			while (!done() && DateTime.Now < end)
-			{
-				frame();
-				Thread.Sleep(20);
-			}
-			return done();
-		}
-
 		string page()
 		{
-			cuiWindow w = find("CaseStudy/ContentPane").SubWindows.Find(sub => sub.Name.StartsWith("PageGroup."));
-			return w == null ? null : w.Name.Substring("PageGroup.".Length);
+			return PageIn("CaseStudy/ContentPane");
 		}
 
 		string userFolder(string machine)
@@ -172,7 +90,7 @@ namespace Tests
 		/// </summary>
 		bool newAttemptSettled(string machine)
 		{
-			return waitFor(() => hasAttemptId(userFolder(machine)) && (statusLabel.Value == "Alert" || statusLabel.Value == "Synced."));
+			return WaitFor(() => hasAttemptId(userFolder(machine)) && (statusLabel.Value == "Alert" || statusLabel.Value == "Synced."));
 		}
 
 		/// <summary>
@@ -200,16 +118,16 @@ namespace Tests
 				CloudSyncConfiguration sync = new CloudSyncConfiguration();
 				sync.AutoSyncAfter_Secs = 3600;
 				ProjectController.ResourceProject.appendConfig(sync);
-				signIn();
-				Assert.True(waitFor(() => shows("CaseStudy") && page() == "Meet the patient"));
+				SignIn(startOver: null);
+				Assert.True(WaitFor(() => Shows("CaseStudy") && page() == "Meet the patient"));
 				Assert.True(newAttemptSettled("m1"));
 
 				// Within AutoSyncAfter of the last sync the page's save asks for one.
-				click(find("CaseStudy/NextButton"));
-				Assert.True(waitFor(() => statusLabel.Value == "Sync"));
+				Click("CaseStudy/NextButton");
+				Assert.True(WaitFor(() => statusLabel.Value == "Sync"));
 				statuses.Clear();
-				click(find("SimpleMenuBar/StatusButton"));
-				Assert.True(waitFor(() => statusLabel.Value == "Synced."));
+				Click("SimpleMenuBar/StatusButton");
+				Assert.True(WaitFor(() => statusLabel.Value == "Synced."));
 				Assert.Equal(new[] { "Sync", "Syncing...", "Synced." }, statuses);
 				Assert.Equal("ref-p2", serverPage(server));
 
@@ -217,8 +135,8 @@ namespace Tests
 				sync.AutoSyncAfter_Secs = 1;
 				Thread.Sleep(1100);
 				statuses.Clear();
-				click(find("CaseStudy/NextButton"));
-				Assert.True(waitFor(() => statuses.Count > 1 && statusLabel.Value == "Synced."));
+				Click("CaseStudy/NextButton");
+				Assert.True(WaitFor(() => statuses.Count > 1 && statusLabel.Value == "Synced."));
 				Assert.Equal(new[] { "Syncing...", "Synced." }, statuses.GetRange(statuses.Count - 2, 2));
 				Assert.Equal("ref-p3", serverPage(server));
 			}
@@ -231,31 +149,31 @@ namespace Tests
 			using (OwnSableServer server = new OwnSableServer(8136))
 			{
 				startProgram(server, "m1");
-				signIn();
-				Assert.True(waitFor(() => shows("CaseStudy") && page() == "Meet the patient"));
+				SignIn(startOver: null);
+				Assert.True(WaitFor(() => Shows("CaseStudy") && page() == "Meet the patient"));
 				Assert.True(newAttemptSettled("m1"));
-				click(find("CaseStudy/NextButton"));
-				Assert.True(waitFor(() => statusLabel.Value == "Sync"));
-				click(find("SimpleMenuBar/StatusButton"));
-				Assert.True(waitFor(() => statusLabel.Value == "Synced."));
+				Click("CaseStudy/NextButton");
+				Assert.True(WaitFor(() => statusLabel.Value == "Sync"));
+				Click("SimpleMenuBar/StatusButton");
+				Assert.True(WaitFor(() => statusLabel.Value == "Synced."));
 
 				// A second machine has no local files: the server's copy is unpacked.
 				startProgram(server, "m2");
-				signIn();
-				Assert.True(waitFor(() => shows("ContinueCaseView")));
+				SignIn(startOver: null);
+				Assert.True(WaitFor(() => Shows("ContinueCaseView")));
 				Assert.True(File.Exists(Path.Combine(userFolder("m2"), "case_v2.xml")));
-				click(find("ContinueCaseView/ContinueButton"));
-				Assert.True(waitFor(() => shows("CaseStudy") && page() == "History"));
+				Click("ContinueCaseView/ContinueButton");
+				Assert.True(WaitFor(() => Shows("CaseStudy") && page() == "History"));
 				// The first save after a continue is sent at once.
-				click(find("CaseStudy/NextButton"));
-				Assert.True(waitFor(() => statusLabel.Value == "Synced."));
+				Click("CaseStudy/NextButton");
+				Assert.True(WaitFor(() => statusLabel.Value == "Synced."));
 
 				// The first machine's files are older than the server's copy now.
 				startProgram(server, "m1");
-				signIn();
-				Assert.True(waitFor(() => shows("ContinueCaseView")));
-				click(find("ContinueCaseView/ContinueButton"));
-				Assert.True(waitFor(() => shows("CaseStudy") && page() == "Lab results"));
+				SignIn(startOver: null);
+				Assert.True(WaitFor(() => Shows("ContinueCaseView")));
+				Click("ContinueCaseView/ContinueButton");
+				Assert.True(WaitFor(() => Shows("CaseStudy") && page() == "Lab results"));
 			}
 		}
 
@@ -388,9 +306,9 @@ namespace Tests
 				cmWebConnection_SableAPI_v2 web = (cmWebConnection_SableAPI_v2)connection;
 				web.ApplicationKey = "cyletia";
 				web.startAuthenication("student@example.com", "student1");
-				Assert.True(waitFor(() => web.AuthenticationSuccess));
+				Assert.True(WaitFor(() => web.AuthenticationSuccess));
 				web.requestAssignmentID();
-				Assert.True(waitFor(() => int.TryParse(web.AssignmentID, out _)));
+				Assert.True(WaitFor(() => int.TryParse(web.AssignmentID, out _)));
 			}
 			string dir = Path.Combine(persistent, folder, "student");
 			Directory.CreateDirectory(dir);
@@ -407,13 +325,13 @@ namespace Tests
 			{
 				SaveRequestManager saves = managerOn(server, "m1", "<Case page=\"p3\"/>");
 				Assert.True(saves.InitiateCloudSave());
-				Assert.True(waitFor(() => saves.Status == SaveRequestManager.SaveRequestStatus.SuccessSendingSave));
+				Assert.True(WaitFor(() => saves.Status == SaveRequestManager.SaveRequestStatus.SuccessSendingSave));
 
 				SaveRequestManager restore = managerOn(server, "m2");
 				bool finished = false;
 				restore.OnFinished += () => finished = true;
 				restore.InitiateSaveRequest();
-				Assert.True(waitFor(() => finished));
+				Assert.True(WaitFor(() => finished));
 				Assert.Equal(SaveRequestManager.SaveRequestStatus.SuccessWritingFile, restore.Status);
 				Assert.Equal("<Case page=\"p3\"/>", File.ReadAllText(Path.Combine(persistent, "m2", "student", "f0.xml")));
 			}
@@ -431,7 +349,7 @@ namespace Tests
 				EngineHost.Step(3);
 				Assert.Equal(SaveRequestManager.SaveRequestStatus.CompressingSavedData, saves.Status);
 				saves.tryUnlockDirectory(writer);
-				Assert.True(waitFor(() => saves.Status == SaveRequestManager.SaveRequestStatus.SuccessSendingSave));
+				Assert.True(WaitFor(() => saves.Status == SaveRequestManager.SaveRequestStatus.SuccessSendingSave));
 
 				// Skip while the saved attempts are asked for (the cloud-save view's Skip).
 				saves.InitiateSaveRequest();
@@ -440,7 +358,7 @@ namespace Tests
 				bool finished = false;
 				saves.OnFinished += () => finished = true;
 				saves.InitiateSaveRequest();
-				Assert.True(waitFor(() => finished));
+				Assert.True(WaitFor(() => finished));
 			}
 		}
 	}

@@ -135,13 +135,7 @@ namespace Tests
 		/// </summary>
 		static bool waitFor(Func<bool> done, double seconds = 10)
 		{
-			DateTime end = DateTime.Now.AddSeconds(seconds);
-			while (!done() && DateTime.Now < end)
-			{
-				EngineHost.Step();
-				Thread.Sleep(20);
-			}
-			return done();
+			return ProgramRun.WaitFor(done, seconds);
 		}
 
 		static cmWebConnection_SableAPI_v2 signIn(cmWebConnection_SableAPI_v2 web, string user = "student@example.com", string password = "student1")

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using Castle;
 using Castle.Serialization;
 using Castle.Units;
@@ -12,6 +10,7 @@ using CyleTia.Case;
 using CyleTia.Widgets;
 using UnityEngine;
 using Xunit;
+using static Tests.ProgramRun;
 
 namespace Tests
 {
@@ -22,19 +21,11 @@ namespace Tests
 	public class QuestionWidgetTests : IDisposable
 	{
 		readonly string persistent = Path.Combine(Path.GetTempPath(), "QuestionWidgets_" + Guid.NewGuid().ToString("N"));
-		cuiWindowManagerMulti_Unity3DOrtho mgr;
-		CastleSetup sable;
 		readonly RecordingWriter metrics = new RecordingWriter();
 
 		public void Dispose()
 		{
-			if (sable != null && sable.castleConnection != null)
-				sable.castleConnection.close();
-			try { Directory.Delete(persistent, true); } catch (IOException) { }
-			BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static;
-			typeof(ProjectController).GetField("resourceProject", hidden).SetValue(null, null);
-			typeof(ProjectController).GetField("_CurrentProject", hidden).SetValue(null, null);
-			typeof(EditorProjectController).GetField("currentProject", hidden).SetValue(null, null);
+			End(persistent);
 		}
 
 		/// <summary>
@@ -43,41 +34,9 @@ namespace Tests
 		/// </summary>
 		void signIn(bool startOver = true)
 		{
-			mgr = TestScene.Open();
-			EngineHost.PersistentDataPath = persistent;
-			SimClickable.OnSimActionEvent = new Castle.Generics.ObservableEvent<string>();
-			sable = mgr.gameObject.AddComponent<CastleSetup>();
-			CyviNia shell = mgr.gameObject.AddComponent<CyviNia>();
-			shell.mgr = mgr;
-			shell.sable = sable;
-			shell.RunType = CyleTia.Module.PlayerType.CaseModule;
-			shell.runAuth = true;
-			EngineHost.Step(40);
-			click("Login/SableAccount/User/UserField");
-			type("student@example.com");
-			EngineHost.PressKey(KeyCode.Tab);
-			EngineHost.Step();
-			type("student1");
-			EngineHost.PressKey(KeyCode.Return);
-			EngineHost.Step();
-			Assert.True(waitFor(() => shows("TrackSelectionView") || shows("ContinueCaseView")));
-			if (shows("ContinueCaseView"))
-			{
-				if (startOver)
-				{
-					click("ContinueCaseView/StartOverFirstButton");
-					click("ContinueCaseView/StartOverButton");
-					Assert.True(waitFor(() => shows("TrackSelectionView")));
-				}
-				else
-					click("ContinueCaseView/ContinueButton");
-			}
-			if (shows("TrackSelectionView"))
-			{
-				click("TrackSelectionView/Full CaseButton");
-				click("TrackSelectionView/SubmitButton");
-			}
-			Assert.True(waitFor(() => shows("CaseStudy")));
+			Start(CyleTia.Module.PlayerType.CaseModule, persistent);
+			SignIn(startOver: startOver);
+			Assert.True(WaitFor(() => Shows("CaseStudy")));
 			cmManager.AddWriter(metrics);
 		}
 
@@ -87,7 +46,7 @@ namespace Tests
 		void gotoPage(string uid, string name)
 		{
 			SimClickable.OnSimActionEvent.fire("case://" + uid);
-			Assert.True(waitFor(() => shows("CaseStudy/ContentPane/PageGroup." + name)));
+			Assert.True(WaitFor(() => Shows("CaseStudy/ContentPane/PageGroup." + name)));
 			EngineHost.Step(2);
 		}
 
@@ -98,20 +57,6 @@ namespace Tests
 			return (T)((PageRef)page).PageValue.Widgets.Find(w => w is T);
 		}
 
-		cuiWindow find(string path)
-		{
-			cuiWindow w = mgr.getTopWindow();
-			foreach (string name in path.Split('/'))
-				w = w == null ? null : w.getWindowByName(name);
-			return w;
-		}
-
-		bool shows(string path)
-		{
-			cuiWindow w = find(path);
-			return w != null && w.WindowShow;
-		}
-
 		void moveTo(cuiWindow w)
 		{
 			Vector2i centre = w.ScreenPos + w.Size / 2;
@@ -119,21 +64,12 @@ namespace Tests
 			EngineHost.Step();
 		}
 
-		void click(string path)
-		{
-			moveTo(find(path));
-			EngineHost.SetMouseButton(0, true);
-			EngineHost.Step(2);
-			EngineHost.SetMouseButton(0, false);
-			EngineHost.Step();
-		}
-
 		void drag(string from, string to)
 		{
-			moveTo(find(from));
+			moveTo(Find(from));
 			EngineHost.SetMouseButton(0, true);
 			EngineHost.Step(2);
-			moveTo(find(to));
+			moveTo(Find(to));
 			EngineHost.Step();
 			EngineHost.SetMouseButton(0, false);
 			EngineHost.Step();
@@ -141,23 +77,8 @@ namespace Tests
 
 		static void type(string text)
 		{
-			foreach (char c in text)
-			{
-				EngineHost.TypeText(c.ToString());
-				EngineHost.Step();
-			}
+			TypeText(text);
 			EngineHost.Step();
-		}
-
-		static bool waitFor(Func<bool> done, double seconds = 15)
-		{
-			DateTime end = DateTime.Now.AddSeconds(seconds);
-			while (!done() && DateTime.Now < end)
-			{
-				EngineHost.Step();
-				Thread.Sleep(20);
-			}
-			return done();
 		}
 
 		string metric(string id)
@@ -168,7 +89,7 @@ namespace Tests
 
 		bool pressed(string path)
 		{
-			return ((cuiButton)find(path)).State == cuiButton.ButtonState.Depressed;
+			return ((cuiButton)Find(path)).State == cuiButton.ButtonState.Depressed;
 		}
 
 		[Fact]
@@ -177,22 +98,22 @@ namespace Tests
 			signIn();
 
 			gotoPage("q-mc", "Multiple choice");
-			Assert.False(shows("MultipleChoice/SubmitButton"));
-			click("MultipleChoice/Heart");
-			click("MultipleChoice/SubmitButton");
-			Assert.True(shows("MultipleChoice/Heart/Explanation"));
-			Assert.True(((cuiRadioButtonGroup)find("MultipleChoice/mc-organ")).ReadOnly);
+			Assert.False(Shows("MultipleChoice/SubmitButton"));
+			Click("MultipleChoice/Heart");
+			Click("MultipleChoice/SubmitButton");
+			Assert.True(Shows("MultipleChoice/Heart/Explanation"));
+			Assert.True(((cuiRadioButtonGroup)Find("MultipleChoice/mc-organ")).ReadOnly);
 			Assert.Equal("heart", metric("mc-organ"));
 
 			// Retry until correct (v1): a wrong answer is cleared for another try.
 			gotoPage("q-qa", "Question answer");
-			click("QuestionAnswer/Lung");
-			click("QuestionAnswer/SubmitButton");
+			Click("QuestionAnswer/Lung");
+			Click("QuestionAnswer/SubmitButton");
 			Assert.Equal("-1", widget<QuestionAnswerWidget>("q-qa").data.chosenAnswer);
 			Assert.Null(metric("qa-organ"));
-			click("QuestionAnswer/Heart");
-			click("QuestionAnswer/SubmitButton");
-			Assert.True(shows("QuestionAnswer/Heart/Explanation"));
+			Click("QuestionAnswer/Heart");
+			Click("QuestionAnswer/SubmitButton");
+			Assert.True(Shows("QuestionAnswer/Heart/Explanation"));
 			Assert.Equal("2", metric("qa-organ"));
 
 			// Retry until correct (v2): a submit with nothing chosen is refused; a wrong answer
@@ -200,18 +121,18 @@ namespace Tests
 			// number of attempts.
 			gotoPage("q-qa2", "Question answer v2");
 			QuestionAnswerWidget_v2 qa = widget<QuestionAnswerWidget_v2>("q-qa2");
-			click("QuestionAnswer/SubmitButton");
+			Click("QuestionAnswer/SubmitButton");
 			Assert.Equal(0, qa.data.numberOfAttempts);
-			click("QuestionAnswer/Lung");
-			click("QuestionAnswer/SubmitButton");
+			Click("QuestionAnswer/Lung");
+			Click("QuestionAnswer/SubmitButton");
 			EngineHost.Step(2);
-			Assert.True(shows("QuestionAnswer/Lung/Explanation"));
+			Assert.True(Shows("QuestionAnswer/Lung/Explanation"));
 			Assert.False(qa.LockAnswers);
-			click("QuestionAnswer/Heart");
-			Assert.False(shows("QuestionAnswer/Lung/Explanation"));
-			click("QuestionAnswer/SubmitButton");
+			Click("QuestionAnswer/Heart");
+			Assert.False(Shows("QuestionAnswer/Lung/Explanation"));
+			Click("QuestionAnswer/SubmitButton");
 			EngineHost.Step(2);
-			Assert.True(shows("QuestionAnswer/Heart/Explanation"));
+			Assert.True(Shows("QuestionAnswer/Heart/Explanation"));
 			Assert.True(qa.LockAnswers);
 			Assert.Equal("2", metric("qa2-organ"));
 			Assert.Equal(new[] { "0", "1" }, qa.moduleData.Revisions.Select(r => string.Join(",", r)).ToArray());
@@ -221,23 +142,19 @@ namespace Tests
 		public void AnAnswerSavedBySubmittingComesBackOnContinue()
 		{
 			signIn();
-			cmWebConnection_SableAPI_v2 connection = (cmWebConnection_SableAPI_v2)sable.castleConnection;
-			Assert.True(waitFor(() => int.TryParse(connection.AssignmentID, out _)));
+			cmWebConnection_SableAPI_v2 connection = (cmWebConnection_SableAPI_v2)Sable.castleConnection;
+			Assert.True(WaitFor(() => int.TryParse(connection.AssignmentID, out _)));
 			gotoPage("q-qa2", "Question answer v2");
-			click("QuestionAnswer/Lung");
-			click("QuestionAnswer/SubmitButton");
-			click("QuestionAnswer/Heart");
-			click("QuestionAnswer/SubmitButton");
-			cuiLabel status = (cuiLabel)find("SimpleMenuBar/StatusButton/StatusLabel");
-			Assert.True(waitFor(() => status.Value == "Synced." || status.Value == "Sync"));
-			if (status.Value == "Sync")
-				click("SimpleMenuBar/StatusButton");
-			Assert.True(waitFor(() => status.Value == "Synced."));
-			sable.castleConnection.close();
+			Click("QuestionAnswer/Lung");
+			Click("QuestionAnswer/SubmitButton");
+			Click("QuestionAnswer/Heart");
+			Click("QuestionAnswer/SubmitButton");
+			SyncSave();
+			Sable.castleConnection.close();
 
 			signIn(false);
 
-			Assert.True(waitFor(() => shows("CaseStudy/ContentPane/PageGroup.Question answer v2")));
+			Assert.True(WaitFor(() => Shows("CaseStudy/ContentPane/PageGroup.Question answer v2")));
 			EngineHost.Step(2);
 			Assert.True(pressed("QuestionAnswer/Heart"));
 			Assert.False(pressed("QuestionAnswer/Lung"));
@@ -250,21 +167,21 @@ namespace Tests
 			signIn();
 
 			gotoPage("q-wr", "Written response");
-			click("WrittenResponse/TextField");
+			Click("WrittenResponse/TextField");
 			type("abcde");
-			Assert.False(shows("WrittenResponse/SubmitButton"));
+			Assert.False(Shows("WrittenResponse/SubmitButton"));
 			type("f");
-			Assert.True(shows("WrittenResponse/SubmitButton"));
-			click("WrittenResponse/SubmitButton");
+			Assert.True(Shows("WrittenResponse/SubmitButton"));
+			Click("WrittenResponse/SubmitButton");
 			Assert.Equal("abcdef", metric("wr-heart"));
 			type("xyz");
-			Assert.Equal("abcdef", ((cuiTextArea)find("WrittenResponse/TextField")).Value);
+			Assert.Equal("abcdef", ((cuiTextArea)Find("WrittenResponse/TextField")).Value);
 
 			gotoPage("q-wr2", "Written response v2");
 			WrittenResponseWidget_v2 wr = widget<WrittenResponseWidget_v2>("q-wr2");
-			click("WrittenResponse/TextField");
+			Click("WrittenResponse/TextField");
 			type("beats!");
-			click("WrittenResponse/SubmitButton");
+			Click("WrittenResponse/SubmitButton");
 			Assert.Equal(new[] { "beats!" }, wr.moduleData.Revisions.ToArray());
 			Assert.Equal("Initial Hypothesis:\nbeats!", metric("wr2-heart"));
 			Assert.True(wr.isDone);
@@ -280,22 +197,22 @@ namespace Tests
 			gotoPage("q-dnd", "Drag and drop");
 			DragNDropWidget dnd = widget<DragNDropWidget>("q-dnd");
 			drag("DragNDrop/Heart", "DragNDrop/AirSlot");
-			Assert.Equal(find("DragNDrop/AirSlot").ScreenPos, find("DragNDrop/Heart").ScreenPos);
+			Assert.Equal(Find("DragNDrop/AirSlot").ScreenPos, Find("DragNDrop/Heart").ScreenPos);
 			drag("DragNDrop/Lung", "DragNDrop/AirSlot");
 			Assert.Null(dnd.dragWindows[0].SnappedTo);
 			drag("DragNDrop/Heart", "DragNDrop/PumpSlot");
-			Assert.True(shows("DragNDrop/SubmitButton"));
+			Assert.True(Shows("DragNDrop/SubmitButton"));
 			drag("DragNDrop/Lung", "DragNDrop/Question");
 			Assert.Null(dnd.dragWindows[1].SnappedTo);
 			drag("DragNDrop/Lung", "DragNDrop/PumpSlot");
 			drag("DragNDrop/Heart", "DragNDrop/AirSlot");
-			click("DragNDrop/SubmitButton");
-			Assert.True(shows("DragNDrop/IncorrectExplanation"));
+			Click("DragNDrop/SubmitButton");
+			Assert.True(Shows("DragNDrop/IncorrectExplanation"));
 			Assert.Null(dnd.dragWindows[0].SnappedTo);
 			drag("DragNDrop/Heart", "DragNDrop/PumpSlot");
 			drag("DragNDrop/Lung", "DragNDrop/AirSlot");
-			click("DragNDrop/SubmitButton");
-			Assert.True(shows("DragNDrop/CorrectExplanation"));
+			Click("DragNDrop/SubmitButton");
+			Assert.True(Shows("DragNDrop/CorrectExplanation"));
 			Assert.True(dnd.dragWindows.All(d => d.locked));
 			Assert.Equal("2", metric("dnd-organs"));
 
@@ -305,15 +222,15 @@ namespace Tests
 			DragNDropWidget_v2 dnd2 = widget<DragNDropWidget_v2>("q-dnd2");
 			dnd2.mode = DragNDropWidget_v2.Mode.Pretest_SingleAttempt;
 			drag("DragNDrop/Heart", "DragNDrop/PumpSlot");
-			click("DragNDrop/ResetButton");
+			Click("DragNDrop/ResetButton");
 			Assert.Null(dnd2.dragWindows[0].SnappedTo);
 			Assert.Null(dnd2.Data[0].droppedPosition);
 			drag("DragNDrop/Heart", "DragNDrop/PumpSlot");
 			drag("DragNDrop/Lung", "DragNDrop/PumpSlot");
 			Assert.Null(dnd2.dragWindows[0].SnappedTo);
 			drag("DragNDrop/Heart", "DragNDrop/AirSlot");
-			click("DragNDrop/SubmitButton");
-			Assert.True(shows("DragNDrop/IncorrectExplanation"));
+			Click("DragNDrop/SubmitButton");
+			Assert.True(Shows("DragNDrop/IncorrectExplanation"));
 			Assert.True(dnd2.LockAnswers);
 			Assert.Equal("0", metric("dnd2-organs"));
 		}
@@ -327,18 +244,18 @@ namespace Tests
 			int allCorrect = 0;
 			group.OnAllCorrect += w => allCorrect++;
 
-			Assert.False(shows("GroupQuestion2/GroupSubmitButton"));
-			click("GroupQuestion1/Heart");
-			click("GroupQuestion2/Lung");
+			Assert.False(Shows("GroupQuestion2/GroupSubmitButton"));
+			Click("GroupQuestion1/Heart");
+			Click("GroupQuestion2/Lung");
 			EngineHost.Step(3);
-			Assert.True(shows("GroupQuestion2/GroupSubmitButton"));
-			click("GroupQuestion2/GroupSubmitButton");
+			Assert.True(Shows("GroupQuestion2/GroupSubmitButton"));
+			Click("GroupQuestion2/GroupSubmitButton");
 			EngineHost.Step(3);
 
 			Assert.Equal(1, allCorrect);
 			Assert.Equal("heart", metric("group-q1"));
 			Assert.Equal("lung", metric("group-q2"));
-			Assert.False(shows("GroupQuestion2/GroupSubmitButton"));
+			Assert.False(Shows("GroupQuestion2/GroupSubmitButton"));
 		}
 	}
 }
