@@ -121,6 +121,7 @@ namespace Tests
 			// number of attempts.
 			gotoPage("q-qa2", "Question answer v2");
 			QuestionAnswerWidget_v2 qa = widget<QuestionAnswerWidget_v2>("q-qa2");
+			Func<string> tallies = () => ((cuiLabel)Find("QuestionAnswer/CorrectTally")).Value + "/" + ((cuiLabel)Find("QuestionAnswer/IncorrectTally")).Value;
 			Click("QuestionAnswer/SubmitButton");
 			Assert.Equal(0, qa.data.numberOfAttempts);
 			Click("QuestionAnswer/Lung");
@@ -128,12 +129,14 @@ namespace Tests
 			EngineHost.Step(2);
 			Assert.True(Shows("QuestionAnswer/Lung/Explanation"));
 			Assert.False(qa.LockAnswers);
+			Assert.Equal("0/1", tallies());
 			Click("QuestionAnswer/Heart");
 			Assert.False(Shows("QuestionAnswer/Lung/Explanation"));
 			Click("QuestionAnswer/SubmitButton");
 			EngineHost.Step(2);
 			Assert.True(Shows("QuestionAnswer/Heart/Explanation"));
 			Assert.True(qa.LockAnswers);
+			Assert.Equal("1/0", tallies());
 			Assert.Equal("2", metric("qa2-organ"));
 			Assert.Equal(new[] { "0", "1" }, qa.moduleData.Revisions.Select(r => string.Join(",", r)).ToArray());
 		}
