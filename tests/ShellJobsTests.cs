@@ -146,6 +146,8 @@ namespace Tests
 			key(KeyCode.Return);
 
 			Assert.True(WaitFor(() => page() == "Meet the patient"));
+			Click("CaseStudy/ProgressBarArea/NonScrollingProceduralProgressBar/SectionRadioGroup/PresentationSection");
+			Assert.True(Find("CaseStudy/ProgressBarArea/NonScrollingProceduralProgressBar/SectionRadioGroup/PresentationEntries/DiagnosisEntryButton").Size.y > 0);
 			Assert.Equal("2", sessionOnceTheAttemptHasItsId("student@example.com").rubric_version_id);
 			Click("CaseStudy/NextButton");
 			Assert.Equal("Diagnosis", page());
