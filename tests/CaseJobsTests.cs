@@ -90,7 +90,7 @@ namespace Tests
 
 			// The last section's last entry fits on the bar.
 			click(Bar + "QuestionsSection");
-			cuiWindow last = find(Bar + "QuestionsEntries/Group submitEntryButton"), bar = find(Bar.TrimEnd('/'));
+			cuiWindow last = Find(Bar + "QuestionsEntries/Group submitEntryButton"), bar = Find(Bar.TrimEnd('/'));
 			Assert.True(last.Size.y > 0 && last.ScreenPos.y + last.Size.y <= bar.ScreenPos.y + bar.Size.y);
 		}
 
