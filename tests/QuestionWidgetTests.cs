@@ -147,6 +147,10 @@ namespace Tests
 			gotoPage("q-qa2", "Question answer v2");
 			Click("QuestionAnswer/Lung");
 			Click("QuestionAnswer/SubmitButton");
+			// The run's first sync (set off by a save on the way here) has packed its upload, so
+			// the right answer is saved while that sync runs and must be offered for the next one.
+			SaveRequestManager sync = Shell.CloudSaveController.requestManager;
+			Assert.True(WaitFor(() => sync.Status != SaveRequestManager.SaveRequestStatus.CompressingSavedData));
 			Click("QuestionAnswer/Heart");
 			Click("QuestionAnswer/SubmitButton");
 			SyncSave();

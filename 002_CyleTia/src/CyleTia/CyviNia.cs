@@ -57,6 +57,7 @@ namespace CyleTia
 		
 		private bool flag_Serialize = false;
 		private bool flag_test_triggerAutoSync = false;
+		private bool flag_SavedWhileSyncing = false;
 		private DateTime lastSync;
 		private CloudSyncConfiguration cloudSyncConf;
 
@@ -1261,7 +1262,7 @@ namespace CyleTia
 		
 		/// <summary>
 		/// Saves immediately. The flag is cleared inside action_serialize, so it only stays set if
-		/// that call did not complete.
+		/// that call did not complete or the save was refused.
 		/// </summary>
 		private void Module_RequestSerialization(ModuleController sender, ModuleController.ModuleControllerDelegateArgs args)
 		{
@@ -1411,6 +1412,7 @@ namespace CyleTia
         {
             if (cloudSaves != null && cloudSaves.requestManager != null && cloudSaves.requestManager.ReadyToCloudSave)
             {
+                flag_SavedWhileSyncing = false;
                 bool success = cloudSaves.requestManager.InitiateCloudSave();
                 // Set on every attempt, whether it succeeds or fails, so a failure still waits out
                 // AutoSyncAfter before the next automatic try.
@@ -1436,7 +1438,8 @@ namespace CyleTia
         {
             if (status == SaveRequestManager.SaveRequestStatus.SuccessSendingSave)
             {
-                menuBar.Status = Status.SYNCED;
+                // A save made while the sync ran may not be in the upload: the menu offers a sync for it.
+                menuBar.Status = flag_SavedWhileSyncing ? Status.REQUEST_SYNC : Status.SYNCED;
             }
             else if (status == SaveRequestManager.SaveRequestStatus.FailedSendingSave)
             {
@@ -1595,17 +1598,20 @@ namespace CyleTia
                     }
 	                Debug.LogWarning(string.Format("<color=blue>SerializeAllModules: {0} \nSaveProject {1}ms\n ModuleSerialization {2}ms\n AssignID: {3}ms</color>",serializeDataPath,s0,s2,s3));
                 }
-				// A sync already running keeps its status. Otherwise the menu bar offers a sync
-				// for the new save.
+				// A sync already running keeps its status and offers a sync for the new save once
+				// it ends. Otherwise the menu bar offers a sync for the new save now.
 				if (menuBar.Status != Status.CLOUD_SYNCING)
 				{
 					menuBar.Status = Status.REQUEST_SYNC;
 					menuBar.Status_Description = string.Empty;
 				}
+				else
+					flag_SavedWhileSyncing = true;
 			}
 			else
 			{
 				Debug.LogError("skip serialization");
+				flag_Serialize = true;
 			}
 		}
 		
