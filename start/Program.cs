@@ -211,11 +211,12 @@ namespace Start
 			if (w is cuiButton && ((cuiButton)w).State != cuiButton.ButtonState.Normal)
 				text += " (" + ((cuiButton)w).State + ")";
 			cuiAnimatedGameObjectWindow animated = w as cuiAnimatedGameObjectWindow;
-			if (animated != null && animated.UnityGameObject != null && animated.UnityGameObject.GetComponent<Animation>() != null)
+			Animation animation = animated != null && animated.UnityGameObject != null ? animated.UnityGameObject.GetComponent<Animation>() : null;
+			if (animation != null)
 			{
 				text += " (" + animated.State;
 				foreach (string clip in animated.Animations)
-					if (animated.UnityGameObject.GetComponent<Animation>().IsPlaying(clip))
+					if (animation.IsPlaying(clip))
 						text += " " + clip;
 				text += ")";
 			}
