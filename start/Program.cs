@@ -12,10 +12,10 @@ namespace Start
 	/// <summary>
 	/// Does what the program's main scene and the player would: makes the scene's objects, then
 	/// steps frames while it reads an input script from standard input, one command a line:
-	/// wait N | mouse X Y | click X Y | click WINDOW/PATH | drag FROM to TO | key KEYCODE | type TEXT | dump | quit.
+	/// wait N | mouse X Y | click X Y | click WINDOW/PATH | rightclick X Y or WINDOW/PATH | drag FROM to TO | key KEYCODE | type TEXT | dump | quit.
 	/// Coordinates are Castle's: pixels from the screen's top left.
 	/// Options: --width W --height H --persistent DIR --data DIR --run-type PLAYERTYPE --no-auth --run-as-build
-	/// --book (a BookController in place of CyviNia).
+	/// --book (a BookController in place of CyviNia), --tool NAME (repeatable: start/AuthoringTools.cs).
 	/// </summary>
 	public static class Program
 	{
@@ -59,6 +59,7 @@ namespace Start
 					case "--height": height = int.Parse(args[i + 1]); break;
 					case "--persistent": EngineHost.PersistentDataPath = args[i + 1]; break;
 					case "--data": EngineHost.DataPath = args[i + 1]; break;
+					case "--tool": AuthoringTools.Tools.Add(args[i + 1]); break;
 					default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
 				}
 			}
@@ -75,7 +76,7 @@ namespace Start
 				reader.sable = sable;
 				reader.runAuth = runAuth;
 			}
-			else
+			else if (!AuthoringTools.addTester(scene, mgr))
 			{
 				CyviNia shell = scene.AddComponent<CyviNia>();
 				shell.mgr = mgr;
@@ -85,6 +86,8 @@ namespace Start
 				shell.runAsBuild = runAsBuild;
 			}
 			EngineHost.Step();
+			// The tools join the scene once the window manager has started.
+			AuthoringTools.add(scene);
 
 			string line;
 			while (!EngineHost.QuitRequested && (line = Console.In.ReadLine()) != null)
@@ -115,13 +118,14 @@ namespace Start
 					steps(1);
 					break;
 				case "click":
+				case "rightclick":
 					if (!moveTo(rest))
 						break;
 					steps(1);
 					// A click holds the button for two frames, as a hand does: it is pressed, then held.
-					EngineHost.SetMouseButton(0, true);
+					EngineHost.SetMouseButton(words[0] == "click" ? 0 : 1, true);
 					steps(2);
-					EngineHost.SetMouseButton(0, false);
+					EngineHost.SetMouseButton(words[0] == "click" ? 0 : 1, false);
 					steps(1);
 					break;
 				case "drag":

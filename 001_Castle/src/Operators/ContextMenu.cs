@@ -21,6 +21,7 @@ namespace Castle.Operators
 		public static ContextMenu get()
 		{
 			if (inst == null) {
+				inst = new ContextMenu_Desktop();
 			}
 
 			return inst;

@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Start
+{
+	/// <summary>
+	/// The authoring tools a scene may hold, added when a "--tool NAME" option names them:
+	/// CasePageTester and GuidePageTester (their own scene: the window manager and the tester, in
+	/// place of CyviNia; "--tool CasePageTester:SECTION:PAGE" sets the tester's Section and Page),
+	/// ContextMenu (the desktop context menu on the main scene, with EditValueOperator).
+	/// </summary>
+	public static class AuthoringTools
+	{
+		public static readonly List<string> Tools = new List<string>();
+
+		/// <summary>
+		/// Adds a page tester named by an option to the scene's object and gives it the scene's
+		/// window manager; false when no tester is named.
+		/// </summary>
+		public static bool addTester(GameObject scene, cuiWindowManager_Unity mgr)
+		{
+			foreach (string tool in Tools)
+			{
+				string[] parts = tool.Split(':');
+				int section = parts.Length > 1 ? int.Parse(parts[1]) : 0;
+				int page = parts.Length > 2 ? int.Parse(parts[2]) : 0;
+				if (parts[0] == "CasePageTester")
+				{
+					CasePageTester tester = scene.AddComponent<CasePageTester>();
+					tester.mgr = mgr;
+					tester.Section = section;
+					tester.Page = page;
+					return true;
+				}
+				if (parts[0] == "GuidePageTester")
+				{
+					GuidePageTester tester = scene.AddComponent<GuidePageTester>();
+					tester.mgr = mgr;
+					tester.Section = section;
+					tester.Page = page;
+					return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Adds the other named tools to the running scene.
+		/// </summary>
+		public static void add(GameObject scene)
+		{
+			foreach (string tool in Tools)
+			{
+				switch (tool.Split(':')[0])
+				{
+					case "ContextMenu":
+						Castle.Operators.ContextMenu.addOperator(new Castle.Operators.EditValueOperator());
+						break;
+				}
+			}
+		}
+	}
+}
