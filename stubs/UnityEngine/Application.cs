@@ -13,7 +13,7 @@ namespace UnityEngine
 		public static string persistentDataPath { get { return EngineHost.PersistentDataPath; } }
 		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
+		public static bool isPlaying { get { return !EngineHost.EditMode; } }
 
 		public static RuntimePlatform platform
 		{

@@ -47,6 +47,11 @@ namespace UnityEngine
 		public static bool QuitRequested { get { return s_QuitRequested; } }
 
 		/// <summary>
+		/// The editor outside play mode: Application.isPlaying is false (for the editor-only paths).
+		/// </summary>
+		public static bool EditMode;
+
+		/// <summary>
 		/// The addresses Application.OpenURL was asked to open, in order.
 		/// </summary>
 		public static readonly List<string> OpenedURLs = new List<string>();
@@ -209,6 +214,7 @@ namespace UnityEngine
 			s_MouseDownTarget = null;
 			s_QuitRequested = false;
 			s_CancelQuit = false;
+			EditMode = false;
 			OpenedURLs.Clear();
 			Time.ResetClock();
 			Input.ResetState();
