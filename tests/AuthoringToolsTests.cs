@@ -58,11 +58,16 @@ namespace Tests
 		[Fact]
 		public void EditModeLoadsAndSavesTheProjectAndAPageFile()
 		{
+			// The editor's working folder is the project's, which holds Assets.
 			TestScene.Open();
 			string assets = Path.Combine(persistent, "Assets");
 			string settings = Path.Combine(assets, "Project", "Resources", "ProjectSettings");
-			Directory.CreateDirectory(settings);
-			File.Copy(Path.Combine(TestScene.RepoRoot, "002_CyleTia", "Assets", "Project", "Resources", "ProjectSettings", "project.xml"), Path.Combine(settings, "project.xml"));
+			foreach (string file in new[] { "Project/Resources/ProjectSettings/project.xml", "BookEditor/Resources/Configs/Data/defaultBookEditor.xml" })
+			{
+				Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(assets, file)));
+				File.Copy(Path.Combine(TestScene.RepoRoot, "002_CyleTia", "Assets", file), Path.Combine(assets, file));
+			}
+			Directory.SetCurrentDirectory(persistent);
 			EngineHost.DataPath = assets;
 			EngineHost.EditMode = true;
 
@@ -85,7 +90,6 @@ namespace Tests
 			Assert.Equal(6, again.Module.Count);
 
 			// A page file of the editor is read from and written to Assets/ under the project folder.
-			Directory.SetCurrentDirectory(persistent);
 			Directory.CreateDirectory(Path.Combine(assets, "Pages"));
 			File.WriteAllText(Path.Combine(assets, "Pages", "page.xml"), "<CyleTia.Page UID=\"authoring-file\" Name=\"Filed page\" />");
 			PageFileInfo info = new PageFileInfo();
@@ -100,9 +104,25 @@ namespace Tests
 		}
 
 		[Fact]
-		public void XmlEditorDocumentMadeFromItsSchemaTakesOnlyValidEditsAndReadsBack()
+		public void GeneratedLayoutAndXmlEditorDocumentWriteFilesTheirReadersReadBack()
 		{
+			// A generated layout's window data, written as a layout file and read again.
+			TestScene.Open();
 			Directory.CreateDirectory(persistent);
+			WrittenResponseWidget widget = new WrittenResponseWidget();
+			widget.Style = Path.Combine(Application.dataPath, "BookEditor_SharedAssets", "Resources", "Layouts", "Widgets", "WrittenResponse.xml");
+			new GeneratedLayoutController(widget);
+			cuiWindowDataType generated;
+			System.Collections.Generic.List<dtTextInterface> mainText, etcText;
+			Assert.True(widget.Generate(out generated, out mainText, out etcText));
+			cuiLayoutWriter_XML writer = new cuiLayoutWriter_XML();
+			writer.write(generated);
+			writer.saveToPath(Path.Combine(persistent, "Generated.xml"));
+			cuiLayoutReader_XML reader = new cuiLayoutReader_XML();
+			reader.loadFromPath(Path.Combine(persistent, "Generated.xml"));
+			Assert.Equal(generated.Name, reader.getTopWindowDataType().Name);
+			Assert.Equal(generated.children.Select(c => c.Name), reader.getTopWindowDataType().children.Select(c => c.Name));
+
 			string schema = Path.Combine(persistent, "notes.xsd");
 			string xml = Path.Combine(persistent, "notes.xml");
 			File.WriteAllText(schema, "<xs:schema xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">"

@@ -69,6 +69,7 @@ namespace Castle.Utilities {
 					
 					xmlDoc = new XmlDocument();
 					xmlDoc.Load(r);
+					xmlDoc.Schemas = schemaSet;
 					// Validation here runs against the compiled set, whichever reader mode was
 					// used; a failure only logs, and the document stays loaded.
 					validate();
