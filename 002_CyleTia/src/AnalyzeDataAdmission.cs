@@ -34,6 +34,7 @@ public class AnalyzeDataAdmission : AnalyzeDataController {
         tutTryAgain = TopWindow.getWindowByName("ReviewLabel");
         TopWindow.Show = false;
         TopWindow.OnShowEvent += OnShow;
+        base.start();
     }
 
     void OnShow(cuiWindow sender, bool show) {

@@ -63,6 +63,9 @@ public class AnalyzeDataController : PageUIModel {
         for (int i = 0; i < radioButtons.Length; i++) {
             radioButtons[i].onButtonEvent += OnClickRadio;
         }
+        checkAnswersButton = TopWindow.getWindowByName("CheckAnswersButton") as cuiButton;
+        checkAnswersButton.onClickDelegate += CheckAnswersClick;
+        correctLabel = TopWindow.getWindowByName("CorrectLabel") as cuiLabel;
 
     }
 

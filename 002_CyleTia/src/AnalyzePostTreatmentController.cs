@@ -17,6 +17,7 @@ public class AnalyzePostTreatmentController : AnalyzeDataController {
         // Checks answers against the post-treatment keys and, after a perfect score, moves on to
         // the treatment summary.
         answersDtText = "AnalyzeDataPostTreatment.CorrectRadio";
+        base.start();
     }
 
     protected override void OnAllCorrect() {

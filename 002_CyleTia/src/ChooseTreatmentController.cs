@@ -29,12 +29,14 @@ public class ChooseTreatmentController : PageUIModel {
 	public event ChooseTreatmentController_ButtonEvent submitButtonEvent;
 	
 	void loadUI() {
-		if (choose1 != null) {
+		if (choose1 == null) {
 			choose1 = TopWindow.getWindowByName("Treatment1List").getWindowByName("RadioButton") as cuiButton;
 			choose1.onClickDelegate += OnChoose;
 			choose2 = TopWindow.getWindowByName("Treatment2List").getWindowByName("RadioButton") as cuiButton;
 			choose2.onClickDelegate += OnChoose;
 			grade = dtManager.getDTManager().getText("ChooseTreatment.Grade", true);
+			checkAnswers = TopWindow.getWindowByName("CheckAnswers") as cuiButton;
+			checkAnswers.onClickDelegate += OnSubmit;
 		}
 	}
 

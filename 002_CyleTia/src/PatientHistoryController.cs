@@ -77,7 +77,7 @@ public class PatientHistoryController : PageUIModel
         if (textTime >= readTextSpeed)
         {
             // Reveals one more character per readTextSpeed seconds (0.05 s, about 20 per second);
-            // the last character comes from the else branch, which never sets the full text.
+            // the else branch sets the full text with the last character.
             if (introLabel.Text.RawValue.Length + 1 < readString.Length)
             {
                 introLabel.Text.RawValue = readString.Remove(introLabel.Text.RawValue.Length + 1);
@@ -86,6 +86,7 @@ public class PatientHistoryController : PageUIModel
             else
             {
                 readText = false;
+                introLabel.Text.RawValue = readString;
                 showPanels = true;
                 // Unhooks so the typewriter stops after the panels are shown and the event fires
                 // once.

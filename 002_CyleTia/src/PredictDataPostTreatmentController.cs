@@ -10,6 +10,7 @@ public class PredictDataPostTreatmentController : PageUIModel
     private dtTextInterface[] predictions = new dtTextInterface[4];
 
     protected cuiRadioButtonTable[] radioButtons = new cuiRadioButtonTable[4];
+    cuiButton checkAnswersButton;
 
     public dtTextAlias PredictDopamineText = new dtTextAlias();
     public dtTextAlias PredictPotentialsText = new dtTextAlias();
@@ -46,6 +47,8 @@ public class PredictDataPostTreatmentController : PageUIModel
         {
             predictions[i] = dtManager.getDTManager().getText("PredictPostTreatment." + i);
         }
+        checkAnswersButton = TopWindow.getWindowByName("CheckAnswersButton") as cuiButton;
+        checkAnswersButton.onClickDelegate += CheckAnswersClick;
     }
 
     protected void OnClickRadio(cuiRadioButtonGroupInterface sender,
@@ -66,6 +69,7 @@ public class PredictDataPostTreatmentController : PageUIModel
         // Stores the button's display text as the prediction.
         predictions[x].RawValue = button.MessageText.RawValue;
         Debug.Log("I'm predicting: " + predictions[x].RawValue + ", button message Text: " + button.MessageText.RawValue);
+        ShowSubmit();
     }
 
     void ShowSubmit()
@@ -79,6 +83,7 @@ public class PredictDataPostTreatmentController : PageUIModel
                 break;
             }
         }
+        checkAnswersButton.Show = submit;
     }
 
     protected void CheckAnswersClick(cuiWindow sender)

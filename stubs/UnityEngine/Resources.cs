@@ -198,6 +198,19 @@ namespace UnityEngine
 						clip.length = float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture);
 						animation.AddClip(clip, clip.name);
 					}
+					// "Component TYPENAME": a component the prefab carries (e.g. Animator, or a script of the program's).
+					if (words.Length == 2 && words[0] == "Component")
+					{
+						foreach (System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+						{
+							Type componentType = assembly.GetType(words[1]) ?? assembly.GetType("UnityEngine." + words[1]);
+							if (componentType != null)
+							{
+								prefab.AddComponent(componentType);
+								break;
+							}
+						}
+					}
 				}
 				return prefab;
 			}
