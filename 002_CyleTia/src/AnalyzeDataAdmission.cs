@@ -20,8 +20,7 @@ public class AnalyzeDataAdmission : AnalyzeDataController {
     }
 
     /// <summary>
-    /// Checks answers against keys "AnalyzeDataAdmission.CorrectRadio0" to "…3", and starts hidden
-    /// until the page is shown.
+    /// Checks answers against keys "AnalyzeDataAdmission.CorrectRadio0" to "…3".
     /// </summary>
     public override void start() {
         this.showBackground = true;
@@ -32,7 +31,6 @@ public class AnalyzeDataAdmission : AnalyzeDataController {
         tutRadios = TopWindow.getWindowByName("MeasureLabel");
         tutCheckAnswers = TopWindow.getWindowByName("CheckLabel");
         tutTryAgain = TopWindow.getWindowByName("ReviewLabel");
-        TopWindow.Show = false;
         TopWindow.OnShowEvent += OnShow;
         base.start();
     }
