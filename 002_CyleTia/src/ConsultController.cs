@@ -292,10 +292,10 @@ public class ConsultController: PageUIModel
 	
 	public bool ReplayShow {
 		get {
-			return replayButton.Show;
+			return replayButton != null && replayButton.Show;
 		}
 		set {
-			replayButton.Show = value;			
+			if (replayButton != null) replayButton.Show = value;
 		}
 	}
 	

@@ -186,10 +186,14 @@ namespace UnityEngine
 				GameObject prefab = new GameObject(Path.GetFileNameWithoutExtension(file));
 				EngineHost.UnregisterGameObject(prefab);
 				// A placeholder prefab may name the legacy Animation clips it carries, one a line:
-				// "Animation CLIPNAME LENGTHSECONDS".
+				// "Animation CLIPNAME LENGTHSECONDS", and a line "Animator" gives it an Animator.
 				foreach (string line in File.ReadAllLines(file))
 				{
 					string[] words = line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+					if (words.Length == 1 && words[0] == "Animator" && prefab.GetComponent<Animator>() == null)
+					{
+						prefab.AddComponent<Animator>();
+					}
 					if (words.Length == 3 && words[0] == "Animation")
 					{
 						Animation animation = prefab.GetComponent<Animation>() ?? prefab.AddComponent<Animation>();
