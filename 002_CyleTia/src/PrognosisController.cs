@@ -26,13 +26,13 @@ public class PrognosisController : PageUIModel
     void loadUI() {
 
         TopWindow.OnShowEvent += OnShow;
-        // Hidden right after subscribing so the next show fires OnShow and starts the video.
+        // Hidden right after subscribing so the show at the end fires OnShow and starts the video.
         TopWindow.Show = false;
 
         timer = new SimpleMainThreadTimer(5000, OnTimer);
 
         movie = TopWindow.getWindowByName("Video") as cuiMovieTexturedWindow;
-        
+        TopWindow.Show = true;
     }
 
     void OnShow(cuiWindow sender, bool show)
