@@ -23,16 +23,31 @@ namespace UnityEngine.SceneManagement
 
 	public static class SceneManager
 	{
+		// A load or an unload asked for, done at the end of the frame in the order asked.
+		class Pending
+		{
+			public Scene scene;
+			public LoadSceneMode mode;
+			public bool unload;
+			public AsyncOperation operation;
+		}
+
+		// An additive scene and the root objects its builder made.
+		class Loaded
+		{
+			public Scene scene;
+			public List<GameObject> roots;
+		}
+
 		static readonly List<KeyValuePair<string, Action>> s_Scenes = new List<KeyValuePair<string, Action>>();
 		static Scene s_Active;
-		static Scene? s_Pending;
-		static LoadSceneMode s_PendingMode;
-		static AsyncOperation s_PendingOperation;
+		static readonly List<Pending> s_Pending = new List<Pending>();
+		static readonly List<Loaded> s_Additive = new List<Loaded>();
 
 		public static event Action<Scene, LoadSceneMode> sceneLoaded;
 		public static event Action<Scene> sceneUnloaded;
 
-		public static int sceneCount { get { return s_Active.isLoaded ? 1 : 0; } }
+		public static int sceneCount { get { return (s_Active.isLoaded ? 1 : 0) + s_Additive.Count; } }
 
 		public static void RegisterScene(string name, Action build)
 		{
@@ -50,6 +65,19 @@ namespace UnityEngine.SceneManagement
 		public static Scene GetActiveScene()
 		{
 			return s_Active;
+		}
+
+		/// <summary>
+		/// A loaded scene (the active one or an additive one) by name; not valid when none is.
+		/// </summary>
+		public static Scene GetSceneByName(string name)
+		{
+			if (s_Active.isLoaded && s_Active.name == name)
+			{
+				return s_Active;
+			}
+			Loaded loaded = s_Additive.Find(l => l.scene.name == name);
+			return loaded != null ? loaded.scene : new Scene();
 		}
 
 		public static void LoadScene(string sceneName)
@@ -84,12 +112,13 @@ namespace UnityEngine.SceneManagement
 
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
-			if (!Queue(sceneName, mode))
+			Pending pending = Queue(sceneName, mode);
+			if (pending == null)
 			{
 				return null;
 			}
-			s_PendingOperation = new AsyncOperation();
-			return s_PendingOperation;
+			pending.operation = new AsyncOperation();
+			return pending.operation;
 		}
 
 		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
@@ -101,11 +130,23 @@ namespace UnityEngine.SceneManagement
 			return LoadSceneAsync(s_Scenes[sceneBuildIndex].Key);
 		}
 
+		/// <summary>
+		/// Unloads an additive scene at the end of the frame: its objects are destroyed and
+		/// sceneUnloaded fires. Null when no scene of that name is loaded or loading.
+		/// </summary>
 		public static AsyncOperation UnloadSceneAsync(string sceneName)
 		{
-			AsyncOperation op = new AsyncOperation();
-			op.Complete();
-			return op;
+			if (!s_Additive.Exists(l => l.scene.name == sceneName) && !s_Pending.Exists(p => !p.unload && p.scene.name == sceneName))
+			{
+				Debug.LogError("Scene '" + sceneName + "' couldn't be unloaded because it is not loaded");
+				return null;
+			}
+			Pending pending = new Pending();
+			pending.scene.m_Name = sceneName;
+			pending.unload = true;
+			pending.operation = new AsyncOperation();
+			s_Pending.Add(pending);
+			return pending.operation;
 		}
 
 		public static AsyncOperation UnloadSceneAsync(Scene scene)
@@ -125,37 +166,51 @@ namespace UnityEngine.SceneManagement
 			return -1;
 		}
 
-		static bool Queue(string sceneName, LoadSceneMode mode)
+		static Pending Queue(string sceneName, LoadSceneMode mode)
 		{
 			int index = IndexOf(sceneName);
 			if (index < 0)
 			{
 				Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been registered (SceneManager.RegisterScene)");
-				return false;
+				return null;
 			}
-			Scene scene = new Scene();
-			scene.m_Name = sceneName;
-			scene.m_BuildIndex = index;
-			s_Pending = scene;
-			s_PendingMode = mode;
-			return true;
+			Pending pending = new Pending();
+			pending.scene.m_Name = sceneName;
+			pending.scene.m_BuildIndex = index;
+			pending.mode = mode;
+			s_Pending.Add(pending);
+			return pending;
 		}
 
-		// Called by EngineHost at the end of a frame.
+		// Called by EngineHost at the end of a frame: every load and unload asked for, in turn.
 		internal static void ProcessPendingLoad()
 		{
-			if (s_Pending == null)
+			while (s_Pending.Count > 0)
 			{
-				return;
+				Pending pending = s_Pending[0];
+				s_Pending.RemoveAt(0);
+				if (pending.unload)
+				{
+					Unload(pending.scene.name);
+				}
+				else
+				{
+					Load(pending.scene, pending.mode);
+				}
+				if (pending.operation != null)
+				{
+					pending.operation.Complete();
+				}
 			}
-			Scene scene = s_Pending.Value;
-			LoadSceneMode mode = s_PendingMode;
-			AsyncOperation op = s_PendingOperation;
-			s_Pending = null;
-			s_PendingOperation = null;
+		}
+
+		static void Load(Scene scene, LoadSceneMode mode)
+		{
 			if (mode == LoadSceneMode.Single)
 			{
 				Scene old = s_Active;
+				List<Loaded> additive = new List<Loaded>(s_Additive);
+				s_Additive.Clear();
 				foreach (GameObject go in EngineHost.LiveGameObjects())
 				{
 					if (Object.IsAlive(go) && go.transform.parent == null && !go.m_DontDestroyOnLoad)
@@ -167,25 +222,58 @@ namespace UnityEngine.SceneManagement
 				{
 					sceneUnloaded(old);
 				}
+				foreach (Loaded loaded in additive)
+				{
+					if (sceneUnloaded != null)
+					{
+						sceneUnloaded(loaded.scene);
+					}
+				}
 				s_Active = scene;
 				Time.s_LevelLoadTime = Time.s_Time;
+				s_Scenes[scene.buildIndex].Value();
 			}
-			s_Scenes[scene.buildIndex].Value();
+			else
+			{
+				HashSet<GameObject> before = new HashSet<GameObject>(EngineHost.LiveGameObjects());
+				s_Scenes[scene.buildIndex].Value();
+				Loaded loaded = new Loaded();
+				loaded.scene = scene;
+				loaded.roots = EngineHost.LiveGameObjects().FindAll(go => !before.Contains(go) && go.transform.parent == null);
+				s_Additive.Add(loaded);
+			}
 			if (sceneLoaded != null)
 			{
 				sceneLoaded(scene, mode);
 			}
-			if (op != null)
+		}
+
+		static void Unload(string sceneName)
+		{
+			Loaded loaded = s_Additive.Find(l => l.scene.name == sceneName);
+			if (loaded == null)
 			{
-				op.Complete();
+				return;
+			}
+			s_Additive.Remove(loaded);
+			foreach (GameObject go in loaded.roots)
+			{
+				if (Object.IsAlive(go))
+				{
+					Object.DestroyImmediate(go);
+				}
+			}
+			if (sceneUnloaded != null)
+			{
+				sceneUnloaded(loaded.scene);
 			}
 		}
 
 		internal static void ResetState()
 		{
 			s_Active = new Scene();
-			s_Pending = null;
-			s_PendingOperation = null;
+			s_Pending.Clear();
+			s_Additive.Clear();
 		}
 	}
 }
