@@ -221,6 +221,9 @@ namespace Start
 						text += " " + clip;
 				text += ")";
 			}
+			Camera camera = w is cuiCameraWindow ? ((cuiCameraWindow)w).Camera as Camera : null;
+			if (camera != null)
+				text += " (camera " + camera.name + ")";
 			Console.WriteLine(new string(' ', depth * 2) + w.Name + " [" + w.GetType().Name + "] " + w.ScreenPos + " " + w.Size + text);
 			foreach (cuiWindow sub in w.SubWindows)
 				dump(sub, depth + 1);

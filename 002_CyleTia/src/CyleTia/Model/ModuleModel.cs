@@ -98,7 +98,7 @@ namespace CyleTia
 
 		/// <summary>
 		/// The first call links every container and unit to this module (and each unit to its
-		/// container), initializes the units and returns false; later calls do nothing and return
+		/// container; a module with no container list, as a Sim, has none), initializes the units and returns false; later calls do nothing and return
 		/// true. Subclasses do their own setup when the base returns false.
 		/// </summary>
 		public virtual bool init()
@@ -110,7 +110,7 @@ namespace CyleTia
 			initialized = true;
 
 			List<ContainerModel> seen = new List<ContainerModel>();
-			IList<ContainerModel> all = Containers;
+			IList<ContainerModel> all = Containers ?? new List<ContainerModel>();
 			for (int i = 0; i < all.Count; i++)
 			{
 				ContainerModel container = all[i];

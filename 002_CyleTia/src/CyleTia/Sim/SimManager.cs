@@ -107,7 +107,7 @@ namespace CyleTia.Sim
                     if (module.Name == name)
                     {
                         // If several modules share the name, the last one deserialised is used. A
-                        // module that is not a Sim yields null and leads to the exception below.
+                        // module that is not a Sim yields null, which is logged below.
                         requested = module.deserializeModel(cauSerializer.DeserializeMode.FromResources) as Sim;
                     }
                 }
@@ -119,7 +119,7 @@ namespace CyleTia.Sim
                 }
 				else
 				{
-					throw new Exception("SimManager.getSimByName cannot find name: " + name);
+					Debug.LogError("SimManager.getSimByName cannot find name: " + name);
 				}
 			}
 
