@@ -133,7 +133,7 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// A run changes the process-wide project (configs, module models): the next run loads it
+		/// A run changes the process-wide project (configs, module models, the sims): the next run loads it
 		/// anew, as a new process would.
 		/// </summary>
 		public static void ResetProject()
@@ -142,6 +142,8 @@ namespace Tests
 			typeof(ProjectController).GetField("resourceProject", hidden).SetValue(null, null);
 			typeof(ProjectController).GetField("_CurrentProject", hidden).SetValue(null, null);
 			typeof(EditorProjectController).GetField("currentProject", hidden).SetValue(null, null);
+			typeof(CyleTia.Sim.SimManager).GetField("sims", hidden).SetValue(null, null);
+			CyleTia.Sim.SimController.inst.Clear();
 		}
 
 		/// <summary>

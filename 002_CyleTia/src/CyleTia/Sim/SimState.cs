@@ -187,10 +187,10 @@ namespace CyleTia.Sim
                     {
                         try
                         {
-                            // Existence is checked on the full file path, but the reader loads the
-                            // resource-relative path. Any exception is swallowed and leaves the
+                            // Existence is checked on the full file path under the data folder, but
+                            // the reader loads the resource-relative path. Any exception is swallowed and leaves the
                             // value null, so the next access retries.
-                            string path = UnityPaths.makeFullPathFromResource(PathToGameObjectStateFile).Replace("State", "TransformState");
+                            string path = Path.Combine(Application.dataPath, PathToGameObjectStateFile).Replace("State", "TransformState");
                             if (File.Exists(path))
                             {
                                 ComponentReader_XML r = new ComponentReader_XML();
