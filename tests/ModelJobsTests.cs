@@ -58,10 +58,10 @@ namespace Tests
 			CyviNia player = casePlayer();
 			player.DeserializeFreshModules();
 
-			Assert.Equal(5, player.project.Module.Count);
+			Assert.Equal(6, player.project.Module.Count);
 			Assert.Equal(2, ((iTrackable)player.casestudy).Tracks.Count);
-			Assert.Equal(8, player.casestudy.iSections.Count);
-			Assert.Equal(23, player.casestudy.iPages.Count);
+			Assert.Equal(9, player.casestudy.iSections.Count);
+			Assert.Equal(26, player.casestudy.iPages.Count);
 			Assert.Equal(5, player.guide.iPages.Count);
 			Assert.Equal(3, player.glossary.iEntries.Count);
 			Assert.Equal(2, player.periodicTable.iEntries.Count);

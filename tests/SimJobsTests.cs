@@ -184,6 +184,12 @@ namespace Tests
 			iPage missing;
 			Assert.True(CaseStudyController.inst[CaseStudyController.inst.Count - 1].CaseStudy.tryGetPageByUID("sim-missing", out missing));
 			Assert.Null(((PageRef)missing).PageValue.getWidgetByName<SimWidget>("MissingSimWidget").Sim);
+
+			// Back on the view page, its controller opens the sim again in its one view.
+			Click("CaseStudy/PrevButton");
+			Assert.True(WaitFor(() => Shows("CaseStudy/ContentPane/PageGroup.Cell sim view") && inState(scene, "Overview")));
+			Assert.Single(widget.TopWindow.SubWindows);
+			Assert.Same(scene.SimCamera, uxCamera.Camera);
 		}
 	}
 }

@@ -127,8 +127,9 @@ namespace CyleTia.Widgets
                     observedEvent.onFire += playAnimation;
                 }
 
-                // An existing controller for the same sim is reused, so several widgets can share
-                // one sim. A new controller is only made when none exists yet.
+                // An existing controller for the same sim is reused with its view, so several
+                // widgets can share one sim. A new controller is only made (and loaded) when none
+                // exists yet.
                 if (CyleTia.Sim.SimController.inst.Exists(controller => controller.CurrentSim == sim))
                 {
                     _simController = CyleTia.Sim.SimController.inst.Find(controller => controller.CurrentSim == sim);
@@ -136,8 +137,8 @@ namespace CyleTia.Widgets
                 else
                 {
                     _simController = new CyleTia.Sim.SimController(sim, cuiWindowManager_Unity.get() as cuiWindowManagerMulti_Unity3DOrtho);
+                    _simController.load();
                 }
-                _simController.load();
                 _simController.open();
 
                 // This adds the shared simView's window, not one that belongs to this controller.
