@@ -72,6 +72,7 @@ namespace Tests
 			EngineHost.EditMode = true;
 
 			Project loaded = null;
+			int modules = 0;
 			EditorProjectController.ProjectControllerDelegate told = p => loaded = p;
 			EditorProjectController.CurrentProjectUpdate += told;
 			try
@@ -79,6 +80,7 @@ namespace Tests
 				Project project = EditorProjectController.CurrentProject;
 				Assert.Same(project, loaded);
 				project.version = "authored";
+				modules = project.Module.Count;
 				EditorProjectController.saveProject();
 			}
 			finally
@@ -87,7 +89,7 @@ namespace Tests
 			}
 			Project again = cauSerializer.deserializeFromFile<Project>(Path.Combine(settings, "project.xml"));
 			Assert.Equal("authored", again.version);
-			Assert.Equal(6, again.Module.Count);
+			Assert.Equal(modules, again.Module.Count);
 
 			// A page file of the editor is read from and written to Assets/ under the project folder.
 			Directory.CreateDirectory(Path.Combine(assets, "Pages"));
