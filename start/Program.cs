@@ -15,7 +15,7 @@ namespace Start
 	/// wait N | mouse X Y | click X Y | click WINDOW/PATH | drag FROM to TO | key KEYCODE | type TEXT | dump | quit.
 	/// Coordinates are Castle's: pixels from the screen's top left.
 	/// Options: --width W --height H --persistent DIR --data DIR --run-type PLAYERTYPE --no-auth --run-as-build
-	/// --book (a BookController in place of CyviNia).
+	/// --book (a BookController in place of CyviNia), --tool NAME (a debug or test tool, repeatable; see Tools).
 	/// </summary>
 	public static class Program
 	{
@@ -59,6 +59,7 @@ namespace Start
 					case "--height": height = int.Parse(args[i + 1]); break;
 					case "--persistent": EngineHost.PersistentDataPath = args[i + 1]; break;
 					case "--data": EngineHost.DataPath = args[i + 1]; break;
+					case "--tool": Tools.Named.Add(args[i + 1]); break;
 					default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
 				}
 			}
@@ -83,6 +84,7 @@ namespace Start
 				shell.RunType = runType;
 				shell.runAuth = runAuth;
 				shell.runAsBuild = runAsBuild;
+				Tools.join(mgr, shell);
 			}
 			EngineHost.Step();
 
@@ -150,6 +152,7 @@ namespace Start
 					break;
 				case "dump":
 					dump(mgr.getTopWindow(), 0);
+					Tools.dump();
 					break;
 				case "quit":
 					Application.Quit();
@@ -181,6 +184,12 @@ namespace Start
 				return true;
 			}
 			cuiWindow w = find(target);
+			Vector2 control;
+			if (w == null && Tools.findControl(target, out control))
+			{
+				EngineHost.SetMousePosition(control.x, Screen.height - control.y);
+				return true;
+			}
 			if (w == null)
 			{
 				Console.WriteLine("no window " + target);

@@ -186,6 +186,7 @@ public class ProfilerOverlay : MonoBehaviour
     void RecordSample(string note)
     {
         UpdatePageName();
+        meshFrameData.Add(new MeshData(note, UnityEngine.Profiling.Profiler.GetTotalAllocatedMemoryLong().ToString(), (deltaTime * 1000.0f).ToString("F1")));
         writeData();
        
     }

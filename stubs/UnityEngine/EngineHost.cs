@@ -51,6 +51,11 @@ namespace UnityEngine
 		/// </summary>
 		public static readonly List<string> OpenedURLs = new List<string>();
 
+		/// <summary>
+		/// The controls the behaviours' OnGUI drew in the last frame, in order.
+		/// </summary>
+		public static readonly List<GUIControl> GUIControls = new List<GUIControl>();
+
 		public static string DataPath
 		{
 			get
@@ -180,6 +185,16 @@ namespace UnityEngine
 			{
 				tick.Tick(Time.deltaTime);
 			}
+			GUIState.BeginFrame();
+			foreach (MonoBehaviour mb in behaviours)
+			{
+				if (IsRunnable(mb) && mb.m_Started && mb.m_OnGUI != null)
+				{
+					GUIState.BeginCall();
+					Run(mb.m_OnGUI);
+				}
+			}
+			GUIState.EndFrame();
 			RunCoroutines(1);
 			ProcessDestroys();
 			SceneManagement.SceneManager.ProcessPendingLoad();
@@ -210,6 +225,7 @@ namespace UnityEngine
 			s_QuitRequested = false;
 			s_CancelQuit = false;
 			OpenedURLs.Clear();
+			GUIControls.Clear();
 			Time.ResetClock();
 			Input.ResetState();
 			PlayerPrefs.ClearCache();
@@ -621,6 +637,7 @@ namespace UnityEngine
 			mb.m_Update = MakeAction(mb, "Update");
 			mb.m_LateUpdate = MakeAction(mb, "LateUpdate");
 			mb.m_FixedUpdate = MakeAction(mb, "FixedUpdate");
+			mb.m_OnGUI = MakeAction(mb, "OnGUI");
 		}
 
 		static Action MakeAction(MonoBehaviour mb, string name)

@@ -1,4 +1,6 @@
-// Stands in for the Unity engine: immediate-mode GUI without drawing (buttons are never pressed).
+// Stands in for the Unity engine: immediate-mode GUI without drawing. OnGUI runs once a frame with that
+// frame's mouse press or release; a button is pressed by a click inside it, and the controls drawn are
+// kept (EngineHost.GUIControls) in place of a look at the screen.
 using System;
 using System.Collections.Generic;
 
@@ -365,39 +367,39 @@ namespace UnityEngine
 		public static int depth { get; set; }
 		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 
-		public static void Label(Rect position, string text) { }
-		public static void Label(Rect position, string text, GUIStyle style) { }
-		public static void Label(Rect position, GUIContent content) { }
-		public static void Label(Rect position, GUIContent content, GUIStyle style) { }
+		public static void Label(Rect position, string text) { GUIState.Draw("Label", text, position); }
+		public static void Label(Rect position, string text, GUIStyle style) { GUIState.Draw("Label", text, position); }
+		public static void Label(Rect position, GUIContent content) { GUIState.Draw("Label", content.text, position); }
+		public static void Label(Rect position, GUIContent content, GUIStyle style) { GUIState.Draw("Label", content.text, position); }
 		public static void Label(Rect position, Texture image) { }
-		public static void Box(Rect position, string text) { }
-		public static void Box(Rect position, string text, GUIStyle style) { }
-		public static void Box(Rect position, GUIContent content) { }
-		public static void Box(Rect position, GUIContent content, GUIStyle style) { }
+		public static void Box(Rect position, string text) { GUIState.Draw("Box", text, position); }
+		public static void Box(Rect position, string text, GUIStyle style) { GUIState.Draw("Box", text, position); }
+		public static void Box(Rect position, GUIContent content) { GUIState.Draw("Box", content.text, position); }
+		public static void Box(Rect position, GUIContent content, GUIStyle style) { GUIState.Draw("Box", content.text, position); }
 		public static void Box(Rect position, Texture image) { }
-		public static bool Button(Rect position, string text) { return false; }
-		public static bool Button(Rect position, string text, GUIStyle style) { return false; }
-		public static bool Button(Rect position, GUIContent content) { return false; }
-		public static bool Button(Rect position, GUIContent content, GUIStyle style) { return false; }
-		public static bool Button(Rect position, Texture image) { return false; }
-		public static bool Button(Rect position, Texture image, GUIStyle style) { return false; }
-		public static string TextField(Rect position, string text) { return text; }
-		public static string TextField(Rect position, string text, int maxLength) { return text; }
-		public static string TextField(Rect position, string text, GUIStyle style) { return text; }
-		public static string TextField(Rect position, string text, int maxLength, GUIStyle style) { return text; }
+		public static bool Button(Rect position, string text) { return GUIState.Button(position, text); }
+		public static bool Button(Rect position, string text, GUIStyle style) { return GUIState.Button(position, text); }
+		public static bool Button(Rect position, GUIContent content) { return GUIState.Button(position, content.text); }
+		public static bool Button(Rect position, GUIContent content, GUIStyle style) { return GUIState.Button(position, content.text); }
+		public static bool Button(Rect position, Texture image) { return GUIState.Button(position, ""); }
+		public static bool Button(Rect position, Texture image, GUIStyle style) { return GUIState.Button(position, ""); }
+		public static string TextField(Rect position, string text) { GUIState.Draw("TextField", text, position); return text; }
+		public static string TextField(Rect position, string text, int maxLength) { GUIState.Draw("TextField", text, position); return text; }
+		public static string TextField(Rect position, string text, GUIStyle style) { GUIState.Draw("TextField", text, position); return text; }
+		public static string TextField(Rect position, string text, int maxLength, GUIStyle style) { GUIState.Draw("TextField", text, position); return text; }
 		public static string TextArea(Rect position, string text) { return text; }
 		public static string TextArea(Rect position, string text, GUIStyle style) { return text; }
 		public static bool Toggle(Rect position, bool value, string text) { return value; }
 		public static bool Toggle(Rect position, bool value, string text, GUIStyle style) { return value; }
 		public static void DrawTexture(Rect position, Texture image) { }
-		public static void BeginGroup(Rect position) { }
-		public static void BeginGroup(Rect position, GUIStyle style) { }
-		public static void EndGroup() { }
-		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) { return scrollPosition; }
-		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, bool alwaysShowHorizontal, bool alwaysShowVertical) { return scrollPosition; }
-		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar) { return scrollPosition; }
-		public static void EndScrollView() { }
-		public static void EndScrollView(bool handleScrollWheel) { }
+		public static void BeginGroup(Rect position) { GUIState.Push(position, Vector2.zero); }
+		public static void BeginGroup(Rect position, GUIStyle style) { GUIState.Push(position, Vector2.zero); }
+		public static void EndGroup() { GUIState.Pop(); }
+		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) { GUIState.Push(position, scrollPosition); return scrollPosition; }
+		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, bool alwaysShowHorizontal, bool alwaysShowVertical) { GUIState.Push(position, scrollPosition); return scrollPosition; }
+		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar) { GUIState.Push(position, scrollPosition); return scrollPosition; }
+		public static void EndScrollView() { GUIState.Pop(); }
+		public static void EndScrollView(bool handleScrollWheel) { GUIState.Pop(); }
 		public static void SetNextControlName(string name) { }
 	}
 
@@ -411,40 +413,40 @@ namespace UnityEngine
 		public static GUILayoutOption ExpandWidth(bool expand) { return Option(); }
 		public static GUILayoutOption ExpandHeight(bool expand) { return Option(); }
 
-		public static void BeginArea(Rect screenRect) { }
-		public static void BeginArea(Rect screenRect, string text) { }
-		public static void BeginArea(Rect screenRect, GUIStyle style) { }
-		public static void BeginArea(Rect screenRect, string text, GUIStyle style) { }
-		public static void EndArea() { }
-		public static void BeginHorizontal(params GUILayoutOption[] options) { }
-		public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { }
-		public static void EndHorizontal() { }
-		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
-		public static Vector2 BeginScrollView(Vector2 scrollPosition, GUIStyle style, params GUILayoutOption[] options) { return scrollPosition; }
-		public static void EndScrollView() { }
-		public static void Label(string text, params GUILayoutOption[] options) { }
-		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
-		public static void Label(GUIContent content, params GUILayoutOption[] options) { }
-		public static void Label(Texture image, params GUILayoutOption[] options) { }
-		public static void Box(string text, params GUILayoutOption[] options) { }
-		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { }
-		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
-		public static bool Button(GUIContent content, params GUILayoutOption[] options) { return false; }
-		public static bool Button(Texture image, params GUILayoutOption[] options) { return false; }
-		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
-		public static string TextField(string text, int maxLength, params GUILayoutOption[] options) { return text; }
-		public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) { return text; }
-		public static string TextArea(string text, params GUILayoutOption[] options) { return text; }
-		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
-		public static void Space(float pixels) { }
+		public static void BeginArea(Rect screenRect) { GUIState.BeginArea(screenRect); }
+		public static void BeginArea(Rect screenRect, string text) { GUIState.BeginArea(screenRect); }
+		public static void BeginArea(Rect screenRect, GUIStyle style) { GUIState.BeginArea(screenRect); }
+		public static void BeginArea(Rect screenRect, string text, GUIStyle style) { GUIState.BeginArea(screenRect); }
+		public static void EndArea() { GUIState.EndArea(); }
+		public static void BeginHorizontal(params GUILayoutOption[] options) { GUIState.BeginLayout(true); }
+		public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { GUIState.BeginLayout(true); }
+		public static void EndHorizontal() { GUIState.EndLayout(); }
+		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { GUIState.BeginLayout(false); return scrollPosition; }
+		public static Vector2 BeginScrollView(Vector2 scrollPosition, GUIStyle style, params GUILayoutOption[] options) { GUIState.BeginLayout(false); return scrollPosition; }
+		public static void EndScrollView() { GUIState.EndLayout(); }
+		public static void Label(string text, params GUILayoutOption[] options) { GUIState.Draw("Label", text, GUIState.Next(text)); }
+		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUIState.Draw("Label", text, GUIState.Next(text)); }
+		public static void Label(GUIContent content, params GUILayoutOption[] options) { GUIState.Draw("Label", content.text, GUIState.Next(content.text)); }
+		public static void Label(Texture image, params GUILayoutOption[] options) { GUIState.Next(""); }
+		public static void Box(string text, params GUILayoutOption[] options) { GUIState.Draw("Box", text, GUIState.Next(text)); }
+		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { GUIState.Draw("Box", text, GUIState.Next(text)); }
+		public static bool Button(string text, params GUILayoutOption[] options) { return GUIState.Button(GUIState.Next(text), text); }
+		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUIState.Button(GUIState.Next(text), text); }
+		public static bool Button(GUIContent content, params GUILayoutOption[] options) { return GUIState.Button(GUIState.Next(content.text), content.text); }
+		public static bool Button(Texture image, params GUILayoutOption[] options) { return GUIState.Button(GUIState.Next(""), ""); }
+		public static string TextField(string text, params GUILayoutOption[] options) { GUIState.Draw("TextField", text, GUIState.Next(text)); return text; }
+		public static string TextField(string text, int maxLength, params GUILayoutOption[] options) { GUIState.Draw("TextField", text, GUIState.Next(text)); return text; }
+		public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) { GUIState.Draw("TextField", text, GUIState.Next(text)); return text; }
+		public static string TextArea(string text, params GUILayoutOption[] options) { GUIState.Draw("TextArea", text, GUIState.Next(text)); return text; }
+		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { GUIState.Draw("Toggle", text, GUIState.Next(text)); return value; }
+		public static void Space(float pixels) { GUIState.Space(pixels); }
 	}
 
 	public static class GUILayoutUtility
 	{
 		public static Rect GetLastRect()
 		{
-			return new Rect(0f, 0f, 1f, 1f);
+			return GUIState.lastRect;
 		}
 	}
 
@@ -548,7 +550,7 @@ namespace UnityEngine
 		FunctionKey = 64
 	}
 
-	// GUI events exist only inside OnGUI, which this stand-in never calls: Event.current stays null.
+	// GUI events exist only inside OnGUI (GUIState.BeginFrame sets the frame's one); elsewhere Event.current is null.
 	public sealed class Event
 	{
 		public EventType type;
@@ -594,6 +596,172 @@ namespace UnityEngine
 		public void Use()
 		{
 			type = EventType.Used;
+		}
+	}
+
+	/// <summary>
+	/// One control OnGUI drew: its kind (Button, Label, Box, TextField...), text and place in
+	/// screen pixels from the top left.
+	/// </summary>
+	public sealed class GUIControl
+	{
+		public string Kind;
+		public string Text;
+		public Rect Rect;
+	}
+
+	/// <summary>
+	/// The frame's GUI: its one event, the offsets and clips of groups, areas and scroll views, the
+	/// layout cursor of GUILayout (a row 21 pixels high; a control as wide as its area, or as its
+	/// text outside an area or in a row), and the controls drawn.
+	/// </summary>
+	internal static class GUIState
+	{
+		const float RowHeight = 21f;
+
+		sealed class Layout
+		{
+			public float x, y, width, used, cross;
+			public bool horizontal, stretch;
+		}
+
+		static readonly List<GUIControl> s_Drawn = new List<GUIControl>();
+		static readonly Stack<Rect> s_Clips = new Stack<Rect>();
+		static readonly Stack<Vector2> s_Offsets = new Stack<Vector2>();
+		static readonly Stack<Layout> s_Layouts = new Stack<Layout>();
+		static Vector2 s_Offset;
+		static Rect s_Clip;
+		static Vector2 s_PressedAt = new Vector2(-1f, -1f);
+		internal static Rect lastRect;
+
+		internal static void BeginFrame()
+		{
+			Event e = new Event();
+			e.type = Input.GetMouseButtonDown(0) ? EventType.MouseDown : Input.GetMouseButtonUp(0) ? EventType.MouseUp : EventType.Repaint;
+			e.mousePosition = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
+			if (e.type == EventType.MouseDown)
+			{
+				s_PressedAt = e.mousePosition;
+			}
+			Event.current = e;
+			s_Drawn.Clear();
+		}
+
+		// Each behaviour's OnGUI starts at the screen's corner with the default colour and matrix.
+		internal static void BeginCall()
+		{
+			s_Offsets.Clear();
+			s_Clips.Clear();
+			s_Layouts.Clear();
+			s_Offset = Vector2.zero;
+			s_Clip = new Rect(0f, 0f, Screen.width, Screen.height);
+			s_Layouts.Push(new Layout { width = Screen.width });
+			GUI.matrix = Matrix4x4.identity;
+			GUI.color = Color.white;
+		}
+
+		internal static void EndFrame()
+		{
+			if (Event.current != null && Event.current.type == EventType.MouseUp)
+			{
+				s_PressedAt = new Vector2(-1f, -1f);
+			}
+			Event.current = null;
+			EngineHost.GUIControls.Clear();
+			EngineHost.GUIControls.AddRange(s_Drawn);
+		}
+
+		internal static Rect Draw(string kind, string text, Rect position)
+		{
+			Rect r = new Rect(position.x + s_Offset.x, position.y + s_Offset.y, position.width, position.height);
+			if (r.Overlaps(s_Clip))
+			{
+				s_Drawn.Add(new GUIControl { Kind = kind, Text = text, Rect = r });
+			}
+			return r;
+		}
+
+		// Pressed by a release inside it of a press inside it, within the clip; the event is then used.
+		internal static bool Button(Rect position, string text)
+		{
+			Rect r = Draw("Button", text, position);
+			Event e = Event.current;
+			if (e == null || e.type != EventType.MouseUp || !r.Contains(e.mousePosition) || !r.Contains(s_PressedAt) || !s_Clip.Contains(e.mousePosition))
+			{
+				return false;
+			}
+			e.Use();
+			return true;
+		}
+
+		internal static void Push(Rect position, Vector2 scroll)
+		{
+			s_Offsets.Push(s_Offset);
+			s_Clips.Push(s_Clip);
+			Rect r = new Rect(position.x + s_Offset.x, position.y + s_Offset.y, position.width, position.height);
+			s_Clip = Rect.MinMaxRect(Mathf.Max(r.xMin, s_Clip.xMin), Mathf.Max(r.yMin, s_Clip.yMin), Mathf.Min(r.xMax, s_Clip.xMax), Mathf.Min(r.yMax, s_Clip.yMax));
+			s_Offset = new Vector2(r.x - scroll.x, r.y - scroll.y);
+		}
+
+		internal static void Pop()
+		{
+			if (s_Offsets.Count > 0)
+			{
+				s_Offset = s_Offsets.Pop();
+				s_Clip = s_Clips.Pop();
+			}
+		}
+
+		internal static void BeginArea(Rect screenRect)
+		{
+			Push(screenRect, Vector2.zero);
+			s_Layouts.Push(new Layout { width = screenRect.width, stretch = true });
+		}
+
+		internal static void EndArea()
+		{
+			if (s_Layouts.Count > 1)
+			{
+				s_Layouts.Pop();
+			}
+			Pop();
+		}
+
+		internal static void BeginLayout(bool horizontal)
+		{
+			Layout parent = s_Layouts.Peek();
+			s_Layouts.Push(new Layout { x = parent.horizontal ? parent.x + parent.used : parent.x, y = parent.horizontal ? parent.y : parent.y + parent.used, width = parent.width, horizontal = horizontal, stretch = parent.stretch });
+		}
+
+		internal static void EndLayout()
+		{
+			if (s_Layouts.Count < 2)
+			{
+				return;
+			}
+			Layout done = s_Layouts.Pop();
+			Advance(s_Layouts.Peek(), done.horizontal ? done.used : done.cross, done.horizontal ? done.cross : done.used);
+		}
+
+		static void Advance(Layout l, float width, float height)
+		{
+			l.used += l.horizontal ? width : height;
+			l.cross = Mathf.Max(l.cross, l.horizontal ? height : width);
+		}
+
+		// The place of the next GUILayout control, in the current area's coordinates.
+		internal static Rect Next(string text)
+		{
+			Layout l = s_Layouts.Peek();
+			float width = l.stretch && !l.horizontal ? l.width : Mathf.Min(l.width, 12f + 7f * (text == null ? 0 : text.Length));
+			lastRect = l.horizontal ? new Rect(l.x + l.used, l.y, width, RowHeight) : new Rect(l.x, l.y + l.used, width, RowHeight);
+			Advance(l, width, RowHeight);
+			return lastRect;
+		}
+
+		internal static void Space(float pixels)
+		{
+			s_Layouts.Peek().used += pixels;
 		}
 	}
 }

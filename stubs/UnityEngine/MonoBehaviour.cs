@@ -14,6 +14,7 @@ namespace UnityEngine
 		internal Action m_Update;
 		internal Action m_LateUpdate;
 		internal Action m_FixedUpdate;
+		internal Action m_OnGUI;
 
 		public bool useGUILayout = true;
 
@@ -26,6 +27,7 @@ namespace UnityEngine
 			m_Update = null;
 			m_LateUpdate = null;
 			m_FixedUpdate = null;
+			m_OnGUI = null;
 		}
 
 		public Coroutine StartCoroutine(IEnumerator routine)
