@@ -9,8 +9,8 @@ namespace Start
 	/// <summary>
 	/// The debug and test tools a scene holds for its testers: each named by --tool NAME is added,
 	/// in the order named, to one "DebugTools" GameObject with the fields the scene sets (the
-	/// program, its window manager). Their IMGUI controls show in dump and are clicked by
-	/// "click gui:TEXT".
+	/// program, its window manager); other names are other tools'. Their IMGUI controls show in
+	/// dump and are clicked by "click gui:TEXT".
 	/// </summary>
 	public static class Tools
 	{
@@ -25,7 +25,7 @@ namespace Start
 			ScreenshotButton screenshot = null;
 			foreach (string option in Named)
 			{
-				string[] nameAndValue = option.Split(new char[] { '=' }, 2);
+				string[] nameAndValue = option.Split(new char[] { ':' }, 2);
 				switch (nameAndValue[0])
 				{
 					case "UnitTestWriter":
@@ -67,7 +67,7 @@ namespace Start
 						overlays.Add(label);
 						break;
 					case "DebugAssetBundleTest":
-						// The bundle files, comma-separated: --tool DebugAssetBundleTest=FILE,FILE
+						// The bundle files, comma-separated: --tool DebugAssetBundleTest:FILE,FILE
 						DebugAssetBundleTest bundles = debug.AddComponent<DebugAssetBundleTest>();
 						if (nameAndValue.Length > 1)
 							bundles.AssetBundlePaths.AddRange(nameAndValue[1].Split(','));
@@ -79,9 +79,6 @@ namespace Start
 						DebugMemoryUsage memory = debug.AddComponent<DebugMemoryUsage>();
 						memory.cyviNia = app;
 						overlays.Add(memory);
-						break;
-					default:
-						Console.Error.WriteLine("unknown tool " + option);
 						break;
 				}
 			}

@@ -51,11 +51,6 @@ namespace UnityEngine
 		/// </summary>
 		public static readonly List<string> OpenedURLs = new List<string>();
 
-		/// <summary>
-		/// The controls the behaviours' OnGUI drew in the last frame, in order.
-		/// </summary>
-		public static readonly List<GUIControl> GUIControls = new List<GUIControl>();
-
 		public static string DataPath
 		{
 			get
@@ -90,6 +85,11 @@ namespace UnityEngine
 			}
 			set { s_PersistentDataPath = value; }
 		}
+
+		/// <summary>
+		/// The controls the behaviours' OnGUI drew in the last frame, in order.
+		/// </summary>
+		public static readonly List<GUIControl> GUIControls = new List<GUIControl>();
 
 		public static void SetScreenSize(int width, int height)
 		{
@@ -225,11 +225,11 @@ namespace UnityEngine
 			s_QuitRequested = false;
 			s_CancelQuit = false;
 			OpenedURLs.Clear();
-			GUIControls.Clear();
 			Time.ResetClock();
 			Input.ResetState();
 			PlayerPrefs.ClearCache();
 			Resources.ClearCache();
+			GUIControls.Clear();
 			SceneManagement.SceneManager.ResetState();
 		}
 

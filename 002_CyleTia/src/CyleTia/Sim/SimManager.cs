@@ -62,9 +62,13 @@ namespace CyleTia.Sim
         /// </summary>
         public static void CloseAllSims()
         {
-            for (int i = 0; i < SimManager.Sims.Count; i++)
+            // A project without a Sim module has no list (as in hideUnneededSim).
+            if (SimManager.Sims != null)
             {
-                SimManager.Sims[i].CloseSimScenes();
+                for (int i = 0; i < SimManager.Sims.Count; i++)
+                {
+                    SimManager.Sims[i].CloseSimScenes();
+                }
             }
         }
 
