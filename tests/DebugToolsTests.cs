@@ -99,6 +99,8 @@ namespace Tests
 			signIn();
 			DebugSaveLoad saves = tool<DebugSaveLoad>();
 			saves.app = Shell;
+			// The attempt the snapshot goes to is the one the server has given.
+			Assert.True(WaitFor(() => !Sable.castleConnection.AssignmentID.StartsWith("New_"), 30));
 			Click("CaseStudy/NextButton");
 			Assert.True(onPage("History"));
 
