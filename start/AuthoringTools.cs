@@ -12,15 +12,13 @@ namespace Start
 	/// </summary>
 	public static class AuthoringTools
 	{
-		public static readonly List<string> Tools = new List<string>();
-
 		/// <summary>
 		/// Adds a page tester named by an option to the scene's object and gives it the scene's
 		/// window manager; false when no tester is named.
 		/// </summary>
 		public static bool addTester(GameObject scene, cuiWindowManager_Unity mgr)
 		{
-			foreach (string tool in Tools)
+			foreach (string tool in Tools.Named)
 			{
 				string[] parts = tool.Split(':');
 				int section = parts.Length > 1 ? int.Parse(parts[1]) : 0;
@@ -50,7 +48,7 @@ namespace Start
 		/// </summary>
 		public static void add(GameObject scene)
 		{
-			foreach (string tool in Tools)
+			foreach (string tool in Tools.Named)
 			{
 				switch (tool.Split(':')[0])
 				{

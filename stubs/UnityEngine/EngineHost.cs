@@ -91,6 +91,11 @@ namespace UnityEngine
 			set { s_PersistentDataPath = value; }
 		}
 
+		/// <summary>
+		/// The controls the behaviours' OnGUI drew in the last frame, in order.
+		/// </summary>
+		public static readonly List<GUIControl> GUIControls = new List<GUIControl>();
+
 		public static void SetScreenSize(int width, int height)
 		{
 			Screen.s_Width = width;
@@ -185,6 +190,16 @@ namespace UnityEngine
 			{
 				tick.Tick(Time.deltaTime);
 			}
+			GUIState.BeginFrame();
+			foreach (MonoBehaviour mb in behaviours)
+			{
+				if (IsRunnable(mb) && mb.m_Started && mb.m_OnGUI != null)
+				{
+					GUIState.BeginCall();
+					Run(mb.m_OnGUI);
+				}
+			}
+			GUIState.EndFrame();
 			RunCoroutines(1);
 			ProcessDestroys();
 			SceneManagement.SceneManager.ProcessPendingLoad();
@@ -220,6 +235,7 @@ namespace UnityEngine
 			Input.ResetState();
 			PlayerPrefs.ClearCache();
 			Resources.ClearCache();
+			GUIControls.Clear();
 			SceneManagement.SceneManager.ResetState();
 		}
 
@@ -627,6 +643,7 @@ namespace UnityEngine
 			mb.m_Update = MakeAction(mb, "Update");
 			mb.m_LateUpdate = MakeAction(mb, "LateUpdate");
 			mb.m_FixedUpdate = MakeAction(mb, "FixedUpdate");
+			mb.m_OnGUI = MakeAction(mb, "OnGUI");
 		}
 
 		static Action MakeAction(MonoBehaviour mb, string name)
