@@ -63,6 +63,7 @@ namespace Start
 				}
 			}
 			EngineHost.SetScreenSize(width, height);
+			MembraneScenes.Register();
 
 			GameObject scene = new GameObject("Castle");
 			mgr = scene.AddComponent<cuiWindowManagerMulti_Unity3DOrtho>();

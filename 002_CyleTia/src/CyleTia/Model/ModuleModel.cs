@@ -110,7 +110,7 @@ namespace CyleTia
 			initialized = true;
 
 			List<ContainerModel> seen = new List<ContainerModel>();
-			IList<ContainerModel> all = Containers;
+			IList<ContainerModel> all = Containers ?? new List<ContainerModel>();
 			for (int i = 0; i < all.Count; i++)
 			{
 				ContainerModel container = all[i];
