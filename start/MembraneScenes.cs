@@ -38,19 +38,28 @@ namespace Start
 			GameObject prefabs = child(top, "Prefabs");
 			prefabs.SetActive(false);
 			TransporterFactory transporters = child(top, "TransporterFactory").AddComponent<TransporterFactory>();
-			transporters.STKVGChannelPrefab = transporter<STKVGChannel>(prefabs, "STKVGChannel", "firstSoluteDetector0", "ExtraCellularToxinDetector0");
-			transporters.STCaVGChannelPrefab = transporter<STCaVGChannel>(prefabs, "STCaVGChannel", "firstSoluteDetector0");
-			transporters.STNaVGChannelPrefab = transporter<STNaVGChannel>(prefabs, "STNaVGChannel", "firstSoluteDetector0", "IntraCellularToxinDetector0", "ExtraCellularToxinDetector0");
-			transporters.STCaPumpPrefab = transporter<STCaATPase>(prefabs, "STCaPump", "calciumBind", "ATPDetector");
-			transporters.STNaLigandChannelPrefab = transporter<STNaLigandChannel>(prefabs, "STNaLigandChannel", "firstSoluteDetector0", "LigandDetectors0", "LigandDetectors1", "ExtraCellularToxinDetector0");
-			transporters.STClLigandChannelPrefab = transporter<STClLigandChannel>(prefabs, "STClLigandChannel", "firstSoluteDetector0", "LigandDetectors0", "ExtraCellularToxinDetector0");
-			transporters.AchEsterasePrefab = transporter<AchEsterase>(prefabs, "AchEsterase", "FauxDetector0");
-			transporters.vSNARE = transporter<vSnare>(prefabs, "vSNARE", "syntaxin2");
-			detector(transporters.vSNARE.transform.Find("syntaxin2").gameObject, "firstSoluteDetector0");
-			transporters.vSNARE.transform.Find("syntaxin2").gameObject.AddComponent<Animator>();
-			transporters.tSNARE = transporter<tSnare>(prefabs, "tSNARE", "syntaxin1", "snap25");
-			transporters.tSNARE.transform.Find("syntaxin1").gameObject.AddComponent<Animator>();
-			transporters.tSNARE.transform.Find("snap25").gameObject.AddComponent<Animator>();
+			transporters.STKVGChannelPrefab = transporter<STKVGChannel>(prefabs, "STKVGChannel", ParticleFactory.ParticleEnum.K, "firstSoluteDetector0", "ExtraCellularToxinDetector0");
+			transporters.STCaVGChannelPrefab = transporter<STCaVGChannel>(prefabs, "STCaVGChannel", ParticleFactory.ParticleEnum.Ca, "firstSoluteDetector0");
+			transporters.STNaVGChannelPrefab = transporter<STNaVGChannel>(prefabs, "STNaVGChannel", ParticleFactory.ParticleEnum.Na, "firstSoluteDetector0", "IntraCellularToxinDetector0", "ExtraCellularToxinDetector0");
+			transporters.STCaPumpPrefab = transporter<STCaATPase>(prefabs, "STCaPump", ParticleFactory.ParticleEnum.Ca, "calciumBind", "ATPDetector");
+			// The pump's pass: its clip starts the transport, releases the bound calcium across
+			// the membrane half way and ends the transport.
+			AnimationClip pass = new AnimationClip() { name = "CaPump", length = 1f };
+			pass.AddEvent(new AnimationEvent() { functionName = "TriggerStartTransportEvent", time = 0f });
+			pass.AddEvent(new AnimationEvent() { functionName = "TriggerFirstSoluteRelease", time = 0.5f });
+			pass.AddEvent(new AnimationEvent() { functionName = "TriggerTransportEvent", time = 0.5f });
+			pass.AddEvent(new AnimationEvent() { functionName = "TriggerEndTransportEvent", time = 1f });
+			transporters.STCaPumpPrefab.GetComponent<Animation>().AddClip(pass, pass.name);
+			transporters.STNaLigandChannelPrefab = transporter<STNaLigandChannel>(prefabs, "STNaLigandChannel", ParticleFactory.ParticleEnum.Na, "firstSoluteDetector0", "LigandDetectors0", "LigandDetectors1", "ExtraCellularToxinDetector0");
+			transporters.STClLigandChannelPrefab = transporter<STClLigandChannel>(prefabs, "STClLigandChannel", ParticleFactory.ParticleEnum.Cl, "firstSoluteDetector0", "LigandDetectors0", "ExtraCellularToxinDetector0");
+			transporters.AchEsterasePrefab = transporter<AchEsterase>(prefabs, "AchEsterase", ParticleFactory.ParticleEnum.Ach, "FauxDetector0");
+			transporters.vSNARE = transporter<vSnare>(prefabs, "vSNARE", ParticleFactory.ParticleEnum.Ca);
+			GameObject syntaxin2 = child(transporters.vSNARE, "syntaxin2");
+			syntaxin2.AddComponent<Animator>();
+			detector(syntaxin2, "firstSoluteDetector0");
+			transporters.tSNARE = transporter<tSnare>(prefabs, "tSNARE", ParticleFactory.ParticleEnum.Ca);
+			child(transporters.tSNARE, "syntaxin1").AddComponent<Animator>();
+			child(transporters.tSNARE, "snap25").AddComponent<Animator>();
 			child(top, "ParticleFactory").AddComponent<ParticleFactory>();
 
 			GameObject hud = child(top, "HudLines");
@@ -58,11 +67,55 @@ namespace Start
 			hud.AddComponent<MeshRenderer>();
 			child(hud, "MPRoot0");
 			child(hud, "MPRoot1");
-			hud.AddComponent<HudLines>();
+			hud.AddComponent<HudLines>().mat = new Material(Shader.Find("Standard")) { name = "HudLines_Mat" };
 
 			// SimulationManager puts "Pooled Objects" beside itself, under the top object.
 			child(top, "SimulationManager").AddComponent<SimulationManager>();
 			top.SetActive(true);
+		}
+
+		/// <summary>
+		/// --membrane METHOD: once the scene has woken, shows it (as a sim widget would), calls the
+		/// SimulationManager method (LoadSTScene, LoadGabaScene...) and prints the membranes'
+		/// charges and the regions' counts every second.
+		/// </summary>
+		public static void Run(string method)
+		{
+			new GameObject("MembraneSimRun").AddComponent<MembraneSimRun>().method = method;
+		}
+
+		class MembraneSimRun : MonoBehaviour
+		{
+			public string method;
+			float next = -1f;
+
+			void Update()
+			{
+				if (SimulationManager.singleton == null)
+					return;
+				if (next < 0f)
+				{
+					CyleTia.Sim.SimManager.getSimByName(SceneName, null).FirstSimScene.Show = true;
+					typeof(SimulationManager).GetMethod(method).Invoke(SimulationManager.singleton, null);
+					next = Time.time;
+				}
+				if (Time.time < next || SimulationManager.spaceContainer == null)
+					return;
+				next += 1f;
+				string line = "membrane sim " + Time.time.ToString("0.0") + "s: charges";
+				foreach (Membrane m in SimulationManager.spaceContainer.membranes)
+					line += " " + m.charge;
+				line += "; regions";
+				foreach (Region r in SimulationManager.spaceContainer.regions)
+				{
+					line += " [";
+					foreach (var entry in r.particlesEnum)
+						if (entry.Value.Count > 0)
+							line += entry.Key + " " + entry.Value.Count + " ";
+					line = line.TrimEnd() + "]";
+				}
+				System.Console.WriteLine(line);
+			}
 		}
 
 		static GameObject child(GameObject parent, string name)
@@ -73,30 +126,36 @@ namespace Start
 		}
 
 		/// <summary>
-		/// A transporter prefab: its model (a renderer under "LODed Models"), the animation script
-		/// the transporters drive, and the named detector children, each with a steering collider
-		/// and one slot child for a bound molecule.
+		/// A transporter prefab: the ion it takes (set on the prefab in the scene), its model (a child with a renderer, which the colour controller
+		/// tints), the animation script the transporters drive, and the named detector children,
+		/// each with a steering collider and one slot child for a bound molecule.
 		/// </summary>
-		static GameObject transporter<T>(GameObject prefabs, string name, params string[] detectors) where T : MembraneObject
+		static GameObject transporter<T>(GameObject prefabs, string name, ParticleFactory.ParticleEnum solute, params string[] detectors) where T : MoleculeInterationObject
 		{
 			GameObject go = child(prefabs, name);
-			GameObject model = child(child(go, "LODed Models"), "Model");
+			GameObject model = child(go, "Model");
 			model.AddComponent<MeshFilter>();
 			model.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = name + "_Mat" };
 			go.AddComponent<Animator>();
 			go.AddComponent<Animation>();
 			go.AddComponent<transportControlScript>();
+			go.AddComponent<TransporterColorController>();
 			foreach (string d in detectors)
 			{
 				detector(go, d);
 			}
-			go.AddComponent<T>();
+			go.AddComponent<T>().firstSolute = solute;
 			return go;
 		}
 
+		/// <summary>
+		/// A detector half a unit along the transporter's -x, the side it takes its ions from once
+		/// placed on a membrane (the esterase's, along +x).
+		/// </summary>
 		static void detector(GameObject parent, string name)
 		{
 			GameObject d = child(parent, name);
+			d.transform.localPosition = new Vector3(parent.name == "AchEsterase" ? 0.5f : -0.5f, 0f, 0f);
 			d.AddComponent<SteeringColliderGizmo>();
 			child(d, "Slot0");
 		}

@@ -59,6 +59,7 @@ namespace Start
 					case "--height": height = int.Parse(args[i + 1]); break;
 					case "--persistent": EngineHost.PersistentDataPath = args[i + 1]; break;
 					case "--data": EngineHost.DataPath = args[i + 1]; break;
+					case "--membrane": MembraneScenes.Run(args[i + 1]); break;
 					default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
 				}
 			}

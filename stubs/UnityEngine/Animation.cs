@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: animation components keep state names and time; nothing moves.
+// Stands in for the Unity engine: animation components keep state names and time and call their clips' events; nothing moves.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,6 +10,40 @@ namespace UnityEngine
 		public float length { get; set; } = 1f;
 		public float frameRate { get; set; } = 60f;
 		public WrapMode wrapMode { get; set; }
+
+		List<AnimationEvent> m_Events = new List<AnimationEvent>();
+
+		public AnimationEvent[] events
+		{
+			get { return m_Events.ToArray(); }
+			set { m_Events = new List<AnimationEvent>(value); }
+		}
+
+		public void AddEvent(AnimationEvent evt)
+		{
+			m_Events.Add(evt);
+		}
+	}
+
+	/// <summary>
+	/// A clip's call, by name, to the components of the animated object when the clip's time
+	/// passes its time (with the string or int parameter when the method takes one).
+	/// </summary>
+	public sealed class AnimationEvent
+	{
+		public string functionName { get; set; }
+		public float time { get; set; }
+		public int intParameter { get; set; }
+		public float floatParameter { get; set; }
+		public string stringParameter { get; set; }
+
+		internal void Fire(GameObject go)
+		{
+			if (!EngineHost.SendMessageTo(go, functionName, null))
+			{
+				EngineHost.SendMessageTo(go, functionName, stringParameter != null ? (object)stringParameter : intParameter);
+			}
+		}
 	}
 
 	public sealed class AnimationState
@@ -177,13 +211,24 @@ namespace UnityEngine
 			{
 				return;
 			}
-			foreach (AnimationState s in m_States)
+			foreach (AnimationState s in m_States.ToArray())
 			{
 				if (!s.m_Playing)
 				{
 					continue;
 				}
+				float before = s.time;
 				s.time += deltaTime * s.speed;
+				if (s.clip != null)
+				{
+					foreach (AnimationEvent e in s.clip.events)
+					{
+						if (e.time >= before && (e.time < s.time || s.time >= s.length && e.time <= s.length))
+						{
+							e.Fire(gameObject);
+						}
+					}
+				}
 				WrapMode mode = s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode;
 				if (s.time >= s.length && mode != WrapMode.Loop && mode != WrapMode.PingPong && mode != WrapMode.ClampForever)
 				{
