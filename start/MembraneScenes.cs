@@ -70,7 +70,9 @@ namespace Start
 			hud.AddComponent<HudLines>().mat = new Material(Shader.Find("Standard")) { name = "HudLines_Mat" };
 
 			// SimulationManager puts "Pooled Objects" beside itself, under the top object.
-			child(top, "SimulationManager").AddComponent<SimulationManager>();
+			SimulationManager manager = child(top, "SimulationManager").AddComponent<SimulationManager>();
+			manager.highlightColor = Color.white;
+			manager.dimColor = new Color(0.3f, 0.3f, 0.3f, 1f);
 			top.SetActive(true);
 		}
 

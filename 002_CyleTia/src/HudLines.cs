@@ -129,6 +129,7 @@ public class HudLines : MonoBehaviour
         colorDictionary.Add(ParticleFactory.ParticleEnum.Na, NaOverlayColor);
         colorDictionary.Add(ParticleFactory.ParticleEnum.K, PotOverlayColor);
         colorDictionary.Add(ParticleFactory.ParticleEnum.Cl, ClOverlayColor);
+        particleEnums = new List<ParticleFactory.ParticleEnum>(colorDictionary.Keys);
     }
 
 	// Use this for initialization

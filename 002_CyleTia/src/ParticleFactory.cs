@@ -94,6 +94,8 @@ public class ParticleFactory : MonoBehaviour
 			prefab = new GameObject(type.ToString());
 			prefab.SetActive(false);
 			Object.DontDestroyOnLoad(prefab);
+			prefab.AddComponent<MeshFilter>();
+			prefab.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = type + "_Mat" };
 			Particle p = prefab.AddComponent<Particle>();
 			p.type = type.ToString();
 			p.typeEnum = type;

@@ -1244,8 +1244,7 @@ public class SimulationManager : MonoBehaviour {
 	}
 	
 	private IEnumerator HighlightReset () {
-		List<GameObject> toReset = new List<GameObject>();
-		toReset = highlightedObjs;
+		List<GameObject> toReset = new List<GameObject>(highlightedObjs);
 		highlightedObjs.Clear();
 		foreach(Material mat in masterDimDict.Values) {
 			StartCoroutine(HighlightColor(mat, highlightColor));

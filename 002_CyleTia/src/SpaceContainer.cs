@@ -1426,8 +1426,7 @@ public class SpaceContainer
     }
 
     /// <summary>
-    /// Each molecule of b is added to a through addParticle. The shown code leaves b's own
-    /// collections as they are.
+    /// Each molecule of b is added to a through addParticle, and b's lists are emptied.
     /// </summary>
     private void MergeParticlesEnum(Region a, Region b)
     {
@@ -1435,6 +1434,7 @@ public class SpaceContainer
         {
             for (int i = 0; i < kvp.Value.Count; i++)
                 a.addParticle(kvp.Value[i]);
+            kvp.Value.Clear();
         }
     }
 
