@@ -120,6 +120,30 @@ namespace Start
 			}
 		}
 
+		/// <summary>
+		/// Stands in for a channel's animator controller: from Idle, the pass its script asks for
+		/// (playLeft or playRight) plays the "Pass" clip, whose events start, make and end the
+		/// transport, then goes back to Idle.
+		/// </summary>
+		class ChannelAnimatorController : MonoBehaviour
+		{
+			void Update()
+			{
+				Animator animator = GetComponent<Animator>();
+				Animation clips = GetComponent<Animation>();
+				transportControlScript script = GetComponent<transportControlScript>();
+				if (clips.IsPlaying("Pass"))
+					return;
+				if (animator.GetCurrentAnimatorStateInfo(0).IsName("Base Layer.Pass"))
+					animator.Play("Base Layer.Idle");
+				else if (script.playLeft || script.playRight)
+				{
+					animator.Play("Base Layer.Pass");
+					clips.Play("Pass");
+				}
+			}
+		}
+
 		static GameObject child(GameObject parent, string name)
 		{
 			GameObject go = new GameObject(name);
@@ -138,7 +162,7 @@ namespace Start
 			GameObject model = child(go, "Model");
 			model.AddComponent<MeshFilter>();
 			model.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = name + "_Mat" };
-			go.AddComponent<Animator>();
+			go.AddComponent<Animator>().Play("Base Layer.Idle");
 			go.AddComponent<Animation>();
 			go.AddComponent<transportControlScript>();
 			go.AddComponent<TransporterColorController>();
@@ -147,6 +171,15 @@ namespace Start
 				detector(go, d);
 			}
 			go.AddComponent<T>().firstSolute = solute;
+			if (typeof(STChannel).IsAssignableFrom(typeof(T)))
+			{
+				AnimationClip pass = new AnimationClip() { name = "Pass", length = 1f };
+				pass.AddEvent(new AnimationEvent() { functionName = "TriggerStartTransportEvent", time = 0f });
+				pass.AddEvent(new AnimationEvent() { functionName = "TriggerTransportEvent", time = 0.5f });
+				pass.AddEvent(new AnimationEvent() { functionName = "TriggerEndTransportEvent", time = 1f });
+				go.GetComponent<Animation>().AddClip(pass, pass.name);
+				go.AddComponent<ChannelAnimatorController>();
+			}
 			return go;
 		}
 

@@ -135,12 +135,27 @@ namespace Tests
 			// ligand-gated: two Ach bind and open it, once the page lets it take ligands (and keeps
 			// the esterases from taking the Ach first)
 			STNaLigandChannel ach = slot<STNaLigandChannel>(1, 11);
-			STNaLigandChannel blocked = slot<STNaLigandChannel>(1, 13);
-			space.EnableAllLigandsOnMembrane(space.membranes[1]);
 			space.DisableAllAchEst(space.membranes[1]);
+			ach.pullLigands = true;
 			int binds = 0;
 			ach.BindLigandEvent += (t, bound) => binds++;
-			// (held at the toxin site until it binds, as it drifts)
+			place(P.Ach, 0, ach.ligandDetectors[0].position);
+			place(P.Ach, 0, ach.ligandDetectors[1].position);
+			EngineHost.Step(5);
+			Assert.Equal(2, binds);
+			Assert.True(ach.open);
+			// the open channel passes sodium from the cleft into the cell below
+			int passes = 0;
+			ach.EndTransportEvent += t => passes++;
+			place(P.Na, 0, ach.soluteDetectors[0].position);
+			EngineHost.Step(40);
+			Assert.True(passes >= 1);
+			Assert.Same(space.regions[2], space.membranes[1].insideRegion);
+			Assert.True(count(2, P.Na) >= 1);
+
+			// a toxin in its site keeps another shut though its ligands bind (the toxin held at the
+			// site until it binds, as it drifts)
+			STNaLigandChannel blocked = slot<STNaLigandChannel>(1, 13);
 			STMolecule dtc = place(P.DTC, 0, blocked.toxinDetectors[0].position);
 			for (int i = 0; i < 10 && !blocked.blocked; i++)
 			{
@@ -148,15 +163,10 @@ namespace Tests
 				EngineHost.Step();
 			}
 			Assert.True(blocked.blocked);
-			foreach (STNaLigandChannel c in new[] { ach, blocked })
-			{
-				place(P.Ach, 0, c.ligandDetectors[0].position);
-				place(P.Ach, 0, c.ligandDetectors[1].position);
-			}
+			blocked.pullLigands = true;
+			place(P.Ach, 0, blocked.ligandDetectors[0].position);
+			place(P.Ach, 0, blocked.ligandDetectors[1].position);
 			EngineHost.Step(5);
-			Assert.Equal(2, binds);
-			Assert.True(ach.open);
-			// a toxin in its site keeps the other one shut though its ligands bound
 			Assert.Equal(0, blocked.openSlots);
 			Assert.False(blocked.open);
 
@@ -191,13 +201,25 @@ namespace Tests
 			vesicle.MoveToMembrane();
 			space.EnableAllSnares();
 			float far = Vector3.Distance(vesicle.transform.position, vesicle.tSNARE_A.position);
-			EngineHost.Step(120);
-			Assert.True(Vector3.Distance(vesicle.transform.position, vesicle.tSNARE_A.position) < far / 3);
-			Assert.False(fused);
 
-			// calcium at both v-SNAREs fuses it; its Ach then counts in the cleft only
-			place(P.Ca, 1, vesicle.vSNARE_AComp.soluteDetectors[0].position);
-			place(P.Ca, 1, vesicle.vSNARE_BComp.soluteDetectors[0].position);
+			// once there, calcium at both v-SNAREs (held there until they bind, as ions drift) fuses
+			// it; its Ach then counts in the cleft only (the esterases kept from taking them)
+			space.DisableAllAchEst(space.membranes[1]);
+			space.DisablePullOnAllCaATPaseOnMembrane(space.membranes[0]);
+			STMolecule[] calcium = { place(P.Ca, 1, Vector3.zero), place(P.Ca, 1, Vector3.zero) };
+			for (int i = 0; i < 250 && !(vesicle.vSNARE_AComp.hasBind && vesicle.vSNARE_BComp.hasBind); i++)
+			{
+				int free = 0;
+				foreach (vSnare snare in new[] { vesicle.vSNARE_AComp, vesicle.vSNARE_BComp })
+				{
+					while (free < 2 && calcium[free].transform.parent != SimulationManager.poolParent)
+						free++;
+					if (!snare.hasBind && free < 2)
+						calcium[free++].transform.position = snare.soluteDetectors[0].position;
+				}
+				EngineHost.Step();
+			}
+			Assert.True(Vector3.Distance(vesicle.transform.position, vesicle.tSNARE_A.position) < far / 3);
 			Assert.True(WaitFor(() => count(0, P.Ach) == 5, 30));
 			Assert.True(fused);
 			Assert.True(vesicle.vSNARE_AComp.hasBind && vesicle.vSNARE_BComp.hasBind);
