@@ -16,7 +16,6 @@ namespace UnityEngine
 		public AnimationEvent[] events
 		{
 			get { return m_Events.ToArray(); }
-			set { m_Events = new List<AnimationEvent>(value); }
 		}
 
 		public void AddEvent(AnimationEvent evt)
@@ -27,21 +26,19 @@ namespace UnityEngine
 
 	/// <summary>
 	/// A clip's call, by name, to the components of the animated object when the clip's time
-	/// passes its time (with the string or int parameter when the method takes one).
+	/// passes its time (with the int parameter when the method takes one).
 	/// </summary>
 	public sealed class AnimationEvent
 	{
 		public string functionName { get; set; }
 		public float time { get; set; }
 		public int intParameter { get; set; }
-		public float floatParameter { get; set; }
-		public string stringParameter { get; set; }
 
 		internal void Fire(GameObject go)
 		{
 			if (!EngineHost.SendMessageTo(go, functionName, null))
 			{
-				EngineHost.SendMessageTo(go, functionName, stringParameter != null ? (object)stringParameter : intParameter);
+				EngineHost.SendMessageTo(go, functionName, intParameter);
 			}
 		}
 	}
