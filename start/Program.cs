@@ -60,11 +60,13 @@ namespace Start
 					case "--persistent": EngineHost.PersistentDataPath = args[i + 1]; break;
 					case "--data": EngineHost.DataPath = args[i + 1]; break;
 					case "--tool": Tools.Named.Add(args[i + 1]); break;
+					case "--membrane": MembraneScenes.Run(args[i + 1]); break;
 					default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
 				}
 			}
 			EngineHost.SetScreenSize(width, height);
 			SimScenes.register();
+			MembraneScenes.Register();
 
 			GameObject scene = new GameObject("Castle");
 			mgr = scene.AddComponent<cuiWindowManagerMulti_Unity3DOrtho>();

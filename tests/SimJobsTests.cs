@@ -78,7 +78,7 @@ namespace Tests
 			Assert.True(WaitFor(() => inState(scene, "Overview")));
 
 			// The page shows the scene CyviNia.loadScenes opened at launch, in its first state.
-			Assert.Equal(1, SceneManager.sceneCount);
+			Assert.True(SceneManager.GetSceneByName("CellScene").isLoaded);
 			Assert.True(scene.TopGameObject.activeSelf);
 			Assert.Same(scene.SimCamera, ((cuiCameraWindow)widget.TopWindow).Camera);
 			GameObject membrane = scene.findGameObjectInSimScene("Membrane");
@@ -180,7 +180,7 @@ namespace Tests
 			}
 			Assert.True(top == null);
 			Assert.False(scene.IsLoaded);
-			Assert.Equal(0, SceneManager.sceneCount);
+			Assert.False(SceneManager.GetSceneByName("CellScene").isLoaded);
 			iPage missing;
 			Assert.True(CaseStudyController.inst[CaseStudyController.inst.Count - 1].CaseStudy.tryGetPageByUID("sim-missing", out missing));
 			Assert.Null(((PageRef)missing).PageValue.getWidgetByName<SimWidget>("MissingSimWidget").Sim);
