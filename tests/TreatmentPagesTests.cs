@@ -149,7 +149,7 @@ namespace Tests
 
 		/// <summary>
 		/// Check shows only once all four levels are chosen and completes only on four right;
-		/// Evaluate completes once each of its four predictions is checked.
+		/// Evaluate grades each prediction chosen on Predict and completes once all four are checked.
 		/// </summary>
 		[Fact]
 		public void AnalyzePredictAndEvaluatePagesGradeTheChoices()
@@ -182,14 +182,14 @@ namespace Tests
 			Assert.True(completes("tr-analyze-post"));
 
 			p = open("tr-evaluate", "Evaluate prediction");
-			// No page of the section writes the ChoiceData the evaluation reads, so it grades "n/a".
-			Assert.Equal("n/a", ((cuiLabel)Find(p + "Page/TissueGroup/PredictionLabel2")).Value);
+			// Predict's widgets wrote each choice into the ChoiceData the evaluation reads.
+			Assert.Equal("High", ((cuiLabel)Find(p + "Page/TissueGroup/PredictionLabel2")).Value);
 			for (int i = 0; i < 3; i++)
 				Click(p + "Page/" + (i == 0 ? "SynapseGroup" : i == 1 ? "PostSynapticGroup" : "TissueGroup") + "/Grade" + i);
 			Assert.False(page("tr-evaluate").isCompleted);
 			Click(p + "Page/TissueGroup/Grade3");
 			Assert.True(completes("tr-evaluate"));
-			Assert.Equal(new[] { "Incorrect", "Incorrect", "Incorrect", "Incorrect" }, Enumerable.Range(0, 4).Select(i => text("EvaluatePrediction.Grade." + i)));
+			Assert.Equal(new[] { "Correct", "Correct", "Incorrect", "Correct" }, Enumerable.Range(0, 4).Select(i => text("EvaluatePrediction.Grade." + i)));
 		}
 	}
 }
