@@ -15,7 +15,7 @@ namespace Start
 	/// wait N | mouse X Y | click X Y | click WINDOW/PATH | drag FROM to TO | key KEYCODE | type TEXT | dump | quit.
 	/// Coordinates are Castle's: pixels from the screen's top left.
 	/// Options: --width W --height H --persistent DIR --data DIR --run-type PLAYERTYPE --no-auth --run-as-build
-	/// --book (a BookController in place of CyviNia).
+	/// --book (a BookController in place of CyviNia) --lesson-pages (the guide of lesson pages in place of the Guide).
 	/// </summary>
 	public static class Program
 	{
@@ -25,7 +25,7 @@ namespace Start
 		{
 			int width = 1024, height = 768;
 			bool runAuth = true, book = false;
-			bool runAsBuild = false;
+			bool runAsBuild = false, lessons = false;
 			Module.PlayerType runType = Module.PlayerType.GuideModule;
 			for (int i = 0; i < args.Length; i += 2)
 			{
@@ -38,6 +38,12 @@ namespace Start
 				if (args[i] == "--run-as-build")
 				{
 					runAsBuild = true;
+					i--;
+					continue;
+				}
+				if (args[i] == "--lesson-pages")
+				{
+					lessons = true;
 					i--;
 					continue;
 				}
@@ -64,6 +70,8 @@ namespace Start
 			}
 			EngineHost.SetScreenSize(width, height);
 			MembraneScenes.Register();
+			if (lessons)
+				LessonPages.Use();
 
 			GameObject scene = new GameObject("Castle");
 			mgr = scene.AddComponent<cuiWindowManagerMulti_Unity3DOrtho>();
