@@ -76,7 +76,7 @@ public class Section1_Page4Model : PostPrediction_SimPage {
             // Rewrites the stored prediction text so "Ca2+" is shown with the "$Ca" token.
             var choice = dtManager.getDTManager().getText("Section1.Page3_5.Choice", false);
             if(choice != null) {
-                choice.RawValue = choice.Value.Replace("Ca2+", "$Ca");
+                choice.RawValue = choice.RawValue.Replace("Ca2+", "$Ca");
             }
             // Returns to whichever view was last set, so re-showing the page keeps the current
             // step's framing.
