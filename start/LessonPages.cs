@@ -1,4 +1,5 @@
 using CyleTia;
+using UnityEngine;
 
 namespace Start
 {
@@ -17,6 +18,9 @@ namespace Start
 			Module lessons = project.getModuleByName(ModuleName);
 			project.Module.Remove(lessons);
 			project.Module.Add(lessons);
+			// The pages' scripts add their charge to a membrane on each window update, for the
+			// channels to read that frame: the membrane works out its charge before the rest.
+			EngineHost.ExecutionOrder[typeof(Membrane)] = -1;
 		}
 	}
 }

@@ -89,23 +89,15 @@ namespace Tests
 			Assert.True(page("n17c-predict").isCompleted);
 		}
 
-		/// <summary>
-		/// The page's action potential is a +100 it adds to membrane 0's charge on each window
-		/// update; the stand-in updates the window manager before the membranes, whose Update
-		/// recomputes the charge, so the channels never see it. Once the scene's ions rest the
-		/// membrane, the calcium channel is held open in its place.
-		/// </summary>
 		[Fact]
-		public void TheGradedPageGradesThePredictionOnceItsActionPotentialOpensTheCalciumChannel()
+		public void TheGradedPageFiresAnActionPotentialTillTheCalciumChannelOpensThenGradesThePrediction()
 		{
 			startLessons();
 			predict("Calcium");
 			next("Graded");
 			Assert.True(WaitFor(() => SimulationManager.spaceContainer.membranes[0].charge < -40));
 			Click(pane + "/PageGroup.Graded/Page/ActPotButton");
-			Assert.False(Shows(pane + "/PageGroup.Graded/Page/ActPotButton"));
 
-			SimulationManager.spaceContainer.membranes[0].transportersInPositions[8].GetComponent<STCaVGChannel>().forceOpen = true;
 			Assert.True(WaitFor(() => page("n17c-graded").isCompleted, 30));
 			Assert.Equal("Correct!", dtManager.getDTManager().getText("Section1.Page4.Grade").Value);
 			Assert.Equal("The voltage-gated calcium channel opened. You predicted Ca2+: Correct!", ((cuiLabel)Find(pane + "/PageGroup.Graded/Page/TextTray/line1.cuiLabel")).Value);

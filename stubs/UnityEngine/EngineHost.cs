@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -45,6 +46,12 @@ namespace UnityEngine
 		}
 
 		public static bool QuitRequested { get { return s_QuitRequested; } }
+
+		/// <summary>
+		/// The project's Script Execution Order: a script type's order (0 when not named); each
+		/// event function runs on the lower orders first, then in the order the scripts were added.
+		/// </summary>
+		public static readonly Dictionary<Type, int> ExecutionOrder = new Dictionary<Type, int>();
 
 		/// <summary>
 		/// The addresses Application.OpenURL was asked to open, in order.
@@ -143,6 +150,10 @@ namespace UnityEngine
 			s_StepIndex++;
 			DrainCompletions();
 			MonoBehaviour[] behaviours = s_Behaviours.ToArray();
+			if (ExecutionOrder.Count > 0)
+			{
+				behaviours = behaviours.OrderBy(mb => { int order; return ExecutionOrder.TryGetValue(mb.GetType(), out order) ? order : 0; }).ToArray();
+			}
 			foreach (MonoBehaviour mb in behaviours)
 			{
 				if (IsRunnable(mb) && !mb.m_Started)
@@ -198,6 +209,7 @@ namespace UnityEngine
 			}
 			s_GameObjects.Clear();
 			s_Behaviours.Clear();
+			ExecutionOrder.Clear();
 			s_Ticking.Clear();
 			s_Coroutines.Clear();
 			s_Invokes.Clear();
