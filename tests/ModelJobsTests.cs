@@ -58,7 +58,7 @@ namespace Tests
 			CyviNia player = casePlayer();
 			player.DeserializeFreshModules();
 
-			Assert.Equal(5, player.project.Module.Count);
+			Assert.Equal(7, player.project.Module.Count);
 			Assert.Equal(2, ((iTrackable)player.casestudy).Tracks.Count);
 			Assert.Equal(8, player.casestudy.iSections.Count);
 			Assert.Equal(23, player.casestudy.iPages.Count);
