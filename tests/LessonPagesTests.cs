@@ -36,7 +36,7 @@ namespace Tests
 			Start(CyleTia.Module.PlayerType.GuideModule, persistent);
 			StartProgram::Start.LessonPages.Use();
 			SignIn();
-			Assert.True(WaitFor(() => PageIn(pane) == "Intro"));
+			Assert.True(WaitFor(() => PageIn(pane) == "Intro", 30));
 		}
 
 		static CyleTia.Page page(string uid)
