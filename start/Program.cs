@@ -15,7 +15,8 @@ namespace Start
 	/// wait N | mouse X Y | click X Y | click WINDOW/PATH | rightclick X Y or WINDOW/PATH | drag FROM to TO | key KEYCODE | type TEXT | dump | quit.
 	/// Coordinates are Castle's: pixels from the screen's top left.
 	/// Options: --width W --height H --persistent DIR --data DIR --run-type PLAYERTYPE --no-auth --run-as-build
-	/// --book (a BookController in place of CyviNia), --tool NAME (a debug, test or authoring tool, repeatable: start/Tools.cs, start/AuthoringTools.cs).
+	/// --book (a BookController in place of CyviNia), --lesson-pages (the guide of lesson pages in place of the Guide),
+	/// --tool NAME (a debug, test or authoring tool, repeatable: start/Tools.cs, start/AuthoringTools.cs).
 	/// </summary>
 	public static class Program
 	{
@@ -25,7 +26,7 @@ namespace Start
 		{
 			int width = 1024, height = 768;
 			bool runAuth = true, book = false;
-			bool runAsBuild = false;
+			bool runAsBuild = false, lessons = false;
 			Module.PlayerType runType = Module.PlayerType.GuideModule;
 			for (int i = 0; i < args.Length; i += 2)
 			{
@@ -38,6 +39,12 @@ namespace Start
 				if (args[i] == "--run-as-build")
 				{
 					runAsBuild = true;
+					i--;
+					continue;
+				}
+				if (args[i] == "--lesson-pages")
+				{
+					lessons = true;
 					i--;
 					continue;
 				}
@@ -67,6 +74,8 @@ namespace Start
 			EngineHost.SetScreenSize(width, height);
 			SimScenes.register();
 			MembraneScenes.Register();
+			if (lessons)
+				LessonPages.Use();
 
 			GameObject scene = new GameObject("Castle");
 			mgr = scene.AddComponent<cuiWindowManagerMulti_Unity3DOrtho>();
