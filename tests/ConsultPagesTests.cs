@@ -35,16 +35,6 @@ namespace Tests
 			cmManager.AddWriter(metrics);
 		}
 
-		/// <summary>
-		/// The case moves to a page through its controller's own link handling ("case://UID").
-		/// </summary>
-		void gotoPage(string uid, string name)
-		{
-			SimClickable.OnSimActionEvent.fire("case://" + uid);
-			Assert.True(WaitFor(() => Shows("CaseStudy/ContentPane/PageGroup." + name)));
-			EngineHost.Step(2);
-		}
-
 		static CyleTia.Page page(string uid)
 		{
 			iPage p;
@@ -101,7 +91,7 @@ namespace Tests
 
 			// ConsultController: each condition's walkthrough ends on its last label; the page
 			// completes once all three are done, and not before.
-			gotoPage("consult-consult", "Consult");
+			OpenCasePage("consult-consult", "Consult");
 			Assert.False(Shows("Consult/ContinueButton"));
 			foreach (var walk in new[] { Tuple.Create(0, 9, "Wilsons.7"), Tuple.Create(1, 8, "Schizo.6"), Tuple.Create(2, 8, "Parkinsons.6") })
 			{
@@ -118,12 +108,12 @@ namespace Tests
 
 			// ConsultBaseController: finds its windows once loaded (it moves its label) and completes
 			// by its page's timer.
-			gotoPage("consult-base", "Consult base");
+			OpenCasePage("consult-base", "Consult base");
 			Assert.Equal(0.65f, Find("ConsultBase/PinkLabel").RelativePos.y, 3);
 			Assert.True(WaitFor(() => completed("consult-base")));
 
 			// ConsultBrainController: four Continues from the head turn to the bouton complete it.
-			gotoPage("consult-brain", "Consult brain");
+			OpenCasePage("consult-brain", "Consult brain");
 			Assert.Equal("Meet the consultant, then Continue.", ((cuiLabel)Find("ConsultBrain/PinkLabel/Comment")).Value);
 			clickWhenShown("ConsultBrain/ContinueButton");
 			Assert.True(plays("ConsultBrain/PatientImage", "Base Layer.PatientHeadTurn"));
@@ -138,7 +128,7 @@ namespace Tests
 			Assert.True(completed("consult-brain"));
 
 			// ConsultDiseaseController: each condition's chain shows its content; all three complete it.
-			gotoPage("consult-disease", "Consult disease");
+			OpenCasePage("consult-disease", "Consult disease");
 			foreach (var chain in new[] { Tuple.Create(0, 3, "Wilsons.7"), Tuple.Create(1, 2, "Schizo.6"), Tuple.Create(2, 2, "Parkinsons.6") })
 			{
 				Assert.False(completed("consult-disease"));
@@ -158,7 +148,7 @@ namespace Tests
 
 			// DifferentialDiagnosisController: no hypothesis field before a choice, no submit before
 			// a hypothesis; a wrong choice is sent and hidden, the right one is sent and completes.
-			gotoPage("consult-ddx", "Differential diagnosis");
+			OpenCasePage("consult-ddx", "Differential diagnosis");
 			Assert.False(Shows("Diagnosis/ExplainTextField"));
 			Click("Diagnosis/Wilson");
 			Assert.True(Shows("Diagnosis/ExplainTextField"));
@@ -181,7 +171,7 @@ namespace Tests
 			Assert.True(completed("consult-ddx"));
 
 			// CaseSummaryController: submit shows only once all four fields hold five letters.
-			gotoPage("consult-summary", "Case summary");
+			OpenCasePage("consult-summary", "Case summary");
 			for (int i = 1; i <= 4; i++)
 			{
 				Assert.False(Shows("Summary/Button"));
@@ -195,7 +185,7 @@ namespace Tests
 			Assert.True(completed("consult-summary"));
 
 			// CaseSummaryModel_v3: the same from its window paths, and its answers go out as its metric.
-			gotoPage("consult-summary3", "Case summary v3");
+			OpenCasePage("consult-summary3", "Case summary v3");
 			Click("Summary3/Field1/TextField");
 			TypeText("a tremor");
 			EngineHost.Step();
@@ -214,12 +204,12 @@ namespace Tests
 		{
 			signIn();
 
-			gotoPage("consult-credits", "Credits");
+			OpenCasePage("consult-credits", "Credits");
 			Assert.True(WaitFor(() => completed("consult-credits")));
 
 			// ExtensionController: each button plays its transporter state and shows its label; the
 			// page waits for both.
-			gotoPage("consult-extension", "Extension");
+			OpenCasePage("consult-extension", "Extension");
 			Click("Extension/PumpNormalButton/Button");
 			Assert.True(plays("Extension/PumpToxin", "Base Layer.DAT_Transport"));
 			Assert.True(Shows("Extension/BoxLabelNormal"));
@@ -230,7 +220,7 @@ namespace Tests
 			Assert.True(completed("consult-extension"));
 
 			// PrognosisController: the page shows, plays its video and completes five seconds on.
-			gotoPage("consult-prognosis", "Prognosis");
+			OpenCasePage("consult-prognosis", "Prognosis");
 			Assert.True(Shows("Prognosis/Video"));
 			Assert.False(completed("consult-prognosis"));
 			Assert.True(WaitFor(() => completed("consult-prognosis"), 10));

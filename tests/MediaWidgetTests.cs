@@ -28,7 +28,7 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// Signs in to the case and has its controller open a page, as a progress-bar click does.
+		/// Signs in to the case and has its controller open a page, as a case:// link does.
 		/// </summary>
 		Page openCasePage(string uid, string name)
 		{
@@ -36,13 +36,7 @@ namespace Tests
 			SignIn();
 			Assert.True(WaitFor(() => Shows("CaseStudy")));
 			Assert.True(WaitFor(() => CaseStudyController.inst.Count > 0 && Find("CaseStudy/ContentPane/PageGroup.Meet the patient") != null));
-			// A controller of an earlier run in this process stays in the list ahead of this run's.
-			CaseStudyController controller = CaseStudyController.inst[CaseStudyController.inst.Count - 1];
-			typeof(CaseStudyController).GetMethod("requestChangePage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(controller, new object[] { null, uid });
-			Assert.True(WaitFor(() => Shows("CaseStudy/ContentPane/PageGroup." + name)));
-			iPage page;
-			Assert.True(controller.CaseStudy.tryGetPageByUID(uid, out page));
-			return page is PageRef ? ((PageRef)page).PageValue : (Page)page;
+			return OpenCasePage(uid, name);
 		}
 
 		const string popups = "CaseStudy/ContentPane/PageGroup.Pop-ups/";

@@ -40,16 +40,6 @@ namespace Tests
 			cmManager.AddWriter(metrics);
 		}
 
-		/// <summary>
-		/// The case moves to a page through its controller's own link handling ("case://UID").
-		/// </summary>
-		void gotoPage(string uid, string name)
-		{
-			SimClickable.OnSimActionEvent.fire("case://" + uid);
-			Assert.True(WaitFor(() => Shows("CaseStudy/ContentPane/PageGroup." + name)));
-			EngineHost.Step(2);
-		}
-
 		T widget<T>(string pageUID) where T : Widget
 		{
 			iPage page;
@@ -97,7 +87,7 @@ namespace Tests
 		{
 			signIn();
 
-			gotoPage("q-mc", "Multiple choice");
+			OpenCasePage("q-mc", "Multiple choice");
 			Assert.False(Shows("MultipleChoice/SubmitButton"));
 			Click("MultipleChoice/Heart");
 			Click("MultipleChoice/SubmitButton");
@@ -106,7 +96,7 @@ namespace Tests
 			Assert.Equal("heart", metric("mc-organ"));
 
 			// Retry until correct (v1): a wrong answer is cleared for another try.
-			gotoPage("q-qa", "Question answer");
+			OpenCasePage("q-qa", "Question answer");
 			Click("QuestionAnswer/Lung");
 			Click("QuestionAnswer/SubmitButton");
 			Assert.Equal("-1", widget<QuestionAnswerWidget>("q-qa").data.chosenAnswer);
@@ -119,7 +109,7 @@ namespace Tests
 			// Retry until correct (v2): a submit with nothing chosen is refused; a wrong answer
 			// shows its explanation and stays open; the right one locks, tallies and sends the
 			// number of attempts.
-			gotoPage("q-qa2", "Question answer v2");
+			OpenCasePage("q-qa2", "Question answer v2");
 			QuestionAnswerWidget_v2 qa = widget<QuestionAnswerWidget_v2>("q-qa2");
 			Func<string> tallies = () => ((cuiLabel)Find("QuestionAnswer/CorrectTally")).Value + "/" + ((cuiLabel)Find("QuestionAnswer/IncorrectTally")).Value;
 			Click("QuestionAnswer/SubmitButton");
@@ -147,7 +137,7 @@ namespace Tests
 			signIn();
 			cmWebConnection_SableAPI_v2 connection = (cmWebConnection_SableAPI_v2)Sable.castleConnection;
 			Assert.True(WaitFor(() => int.TryParse(connection.AssignmentID, out _)));
-			gotoPage("q-qa2", "Question answer v2");
+			OpenCasePage("q-qa2", "Question answer v2");
 			Click("QuestionAnswer/Lung");
 			Click("QuestionAnswer/SubmitButton");
 			// The run's first sync (set off by a save on the way here) has packed its upload, so
@@ -173,7 +163,7 @@ namespace Tests
 		{
 			signIn();
 
-			gotoPage("q-wr", "Written response");
+			OpenCasePage("q-wr", "Written response");
 			Click("WrittenResponse/TextField");
 			type("abcde");
 			Assert.False(Shows("WrittenResponse/SubmitButton"));
@@ -184,7 +174,7 @@ namespace Tests
 			type("xyz");
 			Assert.Equal("abcdef", ((cuiTextArea)Find("WrittenResponse/TextField")).Value);
 
-			gotoPage("q-wr2", "Written response v2");
+			OpenCasePage("q-wr2", "Written response v2");
 			WrittenResponseWidget_v2 wr = widget<WrittenResponseWidget_v2>("q-wr2");
 			Click("WrittenResponse/TextField");
 			type("beats!");
@@ -201,7 +191,7 @@ namespace Tests
 			signIn();
 
 			// Student mode: a wrong submit sends the wrong ones home; the right ones lock.
-			gotoPage("q-dnd", "Drag and drop");
+			OpenCasePage("q-dnd", "Drag and drop");
 			DragNDropWidget dnd = widget<DragNDropWidget>("q-dnd");
 			drag("DragNDrop/Heart", "DragNDrop/AirSlot");
 			Assert.Equal(Find("DragNDrop/AirSlot").ScreenPos, Find("DragNDrop/Heart").ScreenPos);
@@ -225,7 +215,7 @@ namespace Tests
 
 			// v2, single attempt: reset sends a placed window home; the metric is the count
 			// correct.
-			gotoPage("q-dnd2", "Drag and drop v2");
+			OpenCasePage("q-dnd2", "Drag and drop v2");
 			DragNDropWidget_v2 dnd2 = widget<DragNDropWidget_v2>("q-dnd2");
 			dnd2.mode = DragNDropWidget_v2.Mode.Pretest_SingleAttempt;
 			drag("DragNDrop/Heart", "DragNDrop/PumpSlot");
@@ -246,7 +236,7 @@ namespace Tests
 		public void OneGroupPressSubmitsEveryQuestionAndReportsAllCorrect()
 		{
 			signIn();
-			gotoPage("q-group", "Group submit");
+			OpenCasePage("q-group", "Group submit");
 			MultiSubmitableWidget group = widget<MultiSubmitableWidget>("q-group");
 			int allCorrect = 0;
 			group.OnAllCorrect += w => allCorrect++;

@@ -31,7 +31,7 @@ namespace Tests
 
 		/// <summary>
 		/// Starts the program with start/'s scenes, signs in to the case and has its controller open
-		/// a page, as a progress-bar click does.
+		/// a page, as a case:// link does.
 		/// </summary>
 		Page openCasePage(string uid, string name)
 		{
@@ -40,12 +40,7 @@ namespace Tests
 			SignIn();
 			Assert.True(WaitFor(() => Shows("CaseStudy")));
 			Assert.True(WaitFor(() => CaseStudyController.inst.Count > 0 && Find("CaseStudy/ContentPane/PageGroup.Meet the patient") != null));
-			CaseStudyController controller = CaseStudyController.inst[CaseStudyController.inst.Count - 1];
-			typeof(CaseStudyController).GetMethod("requestChangePage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(controller, new object[] { null, uid });
-			Assert.True(WaitFor(() => Shows("CaseStudy/ContentPane/PageGroup." + name)));
-			iPage page;
-			Assert.True(controller.CaseStudy.tryGetPageByUID(uid, out page));
-			return page is PageRef ? ((PageRef)page).PageValue : (Page)page;
+			return OpenCasePage(uid, name);
 		}
 
 		static Sim cellSim()

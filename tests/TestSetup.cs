@@ -6,6 +6,7 @@ using Castle;
 using Castle.Serialization;
 using Castle.Units;
 using CyleTia;
+using CyleTia.Case;
 using UnityEngine;
 using Xunit;
 
@@ -282,6 +283,21 @@ namespace Tests
 				Click("TrackSelectionView/" + track + "Button");
 				Click("TrackSelectionView/SubmitButton");
 			}
+		}
+
+		/// <summary>
+		/// Moves the signed-in case to a page through its controller's own link handling
+		/// ("case://UID"), waits for it to show and gives back the page.
+		/// </summary>
+		public static CyleTia.Page OpenCasePage(string uid, string name)
+		{
+			SimClickable.OnSimActionEvent.fire("case://" + uid);
+			Assert.True(WaitFor(() => Shows("CaseStudy/ContentPane/PageGroup." + name)));
+			EngineHost.Step(2);
+			iPage page;
+			// A controller of an earlier run in this process stays in the list ahead of this run's.
+			Assert.True(CaseStudyController.inst[CaseStudyController.inst.Count - 1].CaseStudy.tryGetPageByUID(uid, out page));
+			return page is PageRef ? ((PageRef)page).PageValue : (CyleTia.Page)page;
 		}
 	}
 }
