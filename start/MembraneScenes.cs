@@ -73,6 +73,7 @@ namespace Start
 			SimulationManager manager = child(top, "SimulationManager").AddComponent<SimulationManager>();
 			manager.highlightColor = Color.white;
 			manager.dimColor = new Color(0.3f, 0.3f, 0.3f, 1f);
+			Tools.joinMembraneScene(top);
 			top.SetActive(true);
 		}
 

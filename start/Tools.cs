@@ -80,10 +80,26 @@ namespace Start
 						memory.cyviNia = app;
 						overlays.Add(memory);
 						break;
+					case "DebugSimManager":
+						overlays.Add(debug.AddComponent<DebugSimManager>());
+						break;
 				}
 			}
 			if (screenshot != null)
 				screenshot.DisableBeforeScreenShot = overlays.ToArray();
+		}
+
+		/// <summary>
+		/// MembraneSim_DebugOveray lives in the membrane sim's scene: its builder calls this with the
+		/// scene's top object, which gets a "DebugOverlay" child holding it when --tool names it.
+		/// </summary>
+		public static void joinMembraneScene(GameObject top)
+		{
+			if (!Named.Contains("MembraneSim_DebugOveray"))
+				return;
+			GameObject overlay = new GameObject("DebugOverlay");
+			overlay.transform.SetParent(top.transform, false);
+			overlay.AddComponent<MembraneSim_DebugOveray>();
 		}
 
 		/// <summary>

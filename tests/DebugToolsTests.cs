@@ -1,9 +1,11 @@
+extern alias StartProgram;
 using System;
 using System.IO;
 using System.Linq;
 using Castle;
 using Castle.Units;
 using CyleTia;
+using CyleTia.Sim;
 using UnityEngine;
 using Xunit;
 using static Tests.ProgramRun;
@@ -233,6 +235,82 @@ namespace Tests
 			ClickControl("Request More Characters");
 
 			Assert.Contains("abcdefghijklmnopqrstuvwxyz", dtManager.getDTManager().getText("TextMeshValue1").Value);
+		}
+		[Fact]
+		public void DebugSimManagerListsTheSimsAndOpensAndClosesTheirFirstScenes()
+		{
+			StartProgram::Start.SimScenes.register();
+			StartProgram::Start.MembraneScenes.Register();
+			Start(Module.PlayerType.CaseModule, persistent);
+			tool<DebugSimManager>();
+			Frame();
+			Assert.True(drawn("TotalAlloc: " + UnityEngine.Profiling.Profiler.GetTotalAllocatedMemory() / 1000000 + " "));
+			SimScene cell = SimManager.getSimByName("CellSim", null).FirstSimScene;
+
+			ClickControl("Manage Sim");
+			// Each sim's row: its name, and the button for its first scene's state.
+			Func<string, GUIControl> button = sim =>
+			{
+				GUIControl name = EngineHost.GUIControls.Find(c => c.Kind == "Label" && c.Text == sim);
+				return EngineHost.GUIControls.Find(c => c.Kind == "Button" && c.Rect.y == name.Rect.y);
+			};
+			// Both sims load at the program's start.
+			Assert.Equal("Close Sim", button("MembraneSim").Text);
+			Assert.Equal("Close Sim", button("CellSim").Text);
+			ClickAt(new Vector2i((int)button("CellSim").Rect.center.x, (int)button("CellSim").Rect.center.y));
+			Assert.True(WaitFor(() => !cell.IsLoaded));
+			Frame();
+			Assert.Equal("Open Sim", button("CellSim").Text);
+			ClickControl("Open Sim");
+			Assert.True(WaitFor(() => cell.IsLoaded));
+		}
+
+		[Fact]
+		public void MembraneSimDebugOverlayInTheSimsSceneLoadsMembranesAndAddsCalcium()
+		{
+			// A new process: no membranes built yet.
+			SimulationManager.spaceContainer = null;
+			StartProgram::Start.Tools.Named.Add("MembraneSim_DebugOveray");
+			try
+			{
+				StartProgram::Start.MembraneScenes.Register();
+				Start(Module.PlayerType.GuideModule, persistent);
+			}
+			finally
+			{
+				StartProgram::Start.Tools.Named.Remove("MembraneSim_DebugOveray");
+			}
+			Assert.NotNull(SimulationManager.singleton.transform.parent.Find("DebugOverlay").GetComponent<MembraneSim_DebugOveray>());
+			// The overlay draws while the sim's scene is shown, as a sim widget shows it.
+			SimManager.getSimByName("MembraneSim", null).FirstSimScene.Show = true;
+			Frame();
+			Assert.True(drawn("Load ST Scene") && drawn("Load GabaScene"));
+
+			ClickControl("Load Empty Membranes");
+			Frame();
+			Assert.Equal(4, SimulationManager.spaceContainer.membranes.Count);
+			Assert.False(drawn("Load ST Scene"));
+			global::Region first = SimulationManager.spaceContainer.regions[0];
+			int calcium = first.getParticleCount(ParticleFactory.ParticleEnum.Ca);
+			ClickControl("Add 1 Calcium");
+			Assert.True(WaitFor(() => first.getParticleCount(ParticleFactory.ParticleEnum.Ca) == calcium + 1));
+		}
+
+		[Fact]
+		public void DebugMemoryUsageWalksTheCaseGuideAndGlossaryOfThePickedTrackLoggingMemory()
+		{
+			signIn();
+			tool<DebugMemoryUsage>().cyviNia = Shell;
+			Frame();
+			Assert.True(drawn("To Begin, select a track."));
+
+			ClickControl("Short Case");
+
+			Assert.True(drawn("Picked Track: Short Case"));
+			Assert.True(WaitFor(() => EngineHost.GUIControls.Exists(c => c.Text.StartsWith("Opening Case Page: History, UID=ref-p2 [Memory: "))));
+			// The last step shows the glossary's last entry.
+			string last = ((CyleTia.References.Glossary)Shell.project.Module.Find(m => m.Type == Module.ModuleType.GlossaryModule).ModuleModel).iPages.Last().ReferenceID;
+			Assert.True(WaitFor(() => Shell.glossaryController.isOpen() && Shell.glossaryController.LastEntryReferenceID == last, 120));
 		}
 	}
 }
