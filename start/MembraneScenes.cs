@@ -30,10 +30,14 @@ namespace Start
 			cameraObject.AddComponent<Camera>();
 			cameraObject.AddComponent<CameraController>();
 			Animator cameraAnimator = cameraObject.AddComponent<Animator>();
+			cameraAnimator.Play("Base Layer.Cam_Idle");
 			cameraObject.AddComponent<AnimatorEventRelay>();
+			cameraObject.AddComponent<CameraAnimatorController>();
 			CaseEnvironmentController environment = child(top, "Environment").AddComponent<CaseEnvironmentController>();
 			environment.controllerEnvironment = CaseEnvironmentController.environment.GUIDE;
 			environment.cameraAnimator = cameraAnimator;
+			// The case's environment (its data-collection pages' autopilot) on the same camera.
+			child(top, "CaseEnvironment").AddComponent<CaseEnvironmentController>().cameraAnimator = cameraAnimator;
 
 			GameObject prefabs = child(top, "Prefabs");
 			prefabs.SetActive(false);
@@ -140,6 +144,38 @@ namespace Start
 				{
 					animator.Play("Base Layer.Pass");
 					clips.Play("Pass");
+				}
+			}
+		}
+
+		/// <summary>
+		/// Stands in for the camera's animator controller on the case's autopilot: a StartLocN bool
+		/// (from Cam_Idle) or SwitchToLocN (from another location) flies the camera to location N
+		/// (GoToLocationN), whose clip's event at its end relays the site's name.
+		/// </summary>
+		class CameraAnimatorController : MonoBehaviour
+		{
+			static readonly string[] sites = { "Synaptic", "PostSyn", "Tissue" };
+			int relayed = -1;
+
+			void Update()
+			{
+				Animator animator = GetComponent<Animator>();
+				AnimatorStateInfo state = animator.GetCurrentAnimatorStateInfo(0);
+				string trigger = state.IsName("Base Layer.Cam_Idle") ? "StartLoc" : "SwitchToLoc";
+				for (int i = 0; i < sites.Length; i++)
+				{
+					string location = "Base Layer.GoToLocation" + (i + 1);
+					if (!state.IsName(location) && animator.GetBool(trigger + (i + 1)))
+					{
+						animator.Play(location);
+						relayed = -1;
+					}
+					else if (state.IsName(location) && state.normalizedTime >= 1f && relayed != i)
+					{
+						relayed = i;
+						SendMessage("RelayAnimationStringEvent", sites[i]);
+					}
 				}
 			}
 		}

@@ -1,3 +1,4 @@
+extern alias StartProgram;
 using System;
 using System.IO;
 using System.Linq;
@@ -113,11 +114,14 @@ namespace Tests
 
 		/// <summary>
 		/// Each measurement button copies its pool's value into the page's table; the page completes
-		/// once every table holds one. The pop-up page kinds take a measurement on their own.
+		/// once every table holds one. The pop-up page kinds take a measurement on their own. The
+		/// autopilot flies the membrane sim's camera (shown by the page's sim widget) to a site.
 		/// </summary>
 		[Fact]
 		public void DataCollectionPagesRecordEachMeasurementAndComplete()
 		{
+			// the membrane sim's scene, which holds the case's camera environment
+			StartProgram::Start.MembraneScenes.Register();
 			signIn();
 
 			string p = open("tr-popup", "Measurement");
@@ -129,6 +133,25 @@ namespace Tests
 			foreach (string[] stage in new[] { new[] { "tr-admission", "Admission data", "AdmissionDataCollection", "Admission" }, new[] { "tr-post", "Post-treatment data", "PostTreatmentDataCollection", "PostTreatment" } })
 			{
 				open(stage[0], stage[1]);
+				if (stage[0] == "tr-admission")
+				{
+					// Autopilot: the camera flies to the site, the page hears it arrive, and the
+					// sites stay locked until that one is measured.
+					DataCollectionController dc = (DataCollectionController)page(stage[0]);
+					string arrived = null;
+					dc.ArrivedSynaptic += (Castle.Generics.Delegate)(() => arrived = "Synaptic");
+					dc.ArrivedPostSynaptic += (Castle.Generics.Delegate)(() => arrived = "PostSyn");
+					string autopilot = "DataCollectionHud/AutoPilotRadioButtons";
+					Click(autopilot + "/SynapticCell/SynapticButton");
+					Assert.True(WaitFor(() => arrived == "Synaptic", 5));
+					Assert.True(CaseEnvironmentController.singleton.cameraAnimator.GetCurrentAnimatorStateInfo(0).IsName("Base Layer.GoToLocation1"));
+					Assert.True(((cuiRadioButtonTable)Find(autopilot)).ReadOnly);
+					Click("SynapticPopup/Measure0");
+					Assert.False(((cuiRadioButtonTable)Find(autopilot)).ReadOnly);
+					Click(autopilot + "/PostSynCell/PostSynButton");
+					Assert.True(WaitFor(() => arrived == "PostSyn", 5));
+					Assert.True(CaseEnvironmentController.singleton.cameraAnimator.GetCurrentAnimatorStateInfo(0).IsName("Base Layer.GoToLocation2"));
+				}
 				Click("SynapticPopup/Measure0");
 				Click("PostSynPopup/Measure0");
 				Click("TissuePopup/Measure0");
