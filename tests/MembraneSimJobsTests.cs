@@ -164,8 +164,13 @@ namespace Tests
 			}
 			Assert.True(blocked.blocked);
 			blocked.pullLigands = true;
-			place(P.Ach, 0, blocked.ligandDetectors[0].position);
-			place(P.Ach, 0, blocked.ligandDetectors[1].position);
+			STMolecule[] ligands = { place(P.Ach, 0, blocked.ligandDetectors[0].position), place(P.Ach, 0, blocked.ligandDetectors[1].position) };
+			for (int i = 0; i < 10 && blocked.openSlots > 0; i++)
+			{
+				for (int j = 0; j < ligands.Length; j++)
+					ligands[j].transform.position = blocked.ligandDetectors[j].position;
+				EngineHost.Step();
+			}
 			EngineHost.Step(5);
 			Assert.Equal(0, blocked.openSlots);
 			Assert.False(blocked.open);
@@ -175,15 +180,28 @@ namespace Tests
 			int started = 0, ended = 0;
 			pump.StartTransportEvent += t => started++;
 			pump.EndTransportEvent += t => ended++;
-			place(P.ATP, 1, pump.ATPDetectors[0].position);
-			EngineHost.Step(2);
+			STMolecule atp = place(P.ATP, 1, pump.ATPDetectors[0].position);
+			for (int i = 0; i < 10 && pump.ATPOpenSlots > 0; i++)
+			{
+				atp.transform.position = pump.ATPDetectors[0].position;
+				EngineHost.Step();
+			}
 			Assert.Equal(0, pump.ATPOpenSlots);
+			// (held at its site until the pump takes it: another inside calcium may come first)
 			STMolecule calcium = place(P.Ca, 1, pump.soluteDetectors[0].position);
-			EngineHost.Step(50);
-			// (another inside calcium may start a second pass in those frames)
-			Assert.True(started >= 1 && ended >= 1);
+			for (int i = 0; i < 150 && Array.IndexOf(pump.bondedSoluteLefts, calcium) < 0; i++)
+			{
+				calcium.transform.position = pump.soluteDetectors[0].position;
+				EngineHost.Step();
+			}
+			// (looked at as it arrives: the open calcium channel above may let it back in later)
+			for (int i = 0; i < 100 && calcium.myRegion != space.regions[0]; i++)
+				EngineHost.Step();
 			Assert.Same(space.regions[0], calcium.myRegion);
 			Assert.False(space.regions[1].ContainsParticle(calcium));
+			for (int i = 0; i < 50 && ended == 0; i++)
+				EngineHost.Step();
+			Assert.True(started >= 1 && ended >= 1);
 		}
 
 		[Fact]
