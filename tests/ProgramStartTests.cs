@@ -66,16 +66,11 @@ namespace Tests
 		public void SigningInAsTheLearnerTypesItMakesTheUserFolderAndGoesOnToANewAttempt()
 		{
 			Start(CyleTia.Module.PlayerType.GuideModule, persistent);
-			TypeSignIn("student@example.com", "student1");
+			// (an attempt an earlier test left on the server is started over)
+			SignIn();
 
 			string user = Path.Combine(persistent, ProjectController.ResourceProject.sable_game_name, "student@example.com");
 			string session = Path.Combine(user, "sessionInfo.xml");
-			Assert.True(WaitFor(() => Shows("TrackSelectionView") || File.Exists(session)));
-			if (Shows("TrackSelectionView"))
-			{
-				Click("TrackSelectionView/Full CaseButton");
-				Click("TrackSelectionView/SubmitButton");
-			}
 			Assert.True(WaitFor(() => File.Exists(session)));
 			Assert.False(Find("Login").Show);
 			Assert.Equal("student@example.com", dtManager.getDTManager().getText("User.Name", true).Value);
