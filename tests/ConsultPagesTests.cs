@@ -29,9 +29,7 @@ namespace Tests
 
 		void signIn()
 		{
-			Start(CyleTia.Module.PlayerType.CaseModule, persistent);
-			SignIn();
-			Assert.True(WaitFor(() => Shows("CaseStudy")));
+			StartCase(persistent);
 			cmManager.AddWriter(metrics);
 		}
 

@@ -32,9 +32,7 @@ namespace Tests
 		/// </summary>
 		Page openCasePage(string uid, string name)
 		{
-			Start(CyleTia.Module.PlayerType.CaseModule, persistent);
-			SignIn();
-			Assert.True(WaitFor(() => Shows("CaseStudy")));
+			StartCase(persistent);
 			Assert.True(WaitFor(() => CaseStudyController.inst.Count > 0 && Find("CaseStudy/ContentPane/PageGroup.Meet the patient") != null));
 			return OpenCasePage(uid, name);
 		}

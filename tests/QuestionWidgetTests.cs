@@ -34,9 +34,7 @@ namespace Tests
 		/// </summary>
 		void signIn(bool startOver = true)
 		{
-			Start(CyleTia.Module.PlayerType.CaseModule, persistent);
-			SignIn(startOver: startOver);
-			Assert.True(WaitFor(() => Shows("CaseStudy")));
+			StartCase(persistent, startOver);
 			cmManager.AddWriter(metrics);
 		}
 

@@ -36,9 +36,7 @@ namespace Tests
 		Page openCasePage(string uid, string name)
 		{
 			StartProgram::Start.SimScenes.register();
-			Start(CyleTia.Module.PlayerType.CaseModule, persistent);
-			SignIn();
-			Assert.True(WaitFor(() => Shows("CaseStudy")));
+			StartCase(persistent);
 			Assert.True(WaitFor(() => CaseStudyController.inst.Count > 0 && Find("CaseStudy/ContentPane/PageGroup.Meet the patient") != null));
 			return OpenCasePage(uid, name);
 		}

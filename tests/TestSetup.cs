@@ -286,6 +286,17 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// Starts the program on the case as start/ does, signs the learner in (SignIn) and waits
+		/// for the case study's view.
+		/// </summary>
+		public static void StartCase(string persistentPath, bool startOver = true)
+		{
+			Start(CyleTia.Module.PlayerType.CaseModule, persistentPath);
+			SignIn(startOver: startOver);
+			Assert.True(WaitFor(() => Shows("CaseStudy")));
+		}
+
+		/// <summary>
 		/// Moves the signed-in case to a page through its controller's own link handling
 		/// ("case://UID"), waits for it to show and gives back the page.
 		/// </summary>

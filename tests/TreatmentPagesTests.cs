@@ -27,9 +27,7 @@ namespace Tests
 
 		void signIn()
 		{
-			Start(CyleTia.Module.PlayerType.CaseModule, persistent);
-			SignIn();
-			Assert.True(WaitFor(() => Shows("CaseStudy")));
+			StartCase(persistent);
 			cmManager.AddWriter(metrics);
 		}
 
@@ -38,9 +36,7 @@ namespace Tests
 		/// </summary>
 		string open(string uid, string name)
 		{
-			SimClickable.OnSimActionEvent.fire("case://" + uid);
-			Assert.True(WaitFor(() => Shows("CaseStudy/ContentPane/PageGroup." + name)));
-			EngineHost.Step(2);
+			OpenCasePage(uid, name);
 			return "CaseStudy/ContentPane/PageGroup." + name + "/";
 		}
 
