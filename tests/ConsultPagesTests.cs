@@ -33,16 +33,9 @@ namespace Tests
 			cmManager.AddWriter(metrics);
 		}
 
-		static CyleTia.Page page(string uid)
-		{
-			iPage p;
-			Assert.True(CaseStudyController.inst[CaseStudyController.inst.Count - 1].CaseStudy.tryGetPageByUID(uid, out p));
-			return ((PageRef)p).PageValue;
-		}
-
 		static bool completed(string uid)
 		{
-			return page(uid).isCompleted;
+			return CasePage(uid).isCompleted;
 		}
 
 		/// <summary>
@@ -101,7 +94,7 @@ namespace Tests
 				Assert.True(Shows("Consult/ReplayButton"));
 			}
 			Assert.True(completed("consult-consult"));
-			Assert.False(page("consult-base").locked);
+			Assert.False(CasePage("consult-base").locked);
 			Assert.True(WaitFor(() => savedCompleted("consult-consult")));
 
 			// ConsultBaseController: finds its windows once loaded (it moves its label) and completes
@@ -194,7 +187,7 @@ namespace Tests
 			Click("Summary3/SubmitButton");
 			Assert.Equal("Findings:\na tremor\n\nAdvice:\nlevodopa\n\n", metric("consult-summary"));
 			Assert.True(completed("consult-summary3"));
-			Assert.False(page("consult-credits").locked);
+			Assert.False(CasePage("consult-credits").locked);
 		}
 
 		[Fact]

@@ -305,6 +305,14 @@ namespace Tests
 			SimClickable.OnSimActionEvent.fire("case://" + uid);
 			Assert.True(WaitFor(() => Shows("CaseStudy/ContentPane/PageGroup." + name)));
 			EngineHost.Step(2);
+			return CasePage(uid);
+		}
+
+		/// <summary>
+		/// A page of this run's case by its UID.
+		/// </summary>
+		public static CyleTia.Page CasePage(string uid)
+		{
 			iPage page;
 			// A controller of an earlier run in this process stays in the list ahead of this run's.
 			Assert.True(CaseStudyController.inst[CaseStudyController.inst.Count - 1].CaseStudy.tryGetPageByUID(uid, out page));

@@ -40,16 +40,9 @@ namespace Tests
 			return "CaseStudy/ContentPane/PageGroup." + name + "/";
 		}
 
-		static CyleTia.Page page(string uid)
-		{
-			iPage p;
-			Assert.True(CaseStudyController.inst[CaseStudyController.inst.Count - 1].CaseStudy.tryGetPageByUID(uid, out p));
-			return ((PageRef)p).PageValue;
-		}
-
 		static bool completes(string uid)
 		{
-			return WaitFor(() => page(uid).isCompleted, 5);
+			return WaitFor(() => CasePage(uid).isCompleted, 5);
 		}
 
 		static string text(string key)
@@ -133,7 +126,7 @@ namespace Tests
 				{
 					// Autopilot: the camera flies to the site, the page hears it arrive, and the
 					// sites stay locked until that one is measured.
-					DataCollectionController dc = (DataCollectionController)page(stage[0]);
+					DataCollectionController dc = (DataCollectionController)CasePage(stage[0]);
 					string arrived = null;
 					dc.ArrivedSynaptic += (Castle.Generics.Delegate)(() => arrived = "Synaptic");
 					dc.ArrivedPostSynaptic += (Castle.Generics.Delegate)(() => arrived = "PostSyn");
@@ -151,7 +144,7 @@ namespace Tests
 				Click("SynapticPopup/Measure0");
 				Click("PostSynPopup/Measure0");
 				Click("TissuePopup/Measure0");
-				Assert.False(page(stage[0]).isCompleted);
+				Assert.False(CasePage(stage[0]).isCompleted);
 				Click("TissuePopup/Measure1");
 				Assert.True(completes(stage[0]));
 				Assert.Equal(text("Tissue.1." + stage[3]), text(stage[2] + ".Tissue.1"));
@@ -182,7 +175,7 @@ namespace Tests
 			choose(p, "High", "Low", "Low", "Low");
 			Click(p + "Page/CheckAnswersButton");
 			Assert.Equal("3 out of 4 correct.", ((cuiLabel)Find(p + "Page/CorrectLabel")).Value);
-			Assert.False(page("tr-analyze-adm").isCompleted);
+			Assert.False(CasePage("tr-analyze-adm").isCompleted);
 			choose(p, "Low");
 			Click(p + "Page/CheckAnswersButton");
 			Assert.True(completes("tr-analyze-adm"));
@@ -205,7 +198,7 @@ namespace Tests
 			Assert.Equal("High", ((cuiLabel)Find(p + "Page/TissueGroup/PredictionLabel2")).Value);
 			for (int i = 0; i < 3; i++)
 				Click(p + "Page/" + (i == 0 ? "SynapseGroup" : i == 1 ? "PostSynapticGroup" : "TissueGroup") + "/Grade" + i);
-			Assert.False(page("tr-evaluate").isCompleted);
+			Assert.False(CasePage("tr-evaluate").isCompleted);
 			Click(p + "Page/TissueGroup/Grade3");
 			Assert.True(completes("tr-evaluate"));
 			Assert.Equal(new[] { "Correct", "Correct", "Incorrect", "Correct" }, Enumerable.Range(0, 4).Select(i => text("EvaluatePrediction.Grade." + i)));
