@@ -21,6 +21,9 @@ namespace Start
 			foreach (string tool in Tools.Named)
 			{
 				string[] parts = tool.Split(':');
+				// Only the testers' arguments are numbers (DebugAssetBundleTest's are file names).
+				if (parts[0] != "CasePageTester" && parts[0] != "GuidePageTester")
+					continue;
 				int section = parts.Length > 1 ? int.Parse(parts[1]) : 0;
 				int page = parts.Length > 2 ? int.Parse(parts[2]) : 0;
 				if (parts[0] == "CasePageTester")

@@ -25,6 +25,7 @@ namespace Tests
 		public void Dispose()
 		{
 			End(persistent);
+			StartProgram::Start.Tools.Named.Clear();
 			caResourcePool.AssetBundles = null;
 			if (made != null && Directory.Exists(made))
 				Directory.Delete(made, true);
@@ -224,9 +225,10 @@ namespace Tests
 			string bundle = Path.Combine(persistent, "bundle1");
 			Directory.CreateDirectory(persistent);
 			File.WriteAllText(bundle, "");
-			DebugAssetBundleTest bundles = tool<DebugAssetBundleTest>();
-			bundles.AssetBundlePaths.Add(bundle);
-			bundles.AssetBundlePaths.Add(Path.Combine(persistent, "missing"));
+			// As start/ takes --tool DebugAssetBundleTest:FILE,FILE: the testers pass it by, the tools join it.
+			StartProgram::Start.Tools.Named.Add("DebugAssetBundleTest:" + bundle + "," + Path.Combine(persistent, "missing"));
+			Assert.False(StartProgram::Start.AuthoringTools.addTester(Manager.gameObject, Manager));
+			StartProgram::Start.Tools.join(Manager, Shell);
 			tool<TextMesh_TesterScript>();
 			Frame();
 			Assert.Equal("bundle1", caResourcePool.AssetBundles.Single().name);
