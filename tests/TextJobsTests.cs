@@ -1,3 +1,4 @@
+extern alias StartProgram;
 using System.Collections.Generic;
 using Castle;
 using Castle.Serialization;
@@ -184,15 +185,13 @@ namespace Tests
 			}
 		}
 
-		// The scene's setup object holding the connection, and the starter joined to it.
+		// The scene's CastleSetup holding the connection, and the starter joined as start/'s --tool AuthenticateUser_Starter joins it.
 		cuiWindow openSignIn(ScriptedConnection server)
 		{
-			GameObject scene = new GameObject("Setup");
-			CastleSetup setup = scene.AddComponent<CastleSetup>();
-			setup.castleConnection = server;
-			AuthenticateUser_Starter starter = scene.AddComponent<AuthenticateUser_Starter>();
-			starter.manager = mgr;
-			starter.castleSetup = setup;
+			mgr.gameObject.AddComponent<CastleSetup>().castleConnection = server;
+			StartProgram::Start.Tools.Named.Add("AuthenticateUser_Starter");
+			StartProgram::Start.AuthoringTools.addTester(mgr.gameObject, mgr);
+			StartProgram::Start.Tools.Named.Clear();
 			EngineHost.Step(2);
 			return mgr.getTopWindow().getWindowByName("Authentication.TopWindow");
 		}
