@@ -104,7 +104,8 @@ namespace Tests
 		/// <summary>
 		/// Each measurement button copies its pool's value into the page's table; the page completes
 		/// once every table holds one. The pop-up page kinds take a measurement on their own. The
-		/// autopilot flies the membrane sim's camera (shown by the page's sim widget) to a site.
+		/// autopilot flies the membrane sim's camera (shown by the page's sim widget) to a site, where
+		/// that site's Measure pop-up shows.
 		/// </summary>
 		[Fact]
 		public void DataCollectionPagesRecordEachMeasurementAndComplete()
@@ -122,28 +123,22 @@ namespace Tests
 			foreach (string[] stage in new[] { new[] { "tr-admission", "Admission data", "AdmissionDataCollection", "Admission" }, new[] { "tr-post", "Post-treatment data", "PostTreatmentDataCollection", "PostTreatment" } })
 			{
 				open(stage[0], stage[1]);
-				if (stage[0] == "tr-admission")
+				// Autopilot: the sim window's camera flies to each site, the site's pop-up shows once
+				// the page hears it arrive (the others hidden), and the sites stay locked until that
+				// one is measured.
+				Animator camera = ((Camera)((cuiCameraWindow)Find("SimCameraWindow")).Camera).GetComponent<Animator>();
+				string autopilot = "DataCollectionHud/AutoPilotRadioButtons";
+				string[] sites = { "Synaptic", "PostSyn", "Tissue" };
+				for (int i = 0; i < sites.Length; i++)
 				{
-					// Autopilot: the camera flies to the site, the page hears it arrive, and the
-					// sites stay locked until that one is measured.
-					DataCollectionController dc = (DataCollectionController)CasePage(stage[0]);
-					string arrived = null;
-					dc.ArrivedSynaptic += (Castle.Generics.Delegate)(() => arrived = "Synaptic");
-					dc.ArrivedPostSynaptic += (Castle.Generics.Delegate)(() => arrived = "PostSyn");
-					string autopilot = "DataCollectionHud/AutoPilotRadioButtons";
-					Click(autopilot + "/SynapticCell/SynapticButton");
-					Assert.True(WaitFor(() => arrived == "Synaptic", 5));
-					Assert.True(CaseEnvironmentController.singleton.cameraAnimator.GetCurrentAnimatorStateInfo(0).IsName("Base Layer.GoToLocation1"));
+					Assert.False(Shows(sites[i] + "Popup"));
+					Click(autopilot + "/" + sites[i] + "Cell/" + sites[i] + "Button");
+					Assert.True(WaitFor(() => Shows(sites[i] + "Popup"), 5));
+					Assert.True(camera.GetCurrentAnimatorStateInfo(0).IsName("Base Layer.GoToLocation" + (i + 1)));
+					Assert.Single(sites, site => Shows(site + "Popup"));
 					Assert.True(((cuiRadioButtonTable)Find(autopilot)).ReadOnly);
-					Click("SynapticPopup/Measure0");
-					Assert.False(((cuiRadioButtonTable)Find(autopilot)).ReadOnly);
-					Click(autopilot + "/PostSynCell/PostSynButton");
-					Assert.True(WaitFor(() => arrived == "PostSyn", 5));
-					Assert.True(CaseEnvironmentController.singleton.cameraAnimator.GetCurrentAnimatorStateInfo(0).IsName("Base Layer.GoToLocation2"));
+					Click(sites[i] + "Popup/Measure0");
 				}
-				Click("SynapticPopup/Measure0");
-				Click("PostSynPopup/Measure0");
-				Click("TissuePopup/Measure0");
 				Assert.False(CasePage(stage[0]).isCompleted);
 				Click("TissuePopup/Measure1");
 				Assert.True(completes(stage[0]));
