@@ -41,6 +41,12 @@ namespace Tests
 			return w == null ? null : w.Name.Substring("PageGroup.".Length);
 		}
 
+		/// <summary>Clicks the term of a glossary or periodic-table list by its label.</summary>
+		void clickTerm(string termGroup, string term)
+		{
+			Click(Find(termGroup).SubWindows.Find(b => ((cuiLabel)b.getWindowByName("Label")).Value == term));
+		}
+
 		/// <summary>
 		/// start/'s scene with the case run, signed in as the learner on a new attempt, on the
 		/// case's first page.
@@ -122,7 +128,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AGlossaryLinkOpensItsTermInASortedListThatSearchNarrowsAndCloseReturns()
+		public void AGlossaryLinkOpensItsTermInASortedListWhoseTermsOpenOnOneClickThatSearchNarrowsAndCloseReturns()
 		{
 			startCase();
 			gotoReferences();
@@ -133,6 +139,10 @@ namespace Tests
 			Func<string[]> terms = () => Find("Glossary/RightScrollingWindow/TermGroup").SubWindows.Where(b => b.WindowShow)
 				.Select(b => ((cuiLabel)b.getWindowByName("Label")).Value).ToArray();
 			Assert.Equal(new[] { "Axon", "Myelin", "Synapse" }, terms());
+			foreach (string term in new[] { "Myelin", "Synapse", "Axon" }) {
+				clickTerm("Glossary/RightScrollingWindow/TermGroup", term);
+				Assert.True(WaitFor(() => page("Glossary/LeftScrollingWindow") == term));
+			}
 
 			click("Glossary/TextArea");
 			TypeText("y");
@@ -147,7 +157,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void APeriodicTableLinkAndTheCasesPeriodicTableButtonOpenTheTableOnTheirElementAndCloseReturns()
+		public void APeriodicTableLinkAndTheCasesPeriodicTableButtonOpenTheTableOnTheirElementWhoseElementsOpenOnOneClickAndCloseReturns()
 		{
 			startCase();
 			gotoReferences();
@@ -161,6 +171,10 @@ namespace Tests
 			click("CaseStudy/PeriodicTableTab");
 			Assert.True(WaitFor(() => Shows("PeriodicTable")));
 			Assert.Equal("Sodium", page("PeriodicTable/LeftScrollingWindow"));
+			foreach (string element in new[] { "Potassium", "Sodium" }) {
+				clickTerm("PeriodicTable/TermGroup", element);
+				Assert.Equal(element, page("PeriodicTable/LeftScrollingWindow"));
+			}
 			click("PeriodicTable/CloseButton");
 			Assert.False(Shows("PeriodicTable"));
 			Assert.Equal("References", page("CaseStudy/ContentPane"));
