@@ -93,7 +93,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheGuideTabOpensTheGuideWithItsLegendAndItsEndUnlocksCasePagesThenReturnsToTheCasePage()
+		public void TheGuideTabOpensTheGuideWithItsLegendAndItsEndUnlocksCasePagesThenReturnsToTheCasePageWithItsOwnTexts()
 		{
 			startCase();
 			click("CaseStudy/NextButton");
@@ -125,6 +125,7 @@ namespace Tests
 			click("Guide/ProgressBarParent/NonScrollingProceduralProgressBar/GlossaryManualGroup/ManualTab");
 			Assert.True(WaitFor(() => !Shows("Guide")));
 			Assert.Equal("History", page("CaseStudy/ContentPane"));
+			Assert.Equal("Case study", ((cuiLabel)Find("CaseStudy/ContentPane/PageGroup.History/Page/Title")).Value);
 		}
 
 		[Fact]
