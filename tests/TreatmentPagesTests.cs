@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Castle;
+using Castle.Units;
 using CyleTia;
 using CyleTia.Case;
 using UnityEngine;
@@ -99,6 +100,24 @@ namespace Tests
 			Assert.Equal("Correct", text("ChooseTreatment.Grade"));
 			Click(p + "Page/CheckAnswers");
 			Assert.True(completes("tr-choose"));
+		}
+
+		/// <summary>
+		/// A first prediction of Lower (the tables' first button) is taken like any other choice.
+		/// </summary>
+		[Fact]
+		public void ResearchTakesLowerAsAPrediction()
+		{
+			signIn();
+			string p = open("tr-research", "Treatment research");
+			TreatmentController research = (TreatmentController)CasePage("tr-research");
+			research.Treatment1Show = research.Treatment2Show = true;
+			Click(p + "Page/Treatment1_Radios/RadioButtons/LowerCell/Lower");
+			Click(p + "Page/Treatment2_Radios/RadioButtons/HigherCell/Higher");
+			Click(p + "Page/Submit/Button");
+			Assert.True(completes("tr-research"));
+			Assert.Equal("Incorrect!", text("Treatment.Grade"));
+			Assert.Equal("Levadopa: Lower, MAO-B Inhibitor: Higher", metric("ICST.TreatmentResearch"));
 		}
 
 		/// <summary>
