@@ -244,6 +244,10 @@ namespace Start
 						text += " " + clip;
 				text += ")";
 			}
+			cuiMovieTexturedWindow movie = w as cuiMovieTexturedWindow;
+			MMT.MobileMovieTexture file = movie != null ? movie.Resource as MMT.MobileMovieTexture : null;
+			if (movie != null)
+				text += " (" + movie.State + (file != null ? " " + file.Path + " " + file.Width + "x" + file.Height : string.Empty) + ")";
 			Camera camera = w is cuiCameraWindow ? ((cuiCameraWindow)w).Camera as Camera : null;
 			if (camera != null)
 				text += " (camera " + camera.name + ")";

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using Castle;
+using Castle.Units;
 using CyleTia;
 using CyleTia.Case;
 using UnityEngine;
@@ -93,6 +94,7 @@ namespace Tests
 				Assert.True(Shows("Consult/Labels/" + walk.Item3));
 				Assert.True(Shows("Consult/ReplayButton"));
 			}
+			Assert.Equal(new Vector2i(320, 240), ((cuiMovieTexturedWindow)Find("Consult/Video")).getMovieSize());
 			Assert.True(completed("consult-consult"));
 			Assert.False(CasePage("consult-base").locked);
 			Assert.True(WaitFor(() => savedCompleted("consult-consult")));
@@ -213,6 +215,7 @@ namespace Tests
 			// PrognosisController: the page shows, plays its video and completes five seconds on.
 			OpenCasePage("consult-prognosis", "Prognosis");
 			Assert.True(Shows("Prognosis/Video"));
+			Assert.Equal(new Vector2i(320, 240), ((cuiMovieTexturedWindow)Find("Prognosis/Video")).getMovieSize());
 			Assert.False(completed("consult-prognosis"));
 			Assert.True(WaitFor(() => completed("consult-prognosis"), 10));
 		}

@@ -65,6 +65,7 @@ namespace Tests
 			string p = open("tr-symptoms", "Symptoms");
 			Click(p + "Page/5");
 			Assert.True(Shows(p + "Page/PatientVideo/Video_2"));
+			Assert.Equal(new Vector2i(320, 240), ((cuiMovieTexturedWindow)Find(p + "Page/PatientVideo/Video_2")).getMovieSize());
 			Assert.Equal("Slow movement", ((cuiLabel)Find(p + "Page/PatientVideo/Title")).Value);
 			Click(p + "Page/2");
 			Assert.True(Shows(p + "Page/PatientPic") && !Shows(p + "Page/PatientVideo"));
