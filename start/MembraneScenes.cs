@@ -152,12 +152,14 @@ namespace Start
 		/// <summary>
 		/// Stands in for the camera's animator controller on the case's autopilot: a StartLocN bool
 		/// (from Cam_Idle) or SwitchToLocN (from another location) flies the camera to location N
-		/// (GoToLocationN), whose clip's event at its end relays the site's name.
+		/// (GoToLocationN, moving it to the site), whose clip's event at its end relays the site's name.
 		/// </summary>
 		class CameraAnimatorController : MonoBehaviour
 		{
 			static readonly string[] sites = { "Synaptic", "PostSyn", "Tissue" };
+			static readonly Vector3[] positions = { new Vector3(-4f, 1f, -6f), new Vector3(4f, 1f, -6f), new Vector3(0f, -3f, -14f) };
 			int relayed = -1;
+			Vector3 from;
 
 			void Update()
 			{
@@ -171,11 +173,17 @@ namespace Start
 					{
 						animator.Play(location);
 						relayed = -1;
+						from = transform.position;
 					}
-					else if (state.IsName(location) && state.normalizedTime >= 1f && relayed != i)
+					else if (state.IsName(location))
 					{
-						relayed = i;
-						SendMessage("RelayAnimationStringEvent", sites[i]);
+						// The clip's flight, from where the camera was to the site.
+						transform.position = Vector3.Lerp(from, positions[i], state.normalizedTime);
+						if (state.normalizedTime >= 1f && relayed != i)
+						{
+							relayed = i;
+							SendMessage("RelayAnimationStringEvent", sites[i]);
+						}
 					}
 				}
 			}

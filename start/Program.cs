@@ -250,7 +250,7 @@ namespace Start
 				text += " (" + movie.State + (file != null ? " " + file.Path + " " + file.Width + "x" + file.Height : string.Empty) + ")";
 			Camera camera = w is cuiCameraWindow ? ((cuiCameraWindow)w).Camera as Camera : null;
 			if (camera != null)
-				text += " (camera " + camera.name + ")";
+				text += " (camera " + camera.name + " at " + camera.transform.position + ")";
 			Console.WriteLine(new string(' ', depth * 2) + w.Name + " [" + w.GetType().Name + "] " + w.ScreenPos + " " + w.Size + text);
 			foreach (cuiWindow sub in w.SubWindows)
 				dump(sub, depth + 1);

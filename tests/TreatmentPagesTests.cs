@@ -149,12 +149,14 @@ namespace Tests
 				Animator camera = ((Camera)((cuiCameraWindow)Find("SimCameraWindow")).Camera).GetComponent<Animator>();
 				string autopilot = "DataCollectionHud/AutoPilotRadioButtons";
 				string[] sites = { "Synaptic", "PostSyn", "Tissue" };
+				Vector3 flownFrom = camera.transform.position;
 				for (int i = 0; i < sites.Length; i++)
 				{
 					Assert.False(Shows(sites[i] + "Popup"));
 					Click(autopilot + "/" + sites[i] + "Cell/" + sites[i] + "Button");
 					Assert.True(WaitFor(() => Shows(sites[i] + "Popup"), 5));
 					Assert.True(camera.GetCurrentAnimatorStateInfo(0).IsName("Base Layer.GoToLocation" + (i + 1)));
+					Assert.NotEqual(flownFrom, flownFrom = camera.transform.position);
 					Assert.Single(sites, site => Shows(site + "Popup"));
 					Assert.True(((cuiRadioButtonTable)Find(autopilot)).ReadOnly);
 					Click(sites[i] + "Popup/Measure0");
