@@ -120,6 +120,7 @@ namespace Tests
 
 			// ConsultDiseaseController: each condition's chain shows its content; all three complete it.
 			OpenCasePage("consult-disease", "Consult disease");
+			Assert.NotNull(((cuiTexturedWindow)Find("ConsultDisease/MagnifyObjectBackground")).Resource);
 			foreach (var chain in new[] { Tuple.Create(0, 3, "Wilsons.7"), Tuple.Create(1, 2, "Schizo.6"), Tuple.Create(2, 2, "Parkinsons.6") })
 			{
 				Assert.False(completed("consult-disease"));

@@ -69,9 +69,11 @@ namespace Tests
 		{
 			startCase();
 			gotoReferences();
+			Assert.NotEqual(0, Find(caseLinks + "Title").Size.y);
 
 			click(caseLinks + "GuideLink");
 			Assert.True(WaitFor(() => page(guidePage) == "Links"));
+			Assert.NotEqual(0, Find(guideLinks + "Title").Size.y);
 			click(guideLinks + "GuidePrevLink");
 			Assert.True(WaitFor(() => page(guidePage) == "Moving on"));
 			click("Guide/NextPage.cuiButton");

@@ -179,6 +179,7 @@ namespace Tests
 
 			Assert.Equal("Sodium", ((cuiLabel)Find(utilities + "Table/Cell00/Text")).Value);
 			Assert.Equal("4.1", ((cuiLabel)Find(utilities + "Table/Cell11/Text")).Value);
+			Assert.Equal(Find(utilities + "Table/Cell11").Size, Find(utilities + "Table/Cell11/Text").Size);
 			Assert.True(Shows(utilities + "Notes/Note"));
 
 			Assert.False(Shows(utilities + "StageOne/Text"));

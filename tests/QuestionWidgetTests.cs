@@ -191,6 +191,7 @@ namespace Tests
 			// Student mode: a wrong submit sends the wrong ones home; the right ones lock.
 			OpenCasePage("q-dnd", "Drag and drop");
 			DragNDropWidget dnd = widget<DragNDropWidget>("q-dnd");
+			Assert.Equal("Heart", ((cuiButton)Find("DragNDrop/Heart")).Value);
 			drag("DragNDrop/Heart", "DragNDrop/AirSlot");
 			Assert.Equal(Find("DragNDrop/AirSlot").ScreenPos, Find("DragNDrop/Heart").ScreenPos);
 			drag("DragNDrop/Lung", "DragNDrop/AirSlot");
