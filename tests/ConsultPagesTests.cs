@@ -154,11 +154,12 @@ namespace Tests
 			Assert.False(completed("consult-ddx"));
 			Click("Diagnosis/Parkinsons");
 			Click("Diagnosis/TextField");
-			TypeText(" tremor");
+			TypeText("tremor");
 			Assert.True(WaitFor(() => Shows("Diagnosis/Button")));
 			Click("Diagnosis/Button");
 			Assert.True(Shows("Diagnosis/CorrectAnswer"));
-			Assert.Contains("Second choice: Parkinson's disease", metric("ICST.Hypothesis"));
+			// The keyboard left open by the first hypothesis copies none of it into the second.
+			Assert.EndsWith("Second choice: Parkinson's disease\nHypothesis: tremor\n\n", metric("ICST.Hypothesis"));
 			Assert.True(completed("consult-ddx"));
 
 			// CaseSummaryController: submit shows only once all four fields hold five letters.

@@ -5,7 +5,7 @@ namespace Castle
 	/// <summary>
 	/// The on-screen keyboard of the mobile text controls: show opens the engine's keyboard on the
 	/// control's value, and each frame of the control's update copies the keyboard's text back
-	/// until it is done, canceled or closed.
+	/// until it is done, canceled or closed, or the control takes another text.
 	/// </summary>
 	public static class cuiVirtualKeyboard
 	{
@@ -16,6 +16,8 @@ namespace Castle
 		private static TouchScreenKeyboard keyboard;
 		private static cuiTextControlDynamic target;
 		private static cuiWindow context;
+		// The control's text as the keyboard last left it.
+		private static string written;
 
 		public static bool Visible
 		{
@@ -36,6 +38,7 @@ namespace Castle
 			close(false);
 			if (!show || ctrl == null) return;
 			target = ctrl;
+			written = target.Value;
 			context = contextWindow;
 			TouchScreenKeyboard.hideInput = !showInput;
 			keyboard = TouchScreenKeyboard.Open(value ?? string.Empty, type, false, multiline, password);
@@ -51,10 +54,18 @@ namespace Castle
 				close(true);
 				return;
 			}
+			// The control's text changed from elsewhere (bound to another text): the keyboard's
+			// text belongs to the old one, so it closes rather than copy it over.
+			if (target.Value != written)
+			{
+				close(true);
+				return;
+			}
 			if (!target.ReadOnly && target.Value != keyboard.text)
 			{
 				target.Value = keyboard.text;
 				target.CursorPosition = target.Value.Length;
+				written = target.Value;
 			}
 			if (keyboard.done || !keyboard.active)
 			{
