@@ -137,6 +137,9 @@ namespace Tests
 		public void TheMenuBarsExitAsksFirstAndNoKeepsTheProgramRunning()
 		{
 			signIn(CyleTia.Module.PlayerType.CaseModule, "CaseStudy");
+			Assert.True(WaitFor(() => PageIn("CaseStudy/ContentPane") == "Meet the patient"));
+			// The open Work-up section puts its Diagnosis entry under No.
+			Click("CaseStudy/ProgressBarArea/NonScrollingProceduralProgressBar/SectionRadioGroup/Work-upSection");
 
 			Click("SimpleMenuBar/QuitButton");
 			Assert.True(Shows("SimpleMenuBar/ExitBG"));
@@ -144,6 +147,8 @@ namespace Tests
 			Click("SimpleMenuBar/ExitBG/NoButton");
 			Assert.False(Shows("SimpleMenuBar/ExitBG"));
 			Assert.False(EngineHost.QuitRequested);
+			EngineHost.Step(10);
+			Assert.Equal("Meet the patient", PageIn("CaseStudy/ContentPane"));
 		}
 
 		[Fact]

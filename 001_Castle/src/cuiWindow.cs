@@ -43,6 +43,9 @@ namespace Castle
 		public LinkedList<cuiStyler> stylers = new LinkedList<cuiStyler>();
 		private bool descendantPriorityOverride;
 		private bool destroyed;
+		// The mouse event that began the click under way, and the window that took its press.
+		private static cuiMouseEvent clickPress;
+		private static cuiWindow clickTaker;
 		private ObservableEvent<cuiWindow, bool> _onWindowShowEvent = new ObservableEvent<cuiWindow, bool>();
 
 		#region Constructor
@@ -911,7 +914,9 @@ namespace Castle
 		#region Input
 		/// <summary>
 		/// Hands this frame's events to this window (not its children: the manager calls every
-		/// window in order, topmost first). A window that does not show gets nothing.
+		/// window in order, topmost first). A window that does not show gets nothing. The rest of a
+		/// click (held, released) whose press a window took and which has hidden since stays that
+		/// window's: the windows that show under it get it used.
 		/// </summary>
 		public virtual void handleInput(List<cuiInputEvent> inputEvents)
 		{
@@ -921,7 +926,20 @@ namespace Castle
 				cuiInputEvent ev = inputEvents[i];
 				if (ev is cuiMouseEvent)
 				{
-					receiveMouseInput((cuiMouseEvent)ev);
+					cuiMouseEvent mouse = (cuiMouseEvent)ev;
+					if (mouse != clickPress && mouse.isAnyButton(cuiMouseEvent.MouseState.PRESS))
+					{
+						clickPress = mouse;
+						clickTaker = null;
+					}
+					if (clickTaker != null && (clickTaker.destroyed || !clickTaker.WindowShow)
+						&& (mouse.isAnyButton(cuiMouseEvent.MouseState.DOWN) || mouse.isAnyButton(cuiMouseEvent.MouseState.RELEASE)))
+					{
+						mouse.use();
+					}
+					bool used = mouse.Used;
+					receiveMouseInput(mouse);
+					if (mouse == clickPress && !used && mouse.Used) clickTaker = this;
 				}
 				else if (ev is cuiKeyEvent)
 				{
