@@ -104,15 +104,26 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheDemonstrationPageResetsTheSceneSpawnsAcetylcholineAndCompletesWhenShown()
+		public void TheDemonstrationPageResetsTheSceneWithoutAnExceptionSpawnsAcetylcholineAndCompletesWhenShown()
 		{
 			startLessons();
 			next("Prediction");
 			next("Graded");
-			next("Demonstration");
+			StringWriter log = new StringWriter();
+			TextWriter console = Console.Out;
+			Console.SetOut(log);
+			try
+			{
+				next("Demonstration");
+				Assert.True(WaitFor(() => SimulationManager.spaceContainer.regions[0].getParticleCount(ParticleFactory.ParticleEnum.Ach) >= 24));
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
 
 			Assert.True(page("n17c-demo").isCompleted);
-			Assert.True(WaitFor(() => SimulationManager.spaceContainer.regions[0].getParticleCount(ParticleFactory.ParticleEnum.Ach) >= 24));
+			Assert.DoesNotContain("Exception", log.ToString());
 			Assert.False(SimulationManager.spaceContainer.membranes[1].transportersInPositions[11].GetComponent<STNaLigandChannel>().pullLigands);
 		}
 

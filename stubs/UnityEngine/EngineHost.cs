@@ -587,7 +587,7 @@ namespace UnityEngine
 				s_Ticking.Remove(tick);
 			}
 			MonoBehaviour mb = c as MonoBehaviour;
-			if (mb != null)
+			if ((object)mb != null)
 			{
 				StopCoroutines(mb, null, null, null);
 				CancelInvokes(mb, null);
