@@ -95,6 +95,9 @@ namespace SableServer
 					ctx.Response.StatusCode = reply.Code;
 					ctx.Response.ContentType = reply.ContentType + "; charset=utf-8";
 					ctx.Response.ContentLength64 = bytes.Length;
+					// Mono's HttpListener shuts a kept-alive connection after 15 s idle, even as the client's next
+					// request arrives on it: "Connection: close" makes the client open a new one for each request.
+					ctx.Response.KeepAlive = false;
 					ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
 					ctx.Response.OutputStream.Close();
 				}
