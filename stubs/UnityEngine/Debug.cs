@@ -9,7 +9,14 @@ namespace UnityEngine
 
 		static void Write(string prefix, object message)
 		{
-			Console.Out.WriteLine(prefix + (message == null ? "Null" : message.ToString()));
+			// Unity's log never throws: at exit (finalizers after Environment.Exit) standard output may be closed.
+			try
+			{
+				Console.Out.WriteLine(prefix + (message == null ? "Null" : message.ToString()));
+			}
+			catch (Exception)
+			{
+			}
 		}
 
 		public static void Log(object message) { Write("", message); }
