@@ -227,19 +227,25 @@ namespace Tests
 		{
 			signIn("student@example.com", "student1");
 			chooseFullCase();
-			// It shows once the first page is done (a second).
+			// It shows once the first page is done (five seconds), whose save then syncs.
 			Assert.True(WaitFor(() => Shows("Popup_SyncTutorial.cuiWindow")));
 			Click("Popup_SyncTutorial.cuiWindow/Dismiss.cuiButton");
 			Assert.True(WaitFor(() => !Shows("Popup_SyncTutorial.cuiWindow")));
+			SyncSave();
 
 			signIn("student@example.com", "student1");
 			chooseFullCase();
 			Assert.True(WaitFor(() => Shows("Popup_SyncTutorial.cuiWindow")));
-			Assert.False(Shows("SimpleMenuBar/StatusDescription"));
-			Assert.True(WaitFor(() => Shell.menuBar.Status_Description != string.Empty));
 			Click("SimpleMenuBar/StatusButton");
 			Assert.True(WaitFor(() => !Shows("Popup_SyncTutorial.cuiWindow")));
-			Assert.True(Shows("SimpleMenuBar/StatusDescription"));
+			SyncSave();
+
+			// A continued attempt's sync leaves a description, which the status button shows.
+			signIn("student@example.com", "student1", startOver: false);
+			Assert.True(WaitFor(() => Shell.menuBar.Status_Description != string.Empty));
+			Assert.False(Shows("SimpleMenuBar/StatusDescription"));
+			Click("SimpleMenuBar/StatusButton");
+			Assert.True(WaitFor(() => Shows("SimpleMenuBar/StatusDescription")));
 			Assert.Equal(Shell.menuBar.Status_Description, ((cuiLabel)Find("SimpleMenuBar/StatusDescription/[Required]Comment")).Value);
 		}
 
