@@ -185,22 +185,15 @@ namespace Tests
 			signIn();
 			tool<DebugMetricLogger>();
 			Frame();
-			StringWriter log = new StringWriter();
-			TextWriter console = Console.Out;
-			Console.SetOut(log);
-			try
+			string log = Printed(() =>
 			{
 				SimClickable.OnSimActionEvent.fire("case://q-mc");
 				Assert.True(onPage("Multiple choice"));
 				EngineHost.Step(2);
 				Click("MultipleChoice/Heart");
 				Click("MultipleChoice/SubmitButton");
-			}
-			finally
-			{
-				Console.SetOut(console);
-			}
-			Assert.Contains(log.ToString().Split('\n'), l => l.StartsWith("[CyleTiaDemo] ") && l.Contains("mc-organ"));
+			});
+			Assert.Contains(log.Split('\n'), l => l.StartsWith("[CyleTiaDemo] ") && l.Contains("mc-organ"));
 		}
 
 		[Fact]

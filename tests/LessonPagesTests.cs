@@ -109,21 +109,14 @@ namespace Tests
 			startLessons();
 			next("Prediction");
 			next("Graded");
-			StringWriter log = new StringWriter();
-			TextWriter console = Console.Out;
-			Console.SetOut(log);
-			try
+			string log = Printed(() =>
 			{
 				next("Demonstration");
 				Assert.True(WaitFor(() => SimulationManager.spaceContainer.regions[0].getParticleCount(ParticleFactory.ParticleEnum.Ach) >= 24));
-			}
-			finally
-			{
-				Console.SetOut(console);
-			}
+			});
 
 			Assert.True(page("n17c-demo").isCompleted);
-			Assert.DoesNotContain("Exception", log.ToString());
+			Assert.DoesNotContain("Exception", log);
 			Assert.False(SimulationManager.spaceContainer.membranes[1].transportersInPositions[11].GetComponent<STNaLigandChannel>().pullLigands);
 		}
 

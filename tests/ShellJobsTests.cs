@@ -95,12 +95,7 @@ namespace Tests
 		public void AnEmptyUserNameIsRefusedOnTheFormAndALaterSignInGoesOnAndForgotPasswordOpensItsPage()
 		{
 			startProgram();
-			TextWriter console = Console.Out;
-			StringWriter printed = new StringWriter();
-			Console.SetOut(printed);
-			try { Click("Login/SableAccount/RegisterButton"); }
-			finally { Console.SetOut(console); }
-			Assert.Contains("OpenURL: " + connection.ForgotPasswordURL, printed.ToString());
+			Assert.Contains("OpenURL: " + connection.ForgotPasswordURL, Printed(() => Click("Login/SableAccount/RegisterButton")));
 
 			TypeSignIn(string.Empty, "student1");
 			cuiLabel message = (cuiLabel)Find("Login/SableAccount/LocalAccountMessage");

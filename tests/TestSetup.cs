@@ -222,6 +222,19 @@ namespace Tests
 		/// <summary>
 		/// Steps frames until done holds, at most the given real seconds.
 		/// </summary>
+		/// <summary>
+		/// What the program prints to standard output while the action runs.
+		/// </summary>
+		public static string Printed(Action action)
+		{
+			StringWriter printed = new StringWriter();
+			TextWriter console = Console.Out;
+			Console.SetOut(printed);
+			try { action(); }
+			finally { Console.SetOut(console); }
+			return printed.ToString();
+		}
+
 		public static bool WaitFor(Func<bool> done, double seconds = 15)
 		{
 			DateTime end = DateTime.Now.AddSeconds(seconds);
