@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using Castle.Units;
 using System;
 
@@ -60,7 +61,8 @@ namespace Castle
             BarGraph barGraph;
 
             barGraph = new BarGraph(parent, name);
-            barGraph.setWindowDataAttributes(attributes);
+            if (attributes != null)
+                barGraph.setWindowDataAttributes(attributes);
 
             return barGraph;
         }
@@ -132,16 +134,16 @@ namespace Castle
                 {
                     for (int i = 0; i < values.Length - 1; ++i)
                     {
-                        ret = ret + values[i].ToString() + ",";
+                        ret = ret + values[i].ToString(CultureInfo.InvariantCulture) + ",";
                     }
-                    ret = ret + values[values.Length - 1];
+                    ret = ret + values[values.Length - 1].ToString(CultureInfo.InvariantCulture);
                 }
 
                 return ret;
             }
 
             // Parses a comma-separated list, e.g. "0.2,0.5" gives two values. It does not resize
-            // bars; Convert.ToSingle uses the current culture and throws on bad or empty entries.
+            // bars; Convert.ToSingle uses the invariant culture and throws on bad or empty entries.
             set
             {
                 string[] split = value.Split(',');
@@ -171,7 +173,7 @@ namespace Castle
 
                 for (int i = 0; i < split.Length; ++i)
                 {
-                    values[i] = Convert.ToSingle(split[i]);
+                    values[i] = Convert.ToSingle(split[i], CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -195,9 +197,9 @@ namespace Castle
                 {
                     for (int i = 0; i < barWidths.Length - 1; ++i)
                     {
-                        ret = ret + barWidths[i].ToString() + ",";
+                        ret = ret + barWidths[i].ToString(CultureInfo.InvariantCulture) + ",";
                     }
-                    ret = ret + barWidths[barWidths.Length - 1];
+                    ret = ret + barWidths[barWidths.Length - 1].ToString(CultureInfo.InvariantCulture);
                 }
 
                 return ret;
@@ -216,7 +218,7 @@ namespace Castle
 
                 for (int i = 0; i < split.Length; ++i)
                 {
-                    barWidths[i] = Convert.ToSingle(split[i]);
+                    barWidths[i] = Convert.ToSingle(split[i], CultureInfo.InvariantCulture);
                 }
             }
         }
