@@ -51,10 +51,10 @@ public class Border : Castle.cuiWindow_Unity3D
     public static Border makeBorder(string name = "", List<Castle.cuiAttributePair> attributes = null,
                                      List<Castle.cuiWindowDataType> children = null, Castle.cuiWindow parent = null)
     {
-        // Attributes are applied straight away, so the list must not be null:
+        // Attributes are applied straight away; a null list is passed on as empty because
         // setWindowDataAttributes walks it without a check.
         Border window = new Border(parent, name);
-        window.setWindowDataAttributes(attributes);
+        window.setWindowDataAttributes(attributes ?? new List<Castle.cuiAttributePair>());
         return window;
     }
     #endregion
