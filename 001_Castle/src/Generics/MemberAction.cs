@@ -31,6 +31,7 @@ namespace Castle.Generics
    	    } 
 
         private string originalValue = string.Empty;
+        private object originalFieldValue = null;
         private bool firstApply = true;
 
         public MemberAction() { }
@@ -63,6 +64,7 @@ namespace Castle.Generics
                 if (this.firstApply == true)
                 {
                     object objOriginalValue = mi.GetValue(this.Target);
+                    this.originalFieldValue = objOriginalValue;
                     if (objOriginalValue != null) this.originalValue = objOriginalValue.ToString();
                     else this.originalValue = string.Empty;
                 }
@@ -103,11 +105,11 @@ namespace Castle.Generics
                     {
                         Debug.LogException(e);
                         Debug.LogError("Unity 5.3.5 and prior cannot use create the converters required to Convert this value to type:" + mi.FieldType);
+                        return;
                     }
                 }
 
-                // If conversion failed in the catch above, obje is still null and null is written
-                // to the field.
+                // If conversion failed in the catch above, apply returned and the field is left as it was.
                 mi.SetValue(this.Target, obje);
             }
 
@@ -156,6 +158,7 @@ namespace Castle.Generics
                         {
                             Debug.LogException(e);
                             Debug.LogError("Unity 5.3.5 and prior cannot use create the converters required to Convert this value to type:" + ma.GetParameters()[0].ParameterType);
+                            return;
                         }
                     }
 
@@ -210,6 +213,7 @@ namespace Castle.Generics
                         {
                             Debug.LogException(e);
                             Debug.LogError("Unity 5.3.5 and prior cannot use create the converters required to Convert this value to type:" + pi.PropertyType);
+                            return;
                         }
                     }
 
@@ -239,10 +243,8 @@ namespace Castle.Generics
             //Field
             if(mi != null)
             {
-                TypeConverter objectConverter = TypeDescriptor.GetConverter(mi.FieldType);
-                // Restores from the stored string, and an empty original is converted as "", which
-                // some types cannot parse.
-                mi.SetValue(this.Target, objectConverter.ConvertFromString(this.originalValue));
+                // Restores the value captured on the first apply.
+                mi.SetValue(this.Target, this.originalFieldValue);
             }
             else
             {
