@@ -20,10 +20,10 @@ namespace Castle.Layouts {
 		public LayoutModelBase() {}
 
 		/// <summary>
-		/// The finalizer runs destroy(), which tears down the UI and text sources on the garbage
-		/// collector's thread.
+		/// The finalizer does not run destroy(), because tearing down the UI and text sources
+		/// must not happen on the garbage collector's thread. Call Dispose() instead.
 		/// </summary>
-		~LayoutModelBase() { Dispose(); }
+		~LayoutModelBase() { }
 
 		#region IDisposable Members
 		public virtual void Dispose() { 
