@@ -176,16 +176,17 @@ public class MetricManager : cmWriter
                 {
                     // The current attempt goes through the main connection; any other real id
                     // reuses one shared connection whose id and rubric version are switched per
-                    // group.
+                    // group, and each reply is marked under its own group's id.
                     if (allMetrics[i].assignmentAttemptID == assignID)
                     {
                         webConnection.sendMetric(metrics, VerifyReceivedPacket);
                     }
                     else if (!pastFailure)
                     {
-                        WebConnectionForOld.assignAssignmentID(allMetrics[i].assignmentAttemptID);
+                        string oldID = allMetrics[i].assignmentAttemptID;
+                        WebConnectionForOld.assignAssignmentID(oldID);
                         WebConnectionForOld.RubricVersionID = allMetrics[i].rubricVersionID;
-                        WebConnectionForOld.sendMetric(metrics, VerifyReceivedPacket);
+                        WebConnectionForOld.sendMetric(metrics, (connection, evs, p, reply) => { connection.assignAssignmentID(oldID); VerifyReceivedPacket(connection, evs, p, reply); });
                     }
                 }
             }
@@ -521,7 +522,7 @@ public class MetricManager : cmWriter
     
     /// <summary>
     /// Parses the time after "New_" in each placeholder; a placeholder whose time cannot be parsed
-    /// makes Convert.ToDateTime throw. Returns null when there are no orphans.
+    /// is skipped. Returns null when there are no orphans.
     /// </summary>
     private string GetLatestOrphan()
     {
@@ -534,7 +535,11 @@ public class MetricManager : cmWriter
             //If it contains "New", it's an orphan
             if (allMetrics[i].assignmentAttemptID.Contains("New"))
             {
-                System.DateTime orphanID = System.Convert.ToDateTime(allMetrics[i].assignmentAttemptID.Replace("New_",string.Empty));
+                System.DateTime orphanID;
+                if (!System.DateTime.TryParse(allMetrics[i].assignmentAttemptID.Replace("New_",string.Empty), out orphanID))
+                {
+                    continue;
+                }
                 int comparison = (System.DateTime.Compare(orphanID, latestOrphanDate));
                 if (comparison > 0)
                 {
