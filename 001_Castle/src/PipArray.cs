@@ -191,7 +191,7 @@ public class PipArray : Castle.cuiWindow_Unity3D
 
         Castle.cuiAttributePair currAttribute = null;
 
-        for (int i = 0; i < attributes.Count; i++)
+        for (int i = 0; attributes != null && i < attributes.Count; i++)
         {
             currAttribute = attributes[i];
             if (currAttribute.Key == "PipDisabled")
