@@ -312,9 +312,9 @@ namespace Castle.Serialization
 
 		public static List<T> reflectAllSerializableMembers<T> (object obj, bool recursivelySearch)
 		{
-			// Passes -1 when recursive and 1 otherwise; reflectAllMembers_Info descends only while
+			// Passes int.MaxValue when recursive and 1 otherwise; reflectAllMembers_Info descends only while
 			// its count is positive.
-			int recurseIter = recursivelySearch ? -1 : 1;
+			int recurseIter = recursivelySearch ? int.MaxValue : 1;
 			var memberInfoValueDict = reflectAllMembers_Info<T>( obj, recurseIter, true );
 
 			var returnList = new List<T>();
