@@ -41,7 +41,7 @@ namespace Castle
         {
             get
             {
-                return standardStyle.lineHeight;
+                return standardStyle != null ? standardStyle.lineHeight : preferredStyle.lineHeight;
             }
         }
 
