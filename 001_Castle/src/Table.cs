@@ -120,14 +120,13 @@ namespace Castle
                 {
                     for (int i = 0; i < rowSizes.Length - 1; i++)
                     {
-                        retVal += rowSizes[i].ToString() + ",";
+                        retVal += rowSizes[i].ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
                     }
-                    retVal += rowSizes[rowSizes.Length- 1];
+                    retVal += rowSizes[rowSizes.Length- 1].ToString(System.Globalization.CultureInfo.InvariantCulture);
                 }
                 return retVal;
             }
-            // Parsing uses the current culture, so a culture with a comma decimal separator would
-            // split one value into two.
+            // Parsing uses the invariant culture, so a comma always separates values.
             set 
             {
                 string[] sizes;
@@ -144,7 +143,7 @@ namespace Castle
                 {
                     try
                     {
-                        rowSizes[i] = System.Single.Parse(sizes[i]);
+                        rowSizes[i] = System.Single.Parse(sizes[i], System.Globalization.CultureInfo.InvariantCulture);
                     }
                     catch (System.Exception e)
                     {
@@ -173,9 +172,9 @@ namespace Castle
                 {
                     for (int i = 0; i < columnSizes.Length - 1; i++)
                     {
-                        retVal += columnSizes[i].ToString() + ",";
+                        retVal += columnSizes[i].ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
                     }
-                    retVal += columnSizes[columnSizes.Length - 1];
+                    retVal += columnSizes[columnSizes.Length - 1].ToString(System.Globalization.CultureInfo.InvariantCulture);
                 }
                 return retVal; 
             }
@@ -193,7 +192,7 @@ namespace Castle
                 columnSizes = new float[sizes.Length];
                 for (int i = 0; i < sizes.Length; i++)
                 {
-                    columnSizes[i] = System.Single.Parse(sizes[i]);
+                    columnSizes[i] = System.Single.Parse(sizes[i], System.Globalization.CultureInfo.InvariantCulture);
                 }
                 if (rowSizes != null)
                 {
@@ -253,6 +252,10 @@ namespace Castle
         {
             base.setWindowDataAttributes(attributes);
             cuiAttributePair att = null;
+            if (attributes == null)
+            {
+                return;
+            }
             
             for (int i = 0; i < attributes.Count; i++)
             {
@@ -382,7 +385,7 @@ namespace Castle
         public void addColumn()
         {
             int numColumns = this.columnSizes.Length;
-            this.sColumnSizes += "," + this.columnSizes[numColumns - 1].ToString(); 
+            this.sColumnSizes += "," + this.columnSizes[numColumns - 1].ToString(System.Globalization.CultureInfo.InvariantCulture); 
             for (int i = 0; i < this.rowSizes.Length; i++)
             {
                 this.addCell(numColumns, i);
@@ -392,7 +395,7 @@ namespace Castle
         public void addRow()
         {
             int numRows = this.rowSizes.Length;
-            this.sRowSizes += "," + this.rowSizes[numRows - 1].ToString();
+            this.sRowSizes += "," + this.rowSizes[numRows - 1].ToString(System.Globalization.CultureInfo.InvariantCulture);
             for (int i = 0; i < this.columnSizes.Length; i++)
             {
                 this.addCell(i, numRows);
@@ -410,7 +413,8 @@ namespace Castle
                 cuiWindow[] row = GetColumn(this.columnSizes.Length - 1);
                 foreach (cuiWindow win in row)
                 {
-                    win.destroy();
+                    if (win != null)
+                        win.destroy();
                 }
                 float[] tempRow = new float[this.columnSizes.Length - 1];
                 for (int i = 0; i < tempRow.Length; i++)
@@ -432,7 +436,8 @@ namespace Castle
                 cuiWindow[] row = GetRow(this.rowSizes.Length - 1);
                 foreach (cuiWindow win in row)
                 {
-                    win.destroy();
+                    if (win != null)
+                        win.destroy();
                 }
                 float[] tempRow = new float[this.rowSizes.Length - 1];
                 for (int i = 0; i < tempRow.Length; i++)
