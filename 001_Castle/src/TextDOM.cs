@@ -56,7 +56,7 @@ namespace Castle
                 {
                     // The input is wrapped in one root because markup may have several top-level
                     // elements or bare text.
-                    doc.LoadXml(string.Format("<root>{0}</root>", Unescape(val)));
+                    doc.LoadXml(string.Format("<root>{0}</root>", val));
                     topNode = parseTextNode(doc.DocumentElement, font);
                 }
                 catch (System.Exception)//if it doesn't parse check to see if escaping the text allows it to be processed
