@@ -158,6 +158,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AClickAtALinesStartAfterTypingPutsTheCursorBeforeItsFirstLetter()
+		{
+			cuiWindow form = loadLayout(Form);
+			mgr.setTopWindow(form);
+			EngineHost.Step(2);
+			cuiTextArea answer = (cuiTextArea)form.getWindowByPath("Answer:TextField");
+			TestScene.Click(centre(answer));
+			type("Lactase\nbreaks lactose");
+
+			TestScene.Click(answer.getScreenPos() + new Vector2i(5, 30));
+			Assert.Equal("Lactase\n".Length, answer.CursorPosition);
+		}
+
+		[Fact]
 		public void ClickOnAnchorInLabelFiresAnchorPick()
 		{
 			dtManager.loadSourceFromValue("<castle_dynamictext><text><uid>Test.Link</uid>" +

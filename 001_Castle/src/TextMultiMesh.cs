@@ -175,6 +175,9 @@ public class TextMultiMesh : IDisposable
 				availableHeight = value;
 				// Rebuilds the mesh right away instead of waiting for the next refresh, then
 				// notifies listeners just as refreshUV() does.
+				allCharacters.Remove(cursorMesh);
+				applyVertAlignment();
+				setCursorPosition(CursorPosition);
 				mesh.updateMesh(getVisibleLetters());
 
 				if (onUpdateMeshEvent != null)
@@ -296,6 +299,7 @@ public class TextMultiMesh : IDisposable
 	/// </summary>
 	protected List<LetterMesh> getVisibleLetters()
 	{
+		allCharacters.Remove(cursorMesh);
 		List<LetterMesh> visibleChars = new List<LetterMesh>();
 
 		if (multiline == TextWrappingOptions.SINGLELINE_CLIP ||
@@ -415,6 +419,7 @@ public class TextMultiMesh : IDisposable
 		// Only the line breaking and layout are redone. The letters are not rebuilt, so a new
 		// fontScaleFactor or viewport height does not change glyph sizes that were already
 		// measured.
+		allCharacters.Remove(cursorMesh);
 		formatTextIntoLines(allCharacters, out linesOfCharacters);
 		formatText(linesOfCharacters);
 
@@ -471,7 +476,7 @@ public class TextMultiMesh : IDisposable
         var diff = my.utils.Diff.DiffInt(my.utils.Diff.DiffCharCodes(textDom.TopNode.text, false), 
                                          my.utils.Diff.DiffCharCodes(newDom.TopNode.text, false));
 
-        // offset adds up the letters already deleted, so StartA, which indexes the old text, is
+        // offset adds up the letters already deleted minus those inserted, so StartA, which indexes the old text, is
         // moved to the matching index in the list being edited.
         int offset = 0;
         for (int x = 0; x < diff.Length; x++)
@@ -480,7 +485,7 @@ public class TextMultiMesh : IDisposable
             {
                 // The range is removed only when it lies inside the list; a range that runs past
                 // the end is skipped, not clamped.
-                if (allCharacters.Count > 0 && diff[x].StartA <= (allCharacters.Count -1) && (diff[x].StartA - offset + diff[x].deletedA) <= allCharacters.Count)
+                if (allCharacters.Count > 0 && (diff[x].StartA - offset) <= (allCharacters.Count -1) && (diff[x].StartA - offset + diff[x].deletedA) <= allCharacters.Count)
                 {
                     allCharacters.RemoveRange(diff[x].StartA - offset, diff[x].deletedA);
                 }
@@ -500,20 +505,20 @@ public class TextMultiMesh : IDisposable
                 allCharacters.InsertRange(diff[x].StartA - offset, insertLetters);   
             }
 
-            offset += diff[x].deletedA;
+            offset += diff[x].deletedA - diff[x].insertedB;
         }
 
         if (allCharacters.Count > (newDom.TopNode.text.Length))
         {
             // Cuts the list down when it ends up longer than the new text.
-            allCharacters.RemoveRange(newDom.TopNode.text.Length -1, allCharacters.Count - newDom.TopNode.text.Length);
+            allCharacters.RemoveRange(newDom.TopNode.text.Length, allCharacters.Count - newDom.TopNode.text.Length);
         }
 
-        // Sets the indices again after the edit. totalPosition starts at 1 here, while
+        // Sets the indices again after the edit. totalPosition starts at 0 here, as
         // generateAllList starts it at 0.
         for (int i = 0; i < allCharacters.Count; i++)
         {
-            allCharacters[i].totalPosition = i + 1;
+            allCharacters[i].totalPosition = i;
             allCharacters[i].nodePosition = i;
             allCharacters[i].node = newDom.TopNode;
         }
