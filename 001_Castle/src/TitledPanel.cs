@@ -41,7 +41,7 @@ namespace Castle
         public static TitledPanel makeTitledPanel(string name = "", List<cuiAttributePair> attributes = null, List<cuiWindowDataType> children = null, cuiWindow parent = null)
         {
             TitledPanel retVal = new TitledPanel(parent,name);
-            retVal.setWindowDataAttributes(attributes);
+            retVal.setWindowDataAttributes(attributes ?? new List<cuiAttributePair>());
             return retVal;
         }
 
