@@ -3,8 +3,9 @@ using UnityEngine;
 namespace Castle.Units
 {
     /// <summary>
-    /// An axis-aligned integer rectangle. Both constructors that take corners, and both
-    /// intersection methods, keep UpperLeft no greater than BottomRight on each axis.
+    /// An axis-aligned integer rectangle. Both constructors that take corners keep UpperLeft
+    /// no greater than BottomRight on each axis. The intersection methods do the same unless the
+    /// regions do not overlap, in which case the result contains no point.
     /// </summary>
     public class BoundingRegioni
     {
@@ -76,21 +77,16 @@ namespace Castle.Units
 			BottomRight.x = BottomRight.x >= region.BottomRight.x ? region.BottomRight.x : BottomRight.x;
 			BottomRight.y = BottomRight.y >= region.BottomRight.y ? region.BottomRight.y : BottomRight.y;
 			
-			// When the two regions do not overlap, the swap turns the result into the gap between
-			// them instead of an empty region. Callers cannot tell these two cases apart from the
-			// corners.
+			// When the two regions do not overlap on an axis, BottomRight is left one less than
+			// UpperLeft on that axis, so the region contains no point.
 			if (BottomRight.x < UpperLeft.x)
 			{
-				int x = BottomRight.x;
-				BottomRight.x = UpperLeft.x;
-				UpperLeft.x = x;
+				BottomRight.x = UpperLeft.x - 1;
 			}
 			
 			if (BottomRight.y < UpperLeft.y)
 			{
-				int y = BottomRight.y;
-				BottomRight.y = UpperLeft.y;
-				UpperLeft.y = y;
+				BottomRight.y = UpperLeft.y - 1;
 			}
 		}
 		#endregion
@@ -109,19 +105,18 @@ namespace Castle.Units
 			
 			if (bottomRight.x < upperLeft.x)
 			{
-				int x = bottomRight.x;
-				bottomRight.x = upperLeft.x;
-				upperLeft.x = x;
+				bottomRight.x = upperLeft.x - 1;
 			}
 			
 			if (bottomRight.y < upperLeft.y)
 			{
-				int y = bottomRight.y;
-				bottomRight.y = upperLeft.y;
-				upperLeft.y = y;
+				bottomRight.y = upperLeft.y - 1;
 			}
 
-			return new BoundingRegioni(upperLeft, bottomRight);
+			BoundingRegioni result = new BoundingRegioni(this);
+			result.UpperLeft = upperLeft;
+			result.BottomRight = bottomRight;
+			return result;
 		}
 		#endregion
 
