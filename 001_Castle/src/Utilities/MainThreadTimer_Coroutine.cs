@@ -11,6 +11,7 @@ namespace Castle.Utilities
     public class MainThreadTimer_Coroutine : MainThreadTimer
     {
         private bool _isRunning;
+        private int _runId;
         private float intervalSec;
 
         private Castle.Generics.ObservableEvent _onFire = new Castle.Generics.ObservableEvent();
@@ -83,11 +84,12 @@ namespace Castle.Utilities
 
         private IEnumerator runTimer(CoroutineAgentInterface sender, object param = null)
         {
+            int runId = ++_runId;
             _isRunning = true;
 
             yield return new WaitForSeconds(intervalSec);
             // Checked after the wait so a stop during the wait cancels the fire.
-            if (_isRunning)
+            if (_isRunning && runId == _runId)
                 cuiWindowManager_Unity.get().OnNextFrameUpdate += this.distribute;
         }
 
