@@ -79,10 +79,14 @@ namespace Castle.Utilities
                 string next = fullPath;
                 // Climbs one folder at a time and prepends each name until it reaches a folder
                 // named exactly Resources. Example: "Assets/Resources/ui/icon.png" gives
-                // "ui/icon". GetDirectoryName of a root gives null, and then Length throws.
+                // "ui/icon". GetDirectoryName of a root gives null, and the climb stops there.
                 while (fullPath != string.Empty)
                 {
                     fullPath = Path.GetDirectoryName(fullPath);
+                    if (fullPath == null)
+                    {
+                        break;
+                    }
                     string sub = next.Substring(fullPath.Length);
                     if (sub[0] == '/' || sub[0] == '\\')
                     {
