@@ -215,14 +215,14 @@ namespace Castle.Utilities {
 		public SerializableSchemaObject getSystemTypeFor(XmlNode node)
 		{
 			XmlNode parentNode = node.ParentNode;
-			Queue<XmlNode> nodeStack = new Queue<XmlNode>();
-			nodeStack.Enqueue(node);
+			Stack<XmlNode> nodeStack = new Stack<XmlNode>();
+			nodeStack.Push(node);
 
 			XmlAttribute typeAttr = null;
 			SerializableSchemaObject typeFor = null;
 
-			// The queue starts with the node itself and gains each ancestor passed over, so
-			// dequeuing goes from the node upward, not root downward.
+			// The stack starts with the node itself and gains each ancestor passed over, so
+			// popping goes from the typed ancestor downward to the node.
 			while(parentNode != null)
 			{
 				//Get the type of the parrent
@@ -251,7 +251,7 @@ namespace Castle.Utilities {
 						break;
 				}
 
-				nodeStack.Enqueue(parentNode);
+				nodeStack.Push(parentNode);
 				parentNode = parentNode.ParentNode;
 			}
 
@@ -278,7 +278,7 @@ namespace Castle.Utilities {
 						else{
 							return null;
 						}
-						nodeStack.Dequeue();
+						nodeStack.Pop();
 					}
 				}
 			}
@@ -408,14 +408,14 @@ namespace Castle.Utilities {
 
 		/// <summary>
 		/// Returns the type name followed by each base type name up the chain, stopping at anyType.
-		/// For C extends B extends A this gives C, B, A. The cast assumes every base below anyType
-		/// is complex.
+		/// For C extends B extends A this gives C, B, A. Only complex bases below anyType are
+		/// followed.
 		/// </summary>
 		public List<string> getSchemaElementBaseTypes(XmlSchemaComplexType element){
 			List<string> rv = new List<string>();
 			rv.Add( element.Name);
 
-			if(element.BaseXmlSchemaType.Name != "anyType")
+			if(element.BaseXmlSchemaType is XmlSchemaComplexType && element.BaseXmlSchemaType.Name != "anyType")
 			{
 				rv.AddRange( getSchemaElementBaseTypes ( (XmlSchemaComplexType) element.BaseXmlSchemaType) );
 			}
@@ -551,7 +551,7 @@ namespace Castle.Utilities {
 			}
 
 
-			if(Doc.OwnerDocument != replace.OwnerDocument)
+			if(Doc != replace.OwnerDocument)
 			{
 				replace = Doc.ImportNode(replace, true);
 			}
@@ -726,9 +726,12 @@ namespace Castle.Utilities {
 					XmlSchemaGroupBase _contentGRUBE = complex.ContentTypeParticle as XmlSchemaGroupBase;
 					XmlSchemaObjectCollection _searchTable = _contentGRUBE.Items;
 					
-					// Only direct element particles are expanded; the cast assumes every item in
-					// the content group is an element.
-					foreach(XmlSchemaElement i in _searchTable){
+					// Only direct element particles are expanded; other items in the content
+					// group are skipped.
+					foreach(XmlSchemaObject o in _searchTable){
+						XmlSchemaElement i = o as XmlSchemaElement;
+						if(i == null)
+							continue;
 						for(int z = 0; z < i.MinOccurs; z++){
 							xmlElement.AppendChild(createNode(doc, i));
 						}
