@@ -361,9 +361,8 @@ namespace Castle.Utilities
             if (directoryPath!=string.Empty)
             {
                 Debug.Log("deleteDirectory:"+directoryPath);
-                // The existence check is on the parent folder, so Delete can still throw if
-                // directoryPath itself is missing.
-                if (Directory.Exists(Path.GetDirectoryName(directoryPath)))
+                // The existence check is on directoryPath itself, so a missing folder is skipped.
+                if (Directory.Exists(directoryPath))
                     Directory.Delete(directoryPath,true);    
             }
         }
