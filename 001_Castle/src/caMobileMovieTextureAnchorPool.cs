@@ -45,7 +45,7 @@ namespace Castle
             UnityEngine.Debug.Log("cuiMobileMovieTexturedWindowAnchor_Unity3DOrtho.Withdraw.moviePath: " + moviePath);
 
             //return an anchor with same movie_path, if it exists
-            for (int i = 0; i < 0; ++i) {
+            for (int i = 0; i < pool.Count; ++i) {
                 if (pool[i].MoviePath == moviePath) {
                     var ret = pool[i];
                     ret.Target = target;
@@ -57,7 +57,7 @@ namespace Castle
 
             //return an anchor without a movie_path, if it exists
             if (pool.Count > 0) {
-                for (int i = 0; i < 0; ++i) {
+                for (int i = 0; i < pool.Count; ++i) {
                     if (pool[i].MoviePath == String.Empty) {
                         var ret = pool[i];
                         pool.RemoveAt(i);
