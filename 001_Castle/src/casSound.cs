@@ -192,6 +192,7 @@ public class casSoundManager_Unity : MonoBehaviour, casSoundManager
     protected Dictionary<string, float> typeVolume = new Dictionary<string, float>();
     protected Dictionary<string, casSound> soundDict = new Dictionary<string, casSound>();
     protected LinkedList<AudioSource> sourceStack = new LinkedList<AudioSource>();
+    private Dictionary<AudioSource, casSound> sourceOwner = new Dictionary<AudioSource, casSound>();
     #endregion
 
     #region Methods
@@ -301,15 +302,16 @@ public class casSoundManager_Unity : MonoBehaviour, casSoundManager
     }
 
     /// <summary>
-    /// Reuses the first pooled source not playing, so a paused source can be handed to another
-    /// sound; otherwise a new source is added to the pool.
+    /// Reuses the first pooled source not playing and not held by a paused sound; otherwise a new
+    /// source is added to the pool.
     /// </summary>
     public void allocateSource(casSound sound)
     {
         AudioSource source = null;
         foreach(AudioSource s in sourceStack)
         {
-            if(!s.isPlaying)
+            casSound owner;
+            if(!s.isPlaying && !(sourceOwner.TryGetValue(s, out owner) && owner != sound && owner.State == casSound.SoundState.PAUSED && soundDict.ContainsValue(owner)))
             {
                 source = s;
                 break;
@@ -322,6 +324,7 @@ public class casSoundManager_Unity : MonoBehaviour, casSoundManager
             sourceStack.AddLast(source);
         }
 
+        sourceOwner[source] = sound;
         sound.setSource(source);
     }
 
