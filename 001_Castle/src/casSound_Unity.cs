@@ -67,6 +67,7 @@ namespace Castle
 				// disposal is queued for the next frame.
 				if(cuiWindowManager_Unity.InUpdateLoop)
 				{
+					GC.SuppressFinalize(this);
 					try {
 					stop();
 					mgr.removeSound(this.uid);
