@@ -35,7 +35,7 @@ namespace Castle {
         public static Utilities.cauGameObjectTracker makeTracker(GameObject sourceGameObject, bool useCameraMain, cuiWindow targetWindow = null) {
             if(sourceGameObject != null) {
                 cauGameObjectTracker_Mono tracker = sourceGameObject.AddComponent<cauGameObjectTracker_Mono>();
-                tracker.useCameraMain = true;
+                tracker.useCameraMain = useCameraMain;
                 tracker.TargetWindow = targetWindow;
                 return tracker;
             }
