@@ -42,7 +42,7 @@ namespace Castle
         public EventAccess eAccess;
 
         /// <summary>
-        /// Parameterless constructor for the serializer; it leaves the static regexes unset.
+        /// Parameterless constructor for the serializer.
         /// </summary>
         public cmEvent()
         {
@@ -60,8 +60,8 @@ namespace Castle
             eTime_original = _time;
             eAccess = _access;
 
-            // The regexes are static and built lazily by the first event constructed through this
-            // constructor. Until then the Safe accessors would call Replace on a null regex.
+            // The regexes are static and built where they are declared; these checks only
+            // rebuild one that has been left unset.
             if(replaceAmpersance == null)
             {
                 replaceAmpersance = new Regex(@"[\&]");
@@ -77,9 +77,9 @@ namespace Castle
                 replaceNewLine = new Regex(@"[\n]"); 
             }
         }
-        private static Regex replaceAmpersance;
-        private static Regex replaceQuote;
-        private static Regex replaceNewLine;
+        private static Regex replaceAmpersance = new Regex(@"[\&]");
+        private static Regex replaceQuote = new Regex(@"['""]");
+        private static Regex replaceNewLine = new Regex(@"[\n]");
 
         public static cmEvent makeEvent(string _ID, cmEvent.EventClass _class,
                                 cmEvent.EventPriority _priority, cmEvent.EventInstance _type, string _description,
