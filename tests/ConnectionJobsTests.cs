@@ -232,6 +232,9 @@ namespace Tests
 
 				cmManager.AddEvent("Q1", cmEvent.EventClass.USER_CHOICE, cmEvent.EventPriority.HIGH, cmEvent.EventInstance.INSTANCE, "first", "A");
 				Assert.True(waitFor(() => server.Metrics.Contains("Q1")));
+				// An accented answer reaches the server as typed.
+				cmManager.AddEvent("Q3", cmEvent.EventClass.USER_CHOICE, cmEvent.EventPriority.HIGH, cmEvent.EventInstance.INSTANCE, "third", "Caf\u00e9");
+				Assert.True(waitFor(() => server.Metrics.Contains("Caf\u00e9")));
 
 				server.Stop();
 				cmManager.AddEvent("Q2", cmEvent.EventClass.USER_CHOICE, cmEvent.EventPriority.HIGH, cmEvent.EventInstance.INSTANCE, "second", "B");

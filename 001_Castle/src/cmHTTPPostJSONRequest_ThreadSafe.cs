@@ -112,8 +112,14 @@ namespace Castle
             packet.ReplyStatusCode = statusCode;
 
             // The reply callback is handed to the window manager's update event, so it runs on
-            // Unity's main thread and not on the worker thread.
-            cuiWindowManager_Unity.get().OnUpdateOnce += packet.sendOnReplyEvent;
+            // Unity's main thread and not on the worker thread. An error's response is closed
+            // after the callback, which may read its body.
+            cmPacket replied = packet;
+            cuiWindowManager_Unity.get().OnUpdateOnce += () => {
+                replied.sendOnReplyEvent();
+                WebException we = replied.ReplyException as WebException;
+                if (we != null && we.Response != null) we.Response.Close();
+            };
         }
 
         public void sendURL(string url, string param, out string responseStr, out string status, out string statusCode)
@@ -136,7 +142,7 @@ namespace Castle
             request.CookieContainer = cookieJar;
             
             request.Method = "POST";
-            request.Proxy = voidTestProxy((WebProxy)request.Proxy);
+            request.Proxy = voidTestProxy(request.Proxy as WebProxy) ?? request.Proxy;
             byte[] byteArray = GetBytes(param);
 
             // Set the ContentType property of the WebRequest.
@@ -199,7 +205,7 @@ namespace Castle
         protected static byte[] GetBytes(string str)
         {
 
-            System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
+            System.Text.Encoding encoding = System.Text.Encoding.UTF8;
             Byte[] bytes = encoding.GetBytes(str);
             return bytes;
         }
