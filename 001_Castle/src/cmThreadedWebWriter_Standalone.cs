@@ -85,8 +85,7 @@ namespace Castle
                 writeMutex.WaitOne();
                 evQueue.Enqueue(ev);
 
-                // The writer thread suspends itself until authentication finishes, so enqueuing an
-                // event is also what wakes it.
+                // If the writer thread is suspended, enqueuing an event is also what wakes it.
                 if (writeThread.ThreadState == ThreadState.Suspended)
                 {
                     writeThread.Resume();
@@ -105,11 +104,10 @@ namespace Castle
         /// </summary>
         protected void fullWrite()
         {
-            // Waits here until authentication completes; each new event resumes the thread, which
-            // checks again.
+            // Waits here until authentication completes, yielding between checks.
             while (!connect.AuthenticationDone)
             {
-                writeThread.Suspend();
+                Thread.Sleep(0); //Yield!
             }
             
             aliveMutex.WaitOne();
