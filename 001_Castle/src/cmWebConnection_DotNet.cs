@@ -225,9 +225,10 @@ namespace Castle
 
         public void startAuthenication(string username, string password)
         {
-            // Cleared before the new thread starts so a stale success from an earlier sign-in does
-            // not show through.
+            // Cleared before the new thread starts so a stale success or connection failure from an
+            // earlier sign-in does not show through.
             authenticationSuccess = false;
+            failedToConnect = false;
             userName = username;
 
             authenticationThread = new Thread(authenticate);
@@ -245,25 +246,30 @@ namespace Castle
 
             string returnStr, status;
             List<string> vals = (List<string>)param;
-            sendURL("/validateLogin.php", cmResearchAPI.getAuthenticationParamStr(vals[0], vals[1], database), out returnStr, out status); 
+            bool sent = sendURL("/validateLogin.php", cmResearchAPI.getAuthenticationParamStr(vals[0], vals[1], database), out returnStr, out status); 
 
             // The server signals success with the exact body "1"; anything else counts as failure.
             if (returnStr == "1")
             {
                 Debug.LogWarning("cmWebConnect.authenticate SUCESS!");
                 authenticationSuccess = true;
+                authenticationStatus = cmWebConnectionState.AUTH_SUCCESS;
             }
-            else if (status == "404")
+            else if (!sent)
             {
                 Debug.LogWarning("cmWebConnect.authenticate Error: failed to reach auth website");
                 failedToConnect = true;
+                authenticationStatus = cmWebConnectionState.CANNOT_FIND_SERVER;
             }
             else
             {
                 Debug.LogWarning("cmWebConnect.authenticate failed for unknown reason");
+                authenticationStatus = cmWebConnectionState.AUTH_FAILED;
             }
 
             Debug.LogWarning("cmWebConnect.authenticate DONE");
+            if (onAuthentication != null)
+                onAuthentication(this, authenticationStatus);
 
         }
         #endregion
@@ -292,15 +298,18 @@ namespace Castle
         }
         protected void threadGetSessionID(object param)
         {
-            string returnStr, status;
+            string returnStr = null, status;
 
             // Requests a session only after a successful sign-in that reached the server;
             // otherwise the session ID is left as it was.
-            if (this.authenticationSuccess && !failedToConnect && sendURL("/getSession.php", cmResearchAPI.getSessionParamStr(applicationID, this.userName, this.database), out returnStr, out status))
+            bool success = this.authenticationSuccess && !failedToConnect && sendURL("/getSession.php", cmResearchAPI.getSessionParamStr(applicationID, this.userName, this.database), out returnStr, out status);
+            if (success)
             {
                 // Whatever body the server returns becomes the session ID, even empty text.
                 SessionLogManager.SessionID = returnStr;
             }
+            if (onAssignmentRequestReply != null)
+                onAssignmentRequestReply(this, success, SessionLogManager.SessionID);
         }
         #endregion
 
@@ -350,9 +359,10 @@ namespace Castle
                 request.Credentials = CredentialCache.DefaultCredentials;
                 request.CookieContainer = cookieJar;
                 request.Method = "POST";
-                request.Proxy = voidTestProxy((WebProxy)request.Proxy);
+                request.Proxy = voidTestProxy(request.Proxy as WebProxy) ?? request.Proxy;
             } catch (Exception e) {
                 Debug.LogError("cmWebConnection - Caught exception to create HTTPWebRequest. [" + e.ToString() + "] \n " + e.Message);
+                return (false);
             }
             // Parameters are encoded as ASCII, so characters outside it are sent as "?". Escape
             // them in the parameter string beforehand.
@@ -388,6 +398,7 @@ namespace Castle
                 return (true);
             } catch (Exception e) {
                 Debug.LogError("cmWebConnection - Caught exception when on sendURL. [" + e.ToString() + "]");
+                if (e is WebException && ((WebException)e).Response != null) ((WebException)e).Response.Close();
                 return (false);
             }
         }
