@@ -63,7 +63,7 @@ namespace Castle
         // Until the inner authentication finishes, callers see ATTEMPT_AUTH whatever value is
         // stored.
         if (AuthenticationDone)
-            return authenticationStatus;
+            return inst.AuthenticationStatus;
         return cmWebConnectionState.ATTEMPT_AUTH;
       }
     }
@@ -81,6 +81,7 @@ namespace Castle
           previousHandler = dr;
         }
         while (System.Threading.Interlocked.CompareExchange(ref dr, (AuthenticationDelegate)System.Delegate.Combine(previousHandler, value), previousHandler) != previousHandler);
+        inst.onAuthentication += value;
 
 	  }
       remove {
@@ -89,6 +90,7 @@ namespace Castle
           previousHandler = dr;
         }
         while (System.Threading.Interlocked.CompareExchange(ref dr, (AuthenticationDelegate)System.Delegate.Remove(previousHandler, value), previousHandler) != previousHandler);
+        inst.onAuthentication -= value;
 	  }
     }    
 
@@ -108,6 +110,7 @@ namespace Castle
           previousHandler = ds;
         }
         while (System.Threading.Interlocked.CompareExchange(ref ds, (AssignmentDelegate)System.Delegate.Combine(previousHandler, value), previousHandler) != previousHandler);
+        inst.onAssignmentRequestReply += value;
 	  }
       remove {
       	AssignmentDelegate previousHandler;
@@ -115,6 +118,7 @@ namespace Castle
           previousHandler = ds;
         }
         while (System.Threading.Interlocked.CompareExchange(ref ds, (AssignmentDelegate)System.Delegate.Remove(previousHandler, value), previousHandler) != previousHandler);
+        inst.onAssignmentRequestReply -= value;
 	  }
     }
     
