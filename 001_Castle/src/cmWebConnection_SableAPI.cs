@@ -218,7 +218,10 @@ namespace Castle
       // Events stay queued while signed out and are sent once a later tick finds authentication
       // successful.
       if (!AuthenticationSuccess)
+      {
+        evTimer.start();
         return;
+      }
     
       // A null requestThread means no send or assignment request is in flight; only then is the
       // queue moved into the send buffer.
@@ -431,7 +434,7 @@ namespace Castle
 	      webreq.Credentials = CredentialCache.DefaultCredentials;
 	      webreq.CookieContainer = cookieJar;
         webreq.Method = "POST";
-        webreq.Proxy = voidTestProxy((WebProxy)webreq.Proxy);
+        webreq.Proxy = voidTestProxy(webreq.Proxy as WebProxy) ?? webreq.Proxy;
       }
       catch (Exception ex)
       {
@@ -446,17 +449,22 @@ namespace Castle
       webreq.Accept="application/json";
       webreq.ContentLength = postBytes.Length;
       
+      Stream os = null;
       try
       {
-        Stream os = webreq.GetRequestStream();
+        os = webreq.GetRequestStream();
         os.Write(postBytes, 0, postBytes.Length);
-        os.Close();
       }
-      catch (WebException ex)
+      catch (Exception ex)
       { 
         lastError +="\nException on RequestStream. ["+ ex.Message + "]";
         Debug.LogError("cmWebConnection - Caught exception to get RequestStream. [" + ex.ToString() + "] on User "+userName);
         return false;
+      }
+      finally
+      {
+        if (os != null)
+          os.Close();
       }
       
       try
@@ -515,8 +523,8 @@ namespace Castle
     }
     CookieContainer cookieJar;
     protected static Byte[] GetBytes(string str) {
-      // ASCII encoding turns any non-ASCII character in the JSON into '?', so such text is lost.
-      ASCIIEncoding encoding = new ASCIIEncoding();
+      // UTF-8 encoding keeps any non-ASCII character in the JSON intact.
+      UTF8Encoding encoding = new UTF8Encoding(false);
       Byte[] bytes = encoding.GetBytes(str);
       return bytes;
     }
