@@ -190,7 +190,7 @@ public class cmWebConnection_SableAPI_v1 : cmWebConnectionInterface, cmWriter
 			}			
 			cuiWindowManager_Unity.get().OnUpdateOnce += ()=>{
 				if(dy != null)
-					dy(this, true, AssignmentID);
+					dy(this, false, AssignmentID);
 			};
 		}
 	}
@@ -231,11 +231,15 @@ public class cmWebConnection_SableAPI_v1 : cmWebConnectionInterface, cmWriter
 		p.SendMessage = cmSableAPI_v1.createMetricPacket(sessionToken, AssignmentID, ev, clientTimeSeparation);
 		p.TargetAddress = MetricURL;
 		p.OnReply += handleNewEventReply;
-		// Only the replyDel field is attached here; it receives the original event list together
-		// with the parsed reply.
+		// The replyDel field and the passed del are attached here; each receives the original
+		// event list together with the parsed reply.
 		if(replyDel != null)
 			p.OnReply += (cmPacket replyPacket) => {
 				replyDel(ev, replyPacket, cmSableAPI_v1.parseMetricPacketReply(replyPacket.ReplyMessage, replyPacket.ReplyStatus));
+			};
+		if(del != null)
+			p.OnReply += (cmPacket replyPacket) => {
+				del(ev, replyPacket, cmSableAPI_v1.parseMetricPacketReply(replyPacket.ReplyMessage, replyPacket.ReplyStatus));
 			};
 		
 		connection.sendPacket(p);
