@@ -123,6 +123,7 @@ public class cmWebConnection_WebPlayer : MonoBehaviour, cmWebConnectionInterface
 	public void startAuthenication(string username, string password) {
 		this.username = username;
 		authenticationDone = false;
+		authenticationSuccess = false;
 		StartCoroutine(authentication(username, password));
 	}
 	/// <summary>
