@@ -27,8 +27,8 @@ namespace Castle
         private float playDelayMS = 0;
 
         /// <summary>
-        /// Indexed by CurrentAnimation when state changes are sent; an index past the list end
-        /// throws.
+        /// Indexed by the played state's position when state changes are sent; an index past the
+        /// list end throws.
         /// </summary>
         private List<ObservableEvent<AnimationController_v2>> _onStop_v2 = new List<ObservableEvent<AnimationController_v2>>();
         private List<ObservableEvent<AnimationController_v2>> _onPlay_v2 = new List<ObservableEvent<AnimationController_v2>>();
@@ -68,8 +68,8 @@ namespace Castle
         }
 
         /// <summary>
-        /// Replacing the list rebuilds only the stop events; the play and pause lists keep their
-        /// old length, and the new list's Added hook is not attached.
+        /// Replacing the list rebuilds the stop, play and pause events and moves the Added hook
+        /// to the new list.
         /// </summary>
         public Castle.Generics.ObservedList<string> Animations
         {
@@ -79,12 +79,16 @@ namespace Castle
             }
             set
             {
+                animations.Added -= AddedAnimation;
                 animations = value;
+                animations.Added += AddedAnimation;
 
                 _onStop_v2.Clear();
+                _onPlay_v2.Clear();
+                _onPause_v2.Clear();
                 for (int i = 0; i < animations.Count; i++)
                 {
-                    _onStop_v2.Add(new ObservableEvent<AnimationController_v2>());
+                    AddedAnimation(animations[i]);
                 }
             }
         }
@@ -210,10 +214,13 @@ namespace Castle
 
         /// <summary>
         /// Fires the generic events first, then the per-animation event for the current state,
-        /// picked by currentAnimation rather than by the state actually playing.
+        /// picked by the state being played (currentAnimation when that state is not listed).
         /// </summary>
         protected void send_OnAnimationStateChange()
         {
+            int index = AnimationStates.IndexOf(currentAnimationState);
+            if (index < 0)
+                index = this.currentAnimation;
             OnAnimationStateChange.fire(this, ResourcePath, State);
             OnAnimationStateChange_v2.fire(this, ResourcePath, State);
 
@@ -224,15 +231,15 @@ namespace Castle
                     this.onStop(null);
                 OnStop.fire(this, ResourcePath);
                                 
-                OnStop_v2[this.currentAnimation].fire(this);
+                OnStop_v2[index].fire(this);
             }
             else if (State == cuiAnimatedTexturedWindow.AnimationState.PLAYING)
             {
-                OnPlay[this.currentAnimation].fire(this);
+                OnPlay[index].fire(this);
             }
             else if (State == cuiAnimatedTexturedWindow.AnimationState.PAUSED)
             {
-                OnPause[this.currentAnimation].fire(this);
+                OnPause[index].fire(this);
             }
         }
 
@@ -667,6 +674,8 @@ namespace Castle
                         // STOPPED is set and events fire only if something was playing, so stopAll
                         // reports at most once in practice.
                         AnimationComponent.Stop(animation);
+                        if (cuiWindowManager_Unity.get() != null)
+                            cuiWindowManager_Unity.get().OnUpdate -= playAnim;
                         state = cuiAnimatedTexturedWindow.AnimationState.STOPPED;
 
                         send_OnAnimationStateChange();
@@ -745,10 +754,9 @@ namespace Castle
                 A = attributes[i];
                 switch (A.Key)
                 {
-                    // AutoPlay and PlayAll need exact Boolean text; malformed values throw out of
-                    // this method, unlike Loop.
-                    case "AutoPlay": AutoPlay = Boolean.Parse(A.Value); break;
-                    case "PlayAll": PlayAll = Boolean.Parse(A.Value); break;
+                    // AutoPlay and PlayAll fall back to the older stored format, like Loop.
+                    case "AutoPlay": try { AutoPlay = Boolean.Parse(A.Value); } catch (Exception) { AutoPlay = cuiFactory.parseBool(A.Value); } break;
+                    case "PlayAll": try { PlayAll = Boolean.Parse(A.Value); } catch (Exception) { PlayAll = cuiFactory.parseBool(A.Value); } break;
 					case "Loop": 
                     	try
                     	{
