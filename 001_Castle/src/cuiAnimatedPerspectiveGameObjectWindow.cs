@@ -220,7 +220,7 @@ namespace Castle
                 if (unityGameObject != gameObject)
                 {
                     base.setGameObject(gameObject);
-                    if (gameObject != null)
+                    if (gameObject != null || currentGameObject != null)
                     {
                         // base.setGameObject has already stored the new object, so a match with
                         // currentGameObject means this window has fitted it already and nothing is
@@ -244,7 +244,7 @@ namespace Castle
                             return;
                         }
 
-                        if (camera == null || gameObject != UnityGameObject)
+                        if (camera == null || currentGameObject != UnityGameObject)
                         {
                             isNew = true;
 
