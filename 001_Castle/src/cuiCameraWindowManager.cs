@@ -50,13 +50,17 @@ namespace Castle
 		#region EVENTS
 		public void Start()
 		{
-			// Start runs its setup once. Windows added before it get no mesh windows, since
+			// Start runs its setup once. Windows added before it get their mesh windows here, since
 			// meshWindowManager is still null then.
 			if(started)
 				return;
 			started=true;
 			cam = GetComponent<Camera> ();
             meshWindowManager = new MeshWindowManager(gameObject, cam);
+            for (int ii = 0; ii < cameraWindows.Count; ii++)
+            {
+                meshWindowManager.createMeshWindowsFor(cameraWindows[ii]);
+            }
 		}
 
 		public void Update()
