@@ -30,7 +30,7 @@ namespace Castle
             cuiDropWindow ret = new cuiDropWindow(parent,name,string.Empty);
             // Attributes are applied before the anchor exists, because the colour base class holds
             // back the resource until its attribute loading finishes.
-            ret.setWindowDataAttributes(attributes);
+            ret.setWindowDataAttributes(attributes ?? new List<cuiAttributePair>());
             // The anchor has to exist before the texture made from the loaded colour can be handed
             // to it.
             ret.anchor = new cuiTexturedWindowAnchor_Unity3DOrtho(ret, false);
