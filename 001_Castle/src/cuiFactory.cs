@@ -270,16 +270,17 @@ namespace Castle
                     try
                     {
                         // If the type is still unregistered, the dictionary lookup throws. The
-                        // exception is caught, and retval stays null.
+                        // exception is passed on to the error log below, and retval stays null.
                         retval = getFactory().makeDict[dereferencedWindowDataType.Type](dereferencedWindowDataType.Name, dereferencedWindowDataType.attributes, dereferencedWindowDataType.children, parent);
                         retval.Parent = parent;
                     }
                     catch (Exception e)
                     {
+                        throw;
                     }
                 }
 
-                // Children are still built when retval is null, and are then given a null parent.
+                // Children are built only after retval has been created and given its parent.
                 // A null children list throws and ends in the error log below.
                 for (int i = 0; i < dereferencedWindowDataType.children.Count; ++i)
                 {
