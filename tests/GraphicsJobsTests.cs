@@ -319,6 +319,18 @@ namespace Tests
 			Assert.Equal(0.5f, model.transform.parent.localScale.y, 3);
 		}
 
+		// Job 5: an object handed to a window before any prefab loaded keeps its own scale.
+		[Fact]
+		public void GameObjectWindowKeepsTheScaleOfAnObjectHandedToIt()
+		{
+			cuiWindow screen = topWindow("Screen", 1024, 768);
+			GameObject model = new GameObject("Model");
+			cuiGameObjectWindow.makeGameObjectWindow(screen, model, "ModelWindow");
+			EngineHost.Step(2);
+
+			Assert.Equal(Vector3.one, model.transform.localScale);
+		}
+
 		// Job 5: dragging across a turnable window turns its object (a full window width is a turn);
 		// the drag starts once the press is older than a double click.
 		[Fact]

@@ -167,6 +167,7 @@ namespace Castle{
 				return unityGameObject; 
 			} set { 
 				setGameObject(value);
+				renderers = null;
 				selfInstantiatedObject = false;
 			}
 		}
@@ -264,11 +265,13 @@ namespace Castle{
 				
 				unityGameObject = newGameObject;
 				if(newGameObject != null){
-					// The stored prefab transform is always applied to a new object, whether or
-					// not EnablePrefabTransform is set.
-					unityGameObject.transform.localPosition = prefabPos;
-					unityGameObject.transform.eulerAngles = prefabRotation;
-					unityGameObject.transform.localScale = prefabScale;
+					// The stored prefab transform is applied to a new object once a scale has been
+					// stored, whether or not EnablePrefabTransform is set.
+					if(prefabScale != Vector3.zero){
+						unityGameObject.transform.localPosition = prefabPos;
+						unityGameObject.transform.eulerAngles = prefabRotation;
+						unityGameObject.transform.localScale = prefabScale;
+					}
 				
 					// The change event and mesh rebuild fire only for a non-null object; clearing
 					// the object triggers neither.
