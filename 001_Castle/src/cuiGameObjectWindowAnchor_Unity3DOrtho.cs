@@ -157,10 +157,9 @@ namespace Castle {
 
                     cuiMeshButton_UnityMono[] meshButtons = currentGameObject.GetComponentsInChildren<cuiMeshButton_UnityMono>();
                     cuiMeshButton_UnityMono[] meshButtonRadios = currentGameObject.GetComponentsInChildren<cuiMeshRadioButton_UnityMono>();
-                    // Radio buttons are copied into the front of the grown array, overwriting the
-                    // first plain buttons; the appended slots repeat already listed buttons.
+                    // Radio buttons are appended after the plain buttons in the grown array.
                     System.Array.Resize<cuiMeshButton_UnityMono>(ref meshButtons, (meshButtons.Length + meshButtonRadios.Length));
-                    System.Array.Copy(meshButtonRadios, meshButtons, meshButtonRadios.Length);
+                    System.Array.Copy(meshButtonRadios, 0, meshButtons, meshButtons.Length - meshButtonRadios.Length, meshButtonRadios.Length);
                     for (int s = 0; s < meshButtons.Length; ++s) {
                         if (meshButtons[s].WindowMesh != null && meshRenderers.Contains(meshButtons[s].WindowMesh)) {
                             meshRenderers.Remove(meshButtons[s].WindowMesh);
