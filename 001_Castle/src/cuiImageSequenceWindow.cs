@@ -169,6 +169,7 @@ namespace Castle{
 		
 		public override Castle.Units.Vector2i getNativeSize ()
 		{
+			if(CurrentFrame < 0){ return base.getNativeSize(); }
 			return sequence[CurrentFrame].getNativeSize();
 		}
 		
