@@ -158,8 +158,8 @@ public class cuiInputCollector_InputStream : cuiInputCollector, AnimationControl
     public void stop(string animation = "")
     {
         State = cuiAnimatedTexturedWindow.AnimationState.STOPPED;
+        s.Stop();
         s.Reset();
-        s.Start();
     }
     public void reset() { }
     #endregion //AnimationController Implementation
