@@ -79,7 +79,7 @@ namespace Castle
 			if(Event.current.isMouse)
 			{
 				// checking the castle w*h from gui w*h is a valid check, we are not in a secondary frustum etc...
-				if(viewport.ViewportRegion.y <= Event.current.mousePosition.y && Event.current.mousePosition.y <= viewport.ViewportRegion.height)
+				if(viewport.ViewportRegion.y <= Event.current.mousePosition.y && Event.current.mousePosition.y <= viewport.ViewportRegion.y + viewport.ViewportRegion.height)
 					unityMouseEvent.Add(new Event(Event.current));
 			}
 		}
@@ -176,7 +176,7 @@ namespace Castle
 				// these are now viewport relative box locations
 				if(modifiedMouseEvent.isMouse)
 				{
-					var oldState = prev.button(modifiedMouseEvent.button);
+					var oldState = button[modifiedMouseEvent.button];
 					if(modifiedMouseEvent.type == EventType.MouseUp)
 					{
 						if(prev != null && (oldState == cuiMouseEvent.MouseState.DOWN || oldState == cuiMouseEvent.MouseState.PRESS)) button[modifiedMouseEvent.button] = cuiMouseEvent.MouseState.RELEASE;
