@@ -55,9 +55,8 @@ namespace Castle
         }
         public void generateGUID()
         {
-            // Keeps only the first five characters of a new GUID, so the id is short but unique
-            // only with high probability, not guaranteed.
-            UID = System.Guid.NewGuid().ToString().Remove(5);
+            // Uses the full text of a new GUID as the id.
+            UID = System.Guid.NewGuid().ToString();
         }
 
         public virtual string Name
