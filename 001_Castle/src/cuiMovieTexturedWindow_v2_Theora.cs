@@ -67,7 +67,25 @@ namespace Castle
             {
                 path = path + ".ogv";
             }
+#if UNITY_ANDROID && !UNITY_EDITOR
+            try
+            {
+                using (AndroidJavaClass player = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+                using (AndroidJavaObject activity = player.GetStatic<AndroidJavaObject>("currentActivity"))
+                using (AndroidJavaObject assets = activity.Call<AndroidJavaObject>("getAssets"))
+                using (AndroidJavaObject stream = assets.Call<AndroidJavaObject>("open", path))
+                {
+                    stream.Call("close");
+                    return true;
+                }
+            }
+            catch (AndroidJavaException)
+            {
+                return false;
+            }
+#else
             return System.IO.File.Exists(("jar:file://" + Application.dataPath + "!/assets/") + path);
+#endif
         }
 
         public override Castle.Units.Vector2i getMovieSize()
