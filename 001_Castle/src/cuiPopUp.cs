@@ -117,8 +117,8 @@ namespace Castle
 
 		/// <summary>
 		/// Returns a position above the target, given as a fraction of the screen. Example: target
-		/// at (100,300) with size (200,40), pop-up size (150,…), screen 1000x800. The center is
-		/// (200,320), so x = (200-75)/1000 = 0.125 and y = (320-100-150-30)/800 = 0.05.
+		/// at (100,300) with size (200,40), pop-up size (150,100), screen 1000x800. The center is
+		/// (200,320), so x = (200-75)/1000 = 0.125 and y = (320-20-100-20)/800 = 0.225.
 		/// </summary>
 		Vector2f CalcPos(cuiWindow target, Vector2f newSize)
 		{
@@ -138,7 +138,7 @@ namespace Castle
 			if(up > down && up > left && up > right)
 			{
 				float x = (targetCenters.x - Size.x/2f)/screensize.x;
-				float y = (targetCenters.y - target.Size.x/2f - Size.x - Size.x/5f)/screensize.y;
+				float y = (targetCenters.y - target.Size.y/2f - Size.y - Size.y/5f)/screensize.y;
 				return new Vector2f(x,y);
 			}
 
