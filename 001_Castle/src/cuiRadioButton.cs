@@ -197,7 +197,7 @@ namespace Castle
 				// currentBackground unchanged.
 				if (graphic == null)
 					graphics.TryGetValue(ButtonState.Normal, out graphic);
-				if (graphic != null && graphic is cuiAnchoredWindow)
+				if (graphic != null)
 					graphic.Show = true;
 				currentBackground = graphic;
 			}
