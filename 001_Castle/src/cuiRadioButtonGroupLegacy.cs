@@ -443,7 +443,7 @@ namespace Castle
 								if (isColumn) {
 									// A column is stored as a single row, so j selects the
 									// vertical slot here.
-									array[i][j].Pos = new Vector2i(rowHeight * i, colWidth * j);
+									array[i][j].Pos = new Vector2i((value.x/array.Length) * i, (value.y/array[i].Length) * j);
 								} else {
 									array[i][j].Pos = new Vector2i(colWidth * j, rowHeight * i);
 								}
@@ -515,12 +515,12 @@ namespace Castle
 			attrs.Add(cuiFactory.makeGroupSizeAttr(GroupWindowSize));
 			switch(gridType) {
 				case GridType.Row:
-					// Row and Column groups both store one array row, so this records 1, not the
-					// number of buttons.
-					attrs.Add(cuiFactory.makeRowAttr(array.Length));
+					// Row and Column groups both store one array row, so the button count is the
+					// length of that row.
+					attrs.Add(cuiFactory.makeRowAttr(array[0].Length));
 					break;
 				case GridType.Column:
-					attrs.Add(cuiFactory.makeColumnsAttr(array.Length));
+					attrs.Add(cuiFactory.makeColumnsAttr(array[0].Length));
 					break;
 				case GridType.Grid:
 				case GridType.MutexGrid:
