@@ -563,7 +563,7 @@ namespace Castle
             base.setWindowDataAttributes(attributes);
 
             cuiAttributePair pair = null;
-            for (int n = 0; n < attributes.Count; n++)
+            for (int n = 0; attributes != null && n < attributes.Count; n++)
             {
                 pair = attributes[n];
                 // Attributes are applied in list order. If SelectionOptions sets Locked before the
