@@ -458,11 +458,11 @@ namespace Castle
         }
 
 		/// <summary>
-		/// True when both velocity curves have finished, i.e. when there is no motion.
+		/// True while a velocity curve exists and has not finished, i.e. when there is motion.
 		/// </summary>
 		public bool Moving
 		{
-			get { return scrollVelocityX.isDone() && scrollVelocityY.isDone(); }
+			get { return scrollVelocityX != null && scrollVelocityY != null && !(scrollVelocityX.isDone() && scrollVelocityY.isDone()); }
 		}
 
 		private bool scrolled = false;
