@@ -58,7 +58,8 @@ namespace Castle
                                          List<cuiWindowDataType> children = null, cuiWindow parent = null)
         {
             cuiSlider window = new cuiSlider(parent, name);
-            window.setWindowDataAttributes(attributes);
+            if (attributes != null)
+                window.setWindowDataAttributes(attributes);
             return window;
         }
         #endregion
