@@ -71,10 +71,10 @@ namespace Castle {
 
         public string gameObjectPath {
             get { return _gameObjectPath; }
-            // Assigning a path only resolves the object when no transform is cached yet, so
-            // changing the path later keeps the earlier object.
+            // Assigning a path drops any cached transform and looks the object up again.
             set {
                 _gameObjectPath = value;
+                gameObjectTransform = null;
                 applyGameObject();
             }
         }
@@ -83,6 +83,8 @@ namespace Castle {
             get { return _cameraPath; }
             set {
                 _cameraPath = value;
+                cameraTransform = null;
+                cam = null;
                 applyCamera();
             }
         }
@@ -155,9 +157,9 @@ namespace Castle {
                 ret.Add(cuiFactory.makeAttr("Offset", offset));
             }
 
-            // The camera path is written only once a camera has been resolved; the object path is
+            // The camera path is written whenever it is set; the object path is
             // always written, even when null.
-            if (cam != null) {
+            if (cameraPath != null) {
                 ret.Add(new cuiAttributePair("Camera", cameraPath));
             }
 
