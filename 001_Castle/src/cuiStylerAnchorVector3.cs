@@ -3,6 +3,7 @@
 using Castle.Units;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace Castle {
@@ -25,6 +26,8 @@ namespace Castle {
         private Vector3 anchorVector3;
 
         private Vector3 prevCamPos = new Vector3();
+
+        private Vector3 prevScreenPoint = new Vector3();
 
         
 
@@ -277,11 +280,13 @@ namespace Castle {
 
                 if (fromCamera != null) {
 
-                    // Only camera position is compared, so camera rotation alone, or a change of
-                    // anchorVector3 between updates, does not trigger apply() here.
-                    if (fromCamera.transform.position != prevCamPos) {
+                    // Camera position and the projected screen point of the anchor are compared,
+                    // so camera rotation or viewport changes also trigger apply() here.
+                    Vector3 screenPoint = fromCamera.WorldToScreenPoint(anchorVector3);
+                    if (fromCamera.transform.position != prevCamPos || screenPoint != prevScreenPoint) {
                         apply();
                         prevCamPos = fromCamera.transform.position;
+                        prevScreenPoint = screenPoint;
                     }
                 }
             }
@@ -311,9 +316,9 @@ namespace Castle {
                 ret.Add(new cuiAttributePair("Camera", fromCameraName));
             }
 
-            // Components are joined with commas using the current culture's number format, so a
-            // comma decimal separator would make the string ambiguous.
-            ret.Add(new cuiAttributePair("Vector3", anchorVector3.x.ToString() + "," + anchorVector3.y.ToString() + "," + anchorVector3.z.ToString()));
+            // Components are joined with commas using the invariant culture's number format, so the
+            // decimal separator is always a period.
+            ret.Add(new cuiAttributePair("Vector3", anchorVector3.x.ToString(CultureInfo.InvariantCulture) + "," + anchorVector3.y.ToString(CultureInfo.InvariantCulture) + "," + anchorVector3.z.ToString(CultureInfo.InvariantCulture)));
 
             return ret;
         }
