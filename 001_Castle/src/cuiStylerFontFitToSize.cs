@@ -64,7 +64,11 @@ namespace Castle
                     // example, a required height of 120 in a source 60 high gives k_sy = 2, so a
                     // 24 font becomes 12.
                     float k_sy = (float)(reqHeight) / Source.Size.y;
-                    float size = (float)font.FontSize / (k_sy);
+                    float size = reqHeight > 0 ? (float)font.FontSize / (k_sy) : (float)orginalFont.FontSize;
+                    if (size > orginalFont.FontSize)
+                    {
+                        size = (float)orginalFont.FontSize;
+                    }
 
                     // A size at or below FontMinimum is not applied. The old size stays in that
                     // case.
