@@ -199,14 +199,16 @@ namespace Castle
             else if (posOptions == RelativeOptions.WIDTHONLY)
             {
                 float x = (this.pos.x * Source.Size.x);
-                // Keeps the region's current y, which then also goes through the parent, source
-                // and offset terms.
-                pos = new Vector2i(x, region.Pos.y) - parentPos + Source.ScreenPos + getAppliableOffset(region);
+                // Keeps the region's current y; only x goes through the parent, source and offset
+                // terms.
+                Vector2i shifted = new Vector2i(x, 0) - parentPos + Source.ScreenPos + getAppliableOffset(region);
+                pos = new Vector2i(shifted.x, region.Pos.y);
             }
             else if (posOptions == RelativeOptions.HEIGHTONLY)
             {
                 float y = (this.pos.y * Source.Size.y);
-                pos = new Vector2i(region.Pos.x, y) - parentPos + Source.ScreenPos + getAppliableOffset(region);
+                Vector2i shifted = new Vector2i(0, y) - parentPos + Source.ScreenPos + getAppliableOffset(region);
+                pos = new Vector2i(region.Pos.x, shifted.y);
             }
             // The region is only rewritten when the position really moved, so an unchanged layout
             // reports no change.
