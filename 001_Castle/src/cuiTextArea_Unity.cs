@@ -237,7 +237,7 @@ public class cuiTextArea_Unity : cuiTextArea {
         return getRenderStyle().GetCursorStringIndex(
             getDrawRect(), 
             new GUIContent(getDrawValue()),
-            new Vector2(pt.x, pt.y));
+            new Vector2(pt.x + scrollPosition.x, pt.y + scrollPosition.y));
     }
 
     protected override void receiveKeyInput(cuiKeyEvent keyEvent) {
@@ -274,10 +274,10 @@ public class cuiTextArea_Unity : cuiTextArea {
         string value = DrawValue;
         string substr=string.Empty;
 
-        // At or past the end the substring stays empty, so a cursor at the very end measures as
-        // line zero.
-        if (value.Length!=0 && CursorPosition<value.Length)
-            substr=DrawValue.Substring(0, CursorPosition);
+        // Past the end the index is clamped, so a cursor at the very end measures the whole
+        // text.
+        if (value.Length!=0)
+            substr=value.Substring(0, Math.Min(CursorPosition, value.Length));
 
         float lineHeight=style.lineHeight;
         
