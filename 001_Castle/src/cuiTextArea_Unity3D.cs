@@ -81,7 +81,7 @@ namespace Castle
                         CursorPosition = lmlLine.list[0].totalPosition; return;
                     }
                 }
-                else if (cursorMesh.Vert(0).x > regionf.x + regionf.width)
+                else if (cursorMesh.Vert(0).x >= regionf.x + regionf.width)
                 {
                     currentPointLoacl3D = new Vector3(regionf.x + regionf.width, regionf.y + regionf.height / 2, 0);                    
                     LetterMeshLine lmlLine = anchor.TextMesh.getLine(currentLine);
