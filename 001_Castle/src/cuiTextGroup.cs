@@ -85,7 +85,7 @@ namespace Castle
         {
             base.setWindowDataAttributes(attributes);
             cuiAttributePair attr = null;
-            for (int ii = 0; ii < attributes.Count; ++ii)
+            for (int ii = 0; attributes != null && ii < attributes.Count; ++ii)
             {
                 attr = attributes[ii];
                 if (attr.Key == "SelectionOptions")
