@@ -263,8 +263,8 @@ namespace Castle
 		
 		public void setFont (dtFontInterface font)
 		{
-			if (font != null)
-				font.OnAttributeChange -= this.onFontChange;
+			if (this.font != null)
+				this.font.OnAttributeChange -= this.onFontChange;
 			
 			this.font = font;
 			
@@ -598,14 +598,13 @@ namespace Castle
 			// returns the previous set, one deposit per earlier load.
 			if (deleteMaterials == true )
 			{
-				// Outside play mode the old materials are also destroyed at once, since deferred
-				// destruction is only available while playing.
+				// The old materials are returned to the pool, which keeps them alive while the new
+				// set or other anchors still use them.
 				if (! UnityEngine.Application.isPlaying)
 				{
 					for (int i =0; i < oldMaterials.Length; i++)
 					{
 						caMaterialPool.depositFont(oldMaterials[i]);
-						GameObject.DestroyImmediate(oldMaterials[i]);
 					}
 				} else {
 
