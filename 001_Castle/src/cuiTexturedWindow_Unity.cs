@@ -34,12 +34,11 @@ public class cuiTexturedWindow_Unity : cuiTexturedWindow {
     protected cuiTexturedWindow_Unity(cuiWindow parent, Texture texture, string name, string path="")
     :   base(parent, name, path) {
         if (texture != null) {
-            mainTexture = texture;
-
             // With no explicit path the texture's own name becomes the resource path, which is
             // then withdrawn from the pool.
             if (path==string.Empty) applyResourcePath(texture.name);
             else applyResourcePath(path);
+            if (mainTexture == null) mainTexture = texture;
             // Window size starts at the texture's pixel size.
             Size=new Vector2i(texture.width, texture.height);
         }
@@ -101,11 +100,12 @@ public class cuiTexturedWindow_Unity : cuiTexturedWindow {
     }
 
     public override void setTexture(UnityEngine.Texture texture) {
-        // The texture is assigned and then applyResourcePath deposits it and withdraws by name, so
-        // the pooled copy replaces the one passed in.
-        mainTexture=texture;
+        // applyResourcePath releases the held texture and withdraws by name, so a pooled copy
+        // replaces the one passed in; otherwise the passed texture is kept.
+        if (texture == null) applyResourcePath(string.Empty);
         if (texture != null) {
             applyResourcePath(texture.name);
+            if (mainTexture == null) mainTexture = texture;
             Size=new Vector2i(texture.width, texture.height); 
         }
         distributeOnChangeTexture();
