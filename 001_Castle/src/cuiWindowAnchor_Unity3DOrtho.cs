@@ -224,7 +224,8 @@ namespace Castle
 		{
 			
 			if (anchoredWindow.Parent == null) {
-				updateWindowActiveRec (false);
+				Parent = null;
+				updateWindowActiveRec (anchoredWindow.WindowShow);
 			} else {
 				updateWindowActiveRec (anchoredWindow.Parent.WindowShow);
 			}
