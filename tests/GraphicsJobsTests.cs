@@ -97,6 +97,25 @@ namespace Tests
 			Assert.Equal(cuiAnimatedTexturedWindow.AnimationState.STOPPED, animation.State);
 		}
 
+		// Job 2: a looping animation played backwards wraps round to its last key.
+		[Fact]
+		public void WindowAnimationLoopsBackwards()
+		{
+			cuiWindow box = topWindow("Box", 10, 10);
+			cuiWindowAnimation animation = new cuiWindowAnimation(box);
+			animation.addKey(new cuiWindowAnimation.AnimationKey(0f, true, new Vector2i(0, 0), new Vector2i(10, 10)));
+			animation.addKey(new cuiWindowAnimation.AnimationKey(0.5f, true, new Vector2i(300, 60), new Vector2i(110, 30)));
+			int loops = 0;
+			animation.onAnimationLoopDelegate += () => loops++;
+			animation.Loop = true;
+			animation.Speed = -1f;
+			animation.play();
+
+			EngineHost.Step(25);
+			Assert.InRange(loops, 1, 2);
+			Assert.InRange(animation.CurrentTime, 0f, 0.5f);
+		}
+
 		// Job 2: a styler animation on a window inside a parent, keyed relative to the parent.
 		[Fact]
 		public void StylerAnimationMovesWindowRelativeToParentAndEnds()

@@ -209,6 +209,10 @@ namespace Castle
                 if (key.timePoint > newKey.timePoint) 
                 {
                     seq.Insert(i, newKey);
+                    if (state == cuiAnimatedTexturedWindow.AnimationState.PLAYING)
+                        generateSplines();
+                    else
+                        splines.Clear();
                     return;
                 }
                 i++;
@@ -428,7 +432,10 @@ namespace Castle
                         if (loop)
                         {
                             //Restart animation.
-                            currentTime %= seq[seq.Count - 1].timePoint;
+                            if (speed < 0)
+                                currentTime += seq[seq.Count - 1].timePoint;
+                            else
+                                currentTime %= seq[seq.Count - 1].timePoint;
                             onAnimationLoopDelegate.fire();
                         }
                         else
