@@ -97,6 +97,13 @@ namespace Tests
 			Assert.Equal(cuiAnimatedTexturedWindow.AnimationState.STOPPED, animation.State);
 		}
 
+		// Job 2: the manager's first frame gives animations no time of its own.
+		[Fact]
+		public void FirstFrameElapsedTimeIsShort()
+		{
+			Assert.InRange(manager.getElapsedTime(), 0f, 1f);
+		}
+
 		// Job 2: a looping animation played backwards wraps round to its last key.
 		[Fact]
 		public void WindowAnimationLoopsBackwards()

@@ -99,7 +99,7 @@ public class cuiWindowManager_Unity : MonoBehaviour, Castle.cuiWindowManager {
 	{ get {
             try
             {
-                return camera;
+                return GetComponent<Camera>();
             }catch(Exception exp)
             {
                 return null;
@@ -428,7 +428,7 @@ public class cuiWindowManager_Unity : MonoBehaviour, Castle.cuiWindowManager {
             FontSizeScaleFactor = fontSizeScaleFactor;
         }
         DateTime now = DateTime.Now;
-        TimeSpan diff = now.Subtract(last);
+        TimeSpan diff = last == default(DateTime) ? TimeSpan.Zero : now.Subtract(last);
         elapsedTime = (float)diff.TotalSeconds;
 
         if (onNextFrameUpdate != null)
