@@ -125,7 +125,7 @@ public class cuiWindowManager_Unity3DOrtho : cuiWindowManager_Unity
 
         //make the gui camera.
         CastleCameras.Add(new Castle.cuiWindowManagerCamera(guiHome, this,
-            Castle.cuiLayerManager.DefaultLayer));
+            castle_layer));
 
         // The gui top that we will hook the top window to.
         guiTop = cauGameObjectPool.Withdraw("Castle.GUITop");
