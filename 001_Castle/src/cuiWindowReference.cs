@@ -116,6 +116,7 @@ namespace Castle
         }
         public override void setWindowDataAttributes(List<cuiAttributePair> attributes)
         {
+            if (attributes == null) return;
             foreach (cuiAttributePair pair in attributes)
             {
                 switch (pair.Key)
