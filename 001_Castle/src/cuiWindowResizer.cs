@@ -164,7 +164,8 @@ namespace Castle
 		{
 			//parent must be set first, prior to enlarging,
 			//in case need to use target's cuiWindowManager (which does not exist if not rooted to a window)
-			originalParent = targetWindow.Parent;
+			if (state == ResizerState.NORMAL)
+				originalParent = targetWindow.Parent;
 			// Saves the original geometry only from NORMAL. A second enlarge during an animation
 			// or while large would otherwise save the enlarged values as the size to return to.
 			if (state == ResizerState.NORMAL)
