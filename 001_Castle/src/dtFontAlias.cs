@@ -25,12 +25,24 @@ namespace Castle {
 		public static dtFontAlias makeFontAlias(dtManager manager, string uid, dtFontInterface aliasedFont) {
 			dtFontAlias ret = new dtFontAlias(manager, uid);
 			ret.aliasedFont = aliasedFont.getUID();
+			if (manager != null) {
+				dtFontInterface target = manager.getFont(ret.aliasedFont);
+				if (target != null) {
+					target.OnAttributeChange += ret.onAliasChange;
+				}
+			}
 			return ret;
 		}
 		// Create an alias to a font with the specified UID.
 		public static dtFontAlias makeFontAlias(dtManager manager, string uid, string aliasedFont) {
 			dtFontAlias ret = new dtFontAlias(manager, uid);
 			ret.aliasedFont = aliasedFont;
+			if (manager != null) {
+				dtFontInterface target = manager.getFont(ret.aliasedFont);
+				if (target != null) {
+					target.OnAttributeChange += ret.onAliasChange;
+				}
+			}
 			return ret;
 		}
 
