@@ -78,7 +78,7 @@ namespace Castle {
 
             // Creates the folder first so saving to a path in a new directory works.
             var directory = Path.GetDirectoryName(path);
-            if (!Directory.Exists(directory)) {
+            if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory)) {
                 Directory.CreateDirectory(directory);
             }
 
