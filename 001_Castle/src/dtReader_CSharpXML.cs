@@ -66,6 +66,7 @@ namespace Castle
 				
 				StreamReader streamReader = new StreamReader(this.filePath);
 				xmlFile = streamReader.ReadToEnd();
+				streamReader.Close();
 
 			} else {
 
@@ -132,9 +133,10 @@ namespace Castle
 		
 		public bool refresh()
 		{
-			// clear texts, fonts
+			// clear texts, fonts, font aliases
 			textDataList.Clear();
 			fontDataList.Clear();
+			fontAliasDataList.Clear();
 			
 			// reload
 			if(loadType == LoadType.PATH){
