@@ -117,9 +117,10 @@ namespace Castle
 		/// <param name="text">A text refernce to use as for this aliased text</param>
 		private void setAlias(dtTextInterface text)
 		{
-			// Does not update _AliasedTextUID, so AliasedTextUID may not match the text that was
+			// Also updates _AliasedTextUID so that AliasedTextUID matches the text that was
 			// supplied.
 			this.aliasedText = text;
+			this._AliasedTextUID = text == null ? string.Empty : text.getUID();
 		}
 		
 		public static string makeAlias( dtTextInterface text )
