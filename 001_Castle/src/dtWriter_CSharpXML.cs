@@ -185,9 +185,13 @@ namespace Castle {
 			XmlNode value 		= xmlDoc.CreateNode(XmlNodeType.Element, "value", null);
 			
 			uid.InnerText 		= data._uid;
-			// InnerXml parses the value as markup, so text that is not well-formed XML throws and
-			// aborts the whole save.
-			value.InnerXml 		= data._value == null ? string.Empty : data._value;
+			// InnerXml parses the value as markup; text that is not well-formed XML is written
+			// as plain text instead.
+			try {
+				value.InnerXml 		= data._value == null ? string.Empty : data._value;
+			} catch(XmlException) {
+				value.InnerText 	= data._value;
+			}
 			
 			text.AppendChild(uid);
 			text.AppendChild(value);
