@@ -103,7 +103,7 @@ public class AchEsterase : MoleculeInterationObject
 					PullNearestParticleEvent += PullNearestParticle;
 				
 			}
-			else if(!membrane.insideRegion.ContainsParticle(firstAttractee))
+			else if(!membrane.outsideRegion.ContainsParticle(firstAttractee))
 			{
 				firstAttractee.sBehavior.SeekOff();
 				firstAttractee.sBehavior.target = null;
