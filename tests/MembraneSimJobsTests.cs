@@ -331,5 +331,22 @@ namespace Tests
 			}
 			Assert.True(checkedIons > 100);
 		}
+
+		[Fact]
+		public void AnIonBouncingOffOneBoundMovesOnceAlongTheOtherAxes()
+		{
+			Time.timeScale = 1f;
+			GameObject ion = new GameObject("ion");
+			ion.transform.position = new Vector3(-15.999f, 0f, 0f);
+			Behaviors.Steering.SteeringBehaviors steering = new Behaviors.Steering.SteeringBehaviors(ion);
+			steering.DefineBounds(new Vector3(-16f, -16f, -2f), new Vector3(16f, 16f, 2f));
+			steering.useBounds = true;
+			steering.XY2D = true;
+			steering.velocity = new Vector3(-1f, 1f, 0f);
+			steering.SeekVelocityOn();
+			steering.Update();
+			Assert.True(steering.velocity.x > 0f && steering.velocity.y > 0f);
+			Assert.Equal(steering.velocity.y, steering.position.y, 5);
+		}
 	}
 }

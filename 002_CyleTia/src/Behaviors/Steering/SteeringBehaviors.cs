@@ -258,29 +258,34 @@ namespace Behaviors.Steering
             // velocity is flipped. Example: min x 0, position 0.5, velocity -1 gives -0.5, so
             // distBack is 0.5 and the new x is 0.5.
             if(useBounds) {
+                bool bounced = false;
                 if (position.x + velocity.x <= minimumBounds.x)
                 {
                     float distBack = minimumBounds.x - (position.x + velocity.x);
                     position = new Vector3(minimumBounds.x + distBack, position.y + velocity.y, position.z + velocity.z);
                     velocity.x *= -1f;
+                    bounced = true;
                 }
                 else if (position.x + velocity.x >= maximumBounds.x)
                 {
                     float distBack = maximumBounds.x - (position.x + velocity.x);
                     position = new Vector3(maximumBounds.x + distBack, position.y + velocity.y, position.z + velocity.z);
                     velocity.x *= -1f;
+                    bounced = true;
                 }
                 if (position.y + velocity.y <= minimumBounds.y)
                 {
                     float distBack = minimumBounds.y - (position.y + velocity.y);
                     position = new Vector3(position.x + velocity.x, minimumBounds.y + distBack, position.z + velocity.z);
                     velocity.y *= -1f;
+                    bounced = true;
                 }
                 else if (position.y + velocity.y >= maximumBounds.y)
                 {
                     float distBack = maximumBounds.y - (position.y + velocity.y);
                     position = new Vector3(position.x + velocity.x, maximumBounds.y + distBack, position.z + velocity.z);
                     velocity.y *= -1f;
+                    bounced = true;
                 }
                 if (position.z + velocity.z <= minimumBounds.z)
                 {
@@ -294,7 +299,7 @@ namespace Behaviors.Steering
                     position = new Vector3(position.x + velocity.x, position.y + velocity.y, maximumBounds.z + distBack);
                     velocity.z *= -1f;
                 }
-                else
+                else if (!bounced)
                 {
                   position += velocity;
 
@@ -554,7 +559,10 @@ namespace Behaviors.Steering
             
             if (Vector3.Distance(position, deltaSteering) > 3.5f)
             {
+                Vector3 savedTarget = targetPos;
+                targetPos = deltaSteering;
                 funcForce = Arrive();
+                targetPos = savedTarget;
             }
 
 
@@ -638,7 +646,7 @@ namespace Behaviors.Steering
                 if (rSpeed > maxForce)
                     rSpeed = maxForce;
 
-                funcForce = (targetPos - position) * rSpeed / dist;
+                funcForce = dist > 0f ? (targetPos - position) * rSpeed / dist : Vector3.zero;
 
                 return funcForce - velocity;
             }
@@ -1237,7 +1245,7 @@ namespace Behaviors.Steering
         {
             Vector3 momentum = velocity;
             Vector3 tangent = other.position - position;            
-            tangent = new Vector3(-tangent.y, tangent.x, tangent.z).normalized;
+            tangent = new Vector3(tangent.x, tangent.y, tangent.z).normalized;
             velocity = Vector3.Reflect(velocity, tangent);
 
             position -= momentum;
