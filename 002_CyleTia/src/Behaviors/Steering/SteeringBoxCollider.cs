@@ -21,6 +21,14 @@ namespace Behaviors.Steering
             minPt = new Vector3(center.x - half.x, center.y - half.y, center.z - half.z);
             maxPt = new Vector3(center.x + half.x, center.y + half.y, center.z + half.z);
             pts = new Vector3[8];
+            pts[0] = minPt;
+            pts[1] = new Vector3(maxPt.x, minPt.y, minPt.z);
+            pts[2] = new Vector3(minPt.x, maxPt.y, minPt.z);
+            pts[3] = new Vector3(minPt.x, minPt.y, maxPt.z);
+            pts[4] = new Vector3(minPt.x, maxPt.y, maxPt.z);
+            pts[5] = new Vector3(maxPt.x, minPt.y, maxPt.z);
+            pts[6] = new Vector3(maxPt.x, maxPt.y, minPt.z);
+            pts[7] = maxPt;
             normals = new Vector3[6];
             DefineNormals();
 
@@ -148,6 +156,16 @@ namespace Behaviors.Steering
             {
                 smallest = dD;
                 returnVec = Vector3.up;
+            }
+            if (dF < smallest)
+            {
+                smallest = dF;
+                returnVec = Vector3.back;
+            }
+            if (dN < smallest)
+            {
+                smallest = dN;
+                returnVec = Vector3.forward;
             }
             return returnVec;
         }
