@@ -19,26 +19,26 @@ namespace Behaviors.Steering
 
             if (cCollider.direction == 0)
             {
-                orientation = transf.rotation.eulerAngles + Vector3.right;
+                orientation = Vector3.right;
             }
             else if (cCollider.direction == 1)
             {
-                orientation = transf.rotation.eulerAngles + Vector3.up;
+                orientation = Vector3.up;
             }
             else
             {
-                orientation = transf.rotation.eulerAngles + Vector3.forward;
+                orientation = Vector3.forward;
             }
 
             top = transf.localToWorldMatrix.MultiplyPoint(new Vector3(center.x, center.y, center.z) + orientation * (height / 2 - radius));
-            bottom = transf.localToWorldMatrix.MultiplyPoint(new Vector3(center.x, center.y - (height / 2 - radius), center.z));
+            bottom = transf.localToWorldMatrix.MultiplyPoint(new Vector3(center.x, center.y, center.z) - orientation * (height / 2 - radius));
 
             ColliderRegionManager.singelton.AddCollider(this);
         }
 
         public override void UpdateCollider(CapsuleCollider cCollider)
         {
-            center = cCollider.center + transform.position;
+            center = cCollider.center;
             radius = cCollider.radius;
             height = cCollider.height;
             if (cCollider.direction == 0)
@@ -78,7 +78,7 @@ namespace Behaviors.Steering
             float lowerAngle = Vector3.Angle(diffLower, orientation);
             float lowerDist = diffLower.magnitude * Mathf.Cos(lowerAngle * Mathf.Deg2Rad);
 
-            if ((distMid <= radius && lowerDist + distInnerMid <= Vector3.Distance(top, bottom)) || (Vector3.Distance(top, pointToCheck) <= radius || Vector3.Distance(bottom, pointToCheck) <= radius))
+            if ((distMid <= radius && lowerDist >= 0 && lowerDist + distInnerMid <= Vector3.Distance(top, bottom)) || (Vector3.Distance(top, pointToCheck) <= radius || Vector3.Distance(bottom, pointToCheck) <= radius))
             {
                 return true;
             }
