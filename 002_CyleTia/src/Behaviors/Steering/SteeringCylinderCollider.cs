@@ -51,33 +51,31 @@ namespace Behaviors.Steering
             // through to Z here.
             if (cCollider.direction == 0)
             {
-                orientation = transf.rotation.eulerAngles + Vector3.right;
+                orientation = Vector3.right;
             }
             else if (cCollider.direction == 1)
             {
-                orientation = transf.rotation.eulerAngles + Vector3.up;
+                orientation = Vector3.up;
             }
             else
             {
-                orientation = transf.rotation.eulerAngles + Vector3.forward;
+                orientation = Vector3.forward;
             }
-            // Top is offset along the orientation vector while bottom on the next line is offset
-            // along local Y, so the two ends share an axis only when orientation is (0,1,0).
             top = transform.localToWorldMatrix.MultiplyPoint(new Vector3(center.x, center.y, center.z) + (orientation * (height / 2)));
-            bottom = transform.localToWorldMatrix.MultiplyPoint(new Vector3(center.x, center.y - (height / 2), center.z));
+            bottom = transform.localToWorldMatrix.MultiplyPoint(new Vector3(center.x, center.y, center.z) - (orientation * (height / 2)));
             ColliderRegionManager.singelton.AddCollider(this);
         }
 
         public override void UpdateCollider(Vector3 _center, float _radius, float _height, Vector3 eulerOrientation)
         {
-            // Here the stored center becomes a world-space point, and the top and bottom lines
-            // below transform it again as if it were local.
-            center = transform.localToWorldMatrix.MultiplyPoint(_center);
+            // Here the stored center stays a local point, and the top and bottom lines below
+            // move it to world space.
+            center = _center;
             radius = _radius;
             height = _height;
             orientation = eulerOrientation;
             top = transform.localToWorldMatrix.MultiplyPoint(new Vector3(center.x, center.y, center.z) + (orientation * (height / 2)));
-            bottom = transform.localToWorldMatrix.MultiplyPoint(new Vector3(center.x, center.y - (height / 2), center.z));
+            bottom = transform.localToWorldMatrix.MultiplyPoint(new Vector3(center.x, center.y, center.z) - (orientation * (height / 2)));
         }
 
         public override void UpdateCollider(CapsuleCollider cCollider)
@@ -97,8 +95,8 @@ namespace Behaviors.Steering
             {
                 orientation = Vector3.forward;
             }
-            // Unlike the constructor, orientation here is a bare axis vector, so top and bottom
-            // sit symmetrically about the center along that axis.
+            // Orientation is a bare axis vector, so top and bottom sit symmetrically about the
+            // center along that axis.
             top = transform.localToWorldMatrix.MultiplyPoint(new Vector3(center.x, center.y, center.z) + (orientation * (height / 2)));
             bottom = transform.localToWorldMatrix.MultiplyPoint(new Vector3(center.x, center.y, center.z) - (orientation * (height / 2)));
         }
@@ -125,7 +123,7 @@ namespace Behaviors.Steering
             difference = pointToCheck - bottom;
             float bottomAngle = Vector3.Angle(difference, orientation);
             float c = difference.magnitude * Mathf.Cos(bottomAngle * Mathf.Deg2Rad);
-            if (a <= radius && c + b <= Vector3.Distance(top, bottom))
+            if (a <= radius && c >= 0 && c + b <= Vector3.Distance(top, bottom))
             {
                 return true;
             }
