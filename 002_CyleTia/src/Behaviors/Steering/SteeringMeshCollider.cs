@@ -74,9 +74,9 @@ namespace Behaviors.Steering
             verts = mesh.vertices;
 
             _triangles = new Triangle[mesh.triangles.Length / 3];
-            // Half as many slots as triangles, matching the alternating pick below, which takes
-            // exactly one triangle from each pair.
-            _edgeTriangles = new Triangle[_triangles.Length / 2];
+            // Enough slots for the alternating pick below, which can take one more than half when
+            // the triangle count is odd; trimmed to the number picked afterwards.
+            _edgeTriangles = new Triangle[(_triangles.Length + 1) / 2];
 
             int counter = 0;
             for (int i = 0; i < _triangles.Length; i++)
@@ -92,6 +92,7 @@ namespace Behaviors.Steering
                     counter += 1;
                 }
             }
+            System.Array.Resize(ref _edgeTriangles, counter);
             // Registration comes last so the grid sees the triangles already built.
             ColliderRegionManager.singelton.AddCollider(this);
         }
