@@ -217,12 +217,12 @@ namespace Behaviors.Steering
                 distance = Vector3.Distance(intersection, center + sBehavior.velocity);
                 if (collider.sBehavior != null)
                 {
-                    sBehavior.CorrectCollision(triToCheck.Normals[2], Vector3.Project(((center + sBehavior.velocity) - (Vector3)intersection), -triToCheck.Normals[1]), collider.sBehavior.velocity);
+                    sBehavior.CorrectCollision(triToCheck.Normals[2], Vector3.Project(((center + sBehavior.velocity) - (Vector3)intersection), -triToCheck.Normals[2]), collider.sBehavior.velocity);
                     Debug.Log(Vector3.Project(((center + sBehavior.velocity) - (Vector3)intersection), -triToCheck.Normals[2]));
                 }
                 else
                 {
-                    sBehavior.CorrectCollision(triToCheck.Normals[2], Vector3.Project(((center + sBehavior.velocity) - (Vector3)intersection), -triToCheck.Normals[1]));
+                    sBehavior.CorrectCollision(triToCheck.Normals[2], Vector3.Project(((center + sBehavior.velocity) - (Vector3)intersection), -triToCheck.Normals[2]));
                 }
                 return true;
             }
