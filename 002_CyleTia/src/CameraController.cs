@@ -40,7 +40,7 @@ public class CameraController : MonoBehaviour {
         {
             myTransform = transform;
             defaultPosition = new Vector3(0, 0, -10);
-            goalPosition = defaultPosition;
+            goalPosition = myTransform.position;
             defaultQuaternion = myTransform.rotation;
             goalRotation = defaultQuaternion;
             cam = GetComponent<Camera>();
@@ -50,9 +50,9 @@ public class CameraController : MonoBehaviour {
 
     void Update()
     {
-        // A goal equal to defaultPosition never animates here, so ResetCameraToDefaultPosition
-        // only sets the goal; the position stays where it is until something else moves it.
-        if (goalPosition != defaultPosition && myTransform.position != goalPosition)
+        // Any goal that differs from the current position is animated toward, including
+        // defaultPosition.
+        if (myTransform.position != goalPosition)
         {
             // The lerp fraction grows each frame while also lerping from the current position, so
             // motion eases out and reaches the goal well before animationTime; once t passes 1 the
@@ -70,9 +70,9 @@ public class CameraController : MonoBehaviour {
             }
         }
 
-        // Quaternion.identity doubles as "no rotation goal", so rotating to identity is never
-        // animated.
-        if (goalRotation != Quaternion.identity && myTransform.rotation != goalRotation)
+        // Any rotation goal that differs from the current rotation is animated toward, including
+        // Quaternion.identity.
+        if (myTransform.rotation != goalRotation)
         {
             roationLerpT += Time.deltaTime / animationTime;
             myTransform.rotation = Quaternion.Lerp(myTransform.rotation, goalRotation, roationLerpT);
