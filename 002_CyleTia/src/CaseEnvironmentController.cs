@@ -20,17 +20,17 @@ public class CaseEnvironmentController : MonoBehaviour {
 	
 	public Vector3 defaultPosition;
 	/// <summary>
-	/// Goal and lerp state are static, so the case and guide instances share them and a call on one
-	/// changes the other's goal.
+	/// Goal and lerp state are per instance, so the case and guide instances each keep their own
+	/// goal.
 	/// </summary>
 	static Quaternion defaultQuaternion = new Quaternion();
-	static Vector3 goalPosition;
-	static Quaternion goalRotation = Quaternion.identity;
-	static Camera cam;
-	static float positionLerpT = 0f;
-	static float roationLerpT = 0f;
-	static float animationTime;
-	static Bounds totalBounds;
+	Vector3 goalPosition;
+	Quaternion goalRotation = Quaternion.identity;
+	Camera cam;
+	float positionLerpT = 0f;
+	float roationLerpT = 0f;
+	float animationTime;
+	Bounds totalBounds;
 	
 	public Transform cameraTrans;
 	public Transform srTransform;
