@@ -102,7 +102,7 @@ public class CasePageTester : MonoBehaviour {
 		view.CurrentCase = _case;
 		// Out-of-range Section or Page indexes open nothing. The case itself is still assigned to
 		// the view.
-		if(_case.iSections.Count > Section && _case.iSections[Section].iPages.Count > Page)
+		if(_case != null && _case.iSections.Count > Section && _case.iSections[Section].iPages.Count > Page)
 		{
 			try
 			{
