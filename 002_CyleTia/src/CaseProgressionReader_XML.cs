@@ -142,9 +142,12 @@ public class CaseProgressionReader_XML
 		{
 			// Pages are matched to sections by name, so two sections with the same name both get
 			// the page.
+			XmlAttribute parentNameAtt = parent.Attributes["name"];
+			string parentName = parentNameAtt != null ? parentNameAtt.Value
+				: (parent.Name == "Section" ? string.Empty : null);
 			foreach(var kvp in progressionData)
 			{
-				if(kvp.Key == parent.Attributes["name"].Value)
+				if(kvp.Key == parentName)
 				{
 					Page pageData = null;
 					XmlNodeList children = node.ChildNodes;
