@@ -275,7 +275,7 @@ public class CaseSummaryController : PageUIModel {
 				Vector2i maximum = onChildResizeRecursive(fields[i-1]);
 				fields[i].Pos = new Vector2i(fields[i-1].Pos.x, fields[i-1].Pos.y + maximum.y + (int)(fields[i].Parent.Size.y * 0.05f));
 				if (i == textAreas.Count - 1){
-					spacer.Pos = new Vector2i(fields[fields.Length-1].Pos.x, fields[fields.Length-1].Pos.y + maximum.y);
+					spacer.Pos = new Vector2i(fields[fields.Length-1].Pos.x, fields[fields.Length-1].Pos.y + onChildResizeRecursive(fields[fields.Length-1]).y);
 				}
 			}
 			// When the last field grows, the loop above runs no passes, so the spacer has to be
@@ -410,6 +410,7 @@ public class CaseSummaryController : PageUIModel {
 			   // Each answer must be at least 5 characters; a single shorter field keeps submit
 			   // hidden.
 			   if (textAreas[i].Text.RawValue.Length < 5) {
+					submit.Show = false;
 					return;
 				}
 			}
