@@ -43,7 +43,7 @@ public class ColliderRegion
                     for (int zCnt = 0; zCnt < colliderRegions.GetLength(2); zCnt++)
                     {
                         Vector3 newIndex = index + new Vector3(xCnt * size, yCnt * size, zCnt * size);
-                        colliderRegions[xCnt, yCnt, zCnt] = new ColliderRegion(size, isCube, smallestCorner + new Vector3(xCnt * size, yCnt * size, 0), newIndex);
+                        colliderRegions[xCnt, yCnt, zCnt] = new ColliderRegion(size, isCube, smallestCorner + new Vector3(xCnt * size, yCnt * size, zCnt * size), newIndex);
 
                         if (size == minimumRegionSize)
                         {
@@ -234,7 +234,7 @@ public class ColliderRegion
                 z = 1;
             }
 
-            collider.triangleIndices[index] += new Vector3(x * size / 4, y * size / 4, z * size / 4);
+            collider.triangleIndices[index] += new Vector3(x * size / 2, y * size / 2, z * size / 2);
             colliderRegions[x, y, z].AddTriangle(collider, tri, index);
         }
         else if (size == minimumRegionSize)
