@@ -89,6 +89,7 @@ namespace Tests
 			{
 				Assert.False(completed("consult-consult"));
 				Click("Consult/Radio" + walk.Item1);
+				Assert.False(Shows("Consult/Labels/Wilsons.7"));
 				for (int i = 0; i < walk.Item2; i++)
 					Click("Consult/ContinueButton");
 				Assert.True(Shows("Consult/Labels/" + walk.Item3));

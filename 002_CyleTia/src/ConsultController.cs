@@ -411,8 +411,8 @@ public class ConsultController: PageUIModel
 			if(clickedWilsons){
 			PatientImage.Show = true;
 			PatientImageController.Play("Base Layer.Idle_FrontView");
-			// Hides the final label of the previous run, because resetAllDiseases does not clear
-			// the last labels (Wilsons 5–7, Parkinsons 5–6, Schizo 4–6).
+			// Hides the final label of the previous run. resetAllDiseases does not clear the last
+			// Parkinsons (5–6) or Schizo (4–6) labels.
 			WilsonsSeven.Show = false;
 			WilsonsZero.Show = true;
 			Debug.Log("WILSONS TEST");
@@ -824,6 +824,9 @@ public class ConsultController: PageUIModel
 		WilsonsTwo.Show = false;
 		WilsonsThree.Show = false;
 		WilsonsFour.Show = false;
+		WilsonsFive.Show = false;
+		WilsonsSix.Show = false;
+		WilsonsSeven.Show = false;
 		
 		MagnifyObject.Show = false;
 		MagnifySynapse.Show = false;
