@@ -94,8 +94,7 @@ namespace CyleTia.Case
 			// windows.
 			mgr.getTopWindow().insertSubWindowAt(caseview.TopWindow, 0);
 			
-			// Static events are subscribed here and never unsubscribed in Dispose, so a disposed
-			// controller keeps receiving anchor and button messages.
+			// Static events are subscribed here and unsubscribed in Dispose.
 			cuiTextControl.onAllAnchorPick += listenForAnchor;
 			cuiButton.onButtonAction += listenForMessage;
 			SimClickable.OnSimActionEvent += listenForMessage;
@@ -142,6 +141,9 @@ namespace CyleTia.Case
 			    caseview.Dispose();
 				caseview = null;
 			}
+			cuiTextControl.onAllAnchorPick -= listenForAnchor;
+			cuiButton.onButtonAction -= listenForMessage;
+			SimClickable.OnSimActionEvent -= listenForMessage;
 			if (CurrentCase != null)
 			{
                 CurrentCase.Dispose();
@@ -295,13 +297,15 @@ namespace CyleTia.Case
 					glossaryController.RequestEntry(glossaryController.LastEntryReferenceID);
 					
 				CurrentCase.distribute_onGlossaryOpen();
-				guideController.currentGuide.distribute_onGlossaryOpen();
+				if (guideController != null)
+					guideController.currentGuide.distribute_onGlossaryOpen();
 			}
 			else
 			{
 				glossaryController.close();
 				CurrentCase.distribute_onGlossaryClose();
-				guideController.currentGuide.distribute_onGlossaryClose();
+				if (guideController != null)
+					guideController.currentGuide.distribute_onGlossaryClose();
 				caseview.ToggleGlossaryButton = false;
 			}
 		}
@@ -477,7 +481,7 @@ namespace CyleTia.Case
                 
 
             // launch popup alert if specified to in message
-            if (msg.ShowPopupAlert)
+            if (msg.ShowPopupAlert && nextPage != null)
             {
                 openPopupAlert(msg.PopupAlertMessage, nextPage.UID, msg.PopupAlert_ScreenRelativeSize_Height);
             }
@@ -777,10 +781,10 @@ namespace CyleTia.Case
 				return;
 			}
 			
+			CurrentCase.GuideOpen = false;
 			open(true);
 			caseview.ShowProgressBar = true;
 			caseview.ToggleGuideButton = false;
-			CurrentCase.GuideOpen = false;
 
 			if (guideController.isOpen)
 				guideController.close();
