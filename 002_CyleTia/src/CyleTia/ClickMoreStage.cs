@@ -229,11 +229,10 @@ namespace CyleTia
 					{
 						ObservableEventBase evt = ShowButtonEventPaths[i].resolve(new ObservableEventPathResolverDel(widget.Unit.ObservableEventPathResolverDel));
 						if( evt != null ){
-							// This anonymous handler is never removed, so each call to start adds
-							// another, and a later fire reveals the content again.
-							evt.onFire += delegate(ObservableEventBase e) {
-								showContent();
-							};
+							// Each resolved event reveals the content once; the handler unhooks
+							// itself from every path.
+							evt.onFire -= ShowContentFromEvent;
+							evt.onFire += ShowContentFromEvent;
 						}
 					}
 				}
@@ -250,6 +249,17 @@ namespace CyleTia
 					showContent();
 				}
 			}
+		}
+		
+		private void ShowContentFromEvent(ObservableEventBase e){
+			for( int i = 0; i < ShowButtonEventPaths.Count; i++ )
+			{
+				ObservableEventBase evt = ShowButtonEventPaths[i].resolve(new ObservableEventPathResolverDel(parentWidget.Unit.ObservableEventPathResolverDel));
+				if( evt != null ){
+					evt.onFire -= ShowContentFromEvent;
+				}
+			}
+			showContent();
 		}
 		
 		/// <summary>
