@@ -227,9 +227,10 @@ namespace CyleTia
 
 					sublist = buttons.FindAll (button => (string)button.getPathToParent (TopWindow.Parent) == splitPath[0].Replace('/', ':'));
 					
-					if (sublist.Count > 0) {
+					int submitIndex = (splitPath.Length > 1) ? Convert.ToInt32 (splitPath [1]) : 0;
+					if (submitIndex >= 0 && submitIndex < sublist.Count) {
 
-						submitButton = sublist [(splitPath.Length > 1) ? Convert.ToInt32 (splitPath [1]) : 0];
+						submitButton = sublist [submitIndex];
 					}
 					
 					// Falls back to ordinary path resolution when no button matched by parent
