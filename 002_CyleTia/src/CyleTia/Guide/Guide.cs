@@ -276,7 +276,8 @@ namespace CyleTia.Guide
 		{		
 			nextPage = null;
 			iPage currentPage;
-			tryGetPageByUID(currentPageUID, out currentPage);
+			if (!tryGetPageByUID(currentPageUID, out currentPage))
+				return false;
 			iSection currentSection = currentPage.Section;
 			int currentPageIdx = currentSection.iPages.IndexOf(currentPage);			
 			if (currentPageIdx < currentSection.iPages.Count - 1) 
