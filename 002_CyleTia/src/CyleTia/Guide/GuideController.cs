@@ -152,6 +152,10 @@ namespace CyleTia.Guide
                 this.CurrentGuide = null;
             }
 
+            cuiTextControl.onAllAnchorPick -= listenForAnchor_TextControl;
+            cuiButton.onButtonAction -= listenForAnchor_Button;
+            SimClickable.OnSimActionEvent -= listenForAnchor;
+
             inst.Remove(this);
 
             send_OnDispose();
@@ -403,8 +407,10 @@ namespace CyleTia.Guide
                 {
                     // Waits frame by frame until the view reports the page as loaded, before the
                     // ID is saved and listeners are notified.
-                    while (!guideView.CurrentPage.IsLoaded)
+                    while (guideView.CurrentPage != null && !guideView.CurrentPage.IsLoaded)
                         yield return null;
+                    if (guideView.CurrentPage == null)
+                        yield break;
                     CurrentGuide.CurrentPageID = page.UID;
                     send_OnPageChange(page);
 
@@ -416,9 +422,8 @@ namespace CyleTia.Guide
                     //disable guide button if blocked
                     if (!guideView.CurrentPage.isCompleted)
                     {
-                        // The loop is bounded by CurrentPage.Block, so the null check on
-                        // page.Block inside it never protects the Count access.
-                        for (int i = 0; i < guideView.CurrentPage.Block.Count; ++i)
+                        // The loop only runs when page.Block exists.
+                        for (int i = 0; page.Block != null && i < page.Block.Count; ++i)
                         {
                             //blockConditions might not exist if page has just been created
                             if (page.Block != null && page.Block[i] != null)
