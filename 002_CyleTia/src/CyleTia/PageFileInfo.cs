@@ -161,7 +161,7 @@ namespace CyleTia
                 page = cauSerializer.deserialize<Page>(DeserializeMode, UnityPaths.Join (this.DirectoryPath, FilePath), null);
                 // Fallback order: a File-mode failure retries from Resources; a Resources-mode
                 // failure retries under "Assets/Project". If the retry fails too, page is null and
-                // the next line throws.
+                // the load is reported and abandoned.
                 if(page == null)
                 {
                     if (DeserializeMode == cauSerializer.DeserializeMode.FromFile)
@@ -172,8 +172,12 @@ namespace CyleTia
                     else if (DeserializeMode == cauSerializer.DeserializeMode.FromResources)
                     {
                         Debug.LogWarning("<color=blue>deserializePage() " + Name + " FAILED FROM RESOURCES !! REVERTING TO ASSETS/ PATH </color>");
-                        page = cauSerializer.deserialize<Page>(DeserializeMode, UnityPaths.Join("Assets/Project", FilePath), null);
+                        page = cauSerializer.deserialize<Page>(cauSerializer.DeserializeMode.FromFile, UnityPaths.Join("Assets/Project", FilePath), null);
                     }
+                }
+                if(page == null) {
+                    Debug.LogError("<color=blue>deserializePage() " + Name + " FAILED TO LOAD PAGE </color>");
+                    return;
                 }
                 if(page.UID == "4d116d0b") {
                     Debug.LogError("<color=blue>deserializePage() " + page.UID + "</color>");
