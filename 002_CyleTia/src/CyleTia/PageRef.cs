@@ -309,9 +309,8 @@ namespace CyleTia
 
             if (obj is Page)
             {
-                // Matches by UID as well as identity; throws if this reference cannot resolve its
-                // page.
-                if (((Page)obj).UID == this.Page.UID)
+                // Matches by UID as well as identity.
+                if (this.Page != null && ((Page)obj).UID == this.Page.UID)
                 {
                     return true;
                 }
@@ -322,9 +321,8 @@ namespace CyleTia
                 if (obj != null)
                 {
                     PageRef refObj = (PageRef)obj;
-                    // Compares cached page fields without resolving them, so two unresolved
-                    // references compare equal.
-                    return refObj.page == this.page;
+                    // Compares the referenced page IDs, so resolution state does not matter.
+                    return refObj.PageRefID == this.PageRefID;
                 }
 
             }
