@@ -63,6 +63,7 @@ namespace CyleTia
             this.TableWidget_ColumnHeaderStyle = copyThis.TableWidget_ColumnHeaderStyle.Clone() as string[];
             this.TableWidget_RowHeaderStyle = copyThis.TableWidget_RowHeaderStyle.Clone() as string[];
             this.CompatibilityList = new List<Project.CompatibilityControl>(copyThis.CompatibilityList);
+            this.PlatformAssetBundles = new List<PlatformAssetBundle>(copyThis.PlatformAssetBundles);
         }
 
         /// <summary>
