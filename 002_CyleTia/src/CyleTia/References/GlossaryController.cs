@@ -29,8 +29,7 @@ namespace CyleTia.References
 
         public override void load()
         {
-            // These are static events, and nothing shown unsubscribes them, so the handlers stay
-            // attached after Dispose.
+            // These are static events; Dispose unsubscribes the handlers.
             cuiTextControl.onAllAnchorPick += listenForAnchor_TextControl;
             cuiButton.onButtonAction += listenForAnchor_Button;
 
@@ -132,6 +131,9 @@ namespace CyleTia.References
         {
             // Notified before the view is torn down, so listeners can still read it.
             send_OnDispose();
+            cuiTextControl.onAllAnchorPick -= listenForAnchor_TextControl;
+            cuiButton.onButtonAction -= listenForAnchor_Button;
+            SimClickable.OnSimActionEvent -= listenForSimClickable;
             if (glossaryView != null)
             {
                 if (glossaryView.TopWindow != null)
