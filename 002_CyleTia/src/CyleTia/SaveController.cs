@@ -64,8 +64,8 @@ namespace CyleTia
 
 
         /// <summary>
-        /// The InitiateCloudSave result is stored but never read; a save that fails to start shows
-        /// no failure message.
+        /// The InitiateCloudSave result is checked; a save that fails to start shows the failure
+        /// message.
         /// </summary>
         private void startToSave()
         {
@@ -77,7 +77,13 @@ namespace CyleTia
                 // A new handler is added on each retry, so status messages are logged once per
                 // attempt.
                 Model.SaveRequestManager.OnStatusChange += new SaveRequestManager.StatusDelegate(suspendQuit_UntilSuccess);
-                success = Model.SaveRequestManager.InitiateCloudSave();
+                // A cloud save already on its way is waited for as well.
+                success = Model.SaveRequestManager.InitiateCloudSave() ||
+                    (!Model.SaveRequestManager.ReadyToCloudSave && Model.SaveRequestManager.Status >= SaveRequestManager.SaveRequestStatus.CompressingSavedData);
+            }
+            if (!success)
+            {
+                View.gotoFailedSaveMessage();
             }
         }
 
