@@ -5,6 +5,7 @@ using System.Xml;
 using System.Linq;
 using System.Reflection;
 using System;
+using System.Globalization;
 
 namespace CyleTia.Sim
 {
@@ -243,6 +244,10 @@ namespace CyleTia.Sim
                 }
                 
                 //List or Array
+                else if(proInfos[i].PropertyType.IsArray)
+                {
+                    handleArray(xmlDoc, parentNode, proInfos[i], proInfos[i].GetValue(wdt, null));
+                }
                 else if(proInfos[i].PropertyType.GetInterface("ICollection") != null)
                 {
                     handelCollection(xmlDoc, parentNode, proInfos[i], proInfos[i].GetValue(wdt, null));
@@ -329,10 +334,10 @@ namespace CyleTia.Sim
         //處理array
         static XmlNode handleArray(XmlDocument xmlDoc, XmlNode parent, FieldInfo info, object obj)
         {
-            Debug.Log(obj.GetType());
-            // Relies on the array implementing IList. A null field value fails at obj.GetType
-            // before this point is reached.
-            IList list = obj as IList;
+            Debug.Log(obj != null ? obj.GetType() : info.FieldType);
+            // Relies on the array implementing IList. A null field value is written as an
+            // empty collection.
+            IList list = obj as IList ?? new object[0];
             
             XmlNode parentNode = xmlDoc.CreateNode(XmlNodeType.Element, "Collection", null);
             
@@ -448,16 +453,16 @@ namespace CyleTia.Sim
                 
                 for(int i = 0; i<list.Count; ++i)
                 {
-                    Debug.Log(list[i].GetType());
+                    Debug.Log(list[i] != null ? list[i].GetType() : null);
                     // The type must match exactly. Any GameObject in the list is expanded as a
                     // full GameObject subtree.
-                    if (list[i].GetType() == typeof(GameObject))
+                    if (list[i] != null && list[i].GetType() == typeof(GameObject))
                     {
                         readWDT(xmlDoc, parentNode, list[i] as GameObject);
                         continue;
                     }
                     
-                    if (list[i].GetType().GetInterface("Castle.Serialization.iSerializable") != null)
+                    if (list[i] != null && list[i].GetType().GetInterface("Castle.Serialization.iSerializable") != null)
                     {
                         // This test comes after list[i].GetType() has already been called on the
                         // same element.
@@ -474,7 +479,7 @@ namespace CyleTia.Sim
                     
                     // Elements implementing iSimState are exported as Component elements,
                     // including all of their public members.
-                    if (list[i].GetType().GetInterface("iSimState") != null)
+                    if (list[i] != null && list[i].GetType().GetInterface("iSimState") != null)
                     {
                         Debug.Log(list[i]);
                         if (list[i] == null)
@@ -821,14 +826,14 @@ namespace CyleTia.Sim
                             Vector3 v = (Vector3)obj;
                             // Components are joined with commas using float ToString. For example,
                             // (1, 2.5, 0) becomes 1,2.5,0.
-                            p.InnerText = v.x + "," + v.y + "," + v.z;
+                            p.InnerText = v.x.ToString(CultureInfo.InvariantCulture) + "," + v.y.ToString(CultureInfo.InvariantCulture) + "," + v.z.ToString(CultureInfo.InvariantCulture);
                         }
                         else if(obj.GetType() == typeof(Quaternion))
                         {
                             Quaternion q = (Quaternion)obj;
                             // Written in x,y,z,w order. For example, the identity rotation becomes
                             // 0,0,0,1.
-                            p.InnerText = q.x + "," + q.y + "," + q.z + "," + q.w;
+                            p.InnerText = q.x.ToString(CultureInfo.InvariantCulture) + "," + q.y.ToString(CultureInfo.InvariantCulture) + "," + q.z.ToString(CultureInfo.InvariantCulture) + "," + q.w.ToString(CultureInfo.InvariantCulture);
                         }
 
                         
@@ -972,7 +977,7 @@ namespace CyleTia.Sim
 
                     
                     //處理array & Collection
-                    if(f[i].FieldType.IsArray)
+                    else if(f[i].FieldType.IsArray)
                     {
                         handleArray(xmlDoc, parentNode, f[i], f[i].GetValue(wdt));
                     }
