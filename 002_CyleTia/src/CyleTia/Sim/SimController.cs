@@ -57,7 +57,7 @@ namespace CyleTia.Sim
                 SimUX ux;
                 // The Sim is queued before its panel so the view holds the Sim first. If the saved
                 // UID is not found, the first panel is used.
-                if (CurrentSim.tryGetSimUXByUID(CurrentSim.CurrentSimID, out ux))
+                if (CurrentSim.tryGetSimUXByUID(CurrentSim.CurrentSimUX, out ux))
                 {
                     CoroutineManager.get().startCoroutine(gotoSim, CurrentSim);
                     CoroutineManager.get().startCoroutine(gotoSim, ux);
