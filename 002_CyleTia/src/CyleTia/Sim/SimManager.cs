@@ -38,6 +38,10 @@ namespace CyleTia.Sim
                 {
                     // Lazily loads every Sim module from the current project on first access.
                     deserializeSims();
+                    if (sims == null)
+                    {
+                        sims = new List<Sim>();
+                    }
                 }
                 return sims; 
             }
