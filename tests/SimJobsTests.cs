@@ -100,6 +100,7 @@ namespace Tests
 			Click("CaseStudy/ContentPane/PageGroup.Cell sim/Page/PlayButton");
 			Assert.Equal(cuiAnimatedTexturedWindow.AnimationState.PLAYING, widget.State);
 			Assert.True(WaitFor(() => inState(scene, "Divide")));
+			Assert.Equal("Divide", scene.CurrentStateName);
 			Assert.False(mitochondrion.GetComponent<Renderer>().enabled);
 			Assert.Equal("CellHighlight", nucleus.GetComponent<Renderer>().material.name);
 			Assert.Equal(new Vector3(2f, 2f, 2f), nucleus.transform.localScale);

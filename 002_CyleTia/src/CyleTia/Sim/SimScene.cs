@@ -954,7 +954,8 @@ namespace CyleTia.Sim {
 			currentStateIndex = QueuedSimStates.FindIndex(x => x.Name == animationStateName);
 			if (QueuedSimStates.Count > (currentStateIndex + 1))
             {
-                Load(QueuedSimStates[currentStateIndex + 1]);
+                currentStateIndex++;
+                Load(QueuedSimStates[currentStateIndex]);
             }
 			else if(QueuedSimStates.Count>1 && QueuedSimStates.Count==(currentStateIndex+1)){
 					currentStateIndex=0;
@@ -1043,7 +1044,7 @@ namespace CyleTia.Sim {
 			set{
 				_Loop=value;
 				if(animationController!=null){
-					animationController.Loop=Loop;
+					animationController.Loop=value;
 				}
 			}
 		}
