@@ -64,6 +64,8 @@ namespace CyleTia.Sim
             AnimationSpeed = ss.AnimationSpeed;
             Loop = ss.Loop;
             PlayOnStart = ss.PlayOnStart;
+            loadFirstFrame = ss.loadFirstFrame;
+            TransformWithCurrentCameraLocator = ss.TransformWithCurrentCameraLocator;
             topGameObjectState = ss.topGameObjectState;
             simStateTypes = ss.simStateTypes;
             generateGUID();
