@@ -68,10 +68,10 @@ namespace CyleTia.Sim
             UnityEngine.Debug.Log ("handlePageChange");
             if (currentPage != null)
             {
-                // If the container is not a Guide.Section, sec is null and reading Subsection
-                // throws.
+                // If the container is not a Guide.Section, sec is null and Subsection
+                // is not read.
                 var sec = currentPage.Container as Guide.Section;
-                if (sec.Subsection) {
+                if (sec != null && sec.Subsection) {
                 }
             }
         }
