@@ -13,8 +13,11 @@ namespace CyleTia
             // true means the base had already initialized.
             if (!base.init())
             {
-                // AllPages is added to containers here as well as in its setter.
-                containers.Add(AllPages);
+                // AllPages is added to containers here unless its setter already added it.
+                if (!containers.Contains(AllPages))
+                {
+                    containers.Add(AllPages);
+                }
                 // With no stored selection, the first track becomes current.
                 if (_CurrentTrackID == string.Empty && Tracks.Count > 0)
                 {
