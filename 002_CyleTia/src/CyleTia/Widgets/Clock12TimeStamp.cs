@@ -48,11 +48,13 @@ public class Clock12TimeStamp {
 		return string.Format("[Clock12TimeStamp: Hour={2} : Minute={1} : Second={0} meridiem={3}]"	, Second, Minute, Hour, meridiem);
 	}
 	public override bool Equals(System.Object obj){
-		// A Clock24 hour of 12 or below is compared directly, whatever the meridiem, so 3 PM here
-		// also equals 03:00 in 24-hour form.
+		// A PM value is compared against the Clock24 hour less 12; an AM value is compared directly.
+		if( obj == null ){
+			return false;
+		}
 		if( obj.GetType() == typeof(Clock24TimeStamp) ){
 			Clock24TimeStamp that = obj as Clock24TimeStamp;
-			if( this.meridiem == Meridiem.PM && that.Hour > 12 ){
+			if( this.meridiem == Meridiem.PM ){
 				if( that.Hour - 12 == this.hour && that.Minute == this.minute && that.Second == this.second ){
 					return true;
 				}
@@ -74,19 +76,19 @@ public class Clock12TimeStamp {
 	}
 	
 	/// <summary>
-	/// Forwards to Equals on a, so a null left operand throws.
+	/// Forwards to Equals on a; a null left operand equals only null.
 	/// </summary>
 	public static bool operator ==(Clock12TimeStamp a, Clock12TimeStamp b){
-		return a.Equals(b);
+		return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b);
 	}
 	public static bool operator !=(Clock12TimeStamp a, Clock12TimeStamp b){
-		return !a.Equals(b);
+		return !(a == b);
 	}
 	public static bool operator ==(Clock12TimeStamp a, Clock24TimeStamp b){
-		return a.Equals(b);
+		return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b);
 	}
 	public static bool operator !=(Clock12TimeStamp a, Clock24TimeStamp b){
-		return !a.Equals(b);
+		return !(a == b);
 	}
 	
 	public Clock24TimeStamp ToClock24TimeStamp(){
