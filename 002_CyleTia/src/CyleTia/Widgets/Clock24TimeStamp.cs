@@ -93,10 +93,13 @@ public class Clock24TimeStamp {
 		return string.Format("[Clock24TimeStamp: Hour={2} : Minute={1} : Second={0}]"	, Second, Minute, Hour);
 	}
 	/// <summary>
-	/// Throws on null because GetType is called before any check. A Clock12 PM value is matched
+	/// Returns false for null. A Clock12 PM value is matched
 	/// only when this hour is above 12, so 13:00 equals 1 PM.
 	/// </summary>
 	public override bool Equals(System.Object obj){
+		if( obj == null ){
+			return false;
+		}
 		if( obj.GetType() == typeof(Clock24TimeStamp) ){
 			Clock24TimeStamp that = obj as Clock24TimeStamp;
 			if( that.hour == hour && that.minute == minute && that.second == second ){
@@ -112,7 +115,7 @@ public class Clock24TimeStamp {
 				}
 				return false;
 			}else{
-				if( that.Hour == this.hour && that.Minute == this.minute && that.Second == this.second ){
+				if( that.meridiem == Clock12TimeStamp.Meridiem.AM && that.Hour == this.hour && that.Minute == this.minute && that.Second == this.second ){
 					return true;
 				}
 			}
@@ -121,20 +124,20 @@ public class Clock24TimeStamp {
 	}
 	
 	/// <summary>
-	/// Forwards to Equals on a, so a null left operand throws.
+	/// Forwards to Equals on a; a null left operand equals only null.
 	/// </summary>
 	public static bool operator ==(Clock24TimeStamp a, Clock24TimeStamp b){
-		return a.Equals(b);
+		return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b);
 	}
 	public static bool operator !=(Clock24TimeStamp a, Clock24TimeStamp b){
-		return !a.Equals(b);
+		return !(a == b);
 	}
 	
 	public static bool operator ==(Clock24TimeStamp a, Clock12TimeStamp b){
-		return a.Equals(b);
+		return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b);
 	}
 	public static bool operator !=(Clock24TimeStamp a, Clock12TimeStamp b){
-		return !a.Equals(b);
+		return !(a == b);
 	}
 	
 	public Clock12TimeStamp ToClock12TimeStamp(){
