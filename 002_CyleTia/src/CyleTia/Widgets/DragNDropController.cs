@@ -45,7 +45,7 @@ namespace CyleTia.Widgets
             // drop position is taken. For example, 4 drop windows with 3 placed gives unfilled 1:
             // reset shown, submit hidden.
             int unfilled = countUnfilledDropPositions(widget);
-            widget.ShowResetButton = unfilled < widget.dragWindows.Count && !widget.LockAnswers;
+            widget.ShowResetButton = unfilled < widget.dropWindows.Count && !widget.LockAnswers;
             widget.ShowSubmitButton = unfilled == 0 && !widget.LockAnswers;
 		}
 		
