@@ -222,6 +222,9 @@ namespace Tests
 			Assert.Null(dnd2.dragWindows[0].SnappedTo);
 			Assert.Null(dnd2.Data[0].droppedPosition);
 			drag("DragNDrop/Heart", "DragNDrop/PumpSlot");
+			drag("DragNDrop/Heart", "DragNDrop/Question");
+			Assert.Null(dnd2.Data[0].droppedPosition);
+			drag("DragNDrop/Heart", "DragNDrop/PumpSlot");
 			drag("DragNDrop/Lung", "DragNDrop/PumpSlot");
 			Assert.Null(dnd2.dragWindows[0].SnappedTo);
 			drag("DragNDrop/Heart", "DragNDrop/AirSlot");

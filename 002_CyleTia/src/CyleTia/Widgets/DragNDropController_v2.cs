@@ -48,7 +48,7 @@ namespace CyleTia.Widgets
 		private void updateButtons()
 		{
             int unfilled = countUnfilledDropPositions(widget);
-            widget.ShowResetButton = unfilled < widget.dragWindows.Count && !widget.LockAnswers;
+            widget.ShowResetButton = unfilled < widget.dropWindows.Count && !widget.LockAnswers;
             widget.ShowSubmitButton = unfilled == 0 && !widget.LockAnswers;
             // Fires on every update while all drop positions are filled, not just the first time,
             // so listeners may be called again.
@@ -93,9 +93,12 @@ namespace CyleTia.Widgets
 
                                 // Reads the snapper's droppedPosition before line 371 overwrites
                                 // it with the new target, so this must run first.
-                                cuiWindow dest = sender.SnapDestinations.Find(x => x.Window.Name == widget.Data[index].droppedPosition).Window;
+                                var destEntry = sender.SnapDestinations.Find(x => x.Window.Name == widget.Data[index].droppedPosition);
                                 //move the replacement button
-                                sender.dragWindows[i].setSnapPos(dest);
+                                if (destEntry != null)
+                                    sender.dragWindows[i].setSnapPos(destEntry.Window);
+                                else
+                                    sender.dragWindows[i].reset();
                                 
                                 sender.Data.Find(x => x.DragWindowPath.Window.Name == sender.dragWindows[i].Name).droppedPosition = widget.Data[index].droppedPosition;
                             }
@@ -136,7 +139,7 @@ namespace CyleTia.Widgets
                 {
                     // Unlike the snapped branch, this compares stored paths with a freshly built
                     // path rather than comparing windows directly.
-                    if (data.DragWindowPath == snapper.getPathToAnyRelative(widget.TopWindow))
+                    if (data.DragWindowPath.str == widget.TopWindow.Parent.getPathToAnyRelative(snapper))
                     {
                         data.droppedPosition = null;
                     }
