@@ -191,9 +191,8 @@ namespace CyleTia.Widgets
 		{
 			get{return replayButton;}
 			set{replayButton=value;
-				// Relative to TopWindow, while findReplayButton searches from TopWindow.Parent;
-				// the saved path is read from a different root than it was written from.
-				if(replayButton!=null)ReplayButtonPath=TopWindow.getPathToAnyRelative(replayButton);
+				// Relative to TopWindow.Parent, the same root findReplayButton searches from.
+				if(replayButton!=null)ReplayButtonPath=TopWindow.Parent.getPathToAnyRelative(replayButton);
 				else ReplayButtonPath=string.Empty;}
 		}
 		[XmlIgnore]
@@ -201,7 +200,7 @@ namespace CyleTia.Widgets
 		{
 			get{return nextButton;}
 			set{nextButton=value;
-				if(nextButton!=null)NextButtonPath=TopWindow.getPathToAnyRelative(nextButton);
+				if(nextButton!=null)NextButtonPath=TopWindow.Parent.getPathToAnyRelative(nextButton);
 				else NextButtonPath=string.Empty;}
 		}
 		[XmlIgnore]
@@ -209,7 +208,7 @@ namespace CyleTia.Widgets
 		{
 			get{return prevButton;}
 			set{prevButton=value;
-				if(prevButton!=null)PrevButtonPath=TopWindow.getPathToAnyRelative(prevButton);
+				if(prevButton!=null)PrevButtonPath=TopWindow.Parent.getPathToAnyRelative(prevButton);
 				else PrevButtonPath=string.Empty;}
 		}
 		[XmlIgnore]
@@ -217,7 +216,7 @@ namespace CyleTia.Widgets
 		{
 			get{return resetButton;}
 			set{resetButton=value;
-				if(resetButton!=null)ResetButtonPath=TopWindow.getPathToAnyRelative(resetButton);
+				if(resetButton!=null)ResetButtonPath=TopWindow.Parent.getPathToAnyRelative(resetButton);
 				else ResetButtonPath=string.Empty;}
 		}
 		#endregion
