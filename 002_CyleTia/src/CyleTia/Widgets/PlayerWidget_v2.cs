@@ -105,8 +105,8 @@ namespace CyleTia.Widgets
 				PlayCondition.resolve(new ObservableEventPathResolverDel(ObservableEventPathResolverDel));
 			}
 			// Play is the only condition bound to a handler here; the others are only resolved.
-			// This handler is added again on every start, and it runs outside the null check
-			// above.
+			// This handler is added on every start and removed in end, and it runs outside the
+			// null check above.
 			PlayCondition.Event.onFire+=new SenderDelegate<ObservableEventBase>(OnPlay);			
 			//=========
 			if(PauseCondition!=null)
@@ -134,12 +134,20 @@ namespace CyleTia.Widgets
 				ResetCondition.resolve(new ObservableEventPathResolverDel(ObservableEventPathResolverDel));				
 			}
 		}
+		public override void end()
+		{
+			base.end();
+			PlayCondition.Event.onFire-=new SenderDelegate<ObservableEventBase>(OnPlay);
+		}
 		//********************************
 		private void OnPlay(ObservableEventBase sender)
 		{
-			// Plays with an empty clip name and needs a found controller; a failed lookup leaves
+			// Plays with an empty clip name when a controller was found; a failed lookup leaves
 			// it null.
-			animationController.play(string.Empty);
+			if(animationController!=null)
+			{
+				animationController.play(string.Empty);
+			}
 		}
 		
 		//***********************************
