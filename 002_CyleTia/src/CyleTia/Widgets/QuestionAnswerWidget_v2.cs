@@ -392,7 +392,7 @@ namespace CyleTia.Widgets
 			List<bool> selected = new List<bool>();
 			for (int j = 0; j < buttons.Count; j ++)
 			{
-				selected.Add(buttons[j].isDown());
+				selected.Add(buttons[j] != null && buttons[j].isDown());
 			}
 			
 			if (OnAnswered != null)
@@ -434,7 +434,7 @@ namespace CyleTia.Widgets
 			List<bool> selected = new List<bool>();
 			for (int j = 0; j < buttons.Count; j ++)
 			{
-				selected.Add(buttons[j].isDown());
+				selected.Add(buttons[j] != null && buttons[j].isDown());
 			}
 			
 			if (OnAnswered != null)
@@ -489,9 +489,10 @@ namespace CyleTia.Widgets
 			current.AddRange(TopWindow.getAllSubWindowsByType<cuiRadioButtonTable>().Cast<cuiRadioButtonGroupInterface>());
 			for (int j = 0; j < data.answerMetricValues.Count; j ++)
 			{
-				if ( ! current.Contains(data.answerMetricValues[j].getWindow<cuiRadioButton>().RadioButtonGroup))
+				cuiRadioButton answerButton = data.answerMetricValues[j].getWindow<cuiRadioButton>();
+				if (answerButton != null && ! current.Contains(answerButton.RadioButtonGroup))
 				{
-					current.Add(data.answerMetricValues[j].getWindow<cuiRadioButton>().RadioButtonGroup);
+					current.Add(answerButton.RadioButtonGroup);
 				}
 			}
 			if (current.Count > 0)
@@ -565,7 +566,7 @@ namespace CyleTia.Widgets
 
             for (int i = 0; i < buttons.Count; i++)
             {
-                cuiWindow explanationWindow = buttons[i].getWindowByName("Explanation");
+                cuiWindow explanationWindow = buttons[i] != null ? buttons[i].getWindowByName("Explanation") : null;
                 if (explanationWindow != null)
                 {
                     // Only the explanation of a selected answer is shown. The others stay hidden
