@@ -112,9 +112,12 @@ namespace CyleTia.Widgets
                 {
                     Debug.Log(StateEvents[i].ObservedEventPath);
                     ObservableEventBase e = PathUtility.getEvent(StateEvents[i].ObservedEventPath, Unit);
-                    // A path that resolves to no event leaves e null, and the onFire subscription
-                    // then throws. For duplicate events, the first state name wins in the lookup,
-                    // but the handler is still added again for each entry.
+                    // A path that resolves to no event is skipped. For duplicate events, the first
+                    // state name wins in the lookup, but the handler is still added again for each entry.
+                    if (e == null)
+                    {
+                        continue;
+                    }
                     e.onFire += loadState;
                     if (!StateObservableEvents.ContainsKey(e))
                     {
@@ -193,7 +196,8 @@ namespace CyleTia.Widgets
         }
 
         /// <summary>
-        /// The sim is deregistered on end, but the event handlers added in start stay attached.
+        /// The sim is deregistered on end and the observed event's handler removed, but the state
+        /// event handlers added in start stay attached.
         /// </summary>
         override public void end()
 		{
@@ -207,6 +211,10 @@ namespace CyleTia.Widgets
 					{
 						scene.Show = false;
 					}
+				}
+				if (observedEvent != null)
+				{
+					observedEvent.onFire -= playAnimation;
 				}
 				CyleTia.Sim.SimManager.deregisterSimWidget(this);
 			}
