@@ -457,6 +457,11 @@ public class SimWidget : Widget, iSimWidget
                     }
                 }
 
+                if (observedEvent != null)
+                {
+                    observedEvent.onFire -= new SenderDelegate<ObservableEventBase>(playAnimation);
+                }
+
                 SimManager.deregisterSimWidget(this);
                 Done.fire(this);
             }
