@@ -68,7 +68,7 @@ namespace CyleTia {
 		
 		/// <summary>
 		/// Hides Widget.Done, so listeners on this field fire only when accessed through this type;
-		/// setDone fires this one.
+		/// setDone fires both this one and the base one.
 		/// </summary>
 		[XmlIgnore]
 		public new readonly Castle.Generics.ObservableEvent<Widget> Done = new Castle.Generics.ObservableEvent<Widget>();
@@ -229,6 +229,7 @@ namespace CyleTia {
 		public void setDone(){
 			isDone = true;
 			Done.fire(this);
+			base.Done.fire(this);
 		}
 		
 		private WrittenResponseController controller;
