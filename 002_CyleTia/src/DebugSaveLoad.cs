@@ -152,7 +152,7 @@ public class DebugSaveLoad : MonoBehaviour
         if (height < 375)
             height = 375;
         GUI.Box(new Rect(guiHor, 50, 400, height), string.Empty);
-        scrollPosition = GUI.BeginScrollView(new Rect(guiHor, 50, 400, height), scrollPosition, new Rect(0, 0, 400, directories.Length * 25));
+        scrollPosition = GUI.BeginScrollView(new Rect(guiHor, 50, 400, height), scrollPosition, new Rect(0, 0, 400, (directories.Length + 1) * 25));
         for (int i = 0; i < directories.Length; i++)
         {
             if (GUI.Button(new Rect(0, (25 * (i + 1)), 400, 25), Path.GetFileName(directories[i])))
@@ -171,7 +171,7 @@ public class DebugSaveLoad : MonoBehaviour
         if (height < 375)
             height = 375;
         GUI.Box(new Rect(guiHor, 50, 400, height), string.Empty);
-        scrollPosition = GUI.BeginScrollView(new Rect(guiHor, 50, 400, height), scrollPosition, new Rect(0, 0, 400, directories.Length * 25));
+        scrollPosition = GUI.BeginScrollView(new Rect(guiHor, 50, 400, height), scrollPosition, new Rect(0, 0, 400, (directories.Length + 1) * 25));
         if (GUI.Button(new Rect(0, 0, 400, 25), "Delete All"))
         {
             // Every listed folder is deleted recursively, with no confirmation. The cached list is
@@ -251,6 +251,10 @@ public class DebugSaveLoad : MonoBehaviour
 
     private void save(string directoryName)
     {
+        if (directoryName == null || directoryName.Trim().Length == 0)
+        {
+            return;
+        }
         if (System.IO.Directory.Exists(searchDirectory + "/" + directoryName))
         {
             // The old folder is removed completely, so no files from an earlier snapshot stay
