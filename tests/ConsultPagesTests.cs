@@ -196,6 +196,22 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AHypothesisWrittenBeforeAnotherChoiceGoesOutWithTheChoiceSubmitted()
+		{
+			signIn();
+			OpenCasePage("consult-ddx", "Differential diagnosis");
+			Click("Diagnosis/Wilson");
+			Click("Diagnosis/TextField");
+			TypeText("copper in the liver");
+			Click("Diagnosis/Parkinsons");
+			Click("Diagnosis/TextField");
+			TypeText(" and a tremor");
+			Assert.True(WaitFor(() => Shows("Diagnosis/Button")));
+			Click("Diagnosis/Button");
+			Assert.Equal("First choice: Parkinson's disease\nHypothesis: copper in the liver and a tremor\n\n", metric("ICST.Hypothesis"));
+		}
+
+		[Fact]
 		public void CreditsExtensionAndPrognosisPagesComplete()
 		{
 			signIn();

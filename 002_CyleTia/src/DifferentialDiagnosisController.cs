@@ -87,6 +87,7 @@ public class DifferentialDiagnosisController : PageUIModel
 
         // Replays every stored value through its property setter so state restored before the
         // widgets existed now reaches them; the setters skip widgets while they are still null.
+        if (_radioShow == null) _radioShow = new bool[] { true, true, true };
         choiceString = _choiceString;
         // This assigns the property to itself, so the restored grade reaches myGrade only through
         // the getter's current backing field.
@@ -313,8 +314,8 @@ public class DifferentialDiagnosisController : PageUIModel
     }
 
     /// <summary>
-    /// Picks the first of Hypothesis1..3 with fewer than 5 characters as the slot to write in; if
-    /// all three are filled, the current slot stays as it was. Detaching CheckSubmit from every
+    /// Picks the Hypothesis1..3 slot that follows the submitted choices as the slot to write in; if
+    /// all three are used, the current slot stays as it was. Detaching CheckSubmit from every
     /// slot checked so far prevents duplicate subscriptions.
     /// </summary>
     void StoreHypothesis()
@@ -323,7 +324,7 @@ public class DifferentialDiagnosisController : PageUIModel
         {
             dtTextInterface currentHypothesis = dtManager.getDTManager().getText("DifferentialDiagnosis.Hypothesis" + i);
             currentHypothesis.OnValueChange -= CheckSubmit;
-            if (currentHypothesis.RawValue.Length < 5)
+            if (i > orderOfChoices.Count)
             {
                 this.currentHypothesis = "DifferentialDiagnosis.Hypothesis" + i;
                 break;
@@ -388,8 +389,7 @@ public class DifferentialDiagnosisController : PageUIModel
 
     void CheckSubmit(string hyp)
     {
-        // Submit appears only for more than 5 characters; StoreHypothesis treats under 5 as empty,
-        // so exactly 5 counts as neither.
+        // Submit appears only for more than 5 characters.
         if (hyp.Length > 5)
         {
             ShowSubmit = true;
