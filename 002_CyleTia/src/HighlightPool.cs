@@ -80,6 +80,7 @@ public class HighlightPool
 
         window = hWin.getWindowByName("Bottom");
         window.Size = new Vector2i(source.Size.x, lineWidth);
+        window.Pos = new Vector2i(0, source.Size.y);
 
         window = hWin.getWindowByName("Left");
         window.Size = new Vector2i(lineWidth, source.Size.y + lineWidth * 2);
