@@ -403,6 +403,7 @@ public class HudLines : MonoBehaviour
     {
         if (drawMP)
         {
+            if (mpManager == null) CreateMPManager();
             if (oldSim)
             {
                 // The old sim drives one arch from the overall membrane voltage, while the newer
