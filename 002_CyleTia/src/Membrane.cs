@@ -169,12 +169,11 @@ public class Membrane : MonoBehaviour
 		Vector3[][] iVert = new Vector3[(int)(SimulationManager.spaceContainer.BiggestCorner.x - SimulationManager.spaceContainer.SmallestCorner.x) / 2][];
 		int[][] iTriangles = new int[iVert.GetLength(0)][];
 
-		// The loop bound is the unrounded half extent, so an odd integer extent runs one past the
-		// truncated iVert length.
-		for(int i =0; i <  gridXsize / 2f; i++)
+		// The loop bounds follow the truncated array lengths.
+		for(int i =0; i <  iVert.Length; i++)
 		{
 			iVert[i] = new Vector3[(int)gridYsize / 2];
-			for(int j = 0; j < gridYsize / 2f; j ++)
+			for(int j = 0; j < iVert[i].Length; j ++)
 			{
 				iVert[i][j] = new Vector3(i * 2f, j * 2f, 0f);
 			}
@@ -430,8 +429,8 @@ public class Membrane : MonoBehaviour
 	
 	public bool hasTransporterInPlace(TransporterFactory.Transporters type, int index)
 	{
-		// The last slot always yields false because of the Length - 1 bound.
-		if(index < transportersInPositions.Length - 1 && transportersInPositions[index] != null)
+		// Indices past the last slot yield false.
+		if(index < transportersInPositions.Length && transportersInPositions[index] != null)
 			if(transportersInPositions[index].GetComponent<Transporter>().typeEnum == type)
 				return true;
 		
@@ -440,7 +439,7 @@ public class Membrane : MonoBehaviour
 
 	public bool hasTransporterInPlace(MembraneObject type, int index)
 	{
-		if(index < transportersInPositions.Length - 1 && transportersInPositions[index] != null)
+		if(index < transportersInPositions.Length && transportersInPositions[index] != null)
 			if(transportersInPositions[index].GetComponent<MembraneObject>() == type)
 				return true;
 		
