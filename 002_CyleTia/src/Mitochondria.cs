@@ -144,7 +144,10 @@ public class Mitochondria : MonoBehaviour
 		GParticleMotion = null;
 
         // Counts toward maxGlConstantConsume; when they match, the loop leaves constant mode.
-        glConsumed++;
+        if(constantConsume)
+        {
+            glConsumed++;
+        }
 
 		// Spawn "numATPToSpawn" number of ATP from Mitochondria
 		for (int i = 0; i < numATPToSpawn; i++)
