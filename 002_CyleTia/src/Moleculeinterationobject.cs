@@ -175,6 +175,7 @@ public class MoleculeInterationObject : MembraneObject
 	{
 		if(firstAttractee != null)
 		{
+			firstAttractee.OnDestroyEvent -= FirstAttracteeDestroyed;
 			firstAttractee.sBehavior.SeekOff ();
 			firstAttractee.sBehavior.target = null;
 			firstAttractee.beingPulled = false;
