@@ -7,7 +7,7 @@ public class MultChoicePage_Graded : IG_MultChoicePage
 {
 	private cuiButton checkAnswersButton;
 	/// <summary>
-	/// Fixed at three entries, so the loop below fails on a table with more than three buttons.
+	/// Resized in LoadUI to match the number of buttons in the table.
 	/// </summary>
 	private cuiWindow[] redWindows = new cuiWindow[3];
 	private cuiWindow[] greenWindows = new cuiWindow[3];
@@ -32,6 +32,9 @@ public class MultChoicePage_Graded : IG_MultChoicePage
 	{
 		checkAnswersButton = TopWindow.getWindowByName ("CheckAnswers") as cuiButton;
 		checkAnswersButton.onClickDelegate += OnCheckAnswers;
+
+		redWindows = new cuiWindow[choiceRadioTable.RadioButtonWindows.Count];
+		greenWindows = new cuiWindow[choiceRadioTable.RadioButtonWindows.Count];
 
 		for (int i=0; i<choiceRadioTable.RadioButtonWindows.Count; i++) {
 			redWindows[i] = choiceRadioTable.RadioButtonWindows[i].getWindowByName("IncorrectLabel");
