@@ -46,6 +46,7 @@ public class PrognosisController : PageUIModel
         else
         {
             if (movie != null) movie.stop(string.Empty);
+            if (timer != null) timer.stop();
         }
     }
 
