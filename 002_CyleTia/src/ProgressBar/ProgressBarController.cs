@@ -332,9 +332,12 @@ namespace ProgressBar {
         public virtual void Dispose()
         {
             Debug.Log("~ProgressBarController");
-            // Only the container that is active now is destroyed.
-            if (SectionArea != null) {
-                SectionArea.destroy();
+            // Both containers are destroyed, whichever one is active now.
+            if (progressBar != null) {
+                progressBar.destroy();
+            }
+            if (nonScrollingProgressBar != null) {
+                nonScrollingProgressBar.destroy();
             }
         }
         
@@ -736,6 +739,7 @@ namespace ProgressBar {
             if (highlightOn)
             {
                 casSound sound = soundManager.getSound("ProgressBar.Sound.Page.Highlight");
+                if (sound != null)
                 {
                     sound.play();
                 }
@@ -767,6 +771,7 @@ namespace ProgressBar {
             
             //Play a sound
             casSound sound = soundManager.getSound("ProgressBar.Sound.Page.Unlock");
+            if (sound != null)
             {
                 sound.play();
             }
