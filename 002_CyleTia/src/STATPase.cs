@@ -79,8 +79,8 @@ public class STATPase : STActiveTransporter {
 
 					if (m != null && m.type == ParticleFactory.ParticleEnum.ATP && !this.ignoreMolecules.Exists (delegate (MoleculeInterationObject.ignoreMolecule iM) { return iM.molecule == m;}))
 					{
-						// DetectATP unsubscribes itself on the first bind. Below, it switches to
-						// solute detection when full, or is re-added by TriggerFirstSoluteRelease.
+						// DetectATP unsubscribes itself on each bind. Below, it switches to solute
+						// detection when full, or is re-added at once while ATP slots remain open.
 						this.DetectMoleculesEvent -= this.DetectATP;
 
 						this.BondMolecule(m, this.bondedATPs, ref this.ATPOpenSlots);
@@ -118,6 +118,7 @@ public class STATPase : STActiveTransporter {
 						{
 							this.firstRegionDetectingFrom = membrane.insideRegion;
 							this.PullNearestATPEvent += this.PullNearestParticle;
+							this.DetectMoleculesEvent += this.DetectATP;
 						}
 					}
 				}
