@@ -92,6 +92,8 @@ public class STCaVGChannel : STChannel, VoltageGateInterface {
 							{
 								this.PassMolecule (this. m);
 								this.DetectMoleculesEvent -= this.DetectIons;
+								this.CheckAttractees ();
+								return;
 							}
 						}
 					}
@@ -168,7 +170,7 @@ public class STCaVGChannel : STChannel, VoltageGateInterface {
 			this.open = false;
 			this.OnCloseEvent += this.OnClose;
 		}
-		else if ((this.voltageGateOpen && !this.open) || (this.forceOpen && !this.open))
+		else if (((this.voltageGateOpen && !this.open) || (this.forceOpen && !this.open)) && Time.timeSinceLevelLoad >= this.awakeTime)
 		{
 			this.open = true;
 			this.OnOpenEvent += this.OnOpen;
