@@ -82,7 +82,7 @@ public class STChannel : STTransporter {
 		
 		for (int j = 0; j < this.soluteDetectors.Length; j++)
 		{
-			for (int i = 0; i < this.soluteDetectors[j].childCount; i++)
+			for (int i = this.soluteDetectors[j].childCount - 1; i >= 0; i--)
 			{
 				this.m = this.soluteDetectors[j].GetChild(i).GetComponent<STMolecule> ();
 				if (this.m != null)
