@@ -67,6 +67,7 @@ public class STKChannel : STChannel{
                     }
                     PassMolecule(m);
                     DetectMoleculesEvent -= DetectIons;
+                    return;
                 }
             }
         }
