@@ -103,6 +103,8 @@ public class STKVGChannel : STChannel, VoltageGateInterface, STBlockingToxinInte
 					// OnOpen subscribes it again.
 					PassMolecule (m);
 					DetectMoleculesEvent -= DetectIons;
+					CheckAttractees ();
+					return;
 				}
 			}
 		}
@@ -196,7 +198,7 @@ public class STKVGChannel : STChannel, VoltageGateInterface, STBlockingToxinInte
 		animationScript.setupRight = true;
 		
 		for (int i = 0; i < soluteDetectors.Length; i++) {
-			for (int c = 0; c < soluteDetectors [i].childCount; c++) {
+			for (int c = soluteDetectors [i].childCount - 1; c >= 0; c--) {
 				m = soluteDetectors [i].GetChild (c).GetComponent<STMolecule> ();
 				if (m != null) {					
 					m.useSteering = true;
@@ -274,9 +276,9 @@ public class STKVGChannel : STChannel, VoltageGateInterface, STBlockingToxinInte
 			{
 				if(toxinsBonded[i] == null)
 				{
-					// This samples soluteDetectors[i], not toxinDetectors[i], so the toxin is
-					// found at the ion site; index i must be valid in both arrays.
-					hits = ColliderRegionManager.singelton.OverlapSphere(soluteDetectors[i].GetComponent<SteeringColliderGizmo>().collider, .25f);
+					// This samples toxinDetectors[i], so the toxin is found at the extracellular
+					// toxin site.
+					hits = ColliderRegionManager.singelton.OverlapSphere(toxinDetectors[i].GetComponent<SteeringColliderGizmo>().collider, .25f);
 					for (int h = 0; h < hits.Count; h++) {
 						m = hits[h].owner as STMolecule;				
 						if(m != null && !ignoreMolecules.Exists(iM=>iM.molecule == m) && m.type == ParticleFactory.ParticleEnum.TEA)
