@@ -77,6 +77,8 @@ public class STNaChannel : STChannel
 
 					PassMolecule (m);
 					DetectMoleculesEvent -= DetectIons;
+					CheckAttractees ();
+					return;
 				}
 			}
 		}
