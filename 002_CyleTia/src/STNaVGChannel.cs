@@ -83,6 +83,8 @@ public class STNaVGChannel : STChannel, VoltageGateInterface, TimerGatedInterfac
 					{
 						PassMolecule(m);
 						DetectMoleculesEvent -= DetectIons;
+						CheckAttractees();
+						return;
 					}
 				}
 				
@@ -253,7 +255,7 @@ public class STNaVGChannel : STChannel, VoltageGateInterface, TimerGatedInterfac
 		
 		for (int i = 0; i < soluteDetectors.Length; i++)
 		{
-			for (int j = 0; j < soluteDetectors[i].childCount; j++)
+			for (int j = soluteDetectors[i].childCount - 1; j >= 0; j--)
 			{
 				m = soluteDetectors[i].GetChild(j).GetComponent<STMolecule>();
 				
@@ -267,11 +269,11 @@ public class STNaVGChannel : STChannel, VoltageGateInterface, TimerGatedInterfac
 		ReleaseAttractees();
 		
 		
-		// Refractory period. openThreshold is lowered by the integer part of the current time plus
-		// 5. ProcessGate then pulls it back to baseThreshold minus the seconds remaining, so for 5
+		// Refractory period. openThreshold is lowered to 5 below baseThreshold. ProcessGate then
+		// pulls it back to baseThreshold minus the seconds remaining, so for 5
 		// seconds the threshold sits 5 to 0 below its base.
 		thresholdTimer = Time.timeSinceLevelLoad + 5;
-		openThreshold -= (int)thresholdTimer;
+		openThreshold = baseThreshold - 5;
 		
 		
 		colorController.VoltageCloseChannel();
@@ -356,6 +358,10 @@ public class STNaVGChannel : STChannel, VoltageGateInterface, TimerGatedInterfac
 		{
 			// For example, with a base of -55 and 3 seconds remaining, the threshold is -58.
 			openThreshold = baseThreshold - (int)(thresholdTimer - Time.timeSinceLevelLoad);
+		}
+		else if (openThreshold < baseThreshold)
+		{
+			openThreshold = baseThreshold;
 		}
 		
 		localCharge = membrane.charge;
