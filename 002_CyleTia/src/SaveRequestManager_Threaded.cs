@@ -30,8 +30,15 @@ public class SaveRequestManager_Threaded : SaveRequestManager
 			// The worker uses the same directory lock as the base class, so compression and its
 			// follow-up cannot overlap another holder of the lock.
 			if(compress && tryLockDirectory(this)){
-				ThreadCompressSavedData();
-				tryUnlockDirectory(this);
+				try{
+					ThreadCompressSavedData();
+				}catch(Exception e){
+					Debug.LogException(e);
+					status = SaveRequestStatus.FailedCompressingSavedData;
+					compress = false;
+				}finally{
+					tryUnlockDirectory(this);
+				}
 			}else{
 				Thread.Sleep (500);
 			}
