@@ -42,6 +42,7 @@ public class Section1_Page2Model : TextPage
         else
         {
             HighlightPool.HideAll();
+            cuiTextControl.onAllAnchorPick -= glossaryAnchor;
         }
     }
 
@@ -50,6 +51,7 @@ public class Section1_Page2Model : TextPage
         if (active)
         {
 			// After 2 s, listens for any text anchor click; the first one completes the page.
+			cuiTextControl.onAllAnchorPick -= glossaryAnchor;
 			cuiTextControl.onAllAnchorPick += glossaryAnchor;
         }
     }
