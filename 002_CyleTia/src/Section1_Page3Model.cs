@@ -668,7 +668,7 @@ public class Section1_Page3Model : TextPage {
     /// </summary>
     private void CheckComplete()
     {
-        if(clickedPreSyn && clickedCleft && clickedPostSyn && !Completed && !Completed)
+        if(clickedPreSyn && clickedCleft && clickedPostSyn && PreSynComplete && CleftComplete && PostSynComplete && !Completed)
         {
             Completed = true;
         }
