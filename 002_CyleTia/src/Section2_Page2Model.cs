@@ -59,6 +59,10 @@ public class Section2_Page2Model : SimPage {
 
         CameraController.ZoomToPosition(new Vector3(1.165848f, 4.55007f, -18f), 30f);
 
+        if (actPotTimer != null){
+            actPotTimer.stop();
+        }
+
         // Returns the membrane to the falling offset state that the page starts in.
         TopWindow.WindowManager.OnUpdate -= new OnWindowUpdate(OnAP);
         TopWindow.WindowManager.OnUpdate -= new OnWindowUpdate(offset);
