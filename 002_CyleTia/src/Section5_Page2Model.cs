@@ -120,10 +120,10 @@ public class Section5_Page2Model : SimPage {
     }
 
     /// <summary>
-    /// Adds 100 to membrane 1 charge each update, but only when there are more than two membranes.
+    /// Adds 100 to membrane 1 charge each update, but only when there are at least two membranes.
     /// </summary>
     void OnActivateVG() {
-        if (active && SimulationManager.spaceContainer != null && SimulationManager.spaceContainer.membranes.Count > 2)
+        if (active && SimulationManager.spaceContainer != null && SimulationManager.spaceContainer.membranes.Count > 1)
             SimulationManager.spaceContainer.membranes[1].charge += 100;
     }
 }
