@@ -102,6 +102,7 @@ public class SimulationManager : MonoBehaviour {
 	public void DestroyScene () {
 		Debug.Log("SimulationManager.DestroyScene() begin");
 		StopAllCoroutines();
+		coroutineCount = 0;
 		Destroy(Background);
 		Background = null;
 		for(int i = 0; i < poolParent.childCount; i++) {
@@ -1224,6 +1225,7 @@ public class SimulationManager : MonoBehaviour {
 		}
 		
 		foreach (GameObject toBeSet in highlightedObjs) {
+			if(toBeSet == null) continue;
 			if(masterDimDict.ContainsKey(GetMaterialToHighlight(toBeSet).name)) {
 				AssignMaterial(toBeSet, masterDimDict[GetMaterialToHighlight(toBeSet).name]);
 			}
