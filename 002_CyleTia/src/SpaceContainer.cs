@@ -109,12 +109,11 @@ public class SpaceContainer
     {
         if (insideRegion == -1 && outsideRegion == -1)
         {
-            // With both indices at -1, this branch uses regions[0] as inside and regions[1] as
-            // outside. regions[1] is the region just added only when the list held exactly one
-            // region before the call.
+            // With both indices at -1, this branch uses regions[0] as inside and the region just
+            // added as outside.
             regions.Add(new Region());
             newMem.insideRegion = regions[0];
-            newMem.outsideRegion = regions[1];
+            newMem.outsideRegion = regions[regions.Count - 1];
             for (int i = 0; i < newMem.magnetGizmos.Length; i++)
             {
                 // This is an exact type check: only objects whose runtime type is Vesicle skip the
@@ -129,16 +128,15 @@ public class SpaceContainer
                 if (newMem.coEffs.xDirection)
                 {
                     float mod = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.x, AdvancedMath.GetDeriviative(newMem.coEffs));
-                    // flipInsideNormal only negates the angle, which mirrors the normal across the
-                    // axis rather than reversing it.
-                    float degree = newMem.flipInsideNormal ? Mathf.Atan(mod) : -Mathf.Atan(mod);
-                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Sin(degree), Mathf.Cos(degree), 0); 
+                    // flipInsideNormal reverses the normal.
+                    float degree = -Mathf.Atan(mod);
+                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Sin(degree), Mathf.Cos(degree), 0) * (newMem.flipInsideNormal ? -1f : 1f); 
                 }
                 else
                 {
                     float mod = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.y, AdvancedMath.GetDeriviative(newMem.coEffs));
-                    float degree = newMem.flipInsideNormal ? Mathf.Atan(mod) : -Mathf.Atan(mod);
-                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Cos(degree), Mathf.Sin(degree), 0);
+                    float degree = -Mathf.Atan(mod);
+                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Cos(degree), Mathf.Sin(degree), 0) * (newMem.flipInsideNormal ? -1f : 1f);
                 }
             }
         }
@@ -155,14 +153,14 @@ public class SpaceContainer
                 if (newMem.coEffs.xDirection)
                 {
                     float mod = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.x, AdvancedMath.GetDeriviative(newMem.coEffs));
-                    float degree = newMem.flipInsideNormal ? Mathf.Atan(mod) : -Mathf.Atan(mod);
-                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Sin(degree), Mathf.Cos(degree), 0);
+                    float degree = -Mathf.Atan(mod);
+                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Sin(degree), Mathf.Cos(degree), 0) * (newMem.flipInsideNormal ? -1f : 1f);
                 }
                 else
                 {
                     float mod = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.y, AdvancedMath.GetDeriviative(newMem.coEffs));
-                    float degree = newMem.flipInsideNormal ? Mathf.Atan(mod) : -Mathf.Atan(mod);
-                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Cos(degree), Mathf.Sin(degree), 0);
+                    float degree = -Mathf.Atan(mod);
+                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Cos(degree), Mathf.Sin(degree), 0) * (newMem.flipInsideNormal ? -1f : 1f);
                 }
             }
         }
@@ -179,14 +177,14 @@ public class SpaceContainer
                 if (newMem.coEffs.xDirection)
                 {
                     float mod = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.x, AdvancedMath.GetDeriviative(newMem.coEffs));
-                    float degree = newMem.flipInsideNormal ? Mathf.Atan(mod) : -Mathf.Atan(mod);
-                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Sin(degree), Mathf.Cos(degree), 0);
+                    float degree = -Mathf.Atan(mod);
+                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Sin(degree), Mathf.Cos(degree), 0) * (newMem.flipInsideNormal ? -1f : 1f);
                 }
                 else
                 {
                     float mod = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.y, AdvancedMath.GetDeriviative(newMem.coEffs));
-                    float degree = newMem.flipInsideNormal ? Mathf.Atan(mod) : -Mathf.Atan(mod);
-                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Cos(degree), Mathf.Sin(degree), 0);
+                    float degree = -Mathf.Atan(mod);
+                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Cos(degree), Mathf.Sin(degree), 0) * (newMem.flipInsideNormal ? -1f : 1f);
                 }
             }
         }
@@ -202,14 +200,14 @@ public class SpaceContainer
                 if (newMem.coEffs.xDirection)
                 {
                     float mod = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.x, AdvancedMath.GetDeriviative(newMem.coEffs));
-                    float degree = newMem.flipInsideNormal ? Mathf.Atan(mod) : -Mathf.Atan(mod);
-                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Sin(degree), Mathf.Cos(degree), 0);
+                    float degree = -Mathf.Atan(mod);
+                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Sin(degree), Mathf.Cos(degree), 0) * (newMem.flipInsideNormal ? -1f : 1f);
                 }
                 else
                 {
                     float mod = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.y, AdvancedMath.GetDeriviative(newMem.coEffs));
-                    float degree = newMem.flipInsideNormal ? Mathf.Atan(mod) : -Mathf.Atan(mod);
-                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Cos(degree), Mathf.Sin(degree), 0);
+                    float degree = -Mathf.Atan(mod);
+                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Cos(degree), Mathf.Sin(degree), 0) * (newMem.flipInsideNormal ? -1f : 1f);
                 }
             }
         }
@@ -449,10 +447,10 @@ public class SpaceContainer
         int j = -1;
         for (int i = 0; i <= Mathf.PI * 2 / step; i++)
         {
-            // A vertex ends the current group only when its angle equals the next magnet angle as
-            // an exact float. For radius 3, step is 5 degrees and the magnet angle is 40 degrees,
-            // so a group would close every 8 vertices when the products compare equal.
-            if (i * step != (j + 1) * angle)
+            // A vertex ends the current group when it is the vertex nearest the next magnet angle.
+            // For radius 3, step is 5 degrees and the magnet angle is 40 degrees, so a group
+            // closes every 8 vertices.
+            if (i != Mathf.RoundToInt((j + 1) * angle / step))
             {
                 layer0Tri.Add(i * 2);
                 layer0Tri.Add(i * 2 + 1);
@@ -642,45 +640,19 @@ public class SpaceContainer
 
         for (int iH = 0; iH < gridTriangles.GetLength(1); iH++)
         {
-            // Each row of the grid produces 4 quads of 6 indices, using a row stride of 5
-            // vertices.
-            gridTriangles[2, iH] = iH * 5 + 1;
-            gridTriangles[1, iH] = iH * 5+ 5;
-            gridTriangles[0, iH] = iH * 5;
+            // Each row of the grid produces one quad of 6 indices per column gap, using a row
+            // stride of grid.GetLength(0) vertices.
+            int w = grid.GetLength(0);
+            for (int q = 0; q < w - 1; q++)
+            {
+                gridTriangles[q * 6 + 2, iH] = iH * w + q + 1;
+                gridTriangles[q * 6 + 1, iH] = iH * w + q + w;
+                gridTriangles[q * 6, iH] = iH * w + q;
 
-            gridTriangles[3, iH] = iH * 5 + 1;
-            gridTriangles[4, iH] = iH * 5 + 5;
-            gridTriangles[5, iH] = iH * 5 + 6;
-
-
-            gridTriangles[8, iH] = iH * 5 +2;
-            gridTriangles[7, iH] = iH * 5 + 6;
-            gridTriangles[6, iH] = iH * 5 + 1;
-
-
-            gridTriangles[9, iH] = iH * 5 + 2;
-            gridTriangles[10, iH] = iH * 5 + 6;
-            gridTriangles[11, iH] = iH * 5 + 7;
-
-
-            gridTriangles[14,iH] = iH * 5 + 3;
-            gridTriangles[13,iH] = iH * 5 + 7;
-            gridTriangles[12,iH] = iH * 5 + 2;
-
-
-            gridTriangles[15,iH] = iH * 5 + 3;
-            gridTriangles[16,iH] = iH * 5 + 7;
-            gridTriangles[17,iH] = iH * 5 + 8;
-
-
-            gridTriangles[20,iH] = iH * 5 + 4;
-            gridTriangles[19,iH] = iH * 5 + 8;
-            gridTriangles[18,iH] = iH * 5 + 3;
-
-
-            gridTriangles[21, iH] = iH * 5 + 4;
-            gridTriangles[22, iH] = iH * 5 + 8;
-            gridTriangles[23, iH] = iH * 5 + 9;
+                gridTriangles[q * 6 + 3, iH] = iH * w + q + 1;
+                gridTriangles[q * 6 + 4, iH] = iH * w + q + w;
+                gridTriangles[q * 6 + 5, iH] = iH * w + q + w + 1;
+            }
         }
         // The first 24 indices form a fan of 8 triangles from the centre (vertex 0) to ring 1
         // (vertices 1 to 8). The last triangle wraps back to vertex 1.
@@ -1033,7 +1005,7 @@ public class SpaceContainer
                 }
 
                 if (i != 0)
-                    doorgridVert[i] = doorVert[i] = layer3Vert[i] = layer1Vert[i] = (Vector3)AdvancedMath.GetPosOnLineFromLength((Vector2)layer1Vert[i - 1], retVal.coEffs, distance, 0.01f);
+                    doorgridVert[i] = doorVert[i] = layer3Vert[i] = layer1Vert[i] = (Vector3)AdvancedMath.GetPosOnLineFromLength((Vector2)layer3Vert[i - 1], retVal.coEffs, distance, 0.01f);
                 else
                     doorgridVert[0] = doorVert[0] = layer3Vert[0] = layer1Vert[0] = (Vector3)pts[0];
 
