@@ -146,8 +146,7 @@ public class StylerSheet
 	protected static cuiStylerAnchor optionsRowStyler;
 	public static void applyOptionsRowStyle(cuiWindow window, float horizontalOffset = 1)
 	{
-		// The template keeps the offset from the first call only; later horizontalOffset arguments
-		// are ignored.
+		// The template is built once; each copy takes this call's horizontalOffset.
 		if(optionsRowStyler == null)
 		{
 			optionsRowStyler = new cuiStylerAnchor();
@@ -157,6 +156,7 @@ public class StylerSheet
 		}
 
 		cuiStylerAnchor anchor = new cuiStylerAnchor(optionsRowStyler);
+		anchor.RelativeOffset = new Vector2f(horizontalOffset,0);
 		anchor.Target = window;
 	}
 
@@ -422,15 +422,15 @@ public static void applyMultipleChoiceLabelStyler(cuiWindow label,cuiWindow anch
 	simpleFontSizer.Target = label;
 	simpleFontSizer.Source = label;
 
-	// The anchor is only used when a source is given, though the source itself is not assigned to
-	// it.
+	// The anchor is only used when a source is given, and is bound to that source.
 	if(anchorSource != null)
 	{
-		cuiStylerAnchor anchor = new cuiStylerAnchor();
+		cuiStylerAnchorTo anchor = new cuiStylerAnchorTo();
 		anchor.Horizontal = AlignmentHorizontal.RIGHT;
 		anchor.Vertical = AlignmentVertical.MIDDLE;
 		anchor.RelativeOffset = new Vector2f(-1.01f,0f);
 		anchor.Target = label;
+		anchor.Source = anchorSource;
 		anchor.apply();
 	}
 	
