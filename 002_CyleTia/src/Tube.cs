@@ -68,9 +68,9 @@ public class Tube
             }
             else
             {
-                tris[firstTris.Length + secondTris.Length] = offset;
-                tris[1 + firstTris.Length + secondTris.Length] = firstVerts.Length + offset;
-                tris[2 + firstTris.Length + secondTris.Length] = firstVerts.Length + 2 + offset;
+                tris[i*3 + firstTris.Length + secondTris.Length] = i + offset;
+                tris[1 + i*3 + firstTris.Length + secondTris.Length] = i + firstVerts.Length + offset;
+                tris[2 + i*3 + firstTris.Length + secondTris.Length] = firstVerts.Length + offset;
             }
         }
 
@@ -84,9 +84,9 @@ public class Tube
             }
             else
             {
-                tris[i*3 + firstTris.Length + secondTris.Length] = offset;
-                tris[1 + i*3 + firstTris.Length + secondTris.Length] = 2 + offset;
-                tris[2 + i*3 + firstTris.Length + secondTris.Length] = firstVerts.Length + 2 + offset;
+                tris[i*3 + firstTris.Length + secondTris.Length + firstTris.Length] = i + offset;
+                tris[1 + i*3 + firstTris.Length + secondTris.Length + firstTris.Length] = offset;
+                tris[2 + i*3 + firstTris.Length + secondTris.Length + firstTris.Length] = firstVerts.Length + offset;
             }
         }
 
@@ -100,9 +100,9 @@ public class Tube
             }
             else
             {
-                tris[firstTris.Length + secondTris.Length] = 1 + offset;
-                tris[1 + firstTris.Length + secondTris.Length] = 1 + firstVerts.Length + offset;
-                tris[2 + firstTris.Length + secondTris.Length] = 1 + firstVerts.Length + 2 + offset;
+                tris[i*3 + firstTris.Length + secondTris.Length] = i + offset;
+                tris[1 + i*3 + firstTris.Length + secondTris.Length] = i + firstVerts.Length + offset;
+                tris[2 + i*3 + firstTris.Length + secondTris.Length] = 1 + firstVerts.Length + offset;
             }
         }
 
@@ -110,15 +110,15 @@ public class Tube
         {
             if(i < firstVerts.Length-2)
             {
-                tris[i*3 + firstTris.Length + secondTris.Length] = i + offset;
-                tris[1 + i*3 + firstTris.Length + secondTris.Length] = i + 2 + offset;
-                tris[2 + i*3 + firstTris.Length + secondTris.Length] = i + firstVerts.Length + 2 + offset;
+                tris[i*3 + firstTris.Length + secondTris.Length + firstTris.Length] = i + offset;
+                tris[1 + i*3 + firstTris.Length + secondTris.Length + firstTris.Length] = i + 2 + offset;
+                tris[2 + i*3 + firstTris.Length + secondTris.Length + firstTris.Length] = i + firstVerts.Length + 2 + offset;
             }
             else
             {
-                tris[i*3 + firstTris.Length + secondTris.Length] = 1 + offset;
-                tris[1 + i*3 + firstTris.Length + secondTris.Length] = 3 + offset;
-                tris[2 + i*3 + firstTris.Length + secondTris.Length] = 1 + firstVerts.Length + 2 + offset;
+                tris[i*3 + firstTris.Length + secondTris.Length + firstTris.Length] = i + offset;
+                tris[1 + i*3 + firstTris.Length + secondTris.Length + firstTris.Length] = 1 + offset;
+                tris[2 + i*3 + firstTris.Length + secondTris.Length + firstTris.Length] = 1 + firstVerts.Length + offset;
             }
         }
         
