@@ -6,11 +6,10 @@ namespace CyleTia {
 	public class LayoutModelBase:Castle.Layouts.LayoutModelBase{
 		public LayoutModelBase () {}
 		/// <summary>
-		/// The finalizer calls Dispose, so the base Dispose may run twice if it was also called
-		/// directly.
+		/// The finalizer does not call Dispose, because tearing down the UI and text sources
+		/// must not happen on the garbage collector's thread. Call Dispose() instead.
 		/// </summary>
 		~LayoutModelBase(){
-			Dispose();
 		}
 		
 	}
