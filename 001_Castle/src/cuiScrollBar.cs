@@ -112,7 +112,7 @@ namespace Castle
 		{
 			cuiScrollBar window = new cuiScrollBar(parent,name);
 			
-			window.setWindowDataAttributes(attributes);
+			window.setWindowDataAttributes(attributes ?? new List<cuiAttributePair>());
 			
 			return window;
 		}
