@@ -58,8 +58,8 @@ namespace Castle
 			// Built with an empty resource path; the movie path comes from the attributes applied
 			// on the next line.
 			cuiMovieController window = new cuiMovieController(parent, name, attributes);
-			// Throws if attributes is null, because the override walks attributes.Count.
-			window.setWindowDataAttributes(attributes);
+			// A null list is passed on as empty, because the override walks attributes.Count.
+			window.setWindowDataAttributes(attributes ?? new List<cuiAttributePair>());
 			
 			return window;
 		}
