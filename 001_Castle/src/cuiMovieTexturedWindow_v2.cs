@@ -47,10 +47,9 @@ namespace Castle
 				 , List<cuiWindowDataType> children = null
 				 , cuiWindow              parent = null)
 		{
-			// The path comes from the attributes; a null attributes list throws in
-			// setWindowDataAttributes.
+			// The path comes from the attributes; a null attributes list is passed on as empty.
 			cuiMovieTexturedWindow_v2 window = makeMovieTexturedWindow(parent, string.Empty, name);
-			window.setWindowDataAttributes(attributes);
+			window.setWindowDataAttributes(attributes ?? new List<cuiAttributePair>());
 			
 			return window;
 		}
