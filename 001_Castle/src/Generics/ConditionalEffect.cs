@@ -66,10 +66,9 @@ namespace Castle.Generics
         public ConditionalEffect() {this.generateGUID();}
         public ConditionalEffect(bool fireIfNoEventDefined) : base(fireIfNoEventDefined) {this.generateGUID();}
         /// <summary>
-        /// Keeps only the first 5 characters of a new GUID, so uniqueness is much weaker than a
-        /// full GUID and collisions are possible across many effects.
+        /// Uses the full text of a new GUID as the id.
         /// </summary>
-        public void generateGUID() { UID = (System.Guid.NewGuid()).ToString().Remove(5); }
+        public void generateGUID() { UID = (System.Guid.NewGuid()).ToString(); }
 
 
         /// <summary>
