@@ -38,7 +38,8 @@ namespace Castle{
             cuiWindow parent = null)
         {
                         cuiSliderVertical retval = new cuiSliderVertical(parent, name);
-            retval.setWindowDataAttributes(attributes);
+            if (attributes != null)
+                retval.setWindowDataAttributes(attributes);
             return retval;
         }
 
