@@ -133,6 +133,8 @@ public class STClLigandChannel : STChannel, STLigandGatedInterface, STBlockingTo
                     // Unsubscribing after one pass means only one ion is in transit at a time;
                     // OnOpen subscribes it again.
                     DetectMoleculesEvent -= DetectIons;
+                    CheckAttractees();
+                    return;
                 }
             }
         }
