@@ -122,6 +122,8 @@ public class STNaLigandChannel : STChannel, STLigandGatedInterface, STBlockingTo
 						// Only one ion passes per opening cycle. OnOpen subscribes DetectIons
 						// again.
 						DetectMoleculesEvent -= DetectIons;
+						CheckAttractees();
+						return;
 					}
 					
 				}
