@@ -92,7 +92,7 @@ public class GuidePageTester : MonoBehaviour {
     {
         guideView.CurrentGuide = guide;
         // Out-of-range Section or Page indices leave the view with no page.
-        if (guide.Sections.Count > Section)
+        if (guide != null && guide.Sections.Count > Section)
             if (guide.Sections[Section].Pages.Count > Page)
             {
                 guideView.CurrentPage = guide.Sections[Section].Pages[Page];
