@@ -122,6 +122,7 @@ namespace CyleTia.Widgets
 		public void setDone(){
 			isDone = true;
 			Done.fire(this);
+			base.Done.fire(this);
 		}
 
 		private WrittenResponseController controller;
