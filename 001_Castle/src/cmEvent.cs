@@ -59,23 +59,6 @@ namespace Castle
             eValue = _value;
             eTime_original = _time;
             eAccess = _access;
-
-            // The regexes are static and built where they are declared; these checks only
-            // rebuild one that has been left unset.
-            if(replaceAmpersance == null)
-            {
-                replaceAmpersance = new Regex(@"[\&]");
-            }
-
-            if(replaceQuote == null)
-            {
-                replaceQuote = new Regex(@"['""]");
-            }
-
-            if(replaceNewLine == null)
-            {
-                replaceNewLine = new Regex(@"[\n]"); 
-            }
         }
         private static Regex replaceAmpersance = new Regex(@"[\&]");
         private static Regex replaceQuote = new Regex(@"['""]");
