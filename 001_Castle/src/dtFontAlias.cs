@@ -23,15 +23,7 @@ namespace Castle {
 
 		// Create the alias and set it to the specified font.
 		public static dtFontAlias makeFontAlias(dtManager manager, string uid, dtFontInterface aliasedFont) {
-			dtFontAlias ret = new dtFontAlias(manager, uid);
-			ret.aliasedFont = aliasedFont.getUID();
-			if (manager != null) {
-				dtFontInterface target = manager.getFont(ret.aliasedFont);
-				if (target != null) {
-					target.OnAttributeChange += ret.onAliasChange;
-				}
-			}
-			return ret;
+			return makeFontAlias(manager, uid, aliasedFont.getUID());
 		}
 		// Create an alias to a font with the specified UID.
 		public static dtFontAlias makeFontAlias(dtManager manager, string uid, string aliasedFont) {
