@@ -58,34 +58,12 @@ namespace Castle
         }
 
         /// <summary>
-        /// Appends ".ogv" if the path does not contain it, then checks for the file inside the
-        /// packaged application assets.
+        /// The same check as cuiMovieTexturedWindow_Theora: ".ogv" is appended if the path does
+        /// not contain it, then the file is looked up inside the packaged application assets.
         /// </summary>
         public static bool validPath(string path)
         {
-            if (!path.Contains(".ogv"))
-            {
-                path = path + ".ogv";
-            }
-#if UNITY_ANDROID && !UNITY_EDITOR
-            try
-            {
-                using (AndroidJavaClass player = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-                using (AndroidJavaObject activity = player.GetStatic<AndroidJavaObject>("currentActivity"))
-                using (AndroidJavaObject assets = activity.Call<AndroidJavaObject>("getAssets"))
-                using (AndroidJavaObject stream = assets.Call<AndroidJavaObject>("open", path))
-                {
-                    stream.Call("close");
-                    return true;
-                }
-            }
-            catch (AndroidJavaException)
-            {
-                return false;
-            }
-#else
-            return System.IO.File.Exists(("jar:file://" + Application.dataPath + "!/assets/") + path);
-#endif
+            return cuiMovieTexturedWindow_Theora.validPath(path);
         }
 
         public override Castle.Units.Vector2i getMovieSize()
