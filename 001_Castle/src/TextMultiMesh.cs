@@ -295,7 +295,7 @@ public class TextMultiMesh : IDisposable
 	/// <summary>
 	/// In the single-line modes only the first line is returned, as a new list. In every other case
 	/// the result is allCharacters itself, so adding the cursor below also puts the cursor into
-	/// allCharacters. generateCursor and ApplyChangesToText remove it again before rebuilding.
+	/// allCharacters. It first takes out a cursor left there by an earlier call, as the rebuilds do.
 	/// </summary>
 	protected List<LetterMesh> getVisibleLetters()
 	{
