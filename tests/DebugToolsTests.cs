@@ -76,6 +76,8 @@ namespace Tests
 			Frame();
 			made = Directory.GetDirectories(Path.Combine(Application.dataPath, "..", "UnitTest")).OrderBy(Directory.GetCreationTime).Last();
 
+			// Pause before any recording does nothing
+			Assert.DoesNotContain("Exception", Printed(() => ClickControl("Pause")));
 			ClickControl("Record");
 			Click("CaseStudy/NextButton");
 			Assert.True(onPage("History"));

@@ -105,7 +105,8 @@ public class UnitTestWriter : MonoBehaviour
         }
         if (GUILayout.Button("Pause"))
         {
-            InputStream.StopRecording();
+            if (InputStream != null)
+                InputStream.StopRecording();
         }
         if (GUILayout.Button("End"))
         {
