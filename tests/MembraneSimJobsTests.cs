@@ -238,6 +238,8 @@ namespace Tests
 				EngineHost.Step();
 			}
 			Assert.True(Vector3.Distance(vesicle.transform.position, vesicle.tSNARE_A.position) < far / 3);
+			// turned on the way so that its v-SNAREs face the t-SNAREs
+			Assert.True(Vector3.Distance(vesicle.vSNARE_A.position, vesicle.tSNARE_A.position) < Vector3.Distance(vesicle.transform.position, vesicle.tSNARE_A.position));
 			Assert.True(WaitFor(() => count(0, P.Ach) == 5, 30));
 			Assert.True(fused);
 			Assert.True(vesicle.vSNARE_AComp.hasBind && vesicle.vSNARE_BComp.hasBind);

@@ -128,7 +128,7 @@ public class Vesicle : Membrane
         {
             // Compares against 360 minus the angle because eulerAngles.z is reported in 0 to 360;
             // the result is the same heading Start applied with a negative sign.
-            if (Mathf.Abs((transf.rotation.eulerAngles.z) - (360 - Vector3.Angle(-memDirection, vescDirection))) > 2)
+            if (Mathf.Abs((transf.rotation.eulerAngles.z) - (360 - Vector3.Angle(-memDirection, vescDirection))) <= 2)
             {
                 updateCollider = true;
             }
@@ -240,8 +240,8 @@ public class Vesicle : Membrane
         else
         {
             instantaneousSlope = AdvancedMath.GetPolynomialValue(sBehavior.targetPos.y, derivitive);
-            // The 90 is added to the slope value before the arctangent, not to the angle.
-            angle = -Mathf.Atan(instantaneousSlope + 90);
+            // The normal is a quarter turn from the arctangent of the slope, toward negative x.
+            angle = Mathf.Atan(instantaneousSlope) - Mathf.PI / 2;
             sBehavior.targetPos = new Vector3(sBehavior.targetPos.x + (radius + distance) * Mathf.Sin(angle), sBehavior.targetPos.y + (radius + distance) * Mathf.Cos(angle), 0);
         }
 
@@ -428,6 +428,17 @@ public class Vesicle : Membrane
         tempVertPos3 = new Vector3[insideTargets.Length];
         tempVertPos4 = new Vector3[insideTargets.Length];
 
+        verts = mesh.vertices;
+        for (int i = 0; i < insideTargets.Length; ++i)
+            tempVertPos1[i] = verts[insideTargets[i]];
+        for (int i = 0; i < outsideTargets.Length; ++i)
+            tempVertPos2[i] = verts[outsideTargets[i]];
+        verts = targetMesh.vertices;
+        for (int i = 0; i < targetInsideTargets.Length; ++i)
+            tempVertPos3[i] = verts[targetInsideTargets[i]];
+        for (int i = 0; i < targetOutsideTargets.Length; ++i)
+            tempVertPos4[i] = verts[targetOutsideTargets[i]];
+
         MoveTo = OnOutterVesicleSplit;
 
         MoveToEvent -= OnCoupleStart;
@@ -473,7 +484,7 @@ public class Vesicle : Membrane
             if (outsideSplit)
             {
                 verts = targetMesh.vertices;
-                // Saved only in this stage, so tempVertPos3 holds the target's pre-fusion inside
+                // Saved again here, so tempVertPos3 holds the target's pre-fusion inside
                 // positions.
                 tempVertPos3[i] = verts[targetInsideTargets[i]];
                 if (getMagnetGizmo(i/2) == -1)
@@ -510,7 +521,7 @@ public class Vesicle : Membrane
 
     /// <summary>
     /// Same as the outer split, but for the inner wall. tempVertPos1 and tempVertPos4 are saved
-    /// here, so Decouple before this stage restores stale zero positions.
+    /// again here.
     /// </summary>
     void OnInnerVesicleSplit(Transform transporter1, Transform transporter2, Membrane membrane)
     {
@@ -584,9 +595,9 @@ public class Vesicle : Membrane
         {
             return indexA - i;
         }
-        else if (magnetPositions.Length - indexA - i >= indexB)
+        else if (magnetPositions.Length + indexA - i >= indexB)
         {
-            return magnetPositions.Length-indexA - i;
+            return magnetPositions.Length + indexA - i;
         }
         else 
         {
