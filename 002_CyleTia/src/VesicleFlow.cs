@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class VesicleFlow : MonoBehaviour {
     public float maxX = 1f;
-    public float minX = -1f;
+    public float minX = 1f;
     public float speed = 1f;
     public float startDistance = 0.5f;
     public bool reverseFlow;
@@ -17,8 +17,8 @@ public class VesicleFlow : MonoBehaviour {
         myPos = transform.position;
         if (reverseFlow)
         {
-            // minX is subtracted, so with the defaults maxX = 1 and minX = -1 the path runs from
-            // x+1 to x+1 and has zero length; minX acts as a distance, not a coordinate.
+            // minX is subtracted, so the path runs from x+maxX to x-minX;
+            // minX acts as a distance, not a coordinate.
             startPos = new Vector3(myPos.x + maxX, myPos.y, myPos.z);
             endPos = new Vector3(myPos.x - minX, myPos.y, myPos.z);
             // startDistance is a fraction of the path: 0.5 starts the first pass halfway along.
