@@ -58,20 +58,20 @@ public class TransporterColorController : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		// Only gathers children when the list is empty, so renderers assigned in the inspector are
-		// kept and their colours still captured only in this branch.
+		// kept; their colours are captured either way.
 		if (ChildRenderers.Count == 0) {
 			foreach (Transform child in transform) {
 				if (child.GetComponent<Renderer>() != null) {
 					ChildRenderers.Add (child);
 				}
 			}
-
-			// Assumes at least one direct child has a Renderer; with none, indexing element 0
-			// throws.
-			CloseVolt_RimColor = ChildRenderers [0].GetComponent<Renderer> ().material.GetColor ("_RimColor");
-			CloseVolt_Color = ChildRenderers [0].GetComponent<Renderer> ().material.GetColor ("_Color");
-			SetupStateGradients();
 		}
+
+		// Assumes at least one direct child has a Renderer; with none, indexing element 0
+		// throws.
+		CloseVolt_RimColor = ChildRenderers [0].GetComponent<Renderer> ().material.GetColor ("_RimColor");
+		CloseVolt_Color = ChildRenderers [0].GetComponent<Renderer> ().material.GetColor ("_Color");
+		SetupStateGradients();
 	}
 
 	/// <summary>
@@ -184,8 +184,9 @@ public class TransporterColorController : MonoBehaviour {
 
 	IEnumerator LerpAtp(Material Mat, Color EndColor) 
 	{
+		AnimStates reqState = myState;
 		Color Start = Mat.GetColor ("_Color");
-		while (Start != EndColor) {
+		while (Start != EndColor && myState == reqState) {
 			// Lerping by deltaTime from the current value approaches the target geometrically, so
 			// the exact-equality exit depends on float convergence.
 			Start = Color.Lerp (Start, EndColor, Time.deltaTime);
