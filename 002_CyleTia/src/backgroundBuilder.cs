@@ -115,6 +115,7 @@ public class BackgroundBuilder: MonoBehaviour {
             // Adding the same height twice would throw, which the ContainsKey check above
             // prevents.
             backgroundDict.Add(height, myInfo);
+            ActivateBG(height);
         }
     }
     /// <summary>
@@ -239,9 +240,8 @@ public class BackgroundBuilder: MonoBehaviour {
 
         //place two rows of phosphate lipids to represent the membrane
         GameObject ani;
-        // The step is height/100 while the count is height/0.1, so the rows span height²/100. This
-        // covers the whole height only when height is 10.
-        float object_spacing = height * 0.01f;
+        // The step is 0.1 and the count is height/0.1, so the rows span the whole height.
+        float object_spacing = 0.1f;
         for (int i = 0; i < (height/0.1f); i++)
         {
             ani = (GameObject)Instantiate(Resources.Load("Simulation/Prefabs/phosoLipid"));
