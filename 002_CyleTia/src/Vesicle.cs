@@ -446,7 +446,7 @@ public class Vesicle : Membrane
 
     /// <summary>
     /// Pulls the outer vesicle wall vertices onto the magnet positions and pinches the target's
-    /// inside wall toward them, saving the originals first.
+    /// inside wall toward them; OnCoupleStart saved the originals.
     /// </summary>
     void OnOutterVesicleSplit(Transform transporter1, Transform transporter2, Membrane membrane)
     {
@@ -460,7 +460,6 @@ public class Vesicle : Membrane
 
         for (int i = 0; i < outsideTargets.Length; ++i)
         {
-            tempVertPos2[i] = verts[outsideTargets[i]];
             // Each pair of vertices (i/2) shares one magnet. A result of -1 means the pair has run
             // past the vesicle magnets, so it snaps to the target's B t-SNARE instead.
             if (getMagnetGizmo(i/2) == -1)
@@ -484,9 +483,6 @@ public class Vesicle : Membrane
             if (outsideSplit)
             {
                 verts = targetMesh.vertices;
-                // Saved again here, so tempVertPos3 holds the target's pre-fusion inside
-                // positions.
-                tempVertPos3[i] = verts[targetInsideTargets[i]];
                 if (getMagnetGizmo(i/2) == -1)
                 {
                     verts[targetInsideTargets[i]] = targetMembrane.magnetPositions[targetIndexB].transform.position;
@@ -520,8 +516,7 @@ public class Vesicle : Membrane
     }
 
     /// <summary>
-    /// Same as the outer split, but for the inner wall. tempVertPos1 and tempVertPos4 are saved
-    /// again here.
+    /// Same as the outer split, but for the inner wall.
     /// </summary>
     void OnInnerVesicleSplit(Transform transporter1, Transform transporter2, Membrane membrane)
     {
@@ -535,7 +530,6 @@ public class Vesicle : Membrane
         verts = mesh.vertices;
         for (int i = 0; i < insideTargets.Length; ++i)
         {
-            tempVertPos1[i] = verts[insideTargets[i]];
             if (getMagnetGizmo(i/2) == -1)
             {
                 verts[insideTargets[i]] = transf.worldToLocalMatrix.MultiplyPoint(targetMembrane.magnetPositions[targetIndexB].transform.position);
@@ -565,7 +559,6 @@ public class Vesicle : Membrane
             if (insideSplit)
             {
                 verts = targetMesh.vertices;
-                tempVertPos4[i] = verts[targetOutsideTargets[i]];
                 if (getMagnetGizmo(i/2) == -1)
                 {
                     verts[targetOutsideTargets[i]] = targetMembrane.magnetPositions[targetIndexB].transform.position;
