@@ -133,14 +133,19 @@ namespace Tests
 			Assert.True(ca.open);
 
 			// ligand-gated: two Ach bind and open it, once the page lets it take ligands (and keeps
-			// the esterases from taking the Ach first)
+			// the esterases from taking the Ach first; each held at its site until it binds, as it drifts)
 			STNaLigandChannel ach = slot<STNaLigandChannel>(1, 11);
 			space.DisableAllAchEst(space.membranes[1]);
 			ach.pullLigands = true;
 			int binds = 0;
 			ach.BindLigandEvent += (t, bound) => binds++;
-			place(P.Ach, 0, ach.ligandDetectors[0].position);
-			place(P.Ach, 0, ach.ligandDetectors[1].position);
+			STMolecule[] achs = { place(P.Ach, 0, ach.ligandDetectors[0].position), place(P.Ach, 0, ach.ligandDetectors[1].position) };
+			for (int i = 0; i < 10 && ach.openSlots > 0; i++)
+			{
+				for (int j = 0; j < achs.Length; j++)
+					achs[j].transform.position = ach.ligandDetectors[j].position;
+				EngineHost.Step();
+			}
 			EngineHost.Step(5);
 			Assert.Equal(2, binds);
 			Assert.True(ach.open);
