@@ -339,7 +339,7 @@ namespace Castle
             // Stops the component and turns off playAutomatically so nothing plays until play is
             // called; the names and states are then rebuilt in the component's enumeration order,
             // and that order defines the indices.
-            AnimationComponent = go.GetComponent<Animation>() as Animation;
+            AnimationComponent = go.GetComponent<Animation>();
 
             if (AnimationComponent != null)
             {
@@ -370,7 +370,7 @@ namespace Castle
                     var tmp = caResourcePool.withdraw<GameObject>(path, true, true);
                     if (tmp != null)
                     {
-                        var go = GameObject.Instantiate(tmp) as GameObject;
+                        var go = GameObject.Instantiate(tmp);
                         // Renderers are hidden straight after instantiation; something else has to
                         // show them again.
                         renderers = go.GetComponentsInChildren<Renderer>();

@@ -113,17 +113,17 @@ namespace Castle{
 					
 					if(fab != null){
 												
-						GameObject go = UnityEngine.Object.Instantiate(fab) as GameObject;
+						GameObject go = UnityEngine.Object.Instantiate(fab);
 						
 						// Renderers start disabled, and are cached so showGameObject can toggle
 						// them later without searching again.
-						renderers = go.GetComponentsInChildren<Renderer>() as Renderer[];
+						renderers = go.GetComponentsInChildren<Renderer>();
 						for(int i = 0 ; i < renderers.Length; ++i){
 							renderers[i].enabled = false;
 						}
 						
 						//Make sure all Cameras are disabled within this Prefab
-						Camera[] cams = go.GetComponentsInChildren<Camera>() as Camera[];
+						Camera[] cams = go.GetComponentsInChildren<Camera>();
 						foreach(Camera c in cams){
 							c.enabled = false;
 						}

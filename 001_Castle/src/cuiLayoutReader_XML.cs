@@ -236,7 +236,7 @@ namespace Castle {
 				XmlAttribute attrib = null;
 				for (int i = 0; i < node.Attributes.Count; i++)
 				{
-					attrib = (XmlAttribute)node.Attributes[i];
+					attrib = node.Attributes[i];
 					switch (attrib.Name)
 					{
 					case "name":
@@ -283,7 +283,7 @@ namespace Castle {
 				XmlAttribute attrib = null;
 				for (int i = 0; i < node.Attributes.Count; i++)
 				{
-					attrib = (XmlAttribute)node.Attributes[i];
+					attrib = node.Attributes[i];
 					switch (attrib.Name)
 					{
 					case "path":
@@ -499,7 +499,7 @@ namespace Castle {
 				XmlAttribute attrib = null;
 				for (int i = 0; i < node.Attributes.Count; i++)
 				{
-					attrib = (XmlAttribute)node.Attributes[i];
+					attrib = node.Attributes[i];
 					switch (attrib.Name)
 					{
 						case "type":

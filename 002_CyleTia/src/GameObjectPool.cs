@@ -36,7 +36,7 @@ public class GameObjectPool
 		}
 		if (go == null)
 		{
-			go = (GameObject)Object.Instantiate(prefab, position, prefab.transform.rotation);
+			go = Object.Instantiate(prefab, position, prefab.transform.rotation);
 			go.name = prefab.name;
 		}
 		go.transform.position = position;

@@ -334,7 +334,7 @@ public class STClLigandChannel : STChannel, STLigandGatedInterface, STBlockingTo
             openSlots--;
             bonded[index] = temp;
             temp.transform.position = ligandDetectors[index].position;
-            TriggerBindLigandEvent(temp.gameObject as GameObject);
+            TriggerBindLigandEvent(temp.gameObject);
             temp.transf.parent = ligandDetectors[index];
             if (ligandAttractee1 != null) {
                 ligandAttractee1.beingPulled = false;

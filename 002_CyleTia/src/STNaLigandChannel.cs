@@ -72,7 +72,7 @@ public class STNaLigandChannel : STChannel, STLigandGatedInterface, STBlockingTo
 		steeringCollider = new SteeringCollider(name, this);
 		
 
-		animationScript = (transportControlScript)GetComponent<transportControlScript>();
+		animationScript = GetComponent<transportControlScript>();
 		
 		InitializeBlockingInterface();
 		ActivateGate();

@@ -144,8 +144,8 @@ public class TreatmentController : PageUIModel
             LDOPAButton.onClickDelegate+=LDOPA;
             
             
-            AADCAnimator = AADC_Conversion.UnityGameObject.GetComponent<Animator>() as Animator;
-            MAOBAnimator = MAOB_Conversion.UnityGameObject.GetComponent<Animator>() as Animator;
+            AADCAnimator = AADC_Conversion.UnityGameObject.GetComponent<Animator>();
+            MAOBAnimator = MAOB_Conversion.UnityGameObject.GetComponent<Animator>();
             
             
             LDOPAArrow = TopWindow.getWindowByName("LDOPAArrow") as cuiGameObjectWindow;

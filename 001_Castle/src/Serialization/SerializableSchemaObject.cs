@@ -383,7 +383,7 @@ namespace Castle.Serialization
 								var dict = reflectAllMembers_Info<T>( subObj, recursivelySearch_Iterations - 1, excludeXmlIgnoreAttribute );
 								foreach ( var entry in dict ) {
 									
-									memberInfoValueDict[ (T)entry.Key] = entry.Value;
+									memberInfoValueDict[ entry.Key] = entry.Value;
 								}
 							}
 						} else if ( p.PropertyType.GetInterface( "IList" ) != null &&
@@ -443,7 +443,7 @@ namespace Castle.Serialization
 							var dict = reflectAllMembers_Info<T>( p.GetValue( obj ), recursivelySearch_Iterations - 1, excludeXmlIgnoreAttribute );
 							foreach ( var entry in dict ) {
 								
-								memberInfoValueDict[ (T)entry.Key] = entry.Value;
+								memberInfoValueDict[ entry.Key] = entry.Value;
 							}
 						
 						} else if ( p.FieldType.GetInterface( "IList" ) != null &&
@@ -457,7 +457,7 @@ namespace Castle.Serialization
 
 									foreach ( var entry in dict ) {
 										
-										memberInfoValueDict[ (T)entry.Key] = entry.Value;
+										memberInfoValueDict[ entry.Key] = entry.Value;
 									}
 								}
 							}

@@ -744,7 +744,7 @@ namespace Castle.Utilities {
 
 		protected static XmlAttribute createAttribute(XmlDocument doc, XmlSchemaAttribute attrSchema)
 		{
-			XmlAttribute attr = (XmlAttribute)doc.CreateAttribute(attrSchema.Name);
+			XmlAttribute attr = doc.CreateAttribute(attrSchema.Name);
 			// An attribute with no schema default gets a null value.
 			attr.Value = attrSchema.DefaultValue;
 

@@ -629,7 +629,7 @@ namespace CyleTia
 		void apply_ShowInCorrectWindow(){
 			// Before the layout loads, only the flag is stored; start applies it later.
 			if (IsLoaded) {
-				cuiWindow incorrectExplanationWindow = (TopWindow.getWindowByName(IncorrectWindowName) as cuiWindow);
+				cuiWindow incorrectExplanationWindow = TopWindow.getWindowByName(IncorrectWindowName);
 				if (incorrectExplanationWindow != null){
 					incorrectExplanationWindow.Show = ShowIncorrectWindow;
 				}
@@ -638,7 +638,7 @@ namespace CyleTia
 
 		void apply_ShowCorrectWindow(){
 			if (IsLoaded) {
-				cuiWindow correctExplanationWindow = (TopWindow.getWindowByName(CorrectWindowName) as cuiWindow);
+				cuiWindow correctExplanationWindow = TopWindow.getWindowByName(CorrectWindowName);
 				if (correctExplanationWindow != null){
 					correctExplanationWindow.Show = ShowCorrectWindow;
 				}

@@ -187,7 +187,7 @@ namespace CyleTia
 			IList<iUnitModel> units = Units;
 			for (int i = 0; i < units.Count; i++)
 			{
-				IDisposable disposable = units[i] as IDisposable;
+				IDisposable disposable = units[i];
 				if (disposable != null)
 				{
 					disposable.Dispose();
