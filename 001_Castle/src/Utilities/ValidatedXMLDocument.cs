@@ -723,8 +723,8 @@ namespace Castle.Utilities {
 				
 				if (complex.ContentTypeParticle is XmlSchemaGroupBase)
 				{
-					XmlSchemaGroupBase _contentGRUBE = complex.ContentTypeParticle as XmlSchemaGroupBase;
-					XmlSchemaObjectCollection _searchTable = _contentGRUBE.Items;
+					XmlSchemaGroupBase _contentGroupBase = complex.ContentTypeParticle as XmlSchemaGroupBase;
+					XmlSchemaObjectCollection _searchTable = _contentGroupBase.Items;
 					
 					// Only direct element particles are expanded; other items in the content
 					// group are skipped.
