@@ -272,8 +272,6 @@ namespace UnityEngine
 		{
 			return (data[offset] << 24) | (data[offset + 1] << 16) | (data[offset + 2] << 8) | data[offset + 3];
 		}
-
-		// A PNG signature and IHDR chunk for the size (enough for LoadImage to read back).
 	}
 
 	public enum TextureFormat
