@@ -80,7 +80,6 @@ namespace UnityEngine
 			int bearing = blank ? 0 : (int)Math.Round(size * 0.05f);
 			int glyphWidth = blank ? 0 : Math.Max(1, advance - 2 * bearing);
 			int descent = (int)Math.Round(size * 0.2f);
-			int glyphHeight = blank ? 0 : size;
 			info.advance = advance;
 			info.minX = bearing;
 			info.maxX = bearing + glyphWidth;
