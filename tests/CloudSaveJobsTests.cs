@@ -108,7 +108,7 @@ namespace Tests
 			return m.Groups[1].Value;
 		}
 
-		// Job 2: auto-sync after a page, and the status button.
+		// Auto-sync after a page, and the status button.
 		[Fact]
 		public void AfterAutoSyncAfterAPagesSaveIsSentAndTheStatusButtonSendsAtOnce()
 		{
@@ -142,7 +142,7 @@ namespace Tests
 			}
 		}
 
-		// Job 1: restore after sign-in.
+		// Restore after sign-in.
 		[Fact]
 		public void SignInUnpacksTheServersNewerCopyOnASecondMachineAndOverOlderLocalFiles()
 		{
@@ -262,7 +262,7 @@ namespace Tests
 			}
 		}
 
-		// Job 3: exit.
+		// Exit.
 		[Fact]
 		public void ExitsYesWaitsForTheSyncOnItsWayAfterAFailureRetrySendsTheSaveAndTheRunEnds()
 		{
@@ -317,7 +317,7 @@ namespace Tests
 			return new SaveRequestManager((cmWebConnection_SableAPI_v2)connection, dir);
 		}
 
-		// Job 4: the unthreaded request manager.
+		// The unthreaded request manager.
 		[Fact]
 		public void TheUnthreadedManagerSendsTheFolderAndASecondMachinesEmptyFolderGetsItBack()
 		{

@@ -156,7 +156,6 @@ namespace Tests
 			return id;
 		}
 
-		// Job 1
 		[Fact]
 		public void SignInReachesAuthSuccessForAKnownUserAndAuthFailedWithAMessageForAWrongPassword()
 		{
@@ -175,7 +174,6 @@ namespace Tests
 			Assert.Equal("Username and password combo not found", web.AuthenticationMessage);
 		}
 
-		// Job 2
 		[Fact]
 		public void AssignmentAttemptAfterSignInGivesTheIdAndTheSessionLogHoldsIt()
 		{
@@ -188,7 +186,6 @@ namespace Tests
 			Assert.Equal(id, SessionLogManager.SessionID);
 		}
 
-		// Job 4
 		[Fact]
 		public void DataStoreListsSavesAndLoadsASave()
 		{
@@ -212,7 +209,6 @@ namespace Tests
 			Assert.Equal(data, loaded.Value.data);
 		}
 
-		// Job 3
 		[Fact]
 		public void MetricsReachTheServerAndWaitInAllMetricsWhileItIsDown()
 		{
@@ -295,7 +291,6 @@ namespace Tests
 			}
 		}
 
-		// Job 5
 		[Theory]
 		[InlineData("SABLEv1", "v1")]
 		[InlineData("SABLE", "sable")]

@@ -33,7 +33,7 @@ namespace Tests
 			return top;
 		}
 
-		// Job 1: colour and textured windows from a layout; a graphic control picks its kind by path.
+		// Colour and textured windows from a layout; a graphic control picks its kind by path.
 		[Fact]
 		public void LayoutMakesColourAndFittedTexturedWindows()
 		{
@@ -53,7 +53,7 @@ namespace Tests
 			Assert.Equal(new Vector2i(64, 32), Assert.IsAssignableFrom<cuiTexturedWindow>(byAsset).getNativeSize());
 		}
 
-		// Job 1: an image sequence shows one frame at a time at its frame rate, and holds the last.
+		// An image sequence shows one frame at a time at its frame rate, and holds the last.
 		[Fact]
 		public void ImageSequenceStepsThroughFramesAtItsFrameRate()
 		{
@@ -73,7 +73,7 @@ namespace Tests
 			Assert.True(flipbook.getFrame(2).Show);
 		}
 
-		// Job 2: a window animation moves and resizes its window over frames and reports its end.
+		// A window animation moves and resizes its window over frames and reports its end.
 		[Fact]
 		public void WindowAnimationMovesAndResizesThenEnds()
 		{
@@ -97,14 +97,14 @@ namespace Tests
 			Assert.Equal(cuiAnimatedTexturedWindow.AnimationState.STOPPED, animation.State);
 		}
 
-		// Job 2: the manager's first frame gives animations no time of its own.
+		// The manager's first frame gives animations no time of its own.
 		[Fact]
 		public void FirstFrameElapsedTimeIsShort()
 		{
 			Assert.InRange(manager.getElapsedTime(), 0f, 1f);
 		}
 
-		// Job 2: a looping animation played backwards wraps round to its last key.
+		// A looping animation played backwards wraps round to its last key.
 		[Fact]
 		public void WindowAnimationLoopsBackwards()
 		{
@@ -123,7 +123,7 @@ namespace Tests
 			Assert.InRange(animation.CurrentTime, 0f, 0.5f);
 		}
 
-		// Job 2: a styler animation on a window inside a parent, keyed relative to the parent.
+		// A styler animation on a window inside a parent, keyed relative to the parent.
 		[Fact]
 		public void StylerAnimationMovesWindowRelativeToParentAndEnds()
 		{
@@ -144,7 +144,7 @@ namespace Tests
 			Assert.Equal(cuiWindow.Coordinates.LocalRelative, box.SizeCoordinates);
 		}
 
-		// Job 2: the expand animator grows a pop-up into view and shrinks it away again.
+		// The expand animator grows a pop-up into view and shrinks it away again.
 		[Fact]
 		public void ExpandAnimatorShowsAndHidesPopUp()
 		{
@@ -169,7 +169,7 @@ namespace Tests
 			Assert.True(stops >= 2);
 		}
 	
-		// Job 3: a pop-up button opens its modal window; a press outside dismisses it.
+		// A pop-up button opens its modal window; a press outside dismisses it.
 		[Fact]
 		public void PopupButtonOpensModalAndPressOutsideDismissesIt()
 		{
@@ -193,7 +193,7 @@ namespace Tests
 			Assert.Equal(1, dismissed);
 		}
 
-		// Job 3: a pop-up from a layout slides in, with its text, when the window it watches shows.
+		// A pop-up from a layout slides in, with its text, when the window it watches shows.
 		[Fact]
 		public void PopUpSlidesInOnItsShowEvent()
 		{
@@ -213,7 +213,7 @@ namespace Tests
 			Assert.Equal("Look here", label.Value);
 		}
 
-		// Job 3: a dialog reports the button pressed.
+		// A dialog reports the button pressed.
 		[Fact]
 		public void DialogReturnsTheButtonPressed()
 		{
@@ -234,7 +234,7 @@ namespace Tests
 			public void EndBarGraph() { ended++; }
 		}
 
-		// Job 4: layout widgets made by the factory: a highlight border rings its parent, a titled
+		// Layout widgets made by the factory: a highlight border rings its parent, a titled
 		// panel splits title from content, a pip array switches its pips' art.
 		[Fact]
 		public void FactoryLayoutWidgetsSizeThemselves()
@@ -262,7 +262,7 @@ namespace Tests
 			Assert.Equal("#FFFFFF", ((cuiGraphicControl)pips.getSubWindowByName("Pip1")).ResourcePath);
 		}
 
-		// Job 4: a table grows by a row and a column of cells made from Castle's cell template.
+		// A table grows by a row and a column of cells made from Castle's cell template.
 		[Fact]
 		public void TableAddsRowsAndColumnsOfTemplateCells()
 		{
@@ -281,7 +281,7 @@ namespace Tests
 			Assert.Equal("Cell Text", corner.getWindowByType<cuiLabel>().Value);
 		}
 
-		// Job 4: bar graph bars grow to their values and the graph tells its communicator.
+		// Bar graph bars grow to their values and the graph tells its communicator.
 		[Fact]
 		public void BarGraphBarsGrowToTheirValues()
 		{
@@ -301,7 +301,7 @@ namespace Tests
 			Assert.Equal(160, chart.Bars[1].Pos.y);
 		}
 
-		// Job 4: a window follows the mouse while its button is held, and stops on release.
+		// A window follows the mouse while its button is held, and stops on release.
 		[Fact]
 		public void DragAndDropMovesWindowWithTheMouse()
 		{
@@ -329,7 +329,7 @@ namespace Tests
 			Assert.Equal(1, stops);
 		}
 	
-		// Job 5: a GameObject shown in a window is held by the window's scene node, scaled to it.
+		// A GameObject shown in a window is held by the window's scene node, scaled to it.
 		[Fact]
 		public void GameObjectWindowScalesItsObjectToTheWindow()
 		{
@@ -345,7 +345,7 @@ namespace Tests
 			Assert.Equal(0.5f, model.transform.parent.localScale.y, 3);
 		}
 
-		// Job 5: an object handed to a window before any prefab loaded keeps its own scale.
+		// An object handed to a window before any prefab loaded keeps its own scale.
 		[Fact]
 		public void GameObjectWindowKeepsTheScaleOfAnObjectHandedToIt()
 		{
@@ -357,7 +357,7 @@ namespace Tests
 			Assert.Equal(Vector3.one, model.transform.localScale);
 		}
 
-		// Job 5: dragging across a turnable window turns its object (a full window width is a turn);
+		// Dragging across a turnable window turns its object (a full window width is a turn);
 		// the drag starts once the press is older than a double click.
 		[Fact]
 		public void PosableWindowTurnsItsObjectWhenDragged()
@@ -384,7 +384,7 @@ namespace Tests
 			Assert.Equal(90f, Mathf.Min(turned, 360f - turned), 0);
 		}
 
-		// Job 5: a camera window makes its camera draw into the window's part of the screen.
+		// A camera window makes its camera draw into the window's part of the screen.
 		[Fact]
 		public void CameraWindowPointsItsCameraAtTheWindow()
 		{
@@ -401,7 +401,7 @@ namespace Tests
 			Assert.False(sceneCamera.enabled);
 		}
 
-		// Job 6: a movie window made by path plays, pauses and stops.
+		// A movie window made by path plays, pauses and stops.
 		[Fact]
 		public void MovieWindowPlaysPausesAndStops()
 		{
@@ -422,7 +422,7 @@ namespace Tests
 			Assert.Equal(cuiMovieTexturedWindow.MovieState.STOPPED, movie.State);
 		}
 
-		// Job 6: the movie controller's play button starts the movie; another press pauses it.
+		// The movie controller's play button starts the movie; another press pauses it.
 		[Fact]
 		public void MovieControllerPlayButtonTogglesThePlay()
 		{
@@ -441,7 +441,7 @@ namespace Tests
 			Assert.Equal(cuiAnimatedTexturedWindow.AnimationState.PAUSED, player.State);
 		}
 	
-		// Job 5: a mesh button on a prefab shown in a window is clicked in the scene.
+		// A mesh button on a prefab shown in a window is clicked in the scene.
 		[Fact]
 		public void MeshButtonInGameObjectWindowIsClickedInTheScene()
 		{

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Rules of the membrane simulation's helpers that later jobs rest on.</summary>
+	/// <summary>Rules of the membrane simulation's helpers that the rest of the simulation rests on.</summary>
 	public class SimulationTests
 	{
 		public SimulationTests()
