@@ -220,9 +220,6 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// Steps frames until done holds, at most the given real seconds.
-		/// </summary>
-		/// <summary>
 		/// What the program prints to standard output while the action runs.
 		/// </summary>
 		public static string Printed(Action action)
@@ -235,6 +232,9 @@ namespace Tests
 			return printed.ToString();
 		}
 
+		/// <summary>
+		/// Steps frames until done holds, at most the given real seconds.
+		/// </summary>
 		public static bool WaitFor(Func<bool> done, double seconds = 15)
 		{
 			DateTime end = DateTime.Now.AddSeconds(seconds);
