@@ -141,7 +141,7 @@ namespace Tests
 		public void EachBlockConditionSendsItsMessagesToTheCaseAndEachCompletionIsSaved()
 		{
 			openCase(true);
-			const string events = "CaseStudy/ContentPane/PageGroup.{0}/Page/{1}";
+			const string pageButton = "CaseStudy/ContentPane/PageGroup.{0}/Page/{1}";
 			string user = Path.Combine(persistent, ProjectController.ResourceProject.sable_game_name, "student@example.com");
 			CaseStudyView view = CyviNia.inst.casestudyController.CaseView;
 
@@ -158,7 +158,7 @@ namespace Tests
 			for (int i = 0; i < 5; i++)
 				click("CaseStudy/NextButton");
 			Assert.Equal("One event", page());
-			click(string.Format(events, "One event", "DoneButton"));
+			click(string.Format(pageButton, "One event", "DoneButton"));
 			Assert.True(casePage("case-event").isCompleted);
 			Assert.False(casePage("case-events").locked);
 			Assert.Same(Find(Bar + "EventsEntries/Two eventsEntryButton"), Find(Bar + "EventsEntries/Two eventsEntryButton/highlightWindow").Parent);
@@ -168,10 +168,10 @@ namespace Tests
 			// OR on either button starts the guide; AND on both ends it, completing this page
 			// and unlocking the next.
 			click("CaseStudy/NextButton");
-			click(string.Format(events, "Two events", "AButton"));
+			click(string.Format(pageButton, "Two events", "AButton"));
 			Assert.True(view.GuideButtonEnabled);
 			Assert.True(casePage("case-bar").locked);
-			click(string.Format(events, "Two events", "BButton"));
+			click(string.Format(pageButton, "Two events", "BButton"));
 			Assert.True(casePage("case-events").isCompleted);
 			Assert.False(casePage("case-bar").locked);
 
@@ -181,7 +181,7 @@ namespace Tests
 			Assert.True(view.ReadOnlyProgressBar);
 			click(Bar + "PresentationSection");
 			Assert.Equal("Press Done first.", ((cuiLabel)Find("CaseStudy/PopupAlert/Message")).Value);
-			click(string.Format(events, "Progress bar", "DoneButton"));
+			click(string.Format(pageButton, "Progress bar", "DoneButton"));
 			Assert.False(view.ReadOnlyProgressBar);
 			Assert.True(casePage("p3").ShowInProgressBar);
 			cuiWindow progress = Find(Bar + "ProgressEntries");
