@@ -409,8 +409,8 @@ namespace SableServer
 		}
 
 		/// <summary>
-		/// The research client's form field names come from a class not in the source, so the user
-		/// is any field whose name holds "user", "email" or "login", the password one holding "pass" or "pw".
+		/// The research client's form fields are read loosely: the user is any field whose name holds
+		/// "user", "email" or "login", the password one holding "pass" or "pw".
 		/// </summary>
 		private static Reply research(string action, List<KeyValuePair<string, string>> form)
 		{
