@@ -39,9 +39,9 @@ namespace Castle
 			if (string.IsNullOrEmpty(path))
 				return string.Empty;
 			path = path.Replace('\\', '/');
-			int r = ("/" + path).LastIndexOf("/Resources/", StringComparison.Ordinal);
-			if (r >= 0)
-				path = path.Substring(r + "Resources/".Length);
+			int resourcesStart = ("/" + path).LastIndexOf("/Resources/", StringComparison.Ordinal);
+			if (resourcesStart >= 0)
+				path = path.Substring(resourcesStart + "Resources/".Length);
 			int dot = path.LastIndexOf('.');
 			if (dot > path.LastIndexOf('/'))
 				path = path.Substring(0, dot);
