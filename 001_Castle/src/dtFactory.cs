@@ -42,29 +42,29 @@ namespace Castle
 				string hex = s.Substring(1);
 				if (hex.Length == 3)
 					hex = "" + hex[0] + hex[0] + hex[1] + hex[1] + hex[2] + hex[2];
-				uint v;
-				if ((hex.Length != 6 && hex.Length != 8) || !uint.TryParse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out v))
+				uint rgba;
+				if ((hex.Length != 6 && hex.Length != 8) || !uint.TryParse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out rgba))
 					return false;
 				if (hex.Length == 6)
-					v = (v << 8) | 0xFF;
-				color = new Color32((byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v);
+					rgba = (rgba << 8) | 0xFF;
+				color = new Color32((byte)(rgba >> 24), (byte)(rgba >> 16), (byte)(rgba >> 8), (byte)rgba);
 				return true;
 			}
 			string[] parts = s.Split(',');
 			if (parts.Length == 3 || parts.Length == 4)
 			{
-				float[] f = new float[] { 0, 0, 0, 1 };
+				float[] channels = new float[] { 0, 0, 0, 1 };
 				bool unit = true;
 				for (int i = 0; i < parts.Length; i++)
 				{
-					if (!float.TryParse(parts[i].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out f[i]))
+					if (!float.TryParse(parts[i].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out channels[i]))
 						return false;
-					unit &= f[i] <= 1f;
+					unit &= channels[i] <= 1f;
 				}
 				if (parts.Length == 3 && !unit)
-					f[3] = 255;
+					channels[3] = 255;
 				float scale = unit ? 255f : 1f;
-				color = new Color32((byte)Mathf.Clamp(f[0] * scale, 0, 255), (byte)Mathf.Clamp(f[1] * scale, 0, 255), (byte)Mathf.Clamp(f[2] * scale, 0, 255), (byte)Mathf.Clamp(f[3] * scale, 0, 255));
+				color = new Color32((byte)Mathf.Clamp(channels[0] * scale, 0, 255), (byte)Mathf.Clamp(channels[1] * scale, 0, 255), (byte)Mathf.Clamp(channels[2] * scale, 0, 255), (byte)Mathf.Clamp(channels[3] * scale, 0, 255));
 				return true;
 			}
 			switch (s.ToLowerInvariant())
