@@ -1244,9 +1244,9 @@ namespace Behaviors.Steering
         public void CorrectCollision(SteeringBehaviors other) 
         {
             Vector3 momentum = velocity;
-            Vector3 tangent = other.position - position;            
-            tangent = new Vector3(tangent.x, tangent.y, tangent.z).normalized;
-            velocity = Vector3.Reflect(velocity, tangent);
+            Vector3 normal = other.position - position;            
+            normal = new Vector3(normal.x, normal.y, normal.z).normalized;
+            velocity = Vector3.Reflect(velocity, normal);
 
             position -= momentum;
             position += velocity;
@@ -1254,7 +1254,7 @@ namespace Behaviors.Steering
 
 
             momentum = other.velocity;
-            other.velocity = Vector3.Reflect(other.velocity, tangent);
+            other.velocity = Vector3.Reflect(other.velocity, normal);
 
             other.position -= momentum;
             other.position += other.velocity;
