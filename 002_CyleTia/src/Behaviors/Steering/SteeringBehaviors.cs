@@ -1245,7 +1245,7 @@ namespace Behaviors.Steering
         {
             Vector3 momentum = velocity;
             Vector3 normal = other.position - position;            
-            normal = new Vector3(normal.x, normal.y, normal.z).normalized;
+            normal = normal.normalized;
             velocity = Vector3.Reflect(velocity, normal);
 
             position -= momentum;
