@@ -123,20 +123,20 @@ public class SpaceContainer
 
                 // The fitted curve is y = f(x) when xDirection is set and x = f(y) otherwise. The
                 // derivative gives the slope and Atan turns it into an angle. Example for y =
-                // f(x): slope 0 gives degree 0 and a normal of (0, 1). Slope 1 without flip gives
-                // degree -pi/4 and (-0.707, 0.707).
+                // f(x): slope 0 gives angle 0 and a normal of (0, 1). Slope 1 without flip gives
+                // angle -pi/4 and (-0.707, 0.707).
                 if (newMem.coEffs.xDirection)
                 {
-                    float mod = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.x, AdvancedMath.GetDeriviative(newMem.coEffs));
+                    float slope = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.x, AdvancedMath.GetDeriviative(newMem.coEffs));
                     // flipInsideNormal reverses the normal.
-                    float degree = -Mathf.Atan(mod);
-                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Sin(degree), Mathf.Cos(degree), 0) * (newMem.flipInsideNormal ? -1f : 1f); 
+                    float angle = -Mathf.Atan(slope);
+                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Sin(angle), Mathf.Cos(angle), 0) * (newMem.flipInsideNormal ? -1f : 1f); 
                 }
                 else
                 {
-                    float mod = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.y, AdvancedMath.GetDeriviative(newMem.coEffs));
-                    float degree = -Mathf.Atan(mod);
-                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Cos(degree), Mathf.Sin(degree), 0) * (newMem.flipInsideNormal ? -1f : 1f);
+                    float slope = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.y, AdvancedMath.GetDeriviative(newMem.coEffs));
+                    float angle = -Mathf.Atan(slope);
+                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Cos(angle), Mathf.Sin(angle), 0) * (newMem.flipInsideNormal ? -1f : 1f);
                 }
             }
         }
@@ -152,15 +152,15 @@ public class SpaceContainer
 
                 if (newMem.coEffs.xDirection)
                 {
-                    float mod = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.x, AdvancedMath.GetDeriviative(newMem.coEffs));
-                    float degree = -Mathf.Atan(mod);
-                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Sin(degree), Mathf.Cos(degree), 0) * (newMem.flipInsideNormal ? -1f : 1f);
+                    float slope = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.x, AdvancedMath.GetDeriviative(newMem.coEffs));
+                    float angle = -Mathf.Atan(slope);
+                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Sin(angle), Mathf.Cos(angle), 0) * (newMem.flipInsideNormal ? -1f : 1f);
                 }
                 else
                 {
-                    float mod = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.y, AdvancedMath.GetDeriviative(newMem.coEffs));
-                    float degree = -Mathf.Atan(mod);
-                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Cos(degree), Mathf.Sin(degree), 0) * (newMem.flipInsideNormal ? -1f : 1f);
+                    float slope = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.y, AdvancedMath.GetDeriviative(newMem.coEffs));
+                    float angle = -Mathf.Atan(slope);
+                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Cos(angle), Mathf.Sin(angle), 0) * (newMem.flipInsideNormal ? -1f : 1f);
                 }
             }
         }
@@ -176,15 +176,15 @@ public class SpaceContainer
 
                 if (newMem.coEffs.xDirection)
                 {
-                    float mod = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.x, AdvancedMath.GetDeriviative(newMem.coEffs));
-                    float degree = -Mathf.Atan(mod);
-                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Sin(degree), Mathf.Cos(degree), 0) * (newMem.flipInsideNormal ? -1f : 1f);
+                    float slope = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.x, AdvancedMath.GetDeriviative(newMem.coEffs));
+                    float angle = -Mathf.Atan(slope);
+                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Sin(angle), Mathf.Cos(angle), 0) * (newMem.flipInsideNormal ? -1f : 1f);
                 }
                 else
                 {
-                    float mod = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.y, AdvancedMath.GetDeriviative(newMem.coEffs));
-                    float degree = -Mathf.Atan(mod);
-                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Cos(degree), Mathf.Sin(degree), 0) * (newMem.flipInsideNormal ? -1f : 1f);
+                    float slope = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.y, AdvancedMath.GetDeriviative(newMem.coEffs));
+                    float angle = -Mathf.Atan(slope);
+                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Cos(angle), Mathf.Sin(angle), 0) * (newMem.flipInsideNormal ? -1f : 1f);
                 }
             }
         }
@@ -199,15 +199,15 @@ public class SpaceContainer
 
                 if (newMem.coEffs.xDirection)
                 {
-                    float mod = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.x, AdvancedMath.GetDeriviative(newMem.coEffs));
-                    float degree = -Mathf.Atan(mod);
-                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Sin(degree), Mathf.Cos(degree), 0) * (newMem.flipInsideNormal ? -1f : 1f);
+                    float slope = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.x, AdvancedMath.GetDeriviative(newMem.coEffs));
+                    float angle = -Mathf.Atan(slope);
+                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Sin(angle), Mathf.Cos(angle), 0) * (newMem.flipInsideNormal ? -1f : 1f);
                 }
                 else
                 {
-                    float mod = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.y, AdvancedMath.GetDeriviative(newMem.coEffs));
-                    float degree = -Mathf.Atan(mod);
-                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Cos(degree), Mathf.Sin(degree), 0) * (newMem.flipInsideNormal ? -1f : 1f);
+                    float slope = AdvancedMath.GetPolynomialValue(newMem.magnetPositions[i].position.y, AdvancedMath.GetDeriviative(newMem.coEffs));
+                    float angle = -Mathf.Atan(slope);
+                    newMem.magnetGizmos[i].insideNormal = new Vector3(Mathf.Cos(angle), Mathf.Sin(angle), 0) * (newMem.flipInsideNormal ? -1f : 1f);
                 }
             }
         }
