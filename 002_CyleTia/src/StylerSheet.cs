@@ -119,12 +119,9 @@ public class StylerSheet
 	{
 		// if it has clip bounds calculated the sizer will wipe them out, so ignore this call
 		// Castle's windows have no clip- or display-bounds coordinates, so the sizer always applies
-		if(true)
-		{
-			cuiStylerScreenRelative sizer = new cuiStylerScreenRelative();
-			sizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.08f,0.08f));
-			sizer.Target = window;
-		}
+		cuiStylerScreenRelative sizer = new cuiStylerScreenRelative();
+		sizer.setSize(cuiStylerScreenRelative.RelativeOptions.WIDTHHEIGHT,new Vector2f(0.08f,0.08f));
+		sizer.Target = window;
 	}
 
 	public static void applyTimeSliderButtonStyle(cuiWindow window)
