@@ -3,8 +3,8 @@ using System.Xml.Serialization;
 namespace CyleTia.Configuration
 {
 	/// <summary>
-	/// Its XML type name is its own: it used GuideViewConfiguration's, and two types with one XML
-	/// name in one serializer stop every load.
+	/// Its XML type name is its own, not GuideViewConfiguration's: two types with one XML name in
+	/// one serializer stop every load.
 	/// </summary>
 	[XmlTypeAttribute(TypeName="CyleTia.Configuration.MenuBarViewConfiguration")]
 	public class MenuBarViewConfiguration : ProjectConfiguration
