@@ -126,10 +126,6 @@ namespace Castle
 						currTotalTri += 6;
 					}
 				}
-				// Skips four more indices per font with no vertices behind them, so indices of
-				// later submeshes point past the written vertices.
-				vertPtr += 4;
-				currTotalTri += 6;
 				trisList.Enqueue(triQ.ToArray());
 			}
 
