@@ -84,6 +84,16 @@ namespace Tests
 			ClickControl("End");
 			string recording = Path.Combine(made, "CaseStudy_Meet the patient.xml");
 			Assert.True(File.Exists(recording));
+			// A recorded event keeps the time it happened at, which replay paces by.
+			cuiInputStream stream = new cuiInputStream();
+			cuiKeyEvent key = new cuiKeyEvent();
+			key.TimeStamp = key.TimeStamp.AddSeconds(-1);
+			stream.EnqueueKeyEvent(key);
+			cuiMouseEvent mouse = new cuiMouseEvent();
+			mouse.TimeStamp = key.TimeStamp;
+			stream.EnqueueMouseEvent(mouse);
+			Assert.Equal(key.TimeStamp, stream.DequeueKeyEvent().TimeStamp);
+			Assert.Equal(key.TimeStamp, stream.DequeueMouseEvent().TimeStamp);
 			Click("CaseStudy/PrevButton");
 			Assert.True(onPage("Meet the patient"));
 

@@ -20,12 +20,13 @@ namespace Castle
 
         /// <summary>
         /// Copies the state list so that recorded events do not change when the source event is
-        /// reused.
+        /// reused; the copy keeps the source's time stamp.
         /// </summary>
         public cuiKeyEvent(cuiKeyEvent ev)
         {
             this.keyState = new List<KeyState>(ev.keyState);
             this.rawValue = ev.rawValue;
+            this.TimeStamp = ev.TimeStamp;
         }
 
         /// <summary>

@@ -34,6 +34,7 @@ namespace Castle
         {
             this.buttonState = new List<MouseState>(copy.buttonState);
             this.posValue = new Vector2i(copy.posValue);
+            this.TimeStamp = copy.TimeStamp;
         }
 
         /// <summary>
