@@ -191,6 +191,15 @@ namespace Tests
 			Assert.Equal(cuiModalWindow.ModalWindowState.Closed, button.ModalWindow.State);
 			Assert.False(button.ModalWindow.WindowShow);
 			Assert.Equal(1, dismissed);
+
+			// A press in the button's first input pass opens its modal as well.
+			cuiPopupButton early = cuiPopupButton.makePopupButton(screen, "Early");
+			early.Pos = new Vector2i(500, 100);
+			early.Size = new Vector2i(200, 100);
+			early.onOpen += sender => opened++;
+			TestScene.Click(550, 150);
+			Assert.Equal(2, opened);
+			Assert.Equal(cuiModalWindow.ModalWindowState.Open, early.ModalWindow.State);
 		}
 
 		// A pop-up from a layout slides in, with its text, when the window it watches shows.

@@ -85,13 +85,13 @@ namespace Castle
 
         public override void handleInput(List<cuiInputEvent> inputEvents)
         {
-            base.handleInput(inputEvents);
             // The modal is built lazily on the first input pass, once modalLayout may have been
-            // loaded.
+            // loaded, and before the input that may click this button.
             if (ModalWindow == null)
             {
                  modalWindow = cuiModalWindow.makeModalWindow(modalLayout, this, Name);                
             }
+            base.handleInput(inputEvents);
         }
 
         // members: cuiButton
@@ -205,8 +205,7 @@ namespace Castle
                 State = cuiButton.ButtonState.Depressed;
                 sendOnClickDelegate();
                 
-                // This reads the field directly, so it depends on the modal having been created
-                // already, for example by handleInput.
+                // The modal exists here: handleInput creates it before passing the input on.
                 if (modalWindow.State == cuiModalWindow.ModalWindowState.Closed)
                 {
                     if (onOpen != null) onOpen(null);
