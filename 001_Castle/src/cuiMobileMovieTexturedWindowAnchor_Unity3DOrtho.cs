@@ -114,6 +114,7 @@ namespace Castle {
 
                 if (target != null) {
                     target.OnChangeTexture -= onChangeTexture;
+                    target.OnChangeTexture += onChangeTexture;
                     target.OnAnimationStateChange += onAnimationStateChange;
                     target.OnLoopStateChange += onLoopStateChange;
 
