@@ -393,9 +393,8 @@ namespace Castle {
 							refParent = cuiWindowDataType.getNearestWDT(nameNodes[nameIndex], refParent);
 						}
 						cuiWindowReferenceType newRefNode = new cuiWindowReferenceType(refParent, refPathModifier.Value, refPath, prefix);
-						// This checks the outer reference's path, not the wdt-add's own path. So a
-						// wdt-add only loads when its wdt-ref has a path.
-						if (path.Value != string.Empty)
+						// A wdt-add with no path of its own adds nothing.
+						if (refPathModifier.Value != string.Empty)
 						{
 							cuiLayoutReader_XML newReader = new cuiLayoutReader_XML();
 							TextAsset newReaderItem = caResourcePool.withdraw<TextAsset>(refPathModifier.Value,true,true);
