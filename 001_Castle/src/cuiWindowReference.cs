@@ -40,8 +40,7 @@ namespace Castle
          */
         public string ResourcePath {
             get { return resourcePath; }
-            // Reloads only on a real change. A layout is never removed from ReferenceWindow, so
-            // each change adds another layout.
+            // Reloads only on a real change; the new layout replaces the one under ReferenceWindow.
             set { if (resourcePath != value) setResourcePath(value); }
         }
         public cuiWindow ReferenceWindow { get { return referenceWindow; } }
@@ -53,6 +52,7 @@ namespace Castle
             // can leave the loaded content out.
             xml.loadFromResource(path, null);
             referenceDataType = xml.getTopWindowDataType();
+            foreach (cuiWindow loaded in ReferenceWindow.SubWindows.ToArray()) loaded.destroy();
             ReferenceWindow.addSubWindow(xml.getTopWindow());
             resourcePath = path;
         }
