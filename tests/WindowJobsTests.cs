@@ -73,6 +73,11 @@ namespace Tests
 			cuiWindow quarter = screen.getWindowByPath("Quarter");
 			Assert.Equal(new Vector2i(256, 384), quarter.Size);
 			Assert.Equal(new Vector2i(512, 192), quarter.ScreenPos);
+
+			// A window reference given another layout holds that layout alone.
+			cuiWindowReference shared = cuiWindowReference.makeWindowReference(screen, "Shared", "StandardLayouts/DefaultPage.xml");
+			shared.ResourcePath = "StandardLayouts/GlossaryButton.xml";
+			Assert.Single(shared.ReferenceWindow.SubWindows);
 		}
 
 		[Fact]
