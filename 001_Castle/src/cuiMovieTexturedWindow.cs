@@ -22,6 +22,7 @@ namespace Castle
 			// When the window becomes visible, the frame load starts; the state is re-applied once
 			// loading is done.
 			this.onWindowShowEvent += OnWindowShow_LoadFrame;
+			this.OnChangeTexture += OnChangeTexture_LoadFrame;
 			this.OnAnimationStateChange += OnAnimationStateChange_HideFirstFrame;
 		}
 		
