@@ -140,7 +140,7 @@ namespace Castle
                 return false;
             }
 #else
-            return System.IO.File.Exists(("jar:file://" + Application.dataPath + "!/assets/") + path);
+            return System.IO.File.Exists(System.IO.Path.Combine(Application.streamingAssetsPath, path));
 #endif
         }
 

@@ -161,7 +161,7 @@ namespace Castle
 			{
 				path += ".ogv";
 			}
-			return File.Exists("jar:file://" + Application.dataPath + "!/assets/" + path);
+			return File.Exists(Path.Combine(Application.streamingAssetsPath, path));
 		}
 
 		public override Castle.Units.Vector2i getMovieSize()
