@@ -86,6 +86,7 @@ namespace Castle
             downAnchor.Vertical = Defines.AlignmentVertical.BOTTOM;
             downAnchor.Target = downButton;
             downButton.Show = false; //By default.
+            TargetScrollingWindow = targetScrollWindow;
 		}
 		#endregion
 		
