@@ -594,6 +594,10 @@ public class CaseSummaryModel_v3 : Page
         // A single shorter answer hides it again.
         if(!lockText)
         {
+            if (submit == null)
+            {
+                submit = TopWindow.getWindowByName("SubmitButton") as cuiButton;
+            }
             foreach (cuiTextArea ta in textAreas)
             {
                 if (ta.Text.RawValue.Length < 5)
@@ -603,10 +607,6 @@ public class CaseSummaryModel_v3 : Page
                 }
             }
 
-            if (submit == null)
-            {
-                submit = TopWindow.getWindowByName("SubmitButton") as cuiButton;
-            }
             submit.Show = true;
         }
     }
