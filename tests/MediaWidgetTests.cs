@@ -187,11 +187,13 @@ namespace Tests
 			Click(utilities + "StageOne/MoreButton");
 			Assert.True(Shows(utilities + "StageOne/Text"));
 			Assert.True(Shows(utilities + "StageTwo/MoreButton"));
-			int done = 0;
+			int done = 0, stageDone = 0;
 			page.getWidgetByName("Steps").Done += w => done++;
+			((ClickMoreWidget)page.getWidgetByName("Steps")).Stages[1].DoneEvent += s => stageDone++;
 			Click(utilities + "StageTwo/MoreButton");
 			Assert.True(Shows(utilities + "StageTwo/Text"));
 			Assert.Equal(1, done);
+			Assert.Equal(1, stageDone);
 		}
 
 		[Fact]

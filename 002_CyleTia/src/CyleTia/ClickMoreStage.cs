@@ -337,7 +337,6 @@ namespace CyleTia
 		private void HandleMoreButtonClickDelegate(cuiButton sender){
 			((cuiButton)moreButton).onReleaseDelegate -= HandleMoreButtonClickDelegate;
 			showContent();
-			if( DoneEvent != null ){ DoneEvent.Invoke(this); }
 		}
 		[XmlIgnore]
 		public ObservableEvent<ClickMoreStage> OnStageMoreShow = new ObservableEvent<ClickMoreStage>();
