@@ -99,13 +99,13 @@ namespace CyleTia.Guide
 		}
 
 		/// <summary>
-		/// The progress bar is only created once a guide is set, so disposing before that reaches
-		/// progressBar while it is still null.
+		/// The progress bar is only created once a guide is set, so before that there is none to
+		/// dispose.
 		/// </summary>
 		public virtual void Dispose() {
 			if (cuiWindowManager_Unity.get() != null) cuiWindowManager_Unity.get().OnKeyEvent -= onKeyStroke;
 			this.TopWindow.destroy();
-			progressBar.Dispose();
+			if (progressBar != null) progressBar.Dispose();
 		}
 
 		private Dictionary<iPage, cuiWindow> pageWindowCache = new Dictionary<iPage, cuiWindow>();
