@@ -78,9 +78,9 @@ public class ParticleMotion : MonoBehaviour
     
     public void EnterMembrane(bool isMovingLeft)
     {
-        // Reset clears justEnteredMembrane again, so the flag set here does not survive the call.
-        justEnteredMembrane = true;
+        // Set after Reset, which clears it, so the next Update keeps the horizontal path.
         Reset();
+        justEnteredMembrane = true;
         if (isMovingLeft)
         {
             // Horizontal only, at full maxSpeed, so the particle crosses straight through.
