@@ -62,8 +62,9 @@ public class Section3_Page2Model:SimPage {
             endTimer.start();
             if(!SimulationManager.singleton.STSceneLoaded) {
                 SimulationManager.singleton.LoadSTScene();
-                SimulationManager.spaceContainer.vesicles[1].MoveToMembrane();
             }
+            // Hiding the page decouples vesicle 1, so each show sends it to the membrane again.
+            SimulationManager.spaceContainer.vesicles[1].MoveToMembrane();
 
             SimulationManager.spaceContainer.DisablePullOnAllCaATPaseOnMembrane(SimulationManager.spaceContainer.membranes[0]);
             ik.Show = false;
