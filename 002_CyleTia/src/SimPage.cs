@@ -98,11 +98,11 @@ public class SimPage : BytePageModel {
 	}
 
 	public void HideTestButton () {
-		testButton.Show = false;
+		if (testButton != null) testButton.Show = false;
 	}
 
 	public void ShowTestButton () {
-		testButton.Show = true;
+		if (testButton != null) testButton.Show = true;
 	}
 	
 	public void HideSlider () {
