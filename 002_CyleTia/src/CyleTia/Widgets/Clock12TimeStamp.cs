@@ -48,19 +48,19 @@ public class Clock12TimeStamp {
 		return string.Format("[Clock12TimeStamp: Hour={2} : Minute={1} : Second={0} meridiem={3}]"	, Second, Minute, Hour, meridiem);
 	}
 	public override bool Equals(System.Object obj){
-		// A PM value is compared against the Clock24 hour less 12; an AM value is compared directly.
+		// Compared as its 24-hour value, in which 12 AM is hour 0 and 12 PM is hour 12.
 		if( obj == null ){
 			return false;
 		}
 		if( obj.GetType() == typeof(Clock24TimeStamp) ){
 			Clock24TimeStamp that = obj as Clock24TimeStamp;
 			if( this.meridiem == Meridiem.PM ){
-				if( that.Hour - 12 == this.hour && that.Minute == this.minute && that.Second == this.second ){
+				if( that.Hour == this.hour % 12 + 12 && that.Minute == this.minute && that.Second == this.second ){
 					return true;
 				}
 				return false;
 			}else{
-				if( that.Hour == this.hour && that.Minute == this.minute && that.Second == this.second ){
+				if( that.Hour == this.hour % 12 && that.Minute == this.minute && that.Second == this.second ){
 					return true;
 				}
 			}
@@ -92,11 +92,11 @@ public class Clock12TimeStamp {
 	}
 	
 	public Clock24TimeStamp ToClock24TimeStamp(){
-		// Adds 12 for any PM value, so 12 PM gives hour 24, which Clock24 does not wrap.
+		// 12 AM is hour 0 and 12 PM is hour 12.
 		if( _meridiem == Meridiem.PM ){
-			return new Clock24TimeStamp(hour + 12, minute, second);
+			return new Clock24TimeStamp(hour % 12 + 12, minute, second);
 		}else{
-			return new Clock24TimeStamp(hour, minute, second);
+			return new Clock24TimeStamp(hour % 12, minute, second);
 		}
 	}
 }

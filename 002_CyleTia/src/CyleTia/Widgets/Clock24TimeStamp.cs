@@ -94,7 +94,7 @@ public class Clock24TimeStamp {
 	}
 	/// <summary>
 	/// Returns false for null. A Clock12 PM value is matched
-	/// only when this hour is above 12, so 13:00 equals 1 PM.
+	/// only when this hour is 12 or above, so 13:00 equals 1 PM, 12:00 equals 12 PM and 0:00 equals 12 AM.
 	/// </summary>
 	public override bool Equals(System.Object obj){
 		if( obj == null ){
@@ -109,13 +109,13 @@ public class Clock24TimeStamp {
 		}
 		else if( obj.GetType() == typeof(Clock12TimeStamp) ){
 			Clock12TimeStamp that = obj as Clock12TimeStamp;
-			if( that.meridiem == Clock12TimeStamp.Meridiem.PM && this.hour > 12 ){
-				if( that.Hour == this.hour - 12 && that.Minute == this.minute && that.Second == this.second ){
+			if( that.meridiem == Clock12TimeStamp.Meridiem.PM && this.hour >= 12 ){
+				if( that.Hour % 12 == this.hour - 12 && that.Minute == this.minute && that.Second == this.second ){
 					return true;
 				}
 				return false;
 			}else{
-				if( that.meridiem == Clock12TimeStamp.Meridiem.AM && that.Hour == this.hour && that.Minute == this.minute && that.Second == this.second ){
+				if( that.meridiem == Clock12TimeStamp.Meridiem.AM && that.Hour % 12 == this.hour && that.Minute == this.minute && that.Second == this.second ){
 					return true;
 				}
 			}
@@ -141,11 +141,11 @@ public class Clock24TimeStamp {
 	}
 	
 	public Clock12TimeStamp ToClock12TimeStamp(){
-		// Hour 12 stays 12 AM and hour 0 stays 0 AM; only 13 to 23 become PM.
-		if( hour > 12 ){
-			return new Clock12TimeStamp(hour-12, minute, second, Clock12TimeStamp.Meridiem.PM);
+		// Hour 12 is 12 PM and hour 0 is 12 AM.
+		if( hour >= 12 ){
+			return new Clock12TimeStamp((hour + 11) % 12 + 1, minute, second, Clock12TimeStamp.Meridiem.PM);
 		}else{
-			return new Clock12TimeStamp(hour, minute, second, Clock12TimeStamp.Meridiem.AM);
+			return new Clock12TimeStamp((hour + 11) % 12 + 1, minute, second, Clock12TimeStamp.Meridiem.AM);
 		}
 	}
 }
