@@ -101,7 +101,7 @@ public class PatientHistoryController : PageUIModel
     void ShowPanels()
     {
         Debug.Log("show panels");
-        endTimer.start();
+        if (endTimer != null) endTimer.start();
         showPanels = true;
     }
 
