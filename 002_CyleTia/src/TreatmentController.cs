@@ -80,18 +80,17 @@ public class TreatmentController : PageUIModel
     
     /// <summary>
     /// Holds the selected radio index per treatment, slot 0 for the first table and slot 1 for the
-    /// second; the page starts with zeros.
+    /// second; the page starts with -1, no selection.
     /// </summary>
-    int[] _choices = new int[2];
+    int[] _choices = new int[] { -1, -1 };
     public string RubricID = "ICST.TreatmentResearch";
 
     public delegate void TreatmentController_ButtonEvent(TreatmentController sender);
     public event TreatmentController_ButtonEvent submitButtonEvent;
     
     /// <summary>
-    /// Assigning this reapplies the stored selections to the radio tables once they exist. Both
-    /// indices must be valid button indices, because only slot 0 is checked for being non-negative
-    /// before both are used.
+    /// Assigning this reapplies the stored selections to the radio tables once they exist; a
+    /// negative index selects nothing in its table.
     /// </summary>
     public int[] choices
     {
@@ -107,6 +106,9 @@ public class TreatmentController : PageUIModel
             if(radioTables[0]!=null && _choices[0]>=0)
             {
                 radioTables[0].RadioButtonWindows[_choices[0]].State = cuiButton.ButtonState.Depressed;
+            }
+            if(radioTables[1]!=null && _choices[1]>=0)
+            {
                 radioTables[1].RadioButtonWindows[_choices[1]].State = cuiButton.ButtonState.Depressed;
             }
         }
