@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Castle;
@@ -288,6 +289,43 @@ namespace Tests
 				web.Configuration.AuthenticationURL = "ftp://127.0.0.1:" + server.Port + "/v2/auth";
 				signIn(web);
 				Assert.Equal(cmWebConnectionState.AUTH_ERROR, web.AuthenticationStatus);
+			}
+		}
+
+		[Fact]
+		public void AV1MetricTheServerKeepsRefusingIsSentThreeTimesThenDropped()
+		{
+			using (OwnSableServer server = new OwnSableServer(8140))
+			using (HttpListener refusing = new HttpListener())
+			{
+				cmWebConnection_SableAPI_v1 web = connect<cmWebConnection_SableAPI_v1>(server.MakeAssets("SABLEv1", "v1"));
+				web.startAuthenication("student@example.com", "student1");
+				Assert.True(waitFor(() => web.AuthenticationSuccess));
+				int posts = 0;
+				refusing.Prefixes.Add("http://127.0.0.1:8141/");
+				refusing.Start();
+				new Thread(() =>
+				{
+					try
+					{
+						while (true)
+						{
+							HttpListenerContext call = refusing.GetContext();
+							Interlocked.Increment(ref posts);
+							call.Response.StatusCode = 401;
+							call.Response.KeepAlive = false;
+							call.Response.Close();
+						}
+					}
+					catch (Exception) { }
+				}).Start();
+				web.Configuration.MetricURL = "http://127.0.0.1:8141/metrics";
+
+				web.onNewEvent(cmEvent.makeEvent("Refused", cmEvent.EventClass.USER_CHOICE, cmEvent.EventPriority.HIGH, cmEvent.EventInstance.INSTANCE, "kind", "v1"));
+				// The connection sends one packet each 3 s while its queue is otherwise empty.
+				Assert.True(waitFor(() => posts == 3, 12));
+				waitFor(() => posts > 3, 4);
+				Assert.Equal(3, posts);
 			}
 		}
 

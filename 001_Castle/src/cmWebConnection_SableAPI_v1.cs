@@ -26,6 +26,7 @@ public class cmWebConnection_SableAPI_v1 : cmWebConnectionInterface, cmWriter
 	private AssignmentDelegate dy;
 	
 	private cmConfiguration config = new cmConfiguration();
+	private const int MetricSendAttempts = 3;
 	
 	public cmWebConnection_SableAPI_v1.SendMetricDelegate replyDel;
 	
@@ -230,7 +231,7 @@ public class cmWebConnection_SableAPI_v1 : cmWebConnectionInterface, cmWriter
 		cmPacket p = new cmPacket();
 		p.SendMessage = cmSableAPI_v1.createMetricPacket(sessionToken, AssignmentID, ev, clientTimeSeparation);
 		p.TargetAddress = MetricURL;
-		p.OnReply += handleNewEventReply;
+		p.OnReply += (cmPacket replyPacket) => handleNewEventReply(replyPacket);
 		// The replyDel field and the passed del are attached here; each receives the original
 		// event list together with the parsed reply.
 		if(replyDel != null)
@@ -245,7 +246,7 @@ public class cmWebConnection_SableAPI_v1 : cmWebConnectionInterface, cmWriter
 		connection.sendPacket(p);
 	}
 	
-	public void handleNewEventReply(cmPacket packet)
+	public void handleNewEventReply(cmPacket packet, int attempt = 1)
 	{
 		// Parsing is given the reply status as well as the message, so replies that failed in
 		// transport still produce a reply object.
@@ -259,11 +260,14 @@ public class cmWebConnection_SableAPI_v1 : cmWebConnectionInterface, cmWriter
 				lastError = "" + packet.ReplyException;
 			}
 			
-			// The same message is resent to the same address with this handler attached again.
-			// Each failure queues another copy, with no retry limit or delay.
-			cmPacket p = new cmPacket(packet.TargetAddress, null, packet.SendMessage);
-			p.OnReply += handleNewEventReply;
-			connection.sendPacket(p);
+			// The same message is resent to the same address with this handler attached again,
+			// until it has been sent MetricSendAttempts times; then it is dropped.
+			if(attempt < MetricSendAttempts)
+			{
+				cmPacket p = new cmPacket(packet.TargetAddress, null, packet.SendMessage);
+				p.OnReply += (cmPacket replyPacket) => handleNewEventReply(replyPacket, attempt + 1);
+				connection.sendPacket(p);
+			}
 			Debug.Log("WebConnection: Failed to Send Event: " + packet.TargetAddress);
 		}
 	}
