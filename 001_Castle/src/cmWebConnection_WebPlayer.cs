@@ -127,8 +127,7 @@ public class cmWebConnection_WebPlayer : MonoBehaviour, cmWebConnectionInterface
 		StartCoroutine(authentication(username, password));
 	}
 	/// <summary>
-	/// The reply body must be exactly "1" for a success; anything else leaves authenticationSuccess
-	/// false without setting a failure state.
+	/// The reply body must be exactly "1" for a success; anything else is an auth failure.
 	/// </summary>
 	protected IEnumerator authentication(string username, string password) {
 		authenticationWWW = new WWW( url + "/validateLogin.php", cmResearchAPI.getAuthenticationParam(username, password, database));
@@ -136,7 +135,9 @@ public class cmWebConnection_WebPlayer : MonoBehaviour, cmWebConnectionInterface
 		if (authenticationWWW.text == "1") {
 			Debug.LogWarning("cmWebConnect.authentication SUCCESS!");
 			authenticationSuccess = true;
+			authenticationStatus = cmWebConnectionState.AUTH_SUCCESS;
 		} else {
+			authenticationStatus = cmWebConnectionState.AUTH_FAILED;
 			Debug.LogWarning("cmWebConnect.authentication FAILED "+authenticationWWW.text+" ERROR: "+authenticationWWW.error);
 		}
 		authenticationDone = true;
