@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using Castle;
 using Castle.Units;
@@ -352,6 +353,20 @@ namespace Tests
 			Assert.Same(model, window.UnityGameObject);
 			Assert.NotNull(model.transform.parent);
 			Assert.Equal(0.5f, model.transform.parent.localScale.y, 3);
+
+			// Its prefab placement is saved and read back the same where the decimal mark is a comma.
+			window.PrefabPos = new Vector3(0.5f, -1.25f, 2f);
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				string saved = window.getWindowDataAttributes().Find(a => a.Key == "PrefabPos").value;
+				Assert.Equal(window.PrefabPos, cuiFactory.parseUnityVector3(saved));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		// An object handed to a window before any prefab loaded keeps its own scale.

@@ -738,16 +738,17 @@ namespace Castle
         /// <param name="attribute">Format x,y,z</param>
         public static UnityEngine.Vector3 parseUnityVector3(String attribute)
         {
-            // Unlike the other parsers, this one logs a failure before returning (0,0,0).
+            // Unlike the other parsers, this one logs a failure before returning (0,0,0). Its
+            // writers use invariant float formatting, so it reads the same way.
             String[] splitString = attribute.Split(delimiterChars);
             float x;
             float y;
             float z;
             try
             {
-                x = Single.Parse(splitString[0]);
-                y = Single.Parse(splitString[1]);
-                z = Single.Parse(splitString[2]);
+                x = Single.Parse(splitString[0], System.Globalization.CultureInfo.InvariantCulture);
+                y = Single.Parse(splitString[1], System.Globalization.CultureInfo.InvariantCulture);
+                z = Single.Parse(splitString[2], System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (Exception E)
             {

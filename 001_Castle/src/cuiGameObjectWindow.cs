@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using Castle.Units;
 
 using System.Xml.Serialization;
@@ -399,11 +400,11 @@ namespace Castle{
 			attrs.Add(new Castle.cuiAttributePair("CompressZ", CompressZAxis.ToString()));
 
 			attrs.Add(new Castle.cuiAttributePair("EnablePrefabTransform", EnablePrefabTransform.ToString()));
-			// Components are joined with commas using current-culture float formatting, e.g.
+			// Components are joined with commas using invariant float formatting, e.g.
 			// "0.5,-0.5,0". They are read back by parseUnityVector3.
-			attrs.Add(new Castle.cuiAttributePair("PrefabPos", PrefabPos.x.ToString() + "," + PrefabPos.y.ToString() + "," + PrefabPos.z.ToString()));
-			attrs.Add(new Castle.cuiAttributePair("PrefabRotation", PrefabRotation.x.ToString() + "," + PrefabRotation.y.ToString() + "," + PrefabRotation.z.ToString()));
-			attrs.Add(new Castle.cuiAttributePair("PrefabScale", PrefabScale.x.ToString() + "," + PrefabScale.y.ToString() + "," + PrefabScale.z.ToString()));
+			attrs.Add(new Castle.cuiAttributePair("PrefabPos", PrefabPos.x.ToString(CultureInfo.InvariantCulture) + "," + PrefabPos.y.ToString(CultureInfo.InvariantCulture) + "," + PrefabPos.z.ToString(CultureInfo.InvariantCulture)));
+			attrs.Add(new Castle.cuiAttributePair("PrefabRotation", PrefabRotation.x.ToString(CultureInfo.InvariantCulture) + "," + PrefabRotation.y.ToString(CultureInfo.InvariantCulture) + "," + PrefabRotation.z.ToString(CultureInfo.InvariantCulture)));
+			attrs.Add(new Castle.cuiAttributePair("PrefabScale", PrefabScale.x.ToString(CultureInfo.InvariantCulture) + "," + PrefabScale.y.ToString(CultureInfo.InvariantCulture) + "," + PrefabScale.z.ToString(CultureInfo.InvariantCulture)));
 			
 			return attrs;
 		}
