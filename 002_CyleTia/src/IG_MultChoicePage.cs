@@ -30,6 +30,8 @@ public class IG_MultChoicePage : BytePageModel
         // subscription throws.
         choiceRadioTable = TopWindow.getWindowByName("ChoiceGroup") as cuiRadioButtonTable;
         choiceRadioTable.onButtonEvent += OnSelection;
+        // A lock restored before the table existed is applied now.
+        locked = _locked;
     }
 
     protected virtual void OnSelection(cuiRadioButtonGroupInterface sender, cuiRadioButton button, int buttonNum)
@@ -85,8 +87,8 @@ public class IG_MultChoicePage : BytePageModel
         {
             _locked = value;
             // Locking only switches the table to immutable; setting false leaves the option
-            // unchanged.
-            if (_locked)
+            // unchanged. Before LoadUI there is no table yet, and LoadUI applies the lock.
+            if (_locked && choiceRadioTable != null)
             {
                 choiceRadioTable.SelectionOption = cuiRadioButtonTable.SelectionOptions.Locked;
             }
