@@ -25,11 +25,11 @@ public class PostTreatmentDataCollectionController : DataCollectionController
     {
         if (show)
         {
-            showNavigationTut.start();
+            if (showNavigationTut != null) showNavigationTut.start();
         }
         else
         {
-            showNavigationTut.stop();
+            if (showNavigationTut != null) showNavigationTut.stop();
             // Stops the heart simulation when the page hides.
             simController.heart.Stop();
         }
