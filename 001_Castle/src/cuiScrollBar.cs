@@ -483,7 +483,7 @@ namespace Castle
 		
 		private void beginScroll(cuiButton sender)
         {
-            origBarY = TargetScrollingWindow.ScrollPos.y;
+            if (TargetScrollingWindow != null) { origBarY = TargetScrollingWindow.ScrollPos.y; }
             startY = mouseY - scrollBar.ScreenPos.y;
             // Removing before adding keeps updateScroll subscribed only once, even if a press
             // arrives while a drag is running.
