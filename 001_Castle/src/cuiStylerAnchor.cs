@@ -65,10 +65,9 @@ namespace Castle
 					// Without a parent, CENTER keeps the copied x unchanged. RIGHT still measures
 					// from zero and gives a negative x.
 					if (window.Parent != null) {
-						// CENTER uses window.Size, while MIDDLE and the edge cases use
-						// region.Size. For example, a parent 200 wide, a window 50 wide and offset
-						// 10 give (200-50)/2+10 = 85.
-						newRegion.Pos.x = (window.Parent.Size.x - window.Size.x) / 2 + getAppliableOffset (region).x;
+						// For example, a parent 200 wide, a region 50 wide and offset 10 give
+						// (200-50)/2+10 = 85.
+						newRegion.Pos.x = (window.Parent.Size.x - region.Size.x) / 2 + getAppliableOffset (region).x;
 					}
 				} else if (Horizontal == Defines.AlignmentHorizontal.RIGHT) {
 					if (window.Parent != null) {
