@@ -158,7 +158,7 @@ public class ColliderRegion
     private void RemoveTriangle(SteeringMeshCollider collider, Triangle tri, int index)
     {
         collider.triangleIndices[index] = Vector3.zero;
-        triangles.RemoveAt(index);
+        triangles.Remove(triangles.Find(t => t.Key == tri));
         ColliderRegionManager.singelton.ReIndexTriangle(collider, tri, index);
     }
 
@@ -270,7 +270,7 @@ public class ColliderRegion
             }
             for (int tCnt = 0; tCnt < triangles.Count; tCnt++)
             {
-                Detect(triangles[tCnt].Value, triangles[tCnt].Key, tCnt);
+                Detect(triangles[tCnt].Value, triangles[tCnt].Key, System.Array.IndexOf(triangles[tCnt].Value.edgeTriangles, triangles[tCnt].Key));
             }
         }
     }
