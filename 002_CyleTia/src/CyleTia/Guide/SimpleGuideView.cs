@@ -346,15 +346,15 @@ namespace CyleTia.Guide
 		}
 		
 		/// <summary>
-		/// Unlike request_openSectionID, this neither skips empty sections nor checks locks, and it
-		/// expects the entry's section to have at least one page.
+		/// Unlike request_openSectionID, this neither skips empty sections nor checks locks; an
+		/// entry whose section has no pages opens nothing.
 		/// </summary>
 		void openEntry(string entryUID) {
 			if (onPageChangeClick != null) {
 				
 				iSection section = null;
 				
-				if (!currentGuide.tryGetSectionByUID(entryUID, out section)) {
+				if (!currentGuide.tryGetSectionByUID(entryUID, out section) || section.iPages.Count == 0) {
 					return;
 				}
 				
