@@ -171,6 +171,37 @@ namespace Tests
 		}
 
 		[Fact]
+		public void SavedDataOfAnotherVersionAsksBeforeItContinuesAndBackThenContinueOpensTheCaseOnce()
+		{
+			signIn(CyleTia.Module.PlayerType.CaseModule, "CaseStudy");
+			Click("CaseStudy/NextButton");
+			SyncSave();
+			Sable.castleConnection.close();
+
+			signIn(CyleTia.Module.PlayerType.CaseModule, "CaseStudy", false);
+			// The program's own project is a version on, so the saved one (1.0) needs the warning.
+			ProjectController.ResourceProject.version = "1.1";
+			try
+			{
+				Click("ContinueCaseView/ContinueButton");
+				Assert.True(WaitFor(() => Shows("SelectionView")));
+				Click("SelectionView/BackButton");
+				Click("ContinueCaseView/ContinueButton");
+				Assert.True(WaitFor(() => Shows("SelectionView")));
+				Assert.Equal("Save Data Warning", ((cuiLabel)Find("SelectionView/Title")).Value);
+				Click("SelectionView/I understand.Button");
+				Click("SelectionView/SubmitButton");
+
+				Assert.True(WaitFor(() => PageIn("CaseStudy/ContentPane") == "History"));
+				Assert.Single(Manager.getTopWindow().SubWindows.FindAll(w => w.Name == "CaseStudy"));
+			}
+			finally
+			{
+				ProjectController.ResourceProject.version = "1.0";
+			}
+		}
+
+		[Fact]
 		public void AButtonCopiedFromItsLayoutDataIsMadeAgainByTheFactory()
 		{
 			TestScene.Open();

@@ -758,8 +758,10 @@ namespace CyleTia
 				versionControlController = new ListSelectionController(versionControlModel,null);
 			}
 
-            // These handlers are added on every call, including when the controller is reused.
+            // Removing before adding keeps one subscription when the controller is reused.
+            versionControlController.RequestSubmit -= VersionControlWarning_CloseRequest;
             versionControlController.RequestSubmit += VersionControlWarning_CloseRequest;
+            versionControlController.RequestBack -= VersionControlWarning_BackRequest;
             versionControlController.RequestBack += VersionControlWarning_BackRequest;
 					
 			mgr.getTopWindow().insertSubWindowAt(versionControlController.view.TopWindow, 0);
