@@ -133,6 +133,8 @@ namespace Tests
 			signIn("student@example.com", "student1");
 			cuiWindow group = Find("TrackSelectionView/TrackButtonGroup");
 			Assert.Equal(new[] { "Full CaseButton", "Short CaseButton" }, group.SubWindows.ConvertAll(w => w.Name).ToArray());
+			// A pair for a module type that takes no track leaves the case's track as it is.
+			EditorProjectController.CurrentProject.TrackGroups.Find(g => g.Name == "Short Case").TrackPairs.Add(new TrackPair { TrackUID = "track-full", ModuleName = "PeriodicTable" });
 
 			key(KeyCode.RightArrow);
 			key(KeyCode.RightArrow);

@@ -360,8 +360,8 @@ namespace CyleTia
 		}
 		
 		/// <summary>
-		/// Assigns each track pair's track UID to the loaded module of the matching type. Module
-		/// types not listed leave tm at its previous value.
+		/// Assigns each track pair's track UID to the loaded module of the matching type. Pairs of
+		/// module types not listed are skipped.
 		/// </summary>
 		private void setTracks(TrackGroup trackGroup)
 		{
@@ -376,6 +376,7 @@ namespace CyleTia
 					Debug.Log("Assign Trackgroup: "+trackGroup.TrackPairs[i].ModuleName+" ID: "+trackGroup.TrackPairs[i].TrackUID);
 					// getModuleByName must find a module for every pair. The result's Type is read
 					// directly.
+					tm = null;
 					switch (ProjectController.CurrentProject.getModuleByName(trackGroup.TrackPairs[i].ModuleName).Type)
 					{
 						case Module.ModuleType.CaseModule_v2:
