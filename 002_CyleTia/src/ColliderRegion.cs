@@ -131,7 +131,8 @@ public class ColliderRegion
             }
             if (!containsPoint)
             {
-                RemoveTriangle(collider, tri, index);
+                // RemoveTriangle takes the collider's index of the triangle, not its place here.
+                RemoveTriangle(collider, tri, System.Array.IndexOf(collider.edgeTriangles, tri));
             }
         }
     }
@@ -270,7 +271,7 @@ public class ColliderRegion
             }
             for (int tCnt = 0; tCnt < triangles.Count; tCnt++)
             {
-                Detect(triangles[tCnt].Value, triangles[tCnt].Key, System.Array.IndexOf(triangles[tCnt].Value.edgeTriangles, triangles[tCnt].Key));
+                Detect(triangles[tCnt].Value, triangles[tCnt].Key, tCnt);
             }
         }
     }
